@@ -1,0 +1,13 @@
+using Advent.Core;
+using UnityEngine;
+
+public class OpenURLInBrowser : MonoBehaviour, IAdventClickable, InteractiveObject
+{
+    [SerializeField]
+    private string url;
+
+    public void Interact()
+    {
+        Application.OpenURL(url);
+    }
+}

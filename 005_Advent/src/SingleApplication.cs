@@ -1,0 +1,8 @@
+using Advent.Core;
+using UnityEngine;
+
+public class SingleApplication : MonoBehaviour {
+    void Awake() {
+
+    }
+}

@@ -1,0 +1,13 @@
+namespace Advent.Core
+{
+    /// <summary>
+    /// Display state of a calendar entry.
+    /// </summary>
+    internal enum ActivityCalendarItemStatus
+    {
+        LOCKED,
+        UNLOCKED,
+        VISITED,
+        CURRENT
+    }
+}

@@ -1,0 +1,13 @@
+namespace Advent.Core
+{
+    /// <summary>
+    /// Four screen directions.
+    /// </summary>
+    public enum ArrowDirection
+    {
+        Up,
+        Down,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Advent.Core
+{
+    /// <summary>
+    /// How the screen is covered while the scene changes.
+    /// </summary>
+    public enum SceneTransitionType
+    {
+        COLOR, // color overlay cross fade in
+        IMAGE, // image set over visuals after .5 seconds, with 2 second delay on cross fade
+        SNOW   // particle system over visuals, alpha over particles after cross fade time, after 2 seconds
+    }
+}

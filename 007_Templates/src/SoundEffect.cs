@@ -1,0 +1,12 @@
+/// <summary>
+/// Values count up from Click = 0; reordering changes the numbers.
+/// </summary>
+public enum SoundEffect
+{
+    Click = 0,
+    Deal,
+    MoveCard,
+    Shuffle,
+    Win,
+    Loss
+}
