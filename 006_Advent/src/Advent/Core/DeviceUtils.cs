@@ -3,6 +3,17 @@ using UnityEngine;
 namespace Advent.Core {
   public static class DeviceUtils {
     /// <summary>
+    /// Which checks isMobile applies; All runs the phone and the handheld-size checks.
+    /// </summary>
+    public enum OperationModes {
+      All
+    }
+
+    public static bool isMobile(OperationModes mode) {
+      return isMobile();
+    }
+
+    /// <summary>
     /// True when the phone check passes, or when the device is handheld with a diagonal below
     /// maxSize inches (7 by default).
     /// </summary>

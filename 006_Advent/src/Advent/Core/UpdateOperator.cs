@@ -17,6 +17,9 @@ namespace Advent.Core
 {
     public class UpdateOperator : MonoBehaviour
     {
+        public const string FILE_DOWNLOADED_EVENT = "UpdateOperator_FileDownloaded";
+        public const string UPDATE_READY_EVENT = "UpdateOperator_UpdateReady";
+
         [HideInInspector] public string serverDeadVersionListURL = ""; // programmatically send down where dead.json would be in remote directory
         private string appVersion = ""; // programmatically send down how what the version of the user's current build is
 
@@ -80,6 +83,9 @@ namespace Advent.Core
         private bool upToDate = false;
         private bool needsToCloseAndOpenLauncher = false;
         private bool cancelChecksumCheck = false;
+        // Counted by the update thread, reported on the main thread.
+        private int filesDownloaded = 0;
+        private int filesDownloadedReported = 0;
 
         [HideInInspector] public OperatingSystem buildOperatingSystem;
 
@@ -251,8 +257,15 @@ namespace Advent.Core
                 upToDate = false;
             }
 
+            if (filesDownloaded != filesDownloadedReported)
+            {
+                filesDownloadedReported = filesDownloaded;
+                EventManager.instance.DispatchEvent(FILE_DOWNLOADED_EVENT, new FileDownloadedEventData(filesDownloaded, filesToUpdate.Count));
+            }
+
             if (needsToCloseAndOpenLauncher)
             {
+                EventManager.instance.DispatchEvent(UPDATE_READY_EVENT);
                 OpenRestartModalWindow();
                 needsToCloseAndOpenLauncher = false;
             }
@@ -685,6 +698,7 @@ namespace Advent.Core
                 DisplayStatusText(string.Format(statusMessages.downloadingFileXOfTotal, index++, filesToUpdate.Count));
 
                 DownloadFile(fileNameWithPath.Key, fileNameWithPath.Value, true);
+                filesDownloaded++;
             }
         }
 

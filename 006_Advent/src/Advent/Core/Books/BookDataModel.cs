@@ -803,11 +803,11 @@ namespace Advent.Core.Books
 
                 // Use the run line spacing for these cases...
                 float runLineSpacingInPixels = run.textAttrs.lineSpacing;
-                float runLineSpacingInSpacingUnits = SpacingToPixels(runLineSpacingInPixels) * 100f / elementData.size;
+                float markerLineSpacingInSpacingUnits = SpacingToPixels(runLineSpacingInPixels) * 100f / elementData.size;
                 // Markers keep their bare newline unless their own spacing is non-zero and differs
                 // from the element spacing by more than 0.001 units. Only then does the line get
                 // an explicit pixel height.
-                if (runLineSpacingInPixels != 0 && Mathf.Abs(runLineSpacingInSpacingUnits - elementData.lineSpacing) > 0.001f)
+                if (runLineSpacingInPixels != 0 && Mathf.Abs(markerLineSpacingInSpacingUnits - elementData.lineSpacing) > 0.001f)
                 {
                     // Multiplying by textScaleHack.y gives the height in the text's unscaled
                     // space, because the text object is scaled by that factor.

@@ -1,0 +1,177 @@
+// Stand-in for the DOTween package: a tween runs on the engine's clock, sets its end value when its
+// time is up and raises OnUpdate/OnComplete; sequences run their parts in order; Kill, Pause, Play
+// and Restart work. Easing is linear.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutBack, InBack, OutBounce }
+    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum UpdateType { Normal, Late, Fixed, Manual }
+
+    public abstract class Tween
+    {
+        internal float delay, elapsed, duration;
+        internal int loops = 1, loopsDone;
+        internal bool autoKill = true, playing = true, begun, killed, inSequence;
+        internal TweenCallback onComplete, onUpdate, onStart, onKill;
+        internal object target;
+        public bool IsActive() => !killed;
+        public bool IsPlaying() => playing && !killed;
+        public bool IsComplete() => loopsDone >= loops && loops >= 0;
+        public float Duration(bool includeLoops = true) => duration;
+        internal virtual void Begin() { }
+        internal abstract void Apply(float t);
+        /// <summary>Advances by dt; returns true once finished.</summary>
+        internal bool Step(float dt)
+        {
+            if (killed) return true;
+            if (!playing) return false;
+            if (delay > 0) { float d = Math.Min(delay, dt); delay -= d; dt -= d; if (delay > 0) return false; }
+            if (!begun) { begun = true; Begin(); onStart?.Invoke(); }
+            elapsed += dt;
+            while (true)
+            {
+                float t = duration <= 0 ? 1f : Math.Min(1f, elapsed / duration);
+                Apply(t);
+                onUpdate?.Invoke();
+                if (t < 1f) return false;
+                loopsDone++;
+                if (loops >= 0 && loopsDone >= loops) { onComplete?.Invoke(); return true; }
+                elapsed -= duration; begun = false; Begin(); begun = true;
+                if (duration <= 0) return false;
+            }
+        }
+        public void Kill(bool complete = false)
+        {
+            if (killed) return;
+            if (complete) { if (!begun) { begun = true; Begin(); } Apply(1f); onComplete?.Invoke(); }
+            killed = true;
+            onKill?.Invoke();
+            DOTween.running.Remove(this);
+        }
+        public void Play() { playing = true; }
+        public void Pause() { playing = false; }
+        public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
+        public void Complete() => Kill(true);
+        public void Rewind() { elapsed = 0; loopsDone = 0; if (begun) Apply(0); playing = false; }
+    }
+    public class Tweener : Tween
+    {
+        readonly Action<float, bool> apply;
+        internal Tweener(Action<float, bool> apply) { this.apply = apply; }
+        internal override void Begin() => apply(0, true);
+        internal override void Apply(float t) => apply(t, false);
+    }
+    public sealed class Sequence : Tween
+    {
+        readonly List<(float at, Tween tween, TweenCallback call)> parts = new List<(float, Tween, TweenCallback)>();
+        float lastStart;
+        internal override void Begin() { foreach (var p in parts) if (p.tween != null) { p.tween.elapsed = 0; p.tween.begun = false; p.tween.loopsDone = 0; p.tween.killed = false; } }
+        internal override void Apply(float t)
+        {
+            float now = t * duration;
+            foreach (var p in parts)
+            {
+                if (now < p.at - 1e-6f) continue;
+                if (p.call != null) { if (!called.Contains(p.call)) { called.Add(p.call); p.call(); } continue; }
+                Tween tw = p.tween;
+                if (tw.killed && tw.loopsDone > 0) continue;
+                float local = now - p.at - tw.elapsed - tw.delay;
+                if (local > 0 || !tw.begun) tw.Step(Math.Max(0, local));
+            }
+            if (t >= 1f) called.Clear();
+        }
+        readonly HashSet<TweenCallback> called = new HashSet<TweenCallback>();
+        Sequence Add(float at, Tween t)
+        {
+            DOTween.running.Remove(t);
+            t.inSequence = true;
+            parts.Add((at, t, null));
+            lastStart = at;
+            duration = Math.Max(duration, at + t.delay + t.duration * Math.Max(1, t.loops));
+            return this;
+        }
+        public Sequence Append(Tween t) => Add(duration, t);
+        public Sequence Join(Tween t) => Add(lastStart, t);
+        public Sequence Insert(float atPosition, Tween t) => Add(atPosition, t);
+        public Sequence Prepend(Tween t) { foreach (var i in Enumerable.Range(0, parts.Count)) parts[i] = (parts[i].at + t.duration, parts[i].tween, parts[i].call); duration += t.duration; parts.Insert(0, (0, t, null)); DOTween.running.Remove(t); t.inSequence = true; return this; }
+        public Sequence AppendInterval(float interval) { duration += interval; return this; }
+        public Sequence PrependInterval(float interval) { foreach (var i in Enumerable.Range(0, parts.Count)) parts[i] = (parts[i].at + interval, parts[i].tween, parts[i].call); duration += interval; return this; }
+        public Sequence AppendCallback(TweenCallback callback) { parts.Add((duration, null, callback)); return this; }
+        public Sequence InsertCallback(float atPosition, TweenCallback callback) { parts.Add((atPosition, null, callback)); duration = Math.Max(duration, atPosition); return this; }
+    }
+
+    public static class DOTween
+    {
+        internal static readonly List<Tween> running = new List<Tween>();
+        static DOTween()
+        {
+            StandInHooks.OnFrame += () => { foreach (var t in running.ToList()) if (running.Contains(t) && t.Step(Time.deltaTime)) { running.Remove(t); if (!t.autoKill) continue; t.killed = true; } };
+            StandInHooks.OnReset += () => running.Clear();
+        }
+        internal static T Add<T>(T t) where T : Tween { running.Add(t); return t; }
+        public static Sequence Sequence() => Add(new Sequence());
+        public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration)
+        {
+            float start = 0;
+            return Add(new Tweener((t, begin) => { if (begin) start = getter(); else setter(start + (endValue - start) * t); }) { duration = duration });
+        }
+        public static int Kill(object targetOrId, bool complete = false) { var l = running.Where(t => Equals(t.target, targetOrId)).ToList(); foreach (var t in l) t.Kill(complete); return l.Count; }
+        public static void KillAll(bool complete = false) { foreach (var t in running.ToList()) t.Kill(complete); }
+        public static int TotalPlayingTweens() => running.Count(t => t.IsPlaying());
+        public static void Init() { }
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
+        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
+        public static T SetLoops<T>(this T t, int loops, LoopType type = LoopType.Restart) where T : Tween { t.loops = loops; return t; }
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
+        public static T SetId<T>(this T t, object id) where T : Tween { t.target = id; return t; }
+        public static T Play<T>(this T t) where T : Tween { t.Play(); return t; }
+        public static T Pause<T>(this T t) where T : Tween { t.Pause(); return t; }
+    }
+
+    public static class ShortcutExtensions
+    {
+        static Tweener Make(object target, float duration, Action<float, bool> apply) => DOTween.Add(new Tweener(apply) { duration = duration, target = target });
+        public static Tweener DOColor(this Graphic g, Color end, float duration)
+        { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOColor(this SpriteRenderer g, Color end, float duration)
+        { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOFade(this Graphic g, float end, float duration)
+        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
+        public static Tweener DOFade(this SpriteRenderer g, float end, float duration)
+        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
+        public static Tweener DOFade(this CanvasGroup g, float end, float duration)
+        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.alpha; else g.alpha = s + (end - s) * t; }); }
+        public static Tweener DOFade(this AudioSource a, float end, float duration)
+        { float s = 0; return Make(a, duration, (t, b) => { if (b) s = a.volume; else a.volume = s + (end - s) * t; }); }
+        public static Tweener DOText(this TMPro.TMP_Text text, string end, float duration)
+        { return Make(text, duration, (t, b) => { if (!b) text.text = end.Substring(0, (int)Math.Round(end.Length * t)); }); }
+        public static Tweener DOMove(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.position; else tr.position = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOScale(this Transform tr, float end, float duration) => tr.DOScale(new Vector3(end, end, end), duration);
+        public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
+        { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
+        public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
+    }
+}

@@ -1,0 +1,155 @@
+// Stand-in for the TextMeshPro package: text, dropdown and input-field components that keep their
+// values and raise their events. Nothing is laid out or drawn; link hit tests spread the text's
+// characters evenly over its rectangle.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
+    public enum TextAlignmentOptions
+    {
+        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264,
+        Left = 513, Center = 514, Right = 516, Justified = 520,
+        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028
+    }
+    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
+
+    public class TMP_FontAsset : ScriptableObject { }
+    public static class TMP_Settings { public static TMP_FontAsset defaultFontAsset { get; set; } }
+
+    public struct TMP_LinkInfo
+    {
+        public int linkTextfirstCharacterIndex, linkTextLength;
+        internal string id;
+        public string GetLinkID() => id;
+        public string GetLinkText() => "";
+    }
+    public class TMP_TextInfo
+    {
+        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
+        public int linkCount => linkInfo.Length;
+        public int characterCount;
+    }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        string textValue = "";
+        public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public TMP_FontAsset font { get; set; }
+        public float fontSize { get; set; } = 36;
+        public FontStyles fontStyle { get; set; }
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public float lineSpacing { get; set; }
+        public float characterSpacing { get; set; }
+        public float wordSpacing { get; set; }
+        public float wordWrappingRatios { get; set; } = 0.4f;
+        public bool enableKerning { get; set; } = true;
+        public bool enableWordWrapping { get; set; } = true;
+        public bool richText { get; set; } = true;
+        public bool enableAutoSizing { get; set; }
+        public TextOverflowModes overflowMode { get; set; }
+        public int maxVisibleCharacters { get; set; } = 99999;
+        public void SetText(string value) => text = value;
+        public void ForceMeshUpdate() { }
+        /// <summary>The text without rich-text tags.</summary>
+        public string GetParsedText() => Regex.Replace(text, "<[^>]*>", "");
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                var links = new List<TMP_LinkInfo>();
+                int visible = 0;
+                foreach (Match m in Regex.Matches(text, "<[^>]*>|[^<]+"))
+                {
+                    var open = Regex.Match(m.Value, "^<link=\"?([^\">]*)\"?>$");
+                    if (open.Success) links.Add(new TMP_LinkInfo { id = open.Groups[1].Value, linkTextfirstCharacterIndex = visible });
+                    else if (m.Value == "</link>" && links.Count > 0) { var l = links[^1]; l.linkTextLength = visible - l.linkTextfirstCharacterIndex; links[^1] = l; }
+                    else if (!m.Value.StartsWith("<")) visible += m.Value.Length;
+                }
+                return new TMP_TextInfo { linkInfo = links.ToArray(), characterCount = visible };
+            }
+        }
+    }
+    public class TextMeshProUGUI : TMP_Text { }
+    public class TextMeshPro : TMP_Text { }
+
+    public static class TMP_TextUtilities
+    {
+        /// <summary>Index of the link under the position, or -1: characters are spread evenly over the text's rectangle on one line.</summary>
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            var rt = text.rectTransform;
+            if (rt == null || !RectTransformUtility.RectangleContainsScreenPoint(rt, position, camera)) return -1;
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            var info = text.textInfo;
+            if (info.characterCount == 0) return -1;
+            float width = corners[2].x - corners[0].x;
+            int ch = width <= 0 ? 0 : Mathf.FloorToInt((position.x - corners[0].x) / width * info.characterCount);
+            for (int i = 0; i < info.linkInfo.Length; i++)
+            {
+                var l = info.linkInfo[i];
+                if (ch >= l.linkTextfirstCharacterIndex && ch < l.linkTextfirstCharacterIndex + l.linkTextLength) return i;
+            }
+            return -1;
+        }
+    }
+
+    public class TMP_Dropdown : Selectable
+    {
+        [Serializable] public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string text) { this.text = text; } }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public TMP_Text captionText { get; set; }
+        int v;
+        public int value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(int value) => Set(value, false);
+        void Set(int nv, bool notify)
+        {
+            nv = options.Count == 0 ? 0 : Mathf.Clamp(nv, 0, options.Count - 1);
+            if (nv == v) return;
+            v = nv;
+            RefreshShownValue();
+            if (notify) onValueChanged.Invoke(nv);
+        }
+        public void ClearOptions() { options.Clear(); v = 0; RefreshShownValue(); }
+        public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
+        public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
+        public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
+    }
+
+    public class TMP_InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
+        public ContentType contentType { get; set; }
+        public int characterLimit { get; set; }
+        public TMP_Text textComponent { get; set; }
+        string t = "";
+        public string text { get => t; set => Set(value, true); }
+        public void SetTextWithoutNotify(string value) => Set(value, false);
+        void Set(string nv, bool notify)
+        {
+            nv ??= "";
+            if (characterLimit > 0 && nv.Length > characterLimit) nv = nv.Substring(0, characterLimit);
+            if (nv == t) return;
+            t = nv;
+            if (textComponent != null) textComponent.text = nv;
+            if (notify) onValueChanged.Invoke(nv);
+        }
+        public void ActivateInputField() => Select();
+        public void DeactivateInputField() { }
+    }
+}

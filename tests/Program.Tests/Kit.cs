@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Advent.Core;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Each test starts on an empty engine, with the app's statics as on entering play, the
+    /// prefabs the host holds registered under their Resources paths, and a fresh data folder.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        protected static readonly Assembly App = typeof(LoaderManager).Assembly;
+        LocalServer server;
+        readonly string startDirectory = Environment.CurrentDirectory;
+        protected LocalServer Server => server ??= new LocalServer();
+        protected readonly List<(string name, object data)> Events = new List<(string, object)>();
+
+        protected AppTest()
+        {
+            Engine.Reset();
+            Engine.ReloadDomain(App);
+            Prefabs.Register();
+        }
+
+        public void Dispose()
+        {
+            server?.Dispose();
+            Environment.CurrentDirectory = startDirectory;
+        }
+
+        protected static void Hooks() => Engine.RunInitializeHooks(App, RuntimeInitializeLoadType.BeforeSceneLoad);
+
+        /// <summary>Records every dispatch of the named events.</summary>
+        protected void Listen(params string[] names)
+        {
+            foreach (string name in names) EventManager.instance.AddEventListener(name, e => Events.Add((name, e)));
+        }
+
+        /// <summary>Sets a serialized field, as the engine's loader does from the scene file.</summary>
+        public static void Set(object target, string field, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new ArgumentException(field);
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new ArgumentException(field);
+        }
+
+        public static T Make<T>(string name, Component parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        public static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
+
+        /// <summary>Makes the named scene hold what build creates when it loads.</summary>
+        protected static void Scene(string name, Action build = null) => Engine.SceneContents[name] = _ => build?.Invoke();
+
+        /// <summary>Loads a scene directly, as the editor's play button does, and runs its first frames.</summary>
+        protected static void Open(string name)
+        {
+            SceneManager.LoadScene(name);
+            Engine.RunFrames(2);
+        }
+
+        protected static string ActiveScene => SceneManager.GetActiveScene().name;
+
+        /// <summary>A folder of its own for the test, made the current directory (the updater's install folder).</summary>
+        protected static string InstallFolder()
+        {
+            string dir = Path.Combine(Application.temporaryCachePath, "..", "install");
+            Directory.CreateDirectory(dir);
+            Environment.CurrentDirectory = dir;
+            return Environment.CurrentDirectory;
+        }
+    }
+
+    /// <summary>The prefabs the host's Resources/Prefabs folder holds.</summary>
+    public static class Prefabs
+    {
+        public static void Register()
+        {
+            Engine.RegisterResource("Prefabs/EventManager", Engine.MakePrefab("EventManager", go => go.AddComponent<EventManager>()));
+            Engine.RegisterResource("Prefabs/LoaderManager", Engine.MakePrefab("LoaderManager", Loader));
+            Engine.RegisterResource("Prefabs/Pop-Up Windows", Engine.MakePrefab("Pop-Up Windows", PopUps));
+        }
+
+        static void Loader(GameObject go)
+        {
+            var loader = go.AddComponent<LoaderManager>();
+            loader.loaderTransition = go.AddComponent<Animator>();
+            loader.transitionTime = 0.5f;
+            loader.sceneTransition = AppTest.Make<LoaderCanvas>("Canvas", loader);
+            loader.sceneTransition.backgroundImage = loader.sceneTransition.gameObject.AddComponent<Image>();
+            var snow = AppTest.Make<SnowSceneTransition>("Snow", loader);
+            snow.fadeOverlay = AppTest.Make<Image>("Fade", snow);
+            snow.darkeningOverlay = AppTest.Make<Image>("Darken", snow);
+            snow.fadeEffectSnowParticles = AppTest.Make<ParticleSystem>("Particles", snow);
+            snow.renderCamera = AppTest.Make<Camera>("Snow Camera", snow);
+            snow.renderImage = AppTest.Make<RawImage>("Snow Image", snow);
+            snow.fadeTime = 0.5f;
+            snow.snowwait = 0.5f;
+            snow.gameObject.SetActive(false);
+            loader.snowSceneTransition = snow;
+            loader.loadingBar = AppTest.Make<LoadingBar>("Loading Bar", loader);
+            loader.loadingBar.slider = loader.loadingBar.gameObject.AddComponent<Slider>();
+            loader.loadingBar.displayText = AppTest.Make<TextMeshProUGUI>("Percent", loader.loadingBar);
+            loader.UpsellPrefab = Engine.MakePrefab("Upsell");
+            AppTest.Set(loader, "externalDataLoader", go.AddComponent<ExternalDataLoader>());
+        }
+
+        static void PopUps(GameObject go)
+        {
+            var windows = go.AddComponent<GlobalPopUpWindows>();
+            windows.background = AppTest.Make<RectTransform>("Background", windows);
+            windows.background.gameObject.SetActive(false);
+            windows.modalPopup = AppTest.Make<ModalPopupWindow>("Modal", windows);
+            windows.modalPopup.window = AppTest.Make<RectTransform>("Window", windows.modalPopup);
+            windows.modalPopup.window.gameObject.SetActive(false);
+            windows.modalPopup.message = AppTest.Make<TextMeshProUGUI>("Message", windows.modalPopup.window);
+            windows.modalPopup.button = AppTest.Make<Button>("Button", windows.modalPopup.window);
+            windows.modalPopup.buttonText = AppTest.Make<TextMeshProUGUI>("Text", windows.modalPopup.button);
+            var two = windows.modalTwoOptionPopup = AppTest.Make<ModalTwoOptionPopupWindow>("Two Option Modal", windows);
+            two.window = AppTest.Make<RectTransform>("Window", two);
+            two.window.gameObject.SetActive(false);
+            two.message = AppTest.Make<TextMeshProUGUI>("Message", two.window);
+            two.leftButton = AppTest.Make<Button>("Left", two.window);
+            two.leftButtonText = AppTest.Make<TextMeshProUGUI>("Text", two.leftButton);
+            two.rightButton = AppTest.Make<Button>("Right", two.window);
+            two.rightButtonText = AppTest.Make<TextMeshProUGUI>("Text", two.rightButton);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using Advent.Core;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class StartupTests : AppTest
+    {
+        static void StartChainScenes()
+        {
+            Scene("Bootstrap", () => Make<BootstrapManager>("Bootstrap").goToScene = "Splash");
+            Scene("Splash", () => Make<SplashScreenManager>("Splash"));
+            Scene("UpdateScene", () =>
+            {
+                var updater = Make<UpdateOperator>("Update Operator");
+                updater.updateStatusText = Make<TextMeshProUGUI>("Status");
+                updater.checkForUpdates = false;
+                updater.nextSceneAfterUpdate = "LoginScreen";
+            });
+        }
+
+        [Fact]
+        public void HooksThenBootstrapSplashAndUpdateSceneLeadToTheNextScene()
+        {
+            PlayerPrefs.SetInt("Windowed_size_width", 1600);
+            PlayerPrefs.SetInt("Windowed_size_height", 900);
+            StartChainScenes();
+
+            Hooks();
+            SceneManager.LoadScene(0);
+
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
+            Assert.Equal(new DateTime(2026, 12, 1), DateModelConfig.APP_START_DATE);
+            Assert.Equal(3, AccessControl.FinalFreemiumDay);
+            Assert.Contains("Homebase", AccessControl.FreemiumAccessableScenes);
+            Assert.True(StorageInterface.Storage.IsLoggedIn);
+            Assert.Equal("Advent Player", StorageInterface.Storage.CurrentUserID);
+            Assert.True(Engine.RunUntil(() => ActiveScene == "LoginScreen"));
+            Assert.Equal(new[] { "Bootstrap", "Splash", "UpdateScene", "LoginScreen" }, SceneManager.LoadHistory);
+            Assert.NotNull(GameObject.Find("Storage System Scene Helper"));
+        }
+
+        [Fact]
+        public void WindowWithoutSavedSizeOpensAtTheSecondLargestAcceptableSize()
+        {
+            Hooks();
+            Assert.Equal(ResolutionSettings.pickAcceptableResList()[1].width, Screen.width);
+            Assert.Equal(ResolutionSettings.pickAcceptableResList()[1].height, Screen.height);
+        }
+
+        [Fact]
+        public void SplashStaysOnADeviceThatIsNeitherDesktopNorHandheld()
+        {
+            SystemInfo.deviceType = DeviceType.Console;
+            Scene("Splash", () => Make<SplashScreenManager>("Splash"));
+            Open("Splash");
+            Engine.Tick(5f);
+            Assert.Equal("Splash", ActiveScene);
+        }
+    }
+}
