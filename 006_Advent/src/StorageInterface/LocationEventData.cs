@@ -9,7 +9,6 @@ namespace StorageInterface
     {
         public static readonly LocationEventData DISK = "Disk";
         public static readonly LocationEventData PLAYER_PREFS = "PlayerPrefs";
-        public static readonly LocationEventData SESSION_STORAGE = "SessionStorage";
 
         public string name;
         public object data;

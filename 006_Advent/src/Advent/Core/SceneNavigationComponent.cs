@@ -9,16 +9,15 @@ namespace Advent.Core
     public class SceneNavigationComponent : MonoBehaviour
     {
         public string sceneToNavigateTo;
-        public SceneTransitionType transitionType = SceneTransitionType.COLOR;
 
         public void GoToScene()
         {
-            SceneNavigator.GoToScene(sceneToNavigateTo, transitionType);
+            SceneNavigator.GoToScene(sceneToNavigateTo);
         }
 
         public void GoToHomebase()
         {
-            SceneNavigator.GoToHomebase(transitionType);
+            SceneNavigator.GoToHomebase();
         }
     }
 }
