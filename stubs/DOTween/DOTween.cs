@@ -13,6 +13,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
     public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutBack, InBack, OutBounce }
     public enum LoopType { Restart, Yoyo, Incremental }
+    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
     public enum UpdateType { Normal, Late, Fixed, Manual }
 
     public abstract class Tween
@@ -58,6 +59,7 @@ namespace DG.Tweening
         }
         public void Play() { playing = true; }
         public void Pause() { playing = false; }
+        public void Restart(bool includeDelay) => Restart();
         public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
         public void Complete() => Kill(true);
         public void Rewind() { elapsed = 0; loopsDone = 0; if (begun) Apply(0); playing = false; }
@@ -167,6 +169,16 @@ namespace DG.Tweening
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.position; else tr.position = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DORotate(this Transform tr, Vector3 end, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            Quaternion s = default, e = default;
+            return Make(tr, duration, (t, b) =>
+            {
+                if (b) { s = tr.localRotation; e = mode == RotateMode.LocalAxisAdd ? s * Quaternion.Euler(end) : Quaternion.Euler(end); }
+                else if (t >= 1f) tr.localRotation = e;
+                else tr.localRotation = mode == RotateMode.LocalAxisAdd ? s * Quaternion.Euler(end * t) : Quaternion.Euler(end * t);
+            });
+        }
         public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DOScale(this Transform tr, float end, float duration) => tr.DOScale(new Vector3(end, end, end), duration);

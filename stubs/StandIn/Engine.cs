@@ -291,17 +291,22 @@ namespace StandIn
         }
 
         // ---------- reflection calls ----------
-        public static object CallMethod(object target, string name, object[] args)
+        internal static MethodInfo FindMethod(object target, string name, int argCount)
         {
             for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
             {
                 var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == (args?.Length ?? 0));
-                if (m == null) continue;
-                try { return m.Invoke(target, args); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == argCount);
+                if (m != null) return m;
             }
             return null;
+        }
+        public static object CallMethod(object target, string name, object[] args)
+        {
+            var m = FindMethod(target, name, args?.Length ?? 0);
+            if (m == null) return null;
+            try { return m.Invoke(target, args); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
         internal static void Send(GameObject go, string method, object value, bool required)
         {
@@ -474,7 +479,7 @@ namespace StandIn
         }
         /// <summary>As Unity: public and [SerializeField] fields are copied (all state of the stand-in's own components).</summary>
         static bool Copied(FieldInfo f)
-            => !f.IsInitOnly && !f.IsNotSerialized && !engineBases.Contains(f.DeclaringType) &&
+            => !f.IsInitOnly && !f.IsNotSerialized && !engineBases.Contains(f.DeclaringType) && !(f.FieldType.IsArray && f.FieldType.GetArrayRank() > 1) &&
                (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.DeclaringType.Assembly == typeof(Engine).Assembly);
         /// <summary>As Unity's deserializer: a serialized field never holds null lists, arrays, strings or [Serializable] classes.</summary>
         internal static void FillSerialized(object target, int depth = 0)

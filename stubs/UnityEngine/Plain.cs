@@ -42,7 +42,76 @@ namespace UnityEngine
         public static Color color { get; set; }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
-    public class Material : Object { public Color color { get; set; } = Color.white; }
+    /// <summary>Keeps shader properties; nothing is drawn.</summary>
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        public Color color { get; set; } = Color.white;
+        public Material() { }
+        public Material(Material source) { if (source != null) { color = source.color; foreach (var p in source.properties) properties[p.Key] = p.Value; } }
+        public void SetColor(string name, Color value) => properties[name] = value;
+        public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : default;
+        public void SetInt(string name, int value) => properties[name] = value;
+        public int GetInt(string name) => properties.TryGetValue(name, out var v) ? (int)v : 0;
+        public void SetFloat(string name, float value) => properties[name] = value;
+        public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
+    }
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+    }
+    public struct RaycastHit
+    {
+        public Collider collider { get; set; }
+        public Transform transform => collider?.transform;
+        public Vector3 point { get; set; }
+        public float distance { get; set; }
+    }
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+    }
+    /// <summary>An axis-aligned box (rotation is not applied) for ray hits.</summary>
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        public override Bounds bounds { get { var s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z))); } }
+    }
+    public static class Physics
+    {
+        /// <summary>The nearest enabled collider on an active object that the ray enters (slab test on its bounds).</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hit)
+        {
+            hit = default;
+            float best = float.PositiveInfinity;
+            foreach (var c in Object.FindObjectsOfType<Collider>())
+            {
+                if (!c.enabled) continue;
+                Bounds b = c.bounds;
+                float tMin = 0f, tMax = float.PositiveInfinity;
+                bool miss = false;
+                for (int axis = 0; axis < 3 && !miss; axis++)
+                {
+                    float o = axis == 0 ? ray.origin.x : axis == 1 ? ray.origin.y : ray.origin.z;
+                    float d = axis == 0 ? ray.direction.x : axis == 1 ? ray.direction.y : ray.direction.z;
+                    float lo = axis == 0 ? b.min.x : axis == 1 ? b.min.y : b.min.z;
+                    float hi = axis == 0 ? b.max.x : axis == 1 ? b.max.y : b.max.z;
+                    if (Math.Abs(d) < 1e-9f) { miss = o < lo || o > hi; continue; }
+                    float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                    tMin = Math.Max(tMin, Math.Min(t1, t2));
+                    tMax = Math.Min(tMax, Math.Max(t1, t2));
+                    miss = tMin > tMax;
+                }
+                if (miss || tMin >= best) continue;
+                best = tMin;
+                hit = new RaycastHit { collider = c, distance = tMin, point = ray.origin + ray.direction * tMin };
+            }
+            return hit.collider != null;
+        }
+    }
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
@@ -68,6 +137,7 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
         public RenderTexture targetTexture { get; set; }
+        public RenderTexture activeTexture => targetTexture;
         public Color backgroundColor { get; set; }
         public CameraClearFlags clearFlags { get; set; }
         public int cullingMask { get; set; } = -1;
@@ -78,24 +148,63 @@ namespace UnityEngine
         float UnitsPerPixel => 2f * orthographicSize / Math.Max(1, Screen.height);
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
-            Vector3 c = transform.position;
-            return new Vector3(c.x + (p.x - Screen.width / 2f) * UnitsPerPixel, c.y + (p.y - Screen.height / 2f) * UnitsPerPixel, c.z + p.z);
+            Quaternion r = transform.rotation;
+            return transform.position + r * new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z);
         }
+        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), transform.rotation * Vector3.forward);
         public Vector3 WorldToScreenPoint(Vector3 w)
         {
-            Vector3 c = transform.position;
-            return new Vector3((w.x - c.x) / UnitsPerPixel + Screen.width / 2f, (w.y - c.y) / UnitsPerPixel + Screen.height / 2f, w.z - c.z);
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
+            return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Math.Max(1, Screen.width), p.y / Math.Max(1, Screen.height), p.z);
     }
 
+    public struct AnimatorStateInfo { public float length; }
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+    /// <summary>Keeps parameters and triggers. In place of a controller asset, the Player or a test may
+    /// give a trigger a state (AddState): it is entered once its length has played at the animator's
+    /// speed, and the state's behaviours get OnStateEnter.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        Dictionary<string, (float length, Type[] behaviours)> states = new Dictionary<string, (float, Type[])>();
+        [NonSerialized] readonly Dictionary<string, StateMachineBehaviour[]> behaviours = new Dictionary<string, StateMachineBehaviour[]>();
+        static readonly List<(Animator animator, string trigger, float progress)> playing = new List<(Animator, string, float)>();
+        static Animator()
+        {
+            StandIn.StandInHooks.OnFrame += () =>
+            {
+                for (int i = playing.Count - 1; i >= 0; i--)
+                {
+                    var (a, trigger, progress) = playing[i];
+                    if (a == null) { playing.RemoveAt(i); continue; }
+                    if (!a.isActiveAndEnabled) continue;
+                    var state = a.states[trigger];
+                    progress += Time.deltaTime * a.speed;
+                    if (progress < state.length) { playing[i] = (a, trigger, progress); continue; }
+                    playing.RemoveAt(i);
+                    if (!a.behaviours.TryGetValue(trigger, out var list))
+                        a.behaviours[trigger] = list = state.behaviours.Select(t => (StateMachineBehaviour)ScriptableObject.CreateInstance(t)).ToArray();
+                    foreach (var b in list) b.OnStateEnter(a, new AnimatorStateInfo { length = state.length }, 0);
+                }
+            };
+            StandIn.StandInHooks.OnReset += () => playing.Clear();
+        }
         public readonly List<string> Triggers = new List<string>();
         public float speed { get; set; } = 1f;
-        public void SetTrigger(string name) => Triggers.Add(name);
+        public void AddState(string trigger, float length, params Type[] behaviours) => states[trigger] = (length, behaviours);
+        public void SetTrigger(string name)
+        {
+            Triggers.Add(name);
+            if (!states.ContainsKey(name)) return;
+            playing.RemoveAll(p => p.animator == this);
+            playing.Add((this, name, 0f));
+        }
         public void ResetTrigger(string name) => Triggers.Remove(name);
         public void SetBool(string name, bool v) => parameters[name] = v;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
@@ -114,6 +223,13 @@ namespace UnityEngine
         internal float rate = 10f, durationValue = 5f;
         internal bool emitting = true, looping;
         bool playing;
+        public struct ShapeModule { internal ParticleSystem ps; public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; } }
+        public struct Particle { public Vector3 position, velocity; public float startSize, startLifetime; public Color startColor; }
+        public struct EmitParams { public Particle particle; }
+        internal float shapeRadius = 1f;
+        public int Emitted { get; private set; }
+        public ShapeModule shape => new ShapeModule { ps = this };
+        public void Emit(EmitParams emitParams, int count) => Emitted += count;
         public EmissionModule emission => new EmissionModule { ps = this };
         public MainModule main => new MainModule { ps = this };
         public bool isPlaying => playing;

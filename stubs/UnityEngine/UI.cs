@@ -16,7 +16,17 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        public abstract int GetPersistentEventCount();
+        [Serializable] class PersistentCall { public Object target; public string methodName; }
+        [SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
+        /// <summary>A listener set in the inspector: kept through Instantiate and pointed at the copy.</summary>
+        public void AddPersistentListener(Object target, string methodName) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        public int GetPersistentEventCount() => persistentCalls.Count;
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var call in persistentCalls.ToList())
+                if (call.target != null)
+                    StandIn.Engine.CallMethod(call.target, call.methodName, StandIn.Engine.FindMethod(call.target, call.methodName, args.Length) != null ? args : null);
+        }
     }
     [Serializable]
     public class UnityEvent : UnityEventBase
@@ -25,8 +35,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToList()) c(); }
-        public override int GetPersistentEventCount() => 0;
+        public void Invoke() { InvokePersistent(); foreach (var c in calls.ToList()) c(); }
     }
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
@@ -35,8 +44,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg) { foreach (var c in calls.ToList()) c(arg); }
-        public override int GetPersistentEventCount() => 0;
+        public void Invoke(T0 arg) { InvokePersistent(arg); foreach (var c in calls.ToList()) c(arg); }
     }
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
@@ -45,8 +53,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 a, T1 b) { foreach (var c in calls.ToList()) c(a, b); }
-        public override int GetPersistentEventCount() => 0;
+        public void Invoke(T0 a, T1 b) { InvokePersistent(a, b); foreach (var c in calls.ToList()) c(a, b); }
     }
 }
 
@@ -108,6 +115,7 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
+        public Material material { get; set; } = new Material();
         public RectTransform rectTransform => GetComponent<RectTransform>();
         public Canvas canvas => GetComponentInParent<Canvas>();
         public virtual void SetAllDirty() { }
@@ -124,7 +132,6 @@ namespace UnityEngine.UI
         public FillMethod fillMethod { get; set; }
         public float fillAmount { get; set; } = 1f;
         public bool preserveAspect { get; set; }
-        public Material material { get; set; }
         public void SetNativeSize() { }
     }
     public class RawImage : MaskableGraphic

@@ -90,6 +90,9 @@ namespace Program.Tests
 
         protected static string ActiveScene => SceneManager.GetActiveScene().name;
 
+        /// <summary>Runs frames until the scene is active and the loader has finished.</summary>
+        protected static bool ArriveAt(string scene) => Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading"));
+
         /// <summary>A folder of its own for the test, made the current directory (the updater's install folder).</summary>
         protected static string InstallFolder()
         {
@@ -108,7 +111,22 @@ namespace Program.Tests
             Engine.RegisterResource("Prefabs/EventManager", Engine.MakePrefab("EventManager", go => go.AddComponent<EventManager>()));
             Engine.RegisterResource("Prefabs/LoaderManager", Engine.MakePrefab("LoaderManager", Loader));
             Engine.RegisterResource("Prefabs/Pop-Up Windows", Engine.MakePrefab("Pop-Up Windows", PopUps));
+            Engine.RegisterResource("Prefabs/SFX Player", Engine.MakePrefab("SFX Player", go =>
+            {
+                var sfx = go.AddComponent<SFXPlayer>();
+                AppTest.Set(sfx, "sfxSource", go.AddComponent<AudioSource>());
+                AppTest.Set(sfx, "interruptableSFXPrefab", Engine.MakePrefab("Interruptable", source => source.AddComponent<AudioSource>()));
+            }));
+            Engine.RegisterResource("Prefabs/Music Player", Engine.MakePrefab("Music Player", go =>
+            {
+                var music = go.AddComponent<MusicPlayer>();
+                music.musicSource = go.AddComponent<AudioSource>();
+                music.audioMixer = new UnityEngine.Audio.AudioMixer();
+            }));
         }
+
+        /// <summary>A blank clip, as the inspector would hold.</summary>
+        public static AudioClip Clip(string name) => new AudioClip { name = name };
 
         static void Loader(GameObject go)
         {

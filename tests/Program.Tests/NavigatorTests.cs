@@ -10,7 +10,7 @@ namespace Program.Tests
         void Go(System.Action move, string scene)
         {
             move();
-            Assert.True(Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading")));
+            Assert.True(ArriveAt(scene));
         }
 
         [Fact]

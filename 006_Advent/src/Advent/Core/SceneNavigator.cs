@@ -43,6 +43,8 @@ namespace Advent.Core
             new SceneEntry("Update_Desktop", SceneType.OTHER),
             new SceneEntry("Update_Mobile", SceneType.OTHER),
             new SceneEntry("LoginScreen", SceneType.OTHER),
+            new SceneEntry("Mahjong", SceneType.PASTTIME),
+            new SceneEntry("Memory", SceneType.PASTTIME),
         };
 
         /// <summary>The last hub (main scene or homebase) the player left; null before the first.</summary>

@@ -1,0 +1,12 @@
+/// <summary>
+/// The tint a Mahjong tile shows.
+/// </summary>
+public enum TileHighlightState
+{
+    Normal,
+    Selected,
+    Hint,
+    Incorrect,
+    Correct,
+    Hidden
+}
