@@ -138,7 +138,9 @@ namespace UnityEngine
     /// <summary>An audio source: playback is timed on the engine clock (the clip's length) and never heard.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
+        AudioClip clipValue;
+        /// <summary>As Unity: another clip given to a playing source stops it.</summary>
+        public AudioClip clip { get => clipValue; set { if (value != clipValue) Stop(); clipValue = value; } }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }

@@ -145,9 +145,7 @@ namespace Advent.Core {
                 // alphabetical order
                 musicClipNames.Sort();
 
-                // Subscribers are notified before isMusicLoaded is set.
                 OnMusicLoaded?.Invoke();
-                isMusicLoaded = true;
 
                 // play the first track upon completion
                 LoadAndPlay(0);
