@@ -57,7 +57,7 @@ namespace DG.Tweening
             DOTween.running.Remove(this);
         }
         public void Play() { playing = true; }
-        public void Pause() { playing = false; }
+        public Tween Pause() { playing = false; return this; }
         public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
         public void Complete() => Kill(true);
         public void Rewind() { elapsed = 0; loopsDone = 0; if (begun) Apply(0); playing = false; }
@@ -173,5 +173,7 @@ namespace DG.Tweening
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
         public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
+        public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
     }
 }

@@ -609,12 +609,12 @@ namespace Advent.Core.Books
                 float str = (float)run.textAttrs.GetType().GetField(key).GetValue(run.textAttrs);
                 if (_commonFloats.ContainsKey(str))
                 {
-                    // The weight of repeated values is their non-whitespace character count.
+                    // Every run weighs its non-whitespace character count.
                     _commonFloats[str] += run.characters.Count(c => !char.IsWhiteSpace(c));
                 }
                 else
                 {
-                    _commonFloats[str] = 1;
+                    _commonFloats[str] = run.characters.Count(c => !char.IsWhiteSpace(c));
                 }
             }
 

@@ -34,6 +34,9 @@ namespace Advent.Core.Books
 
         protected override void Start()
         {
+            // Book.Start already takes (and resets) the start page, but InitializePages goes back to
+            // page 0 after it, so the request is kept for the jump below.
+            int jumpToPageOnStart = Book.JumpToPageOnStart;
             base.Start();
 
             // Opening the book and activating every page comes before gathering, so each image is
@@ -47,9 +50,9 @@ namespace Advent.Core.Books
             LoadState();
 
             // A requested start page is used once, then reset to -1.
-            if(Book.JumpToPageOnStart > 0)
+            if(jumpToPageOnStart > 0)
             {
-                GoToPage(Book.JumpToPageOnStart);
+                GoToPage(jumpToPageOnStart);
                 Book.JumpToPageOnStart = -1;
             }
 
@@ -114,8 +117,8 @@ namespace Advent.Core.Books
 
         private void LoadState()
         {
-            // Get the calendar objects
-            bool[] saveData = null;
+            // The days whose scavenger-hunt item was found (index 0 is day 1)
+            bool[] saveData = ScavengerHuntTracker.getFoundItems();
             ScavengerHuntBookDataManager.LoadData();
 
             // Apply special actions

@@ -44,7 +44,7 @@ namespace Advent.Core.Books
             }
 
             int lastFoundDayIndex = 0;
-            bool[] foundStatus = null;
+            bool[] foundStatus = ScavengerHuntTracker.getFoundItems();
 
             // Counts how many days in a row are found, starting from the first day. Example:
             // found, found, not found gives 2.
