@@ -487,14 +487,20 @@ namespace StandIn
             if (depth > 4 || target.GetType().Assembly == typeof(Engine).Assembly) return;
             foreach (var f in AllFields(target.GetType()))
             {
-                if (!Copied(f) || f.GetValue(target) != null) continue;
+                if (!Copied(f)) continue;
+                object current = f.GetValue(target);
+                if (current != null)
+                {
+                    if (current is IList items && !(current is string)) { foreach (var item in items) if (IsSerializableClass(item?.GetType())) FillSerialized(item, depth + 1); }
+                    else if (IsSerializableClass(current.GetType())) FillSerialized(current, depth + 1);
+                    continue;
+                }
                 Type t = f.FieldType;
                 object v = null;
                 if (t == typeof(string)) v = "";
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
-                else if (t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SerializableAttribute>() != null && !typeof(Object).IsAssignableFrom(t)
-                         && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && t.Assembly != typeof(object).Assembly)
+                else if (IsSerializableClass(t) && t.GetConstructor(Type.EmptyTypes) != null)
                 {
                     v = Activator.CreateInstance(t);
                     FillSerialized(v, depth + 1);
@@ -502,6 +508,10 @@ namespace StandIn
                 if (v != null) f.SetValue(target, v);
             }
         }
+
+        static bool IsSerializableClass(Type t)
+            => t != null && t.IsClass && !t.IsAbstract && t.GetCustomAttribute<SerializableAttribute>() != null && !typeof(Object).IsAssignableFrom(t)
+               && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {

@@ -367,6 +367,7 @@ namespace UnityEngine
             if (type.IsAbstract || typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             object o = Activator.CreateInstance(type, true);
             JsonConvert.PopulateObject(json, o, settings);
+            Engine.FillSerialized(o);
             return o;
         }
         public static void FromJsonOverwrite(string json, object target) { if (!string.IsNullOrWhiteSpace(json)) JsonConvert.PopulateObject(json, target, settings); }
