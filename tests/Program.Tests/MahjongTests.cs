@@ -82,6 +82,8 @@ namespace Program.Tests
 
         MahjongTile[] FreePair(bool sameType = true)
         {
+            // A deal may open with no free pair; a shuffle gives another arrangement.
+            while (sameType && !Live.Where(gm.CanRemove).GroupBy(t => t.id).Any(g => g.Count() > 1)) gm.Shuffle();
             var free = Live.Where(gm.CanRemove).ToArray();
             return free.SelectMany(a => free.Where(b => b != a && (a.id == b.id) == sameType).Select(b => new[] { a, b })).FirstOrDefault();
         }
@@ -163,6 +165,7 @@ namespace Program.Tests
             Assert.Equal(142, gm.TilesToGo);
             Assert.Single(gm.Moves);
 
+            FreePair();
             Input.Press(KeyCode.H);
             Engine.RunFrames(1);
             Input.Release(KeyCode.H);
