@@ -54,8 +54,8 @@ namespace UnityEngine.ResourceManagement.ResourceLocations
 
 namespace UnityEngine.ResourceManagement.ResourceProviders
 {
-    public enum SceneReleaseMode { ReleaseSceneWhenSceneUnloaded, OnlyReleaseSceneOnHandleRelease }
-    public struct SceneInstance { public Scene Scene { get; internal set; } public AsyncOperation ActivateAsync() { var a = new AsyncOperation(); a.Complete(); return a; } }
+    public enum SceneReleaseMode { ReleaseSceneWhenSceneUnloaded }
+    public struct SceneInstance { public Scene Scene { get; internal set; } }
 }
 
 namespace UnityEngine.AddressableAssets
@@ -66,7 +66,6 @@ namespace UnityEngine.AddressableAssets
     {
         [SerializeField] string m_LabelString;
         public string labelString { get => m_LabelString; set => m_LabelString = value; }
-        public object RuntimeKey => m_LabelString;
         public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_LabelString);
     }
     [Serializable]
@@ -74,12 +73,7 @@ namespace UnityEngine.AddressableAssets
     {
         [SerializeField] string m_AssetGUID;
         public AssetReference() { }
-        public AssetReference(string guid) { m_AssetGUID = guid; }
         public string AssetGUID => m_AssetGUID;
-        public object RuntimeKey => m_AssetGUID;
-        public bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
-        public AsyncOperationHandle<T> LoadAssetAsync<T>() => Addressables.LoadAssetAsync<T>(this);
-        public void ReleaseAsset() { }
     }
 
     public static class Addressables
@@ -132,6 +126,5 @@ namespace UnityEngine.AddressableAssets
             return h;
         }
         public static void Release<T>(AsyncOperationHandle<T> handle) { if (!handle.IsValid()) throw new Exception("Attempting to use an invalid operation handle"); Released++; }
-        public static void Release<T>(T obj) { Released++; }
     }
 }

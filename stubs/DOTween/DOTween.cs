@@ -11,10 +11,7 @@ using UnityEngine.UI;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, OutBack, InBack, OutBounce }
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
+    public enum RotateMode { Fast, LocalAxisAdd = 3 }
 
     public abstract class Tween
     {
@@ -23,10 +20,6 @@ namespace DG.Tweening
         internal bool autoKill = true, playing = true, begun, killed, inSequence;
         internal TweenCallback onComplete, onUpdate, onStart, onKill;
         internal object target;
-        public bool IsActive() => !killed;
-        public bool IsPlaying() => playing && !killed;
-        public bool IsComplete() => loopsDone >= loops && loops >= 0;
-        public float Duration(bool includeLoops = true) => duration;
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
         /// <summary>Advances by dt; returns true once finished.</summary>
@@ -61,8 +54,6 @@ namespace DG.Tweening
         public Tween Pause() { playing = false; return this; }
         public void Restart(bool includeDelay) => Restart();
         public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
-        public void Complete() => Kill(true);
-        public void Rewind() { elapsed = 0; loopsDone = 0; if (begun) Apply(0); playing = false; }
     }
     public class Tweener : Tween
     {
@@ -102,12 +93,7 @@ namespace DG.Tweening
         }
         public Sequence Append(Tween t) => Add(duration, t);
         public Sequence Join(Tween t) => Add(lastStart, t);
-        public Sequence Insert(float atPosition, Tween t) => Add(atPosition, t);
-        public Sequence Prepend(Tween t) { foreach (var i in Enumerable.Range(0, parts.Count)) parts[i] = (parts[i].at + t.duration, parts[i].tween, parts[i].call); duration += t.duration; parts.Insert(0, (0, t, null)); DOTween.running.Remove(t); t.inSequence = true; return this; }
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
-        public Sequence PrependInterval(float interval) { foreach (var i in Enumerable.Range(0, parts.Count)) parts[i] = (parts[i].at + interval, parts[i].tween, parts[i].call); duration += interval; return this; }
-        public Sequence AppendCallback(TweenCallback callback) { parts.Add((duration, null, callback)); return this; }
-        public Sequence InsertCallback(float atPosition, TweenCallback callback) { parts.Add((atPosition, null, callback)); duration = Math.Max(duration, atPosition); return this; }
     }
 
     public static class DOTween
@@ -125,27 +111,13 @@ namespace DG.Tweening
             float start = 0;
             return Add(new Tweener((t, begin) => { if (begin) start = getter(); else setter(start + (endValue - start) * t); }) { duration = duration });
         }
-        public static int Kill(object targetOrId, bool complete = false) { var l = running.Where(t => Equals(t.target, targetOrId)).ToList(); foreach (var t in l) t.Kill(complete); return l.Count; }
-        public static void KillAll(bool complete = false) { foreach (var t in running.ToList()) t.Kill(complete); }
-        public static int TotalPlayingTweens() => running.Count(t => t.IsPlaying());
-        public static void Init() { }
     }
 
     public static class TweenSettingsExtensions
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
-        public static T SetLoops<T>(this T t, int loops, LoopType type = LoopType.Restart) where T : Tween { t.loops = loops; return t; }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { t.target = id; return t; }
-        public static T Play<T>(this T t) where T : Tween { t.Play(); return t; }
-        public static T Pause<T>(this T t) where T : Tween { t.Pause(); return t; }
     }
 
     public static class ShortcutExtensions
@@ -153,22 +125,14 @@ namespace DG.Tweening
         static Tweener Make(object target, float duration, Action<float, bool> apply) => DOTween.Add(new Tweener(apply) { duration = duration, target = target });
         public static Tweener DOColor(this Graphic g, Color end, float duration)
         { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
-        public static Tweener DOColor(this SpriteRenderer g, Color end, float duration)
-        { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
         public static Tweener DOFade(this Graphic g, float end, float duration)
-        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
-        public static Tweener DOFade(this SpriteRenderer g, float end, float duration)
         { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
         public static Tweener DOFade(this CanvasGroup g, float end, float duration)
         { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.alpha; else g.alpha = s + (end - s) * t; }); }
-        public static Tweener DOFade(this AudioSource a, float end, float duration)
-        { float s = 0; return Make(a, duration, (t, b) => { if (b) s = a.volume; else a.volume = s + (end - s) * t; }); }
         public static Tweener DOText(this TMPro.TMP_Text text, string end, float duration)
         { return Make(text, duration, (t, b) => { if (!b) text.text = end.Substring(0, (int)Math.Round(end.Length * t)); }); }
         public static Tweener DOMove(this Transform tr, Vector3 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.position; else tr.position = Vector3.LerpUnclamped(s, end, t); }); }
-        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
-        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DORotate(this Transform tr, Vector3 end, float duration, RotateMode mode = RotateMode.Fast)
         {
             Quaternion s = default, e = default;
@@ -179,12 +143,8 @@ namespace DG.Tweening
                 else tr.localRotation = mode == RotateMode.LocalAxisAdd ? s * Quaternion.Euler(end * t) : Quaternion.Euler(end * t);
             });
         }
-        public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
-        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
-        public static Tweener DOScale(this Transform tr, float end, float duration) => tr.DOScale(new Vector3(end, end, end), duration);
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
-        public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
         public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
     }

@@ -308,16 +308,6 @@ namespace StandIn
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
         }
-        internal static void Send(GameObject go, string method, object value, bool required)
-        {
-            foreach (var c in go.components.ToList())
-            {
-                if (c.destroyed) continue;
-                var m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (m == null) continue;
-                m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-        }
 
         // ---------- coroutines ----------
         enum Wait { Frame, EndOfFrame }
@@ -396,10 +386,6 @@ namespace StandIn
 
         // ---------- Invoke ----------
         class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
-        internal static void Invoke(MonoBehaviour owner, string method, float delay, float repeat)
-            => invocations.Add(new Invocation { owner = owner, method = method, at = Time.time + delay, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour owner, string method) => invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invocations.Any(i => i.owner == owner && (method == null || i.method == method));
         static void RunInvocations()
         {
             foreach (var i in invocations.ToList())

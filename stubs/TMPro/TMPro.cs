@@ -12,14 +12,12 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
+    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
     public enum TextAlignmentOptions
     {
-        TopLeft = 257, Top = 258, TopRight = 260, TopJustified = 264,
-        Left = 513, Center = 514, Right = 516, Justified = 520,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028
+        TopLeft = 257, TopRight = 260, TopJustified = 264,
+        Center = 514
     }
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
 
     public class TMP_FontAsset : ScriptableObject { }
     public static class TMP_Settings { public static TMP_FontAsset defaultFontAsset { get; set; } }
@@ -29,12 +27,10 @@ namespace TMPro
         public int linkTextfirstCharacterIndex, linkTextLength;
         internal string id;
         public string GetLinkID() => id;
-        public string GetLinkText() => "";
     }
     public class TMP_TextInfo
     {
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-        public int linkCount => linkInfo.Length;
         public int characterCount;
     }
 
@@ -47,19 +43,8 @@ namespace TMPro
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public float lineSpacing { get; set; }
-        public float characterSpacing { get; set; }
-        public float wordSpacing { get; set; }
         public float wordWrappingRatios { get; set; } = 0.4f;
         public bool enableKerning { get; set; } = true;
-        public bool enableWordWrapping { get; set; } = true;
-        public bool richText { get; set; } = true;
-        public bool enableAutoSizing { get; set; }
-        public TextOverflowModes overflowMode { get; set; }
-        public int maxVisibleCharacters { get; set; } = 99999;
-        public void SetText(string value) => text = value;
-        public void ForceMeshUpdate() { }
-        /// <summary>The text without rich-text tags.</summary>
-        public string GetParsedText() => Regex.Replace(text, "<[^>]*>", "");
         public TMP_TextInfo textInfo
         {
             get
@@ -78,7 +63,6 @@ namespace TMPro
         }
     }
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public static class TMP_TextUtilities
     {
@@ -104,14 +88,13 @@ namespace TMPro
 
     public class TMP_Dropdown : Selectable
     {
-        [Serializable] public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string text) { this.text = text; } }
+        [Serializable] public class OptionData { public string text; public OptionData() { } public OptionData(string text) { this.text = text; } }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         public TMP_Text captionText { get; set; }
         int v;
         public int value { get => v; set => Set(value, true); }
-        public void SetValueWithoutNotify(int value) => Set(value, false);
         void Set(int nv, bool notify)
         {
             nv = options.Count == 0 ? 0 : Mathf.Clamp(nv, 0, options.Count - 1);
@@ -124,32 +107,5 @@ namespace TMPro
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
-    }
-
-    public class TMP_InputField : Selectable
-    {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
-        public ContentType contentType { get; set; }
-        public int characterLimit { get; set; }
-        public TMP_Text textComponent { get; set; }
-        string t = "";
-        public string text { get => t; set => Set(value, true); }
-        public void SetTextWithoutNotify(string value) => Set(value, false);
-        void Set(string nv, bool notify)
-        {
-            nv ??= "";
-            if (characterLimit > 0 && nv.Length > characterLimit) nv = nv.Substring(0, characterLimit);
-            if (nv == t) return;
-            t = nv;
-            if (textComponent != null) textComponent.text = nv;
-            if (notify) onValueChanged.Invoke(nv);
-        }
-        public void ActivateInputField() => Select();
-        public void DeactivateInputField() { }
     }
 }

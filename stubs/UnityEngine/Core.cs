@@ -20,23 +20,17 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class NonReorderable : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Header : Attribute { public Header(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Tooltip : Attribute { public Tooltip(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } public Space(float height) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextArea : Attribute { public TextArea() { } public TextArea(int min, int max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenu : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string name) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
         public Type[] types;
         public RequireComponent(Type a) { types = new[] { a }; }
-        public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
     }
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
+    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
     [AttributeUsage(AttributeTargets.Method)]
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
@@ -49,7 +43,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -63,16 +56,11 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting { get { if (until < 0) until = Time.realtimeSinceStartup + waitTime; return Time.realtimeSinceStartup < until; } }
     }
-    public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => !p(); }
-    public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; } public override bool keepWaiting => p(); }
     public sealed class Coroutine : YieldInstruction { internal bool done; }
     public class AsyncOperation : YieldInstruction
     {
         bool isDoneFlag;
         public bool isDone => isDoneFlag;
-        public float progress => isDoneFlag ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         public void Complete() { if (isDoneFlag) return; isDoneFlag = true; completed?.Invoke(this); }
     }
@@ -85,10 +73,7 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static int frameCount => Engine.FrameCount;
         internal static float levelLoadTime;
         internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = levelLoadTime = 0; timeScale = 1f; }
         internal static void Advance(float dt)
@@ -99,7 +84,6 @@ namespace UnityEngine
     }
 
     // ---------- log ----------
-    public enum LogType { Error, Assert, Warning, Log, Exception }
     public static class Debug
     {
         static void Write(string level, object message)
@@ -109,23 +93,9 @@ namespace UnityEngine
             if (Engine.EchoLog) Console.WriteLine(line);
         }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Write("Exception: ", e);
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + message); }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void DrawRay(Vector3 a, Vector3 b) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
-        public static bool isDebugBuild => true;
     }
 
     // ---------- PlayerPrefs ----------
@@ -147,7 +117,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save()
         {
@@ -157,34 +126,17 @@ namespace UnityEngine
     }
 
     // ---------- application, screen, device ----------
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
-    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
-    public enum SystemLanguage { English = 10, Unknown = 43 }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
         public static string temporaryCachePath { get; internal set; } = Path.GetTempPath();
         public static string dataPath { get; internal set; } = Path.GetTempPath();
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
-        public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
-        public static bool isMobilePlatform => platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android;
         public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
-        public static string companyName { get; set; } = "";
-        public static string identifier { get; set; } = "";
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static string absoluteURL { get; set; } = "";
-        public static event Action<string> deepLinkActivated;
-        public static void RaiseDeepLink(string url) { absoluteURL = url; deepLinkActivated?.Invoke(url); }
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
-        public static void Quit(int exitCode) => Engine.Quit();
     }
 
     public struct Resolution
@@ -193,8 +145,7 @@ namespace UnityEngine
         public int refreshRate;
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, Windowed = 3 }
     public static class Screen
     {
         public static int width { get; set; }
@@ -202,10 +153,7 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
         public static FullScreenMode fullScreenMode { get; set; }
         public static float dpi { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static Resolution[] resolutions { get; set; }
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Rect safeArea => new Rect(0, 0, width, height);
         internal static void Reset()
         {
             width = 1280; height = 720; fullScreen = false; dpi = 96; fullScreenMode = FullScreenMode.Windowed;
@@ -214,29 +162,22 @@ namespace UnityEngine
         }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; fullScreenMode = full ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
-        public static void SetResolution(int w, int h, FullScreenMode mode) => SetResolution(w, h, mode != FullScreenMode.Windowed);
     }
     public static class SystemInfo
     {
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
-        public static string operatingSystem => operatingSystemFamily == OperatingSystemFamily.MacOSX ? "Mac OS X 13.0.0" : "Windows 10  (10.0.0) 64bit";
-        public static OperatingSystemFamily operatingSystemFamily { get; set; } = OperatingSystemFamily.Windows;
-        public static string deviceUniqueIdentifier => "standin-device";
-        public static string deviceModel => "StandIn";
     }
 
     // ---------- input ----------
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2
+        None = 0, Escape = 27,
+        H = 104, S = 115,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        RightControl = 305, LeftControl,
+        Mouse0 = 323
     }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; public int fingerId; }
+    public struct Touch { }
     /// <summary>Input state: the Player or a test presses keys and buttons; a press lasts one frame for *Down/*Up.</summary>
     public static class Input
     {
@@ -246,10 +187,6 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;
-        public static bool touchSupported => false;
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
-        public static Touch GetTouch(int i) => touches[i];
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; touches = new Touch[0]; }
         internal static void EndFrame() { down.Clear(); up.Clear(); axes.Remove("Mouse ScrollWheel"); mouseScrollDelta = Vector2.zero; }
         public static void Press(KeyCode k) { held.Add(k); down.Add(k); }
@@ -258,18 +195,13 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
-        public static bool GetKey(string k) => Enum.TryParse(k, true, out KeyCode c) && GetKey(c);
-        public static bool GetKeyDown(string k) => Enum.TryParse(k, true, out KeyCode c) && GetKeyDown(c);
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static float GetAxis(string axis) => axes.TryGetValue(axis, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axis) => GetAxis(axis);
-        public static bool GetButtonDown(string button) => false;
     }
 
     // ---------- Resources ----------
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
     public static class Resources
     {
         static string[] Roots() => Directory.GetDirectories(Engine.RepoRoot, "Resources", SearchOption.AllDirectories)
@@ -310,25 +242,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var list = new List<T>();
-            foreach (string root in Roots())
-            {
-                string dir = Path.Combine(root, path);
-                if (!Directory.Exists(dir)) continue;
-                foreach (string f in Directory.GetFiles(dir)) if (FromFile(f, typeof(T)) is T t) list.Add(t);
-            }
-            return list.ToArray();
-        }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            var r = new ResourceRequest { asset = Load<T>(path) };
-            r.Complete();
-            return r;
-        }
-        public static void UnloadAsset(Object o) { }
-        public static AsyncOperation UnloadUnusedAssets() { var a = new AsyncOperation(); a.Complete(); return a; }
     }
 
     // ---------- JsonUtility ----------
@@ -377,7 +290,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
     }
@@ -394,6 +306,5 @@ namespace UnityEngine
             color = new Color(((v >> 24) & 0xFF) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
             return true;
         }
-        public static string ToHtmlStringRGB(Color c) => $"{(int)(c.r * 255):X2}{(int)(c.g * 255):X2}{(int)(c.b * 255):X2}";
     }
 }

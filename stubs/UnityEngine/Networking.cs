@@ -8,18 +8,16 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler { internal byte[] bytes = new byte[0]; public string text => Encoding.UTF8.GetString(bytes); public byte[] data => bytes; }
+    public class DownloadHandler { internal byte[] bytes = new byte[0]; public string text => Encoding.UTF8.GetString(bytes); }
     public class DownloadHandlerBuffer : DownloadHandler { }
     public class UploadHandler { internal byte[] data; public string contentType { get; set; } }
-    public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { this.data = data; } }
-    public class CertificateHandler { }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { public UnityWebRequest webRequest { get; internal set; } }
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
-        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbDELETE = "DELETE";
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+        public const string kHttpVerbGET = "GET";
         /// <summary>host (as the code names it) → "scheme://host:port" that answers for it.</summary>
         public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
@@ -29,31 +27,16 @@ namespace UnityEngine.Networking
         public string method { get; set; } = kHttpVerbGET;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public CertificateHandler certificateHandler { get; set; }
         public int timeout { get; set; }
         public long responseCode { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
         public bool isDone { get; private set; }
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
-        public float downloadProgress => isDone ? 1f : 0f;
 
         public UnityWebRequest() { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-        public UnityWebRequest(string url, string method, DownloadHandler download, UploadHandler upload) : this(url, method) { downloadHandler = download; uploadHandler = upload; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-            => new UnityWebRequest(uri, kHttpVerbPOST) { downloadHandler = new DownloadHandlerBuffer(), uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")) { contentType = contentType } };
-        public static UnityWebRequest Post(string uri, WWWForm form)
-            => new UnityWebRequest(uri, kHttpVerbPOST) { downloadHandler = new DownloadHandlerBuffer(), uploadHandler = new UploadHandlerRaw(form.data) { contentType = "application/x-www-form-urlencoded" } };
-        public static UnityWebRequest Put(string uri, string bodyData)
-            => new UnityWebRequest(uri, kHttpVerbPUT) { downloadHandler = new DownloadHandlerBuffer(), uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(bodyData ?? "")) };
-
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
-        public string GetResponseHeader(string name) => null;
 
         public static string MapUrl(string url)
         {
@@ -98,15 +81,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void Abort() { }
         public void Dispose() { }
-    }
-
-    public class WWWForm
-    {
-        readonly List<string> fields = new List<string>();
-        public void AddField(string name, string value) => fields.Add(Uri.EscapeDataString(name) + "=" + Uri.EscapeDataString(value ?? ""));
-        public void AddField(string name, int value) => AddField(name, value.ToString());
-        public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields));
     }
 }

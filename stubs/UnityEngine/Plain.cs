@@ -8,34 +8,20 @@ using System.Linq;
 namespace UnityEngine
 {
     public class Texture : Object { public int width { get; set; } = 1; public int height { get; set; } = 1; }
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public void Apply() { }
-        /// <summary>A blank placeholder image: a valid PNG of the texture's size would need a renderer; a 1x1 white PNG is written.</summary>
-        public byte[] EncodeToPNG() => Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
     }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
     public class RenderTexture : Texture
     {
-        public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture rt) { }
         public bool Create() => true;
         public void Release() { }
     }
-    public static class Graphics { public static void Blit(Texture source, RenderTexture dest) { } }
     public class Sprite : Object
     {
-        public Texture2D texture { get; set; } = new Texture2D(1, 1);
-        public Rect rect => new Rect(0, 0, texture.width, texture.height);
-        /// <summary>A blank placeholder sprite (no art here).</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
     public static class Gizmos
     {
@@ -50,9 +36,7 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { if (source != null) { color = source.color; foreach (var p in source.properties) properties[p.Key] = p.Value; } }
         public void SetColor(string name, Color value) => properties[name] = value;
-        public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : default;
         public void SetInt(string name, int value) => properties[name] = value;
-        public int GetInt(string name) => properties.TryGetValue(name, out var v) ? (int)v : 0;
         public void SetFloat(string name, float value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
     }
@@ -114,37 +98,22 @@ namespace UnityEngine
     }
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
     }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     /// <summary>A camera that maps screen to world for an orthographic view centred on its position (Screen.height pixels span 2*orthographicSize).</summary>
     public class Camera : Behaviour
     {
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>();
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60f;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
         public RenderTexture targetTexture { get; set; }
         public RenderTexture activeTexture => targetTexture;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-        public void Render() { }
         float UnitsPerPixel => 2f * orthographicSize / Math.Max(1, Screen.height);
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -158,7 +127,6 @@ namespace UnityEngine
             return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Math.Max(1, Screen.width), p.y / Math.Max(1, Screen.height), p.z);
     }
 
     public struct AnimatorStateInfo { public float length; }
@@ -171,7 +139,6 @@ namespace UnityEngine
     /// speed, and the state's behaviours get OnStateEnter.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         Dictionary<string, (float length, Type[] behaviours)> states = new Dictionary<string, (float, Type[])>();
         [NonSerialized] readonly Dictionary<string, StateMachineBehaviour[]> behaviours = new Dictionary<string, StateMachineBehaviour[]>();
         static readonly List<(Animator animator, string trigger, float progress)> playing = new List<(Animator, string, float)>();
@@ -205,23 +172,13 @@ namespace UnityEngine
             playing.RemoveAll(p => p.animator == this);
             playing.Add((this, name, 0f));
         }
-        public void ResetTrigger(string name) => Triggers.Remove(name);
-        public void SetBool(string name, bool v) => parameters[name] = v;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public void SetFloat(string name, float v) => parameters[name] = v;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void SetInteger(string name, int v) => parameters[name] = v;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
-        public void Play(string stateName) => Triggers.Add(stateName);
-        public void Play(string stateName, int layer, float normalizedTime) => Play(stateName);
     }
 
     public class ParticleSystem : Component
     {
-        public struct EmissionModule { internal ParticleSystem ps; public float rateOverTime { get => ps.rate; set => ps.rate = value; } public bool enabled { get => ps.emitting; set => ps.emitting = value; } }
-        public struct MainModule { internal ParticleSystem ps; public float duration => ps.durationValue; public bool loop { get => ps.looping; set => ps.looping = value; } }
-        internal float rate = 10f, durationValue = 5f;
-        internal bool emitting = true, looping;
+        public struct EmissionModule { internal ParticleSystem ps; public float rateOverTime { get => ps.rate; set => ps.rate = value; } }
+        internal float rate = 10f;
+        internal bool emitting = true;
         bool playing;
         public struct ShapeModule { internal ParticleSystem ps; public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; } }
         public struct Particle { public Vector3 position, velocity; public float startSize, startLifetime; public Color startColor; }
@@ -231,25 +188,16 @@ namespace UnityEngine
         public ShapeModule shape => new ShapeModule { ps = this };
         public void Emit(EmitParams emitParams, int count) => Emitted += count;
         public EmissionModule emission => new EmissionModule { ps = this };
-        public MainModule main => new MainModule { ps = this };
         public bool isPlaying => playing;
-        public bool isStopped => !playing;
         public int particleCount => playing && emitting ? Math.Max(0, (int)rate) : 0;
         public void Play() => playing = true;
-        public void Play(bool withChildren) => Play();
         public void Stop() => playing = false;
-        public void Stop(bool withChildren) => Stop();
-        public void Pause() => playing = false;
-        public void Clear() { }
         public void Simulate(float t) { }
-        public void Simulate(float t, bool withChildren, bool restart) { }
-        public void Emit(int count) { }
     }
 
     public class AudioClip : Object
     {
         public float length { get; set; } = 1f;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, length = (float)lengthSamples / Math.Max(1, frequency) };
     }
     /// <summary>An audio source: playback is timed on the engine clock (the clip's length) and never heard.</summary>
     public class AudioSource : Behaviour
@@ -257,54 +205,29 @@ namespace UnityEngine
         AudioClip clipValue;
         /// <summary>As Unity: another clip given to a playing source stops it.</summary>
         public AudioClip clip { get => clipValue; set { if (value != clipValue) Stop(); clipValue = value; } }
-        public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public readonly List<AudioClip> OneShots = new List<AudioClip>();
         float startedAt = -1f, pausedAt = -1f;
         public bool isPlaying => startedAt >= 0 && pausedAt < 0 && (loop || clip == null || Time.time - startedAt < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
-        public float time { get => startedAt < 0 ? 0 : (pausedAt >= 0 ? pausedAt : Time.time) - startedAt; set => startedAt = Time.time - value; }
         public void Play() { startedAt = Time.time; pausedAt = -1f; }
-        public void PlayDelayed(float delay) { startedAt = Time.time + delay; pausedAt = -1f; }
         public void Stop() { startedAt = -1f; pausedAt = -1f; }
         public void Pause() { if (startedAt >= 0) pausedAt = Time.time; }
-        public void UnPause() { if (pausedAt >= 0) { startedAt += Time.time - pausedAt; pausedAt = -1f; } }
         public void PlayOneShot(AudioClip c) => OneShots.Add(c);
-        public void PlayOneShot(AudioClip c, float volumeScale) => OneShots.Add(c);
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
     }
-    public class AudioListener : Behaviour { public static float volume { get; set; } = 1f; }
 
-    public struct LayerMask
-    {
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        public static int GetMask(params string[] names) => -1;
-        public static int NameToLayer(string name) => 0;
-    }
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
         public Bounds bounds => new Bounds((Vector3)((Vector2)transform.position + offset), new Vector3(size.x * transform.lossyScale.x, size.y * transform.lossyScale.y, 0));
         public bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
     }
     public class BoxCollider2D : Collider2D { }
-    public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
-    public class PolygonCollider2D : Collider2D { }
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
-        public Transform transform => collider?.transform;
         public Vector2 point { get; set; }
-        public float distance { get; set; }
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
     public static class Physics2D
@@ -313,23 +236,17 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
             => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && c.OverlapPoint(origin))
                 .Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
-            => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
-        public static Collider2D OverlapPoint(Vector2 point) => RaycastAll(point, Vector2.zero).Select(h => h.collider).FirstOrDefault();
     }
 }
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
     /// <summary>Keeps exposed parameters (in decibels) as Unity's mixer does; nothing is mixed.</summary>
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
         public bool GetFloat(string name, out float value) { bool ok = values.TryGetValue(name, out value); if (!ok) value = 0f; return true; }
-        public bool ClearFloat(string name) => values.Remove(name);
-        public AudioMixerGroup[] FindMatchingGroups(string path) => new AudioMixerGroup[0];
     }
 }
 
@@ -339,11 +256,9 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsTrue(bool condition, string message = null) { if (!condition) throw new Exception(message ?? "Assertion failed"); }
-        public static void IsNotNull(object value, string message = null) { if (value == null || value is Object o && o == null) throw new Exception(message ?? "Value was null"); }
     }
 }
-namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On } }
+namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off } }
 
 namespace UnityEngine.Device
 {
@@ -351,7 +266,5 @@ namespace UnityEngine.Device
     public static class SystemInfo
     {
         public static DeviceType deviceType => UnityEngine.SystemInfo.deviceType;
-        public static OperatingSystemFamily operatingSystemFamily => UnityEngine.SystemInfo.operatingSystemFamily;
-        public static string operatingSystem => UnityEngine.SystemInfo.operatingSystem;
     }
 }

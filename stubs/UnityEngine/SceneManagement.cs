@@ -10,18 +10,12 @@ using StandIn;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene : IEquatable<Scene>
     {
         internal int handleValue;
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public int handle => handleValue;
-        public string path => name == null ? "" : "Assets/Scenes/" + name + ".unity";
-        public bool isLoaded { get { int h = handleValue; return h != 0 && SceneManager.loaded.Any(s => s.handleValue == h); } }
-        public bool IsValid() => handleValue != 0;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects()
         {
             int h = handleValue;
@@ -56,26 +50,15 @@ namespace UnityEngine.SceneManagement
         internal static Scene CreateSceneInternal(string name, int index) => new Scene { name = name, buildIndex = index, handleValue = nextHandle++ };
 
         public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => SceneUtility.BuildScenes.Length;
         public static Scene GetActiveScene() => active;
         public static bool SetActiveScene(Scene s) { var old = active; active = s; activeSceneChanged?.Invoke(old, s); return true; }
-        public static Scene GetSceneAt(int i) => loaded[i];
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
         public static void LoadScene(int index) => LoadScene(SceneUtility.NameOf(index));
         public static void LoadScene(string name, LoadSceneMode mode) => Queue(name, mode);
         public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(SceneUtility.NameOf(index));
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => Queue(name, mode);
-        public static AsyncOperation UnloadSceneAsync(string name)
-        {
-            var op = new AsyncOperation();
-            var s = GetSceneByName(name);
-            if (s.IsValid()) Unload(s);
-            op.Complete();
-            return op;
-        }
 
         static AsyncOperation Queue(string name, LoadSceneMode mode)
         {
@@ -143,6 +126,5 @@ namespace UnityEngine.SceneManagement
             string n = Path.GetFileNameWithoutExtension(scenePath ?? "");
             return Array.IndexOf(BuildScenes, n);
         }
-        public static string GetScenePathByBuildIndex(int index) => index >= 0 && index < BuildScenes.Length ? "Assets/Scenes/" + BuildScenes[index] + ".unity" : "";
     }
 }
