@@ -18,7 +18,7 @@ namespace DG.Tweening
         internal float delay, elapsed, duration;
         internal int loops = 1, loopsDone;
         internal bool autoKill = true, playing = true, begun, killed, inSequence;
-        internal TweenCallback onComplete, onUpdate, onStart, onKill;
+        internal TweenCallback onComplete;
         internal object target;
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
@@ -28,13 +28,12 @@ namespace DG.Tweening
             if (killed) return true;
             if (!playing) return false;
             if (delay > 0) { float d = Math.Min(delay, dt); delay -= d; dt -= d; if (delay > 0) return false; }
-            if (!begun) { begun = true; Begin(); onStart?.Invoke(); }
+            if (!begun) { begun = true; Begin(); }
             elapsed += dt;
             while (true)
             {
                 float t = duration <= 0 ? 1f : Math.Min(1f, elapsed / duration);
                 Apply(t);
-                onUpdate?.Invoke();
                 if (t < 1f) return false;
                 loopsDone++;
                 if (loops >= 0 && loopsDone >= loops) { onComplete?.Invoke(); return true; }
@@ -47,7 +46,6 @@ namespace DG.Tweening
             if (killed) return;
             if (complete) { if (!begun) { begun = true; Begin(); } Apply(1f); onComplete?.Invoke(); }
             killed = true;
-            onKill?.Invoke();
             DOTween.running.Remove(this);
         }
         public void Play() { playing = true; }

@@ -19,7 +19,6 @@ namespace StandIn
         public const float FrameTime = 1f / 30f;
         static List<GameObject> gameObjects = new List<GameObject>();
         static List<Routine> routines = new List<Routine>();
-        static List<Invocation> invocations = new List<Invocation>();
         static List<(Object obj, float time)> toDestroy = new List<(Object, float)>();
         static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         internal static Scene DontDestroyScene;
@@ -48,7 +47,6 @@ namespace StandIn
             foreach (var go in gameObjects.ToList()) go.destroyed = true;
             gameObjects = new List<GameObject>();
             routines = new List<Routine>();
-            invocations = new List<Invocation>();
             toDestroy = new List<(Object, float)>();
             lock (waiting) waiting.Clear();
             resources.Clear();
@@ -131,7 +129,6 @@ namespace StandIn
             RunFinishedTasks();
             CallStarts();
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
-            RunInvocations();
             StandInHooks.RaiseFrame();
             StepRoutines(Wait.Frame);
             CallStarts();
@@ -278,7 +275,6 @@ namespace StandIn
                 CallDisable(b);
                 if (b.awoken) CallMethod(b, "OnDestroy", null);
                 routines.RemoveAll(r => r.owner == b);
-                invocations.RemoveAll(i => i.owner == b);
             }
             c.destroyed = true;
         }
@@ -384,18 +380,6 @@ namespace StandIn
             Finish(r);
         }
 
-        // ---------- Invoke ----------
-        class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
-        static void RunInvocations()
-        {
-            foreach (var i in invocations.ToList())
-            {
-                if (i.at > Time.time + 1e-5f || !invocations.Contains(i)) continue;
-                if (i.owner == null) { invocations.Remove(i); continue; }
-                if (i.repeat > 0) i.at += i.repeat; else invocations.Remove(i);
-                if (i.owner.isActiveAndEnabled || i.repeat <= 0) CallMethod(i.owner, i.method, null);
-            }
-        }
 
         // ---------- Instantiate ----------
         internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)

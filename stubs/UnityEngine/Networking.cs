@@ -10,7 +10,6 @@ namespace UnityEngine.Networking
 {
     public class DownloadHandler { internal byte[] bytes = new byte[0]; public string text => Encoding.UTF8.GetString(bytes); }
     public class DownloadHandlerBuffer : DownloadHandler { }
-    public class UploadHandler { internal byte[] data; public string contentType { get; set; } }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { public UnityWebRequest webRequest { get; internal set; } }
 
@@ -21,12 +20,10 @@ namespace UnityEngine.Networking
         /// <summary>host (as the code names it) → "scheme://host:port" that answers for it.</summary>
         public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public string url { get; set; }
         public string method { get; set; } = kHttpVerbGET;
         public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
         public int timeout { get; set; }
         public long responseCode { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
@@ -58,14 +55,6 @@ namespace UnityEngine.Networking
             try
             {
                 var msg = new HttpRequestMessage(new HttpMethod(method), MapUrl(url));
-                if (uploadHandler?.data != null)
-                {
-                    msg.Content = new ByteArrayContent(uploadHandler.data);
-                    string ct = headers.TryGetValue("Content-Type", out var h) ? h : uploadHandler.contentType;
-                    if (ct != null) msg.Content.Headers.TryAddWithoutValidation("Content-Type", ct);
-                }
-                foreach (var kv in headers)
-                    if (!kv.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) msg.Headers.TryAddWithoutValidation(kv.Key, kv.Value);
                 using var cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0 ? timeout : 30));
                 var resp = await client.SendAsync(msg, cts.Token);
                 responseCode = (long)resp.StatusCode;
