@@ -23,13 +23,7 @@ namespace Program.Tests
             mixer.SetFloat(Fade, 1);
             Addressables.Catalog["Music"] = new List<string> { "03_SilentNight", "01_DeckTheHalls", "04_WeWishYouAMerryChristmas", "02_JingleBells" };
             Engine.RegisterResource("Prefabs/Music Player", Engine.MakePrefab("Music Player", MusicPrefab));
-            Engine.RegisterResource("Prefabs/SFX Player", Engine.MakePrefab("SFX Player", go =>
-            {
-                var sfx = go.AddComponent<SFXPlayer>();
-                Set(sfx, "sfxSource", go.AddComponent<AudioSource>());
-                Set(sfx, "interruptableSFXPrefab", Engine.MakePrefab("Source", s => s.AddComponent<AudioSource>()));
-                Set(sfx, "interruptableSFXPoolSize", 2);
-            }));
+            Set(Resources.Load<SFXPlayer>("Prefabs/SFX Player"), "interruptableSFXPoolSize", 2);
         }
 
         void MusicPrefab(GameObject go)

@@ -235,7 +235,7 @@ namespace Program.Tests
             foreach (string scene in new[] { "Homebase", "HomeInterior_Art" })
             {
                 UnityEngine.Object.FindObjectOfType<LockableScavengerHuntBook>().ExitBook();
-                Assert.True(Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading")));
+                Assert.True(ArriveAt(scene));
                 ScavengerBook();
                 Engine.RunFrames(1);
             }

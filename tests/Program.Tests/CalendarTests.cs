@@ -71,7 +71,7 @@ namespace Program.Tests
         void Choose(ActivityCalendarCanvas canvas, int day, string scene)
         {
             Click(DayButton(canvas, day));
-            Assert.True(Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading")));
+            Assert.True(ArriveAt(scene));
         }
 
         [Fact]

@@ -94,7 +94,6 @@ namespace Program.Tests
 
         static bool[] Shown(IEnumerable<GameObject> objects) => objects.Select(o => o.activeSelf).ToArray();
         static void Esc() { Input.Press(KeyCode.Escape); Engine.RunFrames(1); Input.Release(KeyCode.Escape); }
-        static void AwaitScene(string scene) => Assert.True(Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading")));
 
         [Fact]
         public void ButtonAndEscToggleTheMenuWithTabsStatusVersionLinksDeleteModalAndQuit()
@@ -141,7 +140,7 @@ namespace Program.Tests
             Listen("onLogoutSuccessful");
 
             Click(menu.logoutButtons[0]);
-            AwaitScene("Update_Desktop");
+            Assert.True(ArriveAt("Update_Desktop"));
 
             Assert.True(AccessControl.JustLoggedOut);
             Assert.Equal("", PlayerPrefs.GetString("JANUSUserID"));
@@ -171,7 +170,7 @@ namespace Program.Tests
 
             EventManager.instance.DispatchEvent("logout");
             Click(choices[0]);
-            AwaitScene("Update_Desktop");
+            Assert.True(ArriveAt("Update_Desktop"));
             Assert.False(PlayerPrefs.HasKey("JANUSUserID"));
             Assert.Equal(1280, PlayerPrefs.GetInt("Windowed_size_width"));
             Assert.Equal(720, PlayerPrefs.GetInt("Windowed_size_height"));
