@@ -8,5 +8,10 @@ public enum SoundEffect
     MoveCard,
     Shuffle,
     Win,
-    Loss
+    Loss,
+    Undo,
+    Redo,
+    MoveCardFail,
+    NewGame,
+    Hint
 }
