@@ -23,7 +23,7 @@ public class HockeyGameEndModal : MonoBehaviour
     {
         modal.SetActive(true);
         titleText.SetText("Great shooting!");
-        EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new l());
+        EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new VictoryAnimationArgs());
 
         // The title falls back to "Nice try!" when no goal was scored.
         int goalsMade = gameController.goalsMade;
@@ -43,7 +43,7 @@ public class HockeyGameEndModal : MonoBehaviour
     {
         modal.SetActive(true);
         titleText.SetText("Nice job!");
-        EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new l());
+        EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new VictoryAnimationArgs());
 
         int goalsMade = gameController.goalsMade;
         // Reads the stored best, which OnGameFinished has already updated, so a new record shows

@@ -63,7 +63,7 @@ public class ScavengerHuntCanvas : MonoBehaviour
 		// The victory event only fires when showing with animation and every item has been found.
 		if (showAnim && ScavengerHuntTracker.getAllFound())
 		{
-			EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new VictoryAnimationTriggeredEvent());
+			EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new VictoryAnimationArgs());
 		}
 	}
 

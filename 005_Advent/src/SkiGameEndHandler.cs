@@ -37,7 +37,7 @@ public class SkiGameEndHandler : MonoBehaviour
 
         gameResultPopup.SetActive(true);
 
-        EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new VictoryAnimationTriggeredEventData());
+        EventManager.instance.DispatchEvent("VictoryAnimationTriggered", new VictoryAnimationArgs());
 
         if(victorySound)
         {

@@ -30,8 +30,8 @@ public class SkiGameOptionsModal : BasicModal
     {
         alwaysDisplayMobileHint = StorageInterface.Storage.GetBool(
             key: ALWAYS_DISPLAY_MOBILE_HINT_KEY,
-            eventData: StorageInterface.LocationEventData.PLAYER_PREFS,
-            fallback: false);
+            location: StorageInterface.LocationEventData.PLAYER_PREFS,
+            defaultValue: false);
         DisplayToggleButtonState();
     }
 
@@ -43,8 +43,8 @@ public class SkiGameOptionsModal : BasicModal
         // before the value changed elsewhere.
         alwaysDisplayMobileHint = StorageInterface.Storage.GetBool(
             key: ALWAYS_DISPLAY_MOBILE_HINT_KEY,
-            eventData: StorageInterface.LocationEventData.PLAYER_PREFS,
-            fallback: false);
+            location: StorageInterface.LocationEventData.PLAYER_PREFS,
+            defaultValue: false);
         DisplayToggleButtonState();
         // Clears all three layouts first so only the one picked below is ever left active.
         HideAllModalVariants();
@@ -92,8 +92,8 @@ public class SkiGameOptionsModal : BasicModal
 		// in-memory value.
 		StorageInterface.Storage.SetBool(
 			key: ALWAYS_DISPLAY_MOBILE_HINT_KEY,
-			newValue: alwaysDisplayMobileHint,
-			eventData: StorageInterface.LocationEventData.PLAYER_PREFS
+			value: alwaysDisplayMobileHint,
+			locations: StorageInterface.LocationEventData.PLAYER_PREFS
 		);
     }
 

@@ -296,9 +296,9 @@ namespace StorageInterface
             return Convert.FromBase64String(value);
         }
 
-        public static bool GetBool(string key, LocationEventData location, bool defaultValue = false)
+        public static bool GetBool(string key, LocationEventData location = null, bool defaultValue = false)
         {
-            string value = GetRaw(key, location);
+            string value = GetRaw(key, location ?? LocationEventData.PLAYER_PREFS);
             if (string.IsNullOrWhiteSpace(value)) return defaultValue;
             // Only "0" reads as false. Any other non-blank text, such as "false", reads as true.
             return value != "0";
