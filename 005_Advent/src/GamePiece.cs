@@ -2,6 +2,7 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 
+namespace Advent.Games.SantaDrop {
 /// <summary>
 /// Physics piece that merges with a piece of the same type on contact; type -1 merges with any
 /// piece.
@@ -203,4 +204,5 @@ public class GamePiece : MonoBehaviour
     private bool onGamePieceHitCalled;
 
     private bool isDisabled;
+}
 }

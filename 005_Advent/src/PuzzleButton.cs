@@ -58,7 +58,7 @@ public class PuzzleButton : MonoBehaviour
         // Clicks on a locked button are ignored on purpose, so a locked level never starts.
         if (!locked)
         {
-            GameManager.Instance.StartLevel(puzzleCategoryId, puzzleLevelNumber);
+            ZaldaTix.WordGame.GameManager.Instance.StartLevel(puzzleCategoryId, puzzleLevelNumber);
             UIScreenController.Instance.Show("game", false, true, false, Tween.TweenStyle.EaseOut, null, null);
         }
     }

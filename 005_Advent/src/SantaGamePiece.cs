@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Advent.Core;
 
+namespace Advent.Games.SantaDrop {
 /// <summary>
 /// Piece shown only as a short animation at a fixed spot and then removed, never taking part in
 /// physics.
@@ -34,4 +35,5 @@ public class SantaGamePiece : GamePiece
 
     public static string ON_SANTA_SHOWN_EVENT = "SantaBeingShown";
 
+}
 }

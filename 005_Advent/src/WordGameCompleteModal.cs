@@ -16,7 +16,7 @@ public class WordGameCompleteModal : MonoBehaviour
     public Sprite outlineSprite;
     public Color fillTextColor;
     public Color outlineTextColor;
-    public GameManager gameManager;
+    public ZaldaTix.WordGame.GameManager gameManager;
     public Advent.Core.SceneNavigationComponent sceneNav;
 
     private class ButtonInfo
@@ -88,7 +88,7 @@ public class WordGameCompleteModal : MonoBehaviour
 
     private void GoToNextLevel()
     {
-        SingletonComponent<GameManager>.Instance.OnCompleteScreenShown();
+        SingletonComponent<ZaldaTix.WordGame.GameManager>.Instance.OnCompleteScreenShown();
         HideModal();
     }
 

@@ -38,6 +38,7 @@ namespace TMPro
     {
         string textValue = "";
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public void SetText(string sourceText) => text = sourceText;
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36;
         public FontStyles fontStyle { get; set; }
@@ -95,6 +96,7 @@ namespace TMPro
         public TMP_Text captionText { get; set; }
         int v;
         public int value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
         void Set(int nv, bool notify)
         {
             nv = options.Count == 0 ? 0 : Mathf.Clamp(nv, 0, options.Count - 1);
@@ -107,5 +109,14 @@ namespace TMPro
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
+    }
+    public class TMP_InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEngine.Events.UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public Graphic placeholder { get; set; }
+        string textValue = "";
+        public string text { get => textValue; set { string v = value ?? ""; if (v == textValue) return; textValue = v; onValueChanged.Invoke(v); } }
+        public void SetTextWithoutNotify(string input) => textValue = input ?? "";
     }
 }

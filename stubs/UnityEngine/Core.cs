@@ -56,6 +56,7 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting { get { if (until < 0) until = Time.realtimeSinceStartup + waitTime; return Time.realtimeSinceStartup < until; } }
     }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction { internal bool done; }
     public class AsyncOperation : YieldInstruction
     {
@@ -74,6 +75,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => unscaledTime;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         internal static float levelLoadTime;
         internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = levelLoadTime = 0; timeScale = 1f; }
         internal static void Advance(float dt)
@@ -96,6 +98,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     // ---------- PlayerPrefs ----------
@@ -171,13 +174,14 @@ namespace UnityEngine
     // ---------- input ----------
     public enum KeyCode
     {
-        None = 0, Escape = 27,
-        H = 104, S = 115,
+        None = 0, Escape = 27, Space = 32, Minus = 45, Equals = 61,
+        A = 97, D = 100, H = 104, R = 114, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightControl = 305, LeftControl,
+        LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323
     }
-    public struct Touch { }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public struct Touch { public int fingerId { get; set; } public Vector2 position { get; set; } public TouchPhase phase { get; set; } }
     /// <summary>Input state: the Player or a test presses keys and buttons; a press lasts one frame for *Down/*Up.</summary>
     public static class Input
     {
@@ -198,6 +202,10 @@ namespace UnityEngine
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
+        public static Touch GetTouch(int index) => touches[index];
+        static KeyCode Named(string name) => Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
+        public static bool GetKey(string name) => GetKey(Named(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(Named(name));
         public static float GetAxis(string axis) => axes.TryGetValue(axis, out var v) ? v : 0f;
     }
 
@@ -228,6 +236,19 @@ namespace UnityEngine
             }
             if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(text) { name = name };
             return null;
+        }
+        /// <summary>Every asset of the type in the folder (registered ones first, then the files of every Resources root).</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var all = new List<T>();
+            foreach (string root in Roots())
+            {
+                string dir = Path.Combine(root, path);
+                if (!Directory.Exists(dir)) continue;
+                foreach (string f in Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
+                    if (FromFile(f, typeof(T)) is T o) all.Add(o);
+            }
+            return all.ToArray();
         }
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

@@ -21,6 +21,9 @@ namespace UnityEngine
         }
 
         [JsonIgnore] public float magnitude => MathF.Sqrt(x * x + y * y);
+        [JsonIgnore] public Vector2 normalized { get { float m = magnitude; return m > 1E-05f ? new Vector2(x / m, y / m) : zero; } }
+        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+        public static Vector2 Reflect(Vector2 direction, Vector2 normal) => direction - 2f * Dot(normal, direction) * normal;
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
@@ -50,6 +53,22 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
+        public static Vector3 up => new Vector3(0f, 1f, 0f);
+        public static Vector3 down => new Vector3(0f, -1f, 0f);
+        [JsonIgnore] public Vector3 normalized { get { float m = magnitude; return m > 1E-05f ? this * (1f / m) : zero; } }
+        /// <summary>Spherical interpolation: the direction turns and the length is interpolated.</summary>
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float la = a.magnitude, lb = b.magnitude;
+            if (la < 1E-05f || lb < 1E-05f) return Lerp(a, b, t);
+            Vector3 na = a * (1f / la), nb = b * (1f / lb);
+            float angle = MathF.Acos(Mathf.Clamp(Dot(na, nb), -1f, 1f));
+            float len = la + (lb - la) * t;
+            if (angle < 1E-05f) return na * len;
+            float s = MathF.Sin(angle);
+            return (na * (MathF.Sin((1f - t) * angle) / s) + nb * (MathF.Sin(t * angle) / s)) * len;
+        }
 
         [JsonIgnore] public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
@@ -63,6 +82,8 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 
         // As in Unity: equal when closer than 1e-5.
         public static bool operator ==(Vector3 a, Vector3 b)
@@ -76,6 +97,12 @@ namespace UnityEngine
         public override bool Equals(object obj) => obj is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
+    }
+
+    public struct Vector4
+    {
+        public float x, y, z, w;
+        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
     }
 
     public struct Vector3Int : IEquatable<Vector3Int>
@@ -114,6 +141,12 @@ namespace UnityEngine
             return qy * qx * qz;
         }
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            Vector3 n = axis.normalized;
+            float h = angle * MathF.PI / 360f, s = MathF.Sin(h);
+            return new Quaternion(n.x * s, n.y * s, n.z * s, MathF.Cos(h));
+        }
 
         public static Quaternion Inverse(Quaternion q)
         {
@@ -150,6 +183,12 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Epsilon = float.Epsilon;
+        public const float PI = MathF.PI;
+        public static float Sin(float f) => MathF.Sin(f);
+        public static float Floor(float f) => MathF.Floor(f);
+        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
+        public static float MoveTowards(float current, float target, float maxDelta) => Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 
         public static float Abs(float f) => MathF.Abs(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
@@ -186,8 +225,12 @@ namespace UnityEngine
         public float r, g, b, a;
 
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
+        public static Color red => new Color(1f, 0f, 0f, 1f);
+        public static Color green => new Color(0f, 1f, 0f, 1f);
+        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
         public static Color blue => new Color(0f, 0f, 1f, 1f);
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
@@ -230,6 +273,13 @@ namespace UnityEngine
 
         [JsonIgnore] public Vector3 min => center - extents;
         [JsonIgnore] public Vector3 max => center + extents;
+        [JsonIgnore] public Vector3 size => extents * 2f;
+        public void Encapsulate(Bounds b)
+        {
+            Vector3 lo = new Vector3(MathF.Min(min.x, b.min.x), MathF.Min(min.y, b.min.y), MathF.Min(min.z, b.min.z));
+            Vector3 hi = new Vector3(MathF.Max(max.x, b.max.x), MathF.Max(max.y, b.max.y), MathF.Max(max.z, b.max.z));
+            center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
+        }
 
         public bool Equals(Bounds o) => center.Equals(o.center) && extents.Equals(o.extents);
         public override bool Equals(object obj) => obj is Bounds b && Equals(b);

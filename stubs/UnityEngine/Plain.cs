@@ -39,6 +39,8 @@ namespace UnityEngine
         public void SetInt(string name, int value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
+        public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : Color.clear;
+        public Vector2 mainTextureOffset { get; set; }
     }
     public struct Ray
     {
@@ -67,6 +69,7 @@ namespace UnityEngine
     public static class Physics
     {
         /// <summary>The nearest enabled collider on an active object that the ray enters (slab test on its bounds).</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray, out hit) && hit.distance <= maxDistance;
         public static bool Raycast(Ray ray, out RaycastHit hit)
         {
             hit = default;
@@ -100,10 +103,14 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        /// <summary>A unit square at the object, scaled with it (nothing is drawn).</summary>
+        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Bounds localBounds => new Bounds(Vector3.zero, Vector3.one);
     }
 
     /// <summary>A camera that maps screen to world for an orthographic view centred on its position (Screen.height pixels span 2*orthographicSize).</summary>
@@ -129,7 +136,12 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
     }
 
-    public struct AnimatorStateInfo { public float length; }
+    public struct AnimatorStateInfo
+    {
+        public float length;
+        internal string state;
+        public bool IsName(string name) => state == name;
+    }
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
@@ -164,6 +176,15 @@ namespace UnityEngine
         }
         public readonly List<string> Triggers = new List<string>();
         public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        /// <summary>The state last played (PlayInFixedTime), "Idle" until then.</summary>
+        public string CurrentState { get; private set; } = "Idle";
+        public void PlayInFixedTime(string stateName, int layer, float fixedTime) => CurrentState = stateName;
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { state = CurrentState };
         public void AddState(string trigger, float length, params Type[] behaviours) => states[trigger] = (length, behaviours);
         public void SetTrigger(string name)
         {
@@ -187,11 +208,22 @@ namespace UnityEngine
         public int Emitted { get; private set; }
         public ShapeModule shape => new ShapeModule { ps = this };
         public void Emit(EmitParams emitParams, int count) => Emitted += count;
+        public void Emit(int count) => Emitted += count;
         public EmissionModule emission => new EmissionModule { ps = this };
         public bool isPlaying => playing;
         public int particleCount => playing && emitting ? Math.Max(0, (int)rate) : 0;
         public void Play() => playing = true;
         public void Stop() => playing = false;
+        public void Pause() => playing = false;
+        public struct MainModule
+        {
+            public float simulationSpeed { get; set; }
+            public float startSize { get; set; }
+            public float startSpeed { get; set; }
+            public float startLifetime { get; set; }
+            public float gravityModifierMultiplier { get; set; }
+        }
+        public MainModule main => new MainModule();
         public void Simulate(float t) { }
     }
 
@@ -207,6 +239,10 @@ namespace UnityEngine
         public AudioClip clip { get => clipValue; set { if (value != clipValue) Stop(); clipValue = value; } }
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float time { get; set; }
+        public float volume { get; set; } = 1f;
+        public UnityEngine.Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public readonly List<AudioClip> OneShots = new List<AudioClip>();
         float startedAt = -1f, pausedAt = -1f;
         public bool isPlaying => startedAt >= 0 && pausedAt < 0 && (loop || clip == null || Time.time - startedAt < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
@@ -220,7 +256,18 @@ namespace UnityEngine
     {
         public Vector2 offset { get; set; }
         public Vector2 size { get; set; } = Vector2.one;
-        public Bounds bounds => new Bounds((Vector3)((Vector2)transform.position + offset), new Vector3(size.x * transform.lossyScale.x, size.y * transform.lossyScale.y, 0));
+        public bool isTrigger { get; set; }
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        public virtual Bounds bounds => new Bounds((Vector3)((Vector2)transform.position + offset), new Vector3(size.x * transform.lossyScale.x, size.y * transform.lossyScale.y, 0));
+        /// <summary>Every other enabled collider whose bounds meet this one's.</summary>
+        public int Overlap(ContactFilter2D filter, List<Collider2D> results)
+        {
+            results.Clear();
+            Bounds b = bounds;
+            foreach (var c in Object.FindObjectsOfType<Collider2D>())
+                if (c != this && c.isActiveAndEnabled && (filter.useTriggers || !c.isTrigger) && Physics2D.Meet(b, c.bounds)) results.Add(c);
+            return results.Count;
+        }
         public bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
     }
     public class BoxCollider2D : Collider2D { }
@@ -228,6 +275,9 @@ namespace UnityEngine
     {
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
+        public Vector2 normal { get; set; }
+        public float distance { get; set; }
+        public Transform transform => collider?.transform;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
     public static class Physics2D
@@ -236,6 +286,39 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
             => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && c.OverlapPoint(origin))
                 .Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
+
+        static IEnumerable<Collider2D> Live(int layerMask) => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0);
+        internal static bool Meet(Bounds a, Bounds b) => a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = -1) => Live(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
+        /// <summary>Colliders whose bounds come within radius of the point.</summary>
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -1)
+            => Live(layerMask).Where(c => { Bounds b = c.bounds; float dx = Math.Max(b.min.x - point.x, Math.Max(0, point.x - b.max.x)), dy = Math.Max(b.min.y - point.y, Math.Max(0, point.y - b.max.y)); return dx * dx + dy * dy <= radius * radius; }).ToArray();
+        /// <summary>A ray against the colliders' bounds, grown by radius for a circle cast; nearest first.</summary>
+        static IEnumerable<RaycastHit2D> Cast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
+        {
+            Vector2 d = direction.normalized;
+            var hits = new List<RaycastHit2D>();
+            foreach (var c in Live(layerMask))
+            {
+                Bounds b = c.bounds;
+                float[] lo = { b.min.x - radius, b.min.y - radius }, hi = { b.max.x + radius, b.max.y + radius }, o = { origin.x, origin.y }, v = { d.x, d.y };
+                float tMin = 0f, tMax = distance; int axis = -1; bool miss = false;
+                for (int i = 0; i < 2 && !miss; i++)
+                {
+                    if (Math.Abs(v[i]) < 1e-9f) { miss = o[i] < lo[i] || o[i] > hi[i]; continue; }
+                    float t1 = (lo[i] - o[i]) / v[i], t2 = (hi[i] - o[i]) / v[i];
+                    if (Math.Min(t1, t2) > tMin) { tMin = Math.Min(t1, t2); axis = i; }
+                    tMax = Math.Min(tMax, Math.Max(t1, t2));
+                    miss = tMin > tMax;
+                }
+                if (miss) continue;
+                Vector2 normal = axis == 0 ? new Vector2(-Math.Sign(d.x), 0) : axis == 1 ? new Vector2(0, -Math.Sign(d.y)) : -1f * d;
+                hits.Add(new RaycastHit2D { collider = c, distance = tMin, point = origin + d * tMin - normal * radius, normal = normal });
+            }
+            return hits.OrderBy(h => h.distance);
+        }
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1) => Cast(origin, 0f, direction, distance, layerMask).FirstOrDefault();
+        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1) => Cast(origin, radius, direction, distance, layerMask).ToArray();
     }
 }
 

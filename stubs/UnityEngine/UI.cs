@@ -31,6 +31,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { InvokePersistent(); foreach (var c in calls.ToList()) c(); }
     }
@@ -39,6 +40,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg) { InvokePersistent(arg); foreach (var c in calls.ToList()) c(arg); }
     }
@@ -82,6 +84,8 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -120,6 +124,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public Image image => GetComponent<Image>();
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
     }
     public class Toggle : Selectable, IPointerClickHandler
@@ -156,6 +161,7 @@ namespace UnityEngine.UI
         public bool wholeNumbers { get; set; }
         float v;
         public float value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float nv, bool notify)
         {
             nv = Mathf.Clamp(nv, minValue, maxValue);
@@ -167,6 +173,8 @@ namespace UnityEngine.UI
     }
     public class ScrollRect : UIBehaviour
     {
+        public RectTransform content { get; set; }
+        public float horizontalNormalizedPosition { get; set; }
     }
 }
 
@@ -195,6 +203,8 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get => currentRef != null ? currentRef : (currentRef = FindObjectOfType<EventSystem>()); set => currentRef = value; }
         /// <summary>The UI objects under the pointer, topmost first.</summary>
         public List<GameObject> PointerOver { get; } = new List<GameObject>();
+        public bool IsPointerOverGameObject() => PointerOver.Any(g => g != null && g.activeInHierarchy);
+        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();

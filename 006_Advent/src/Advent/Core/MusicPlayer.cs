@@ -377,7 +377,7 @@ namespace Advent.Core {
             }
         }
 
-        public static void FadeOutMusicPlayerVolume(float time)
+        public static void FadeOutMusicPlayerVolume(float time = 1f)
         {
             if (instance != null)
             {
@@ -388,7 +388,7 @@ namespace Advent.Core {
             }
         }
 
-        public static void FadeInMusicPlayerVolume(float time)
+        public static void FadeInMusicPlayerVolume(float time = 1f)
         {
             if (instance != null)
             {

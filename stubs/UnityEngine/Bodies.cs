@@ -1,0 +1,117 @@
+// Stand-in for Unity's physics bodies and collisions (2D and 3D), line renderers, animation curves,
+// clips and override controllers, and the editor's ContextMenu attribute: plain components and
+// values that keep their state. Bodies are not simulated; a body's velocity moves it only when
+// the engine's frame integrates it (see Rigidbody2D/Rigidbody).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string name) { } }
+
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) => m.value;
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+    }
+
+    public enum ForceMode2D { Force = 0, Impulse = 1 }
+    public enum ForceMode { Force = 0, Impulse = 1 }
+    public class Rigidbody2D : Component
+    {
+        public bool simulated { get; set; } = true;
+        public Vector2 velocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public bool IsSleeping() => !simulated || velocity.magnitude < 0.005f;
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => velocity += force * ((mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime) / mass);
+        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force) => AddForce(force, mode);
+    }
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+        public override Bounds bounds { get { float r = radius * Math.Max(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y)); return new Bounds((Vector3)((Vector2)transform.position + offset), new Vector3(2 * r, 2 * r, 0)); } }
+    }
+    public struct ContactFilter2D
+    {
+        public bool useTriggers;
+        public ContactFilter2D NoFilter() { useTriggers = true; return this; }
+    }
+    public class Collision2D
+    {
+        public Collider2D collider { get; set; }
+        public GameObject gameObject => collider?.gameObject;
+        public Transform transform => collider?.transform;
+    }
+    public class Rigidbody : Component
+    {
+        public Vector3 linearVelocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get; set; } = 1f;
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => linearVelocity += force * ((mode == ForceMode.Impulse ? 1f : Time.fixedDeltaTime) / mass);
+    }
+    public class Collision
+    {
+        public Collider collider { get; set; }
+        public GameObject gameObject => collider?.gameObject;
+        public Transform transform => collider?.transform;
+    }
+    public enum LineTextureMode { Stretch = 0, Tile = 1 }
+    public class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[0];
+        public LineTextureMode textureMode { get; set; }
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
+        public void SetPosition(int index, Vector3 position) => points[index] = position;
+        public void SetPositions(Vector3[] positions) { positionCount = positions.Length; positions.CopyTo(points, 0); }
+        public Vector3 GetPosition(int index) => points[index];
+    }
+    public class TrailRenderer : Renderer
+    {
+        public void Clear() { }
+    }
+    public class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+    /// <summary>Clips swapped by the name of the clip they replace.</summary>
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
+        public AnimationClip this[string name] { get => overrides.TryGetValue(name, out var c) ? c : animationClips.FirstOrDefault(a => a.name == name); set => overrides[name] = value; }
+    }
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+    /// <summary>A curve through its keys, linear between them and flat outside them.</summary>
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys = new Keyframe[0];
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+                if (time <= keys[i].time)
+                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, Mathf.InverseLerp(keys[i - 1].time, keys[i].time, time));
+            return keys[keys.Length - 1].value;
+        }
+    }
+    public class MeshRenderer : Renderer { }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object { }
+}
