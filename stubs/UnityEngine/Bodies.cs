@@ -1,10 +1,13 @@
 // Stand-in for Unity's physics bodies and collisions (2D and 3D), line renderers, animation curves,
-// clips and override controllers, and the editor's ContextMenu attribute: plain components and
-// values that keep their state. Bodies are not simulated; a body's velocity moves it only when
-// the engine's frame integrates it (see Rigidbody2D/Rigidbody).
+// clips and override controllers, and the editor's ContextMenu attribute. Bodies get the plainest
+// motion that the games' input paths need for a hit: each frame a simulated 2D body falls under
+// gravity and a 3D body moves by its velocity; where its colliders' bounds meet another collider
+// it stops (a solid one) and OnCollisionEnter(2D)/OnTriggerEnter(2D) are sent to both, once per
+// contact. No rotation, bounce or friction.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -19,8 +22,65 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum ForceMode { Force = 0, Impulse = 1 }
+    /// <summary>The contact step shared by both kinds of body.</summary>
+    static class Contacts
+    {
+        static readonly HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
+        static Contacts() => StandIn.StandInHooks.OnReset += touching.Clear;
+        static bool On(Component c) => c.gameObject.activeInHierarchy && (c is Behaviour b ? b.enabled : !(c is Collider k) || k.enabled);
+        static void Send(GameObject go, string message, object arg)
+        {
+            foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.isActiveAndEnabled) StandIn.Engine.CallMethod(mb, message, new[] { arg });
+        }
+        /// <summary>Moves the body by delta; returns false (and leaves it) when it runs into a solid collider.</summary>
+        internal static bool Move<TCollider>(Component body, Vector3 delta, Func<TCollider, Bounds> bounds, Func<TCollider, bool> trigger, Func<TCollider, object> hitOn, string collision, string triggerEnter) where TCollider : Component
+        {
+            Transform t = body.transform;
+            Vector3 before = t.position;
+            t.position = before + delta;
+            var mine = body.GetComponentsInChildren<TCollider>().Where(On).ToList();
+            bool blocked = false;
+            var now = new HashSet<(Component, Component)>();
+            foreach (var other in Object.FindObjectsOfType<TCollider>())
+            {
+                if (mine.Contains(other) || !On(other)) continue;
+                foreach (var c in mine)
+                {
+                    Bounds a = bounds(c), b = bounds(other);
+                    if (a.min.x > b.max.x || b.min.x > a.max.x || a.min.y > b.max.y || b.min.y > a.max.y || a.min.z > b.max.z || b.min.z > a.max.z) continue;
+                    var key = RuntimeHelpers.GetHashCode(c) < RuntimeHelpers.GetHashCode(other) ? ((Component)c, (Component)other) : (other, c);
+                    now.Add(key);
+                    bool isTrigger = trigger(c) || trigger(other);
+                    if (!isTrigger) blocked = true;
+                    if (touching.Contains(key)) continue;
+                    touching.Add(key);
+                    Send(c.gameObject, isTrigger ? triggerEnter : collision, isTrigger ? (object)other : hitOn(other));
+                    Send(other.gameObject, isTrigger ? triggerEnter : collision, isTrigger ? (object)c : hitOn(c));
+                }
+            }
+            touching.RemoveWhere(k => (mine.Contains(k.Item1) || mine.Contains(k.Item2)) && !now.Contains(k));
+            if (blocked) t.position = before;
+            return !blocked;
+        }
+    }
     public class Rigidbody2D : Component
     {
+        static Rigidbody2D()
+        {
+            StandIn.StandInHooks.OnFrame += () =>
+            {
+                if (Time.deltaTime <= 0) return;
+                foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
+                {
+                    if (!rb.simulated || rb.isKinematic) continue;
+                    rb.velocity += Physics2D.gravity * (rb.gravityScale * Time.deltaTime);
+                    if (!Contacts.Move<Collider2D>(rb, rb.velocity * Time.deltaTime, c => c.bounds, c => c.isTrigger, c => new Collision2D { collider = c }, "OnCollisionEnter2D", "OnTriggerEnter2D"))
+                        rb.velocity = Vector2.zero;
+                }
+            };
+        }
+        public bool isKinematic { get; set; }
+        public float gravityScale { get; set; } = 1f;
         public bool simulated { get; set; } = true;
         public Vector2 velocity { get; set; }
         public float mass { get; set; } = 1f;
@@ -46,6 +106,16 @@ namespace UnityEngine
     }
     public class Rigidbody : Component
     {
+        static Rigidbody()
+        {
+            StandIn.StandInHooks.OnFrame += () =>
+            {
+                if (Time.deltaTime <= 0) return;
+                foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
+                    if (rb.linearVelocity != Vector3.zero && !Contacts.Move<Collider>(rb, rb.linearVelocity * Time.deltaTime, c => c.bounds, c => c.isTrigger, c => new Collision { collider = c }, "OnCollisionEnter", "OnTriggerEnter"))
+                        rb.linearVelocity = Vector3.zero;
+            };
+        }
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;

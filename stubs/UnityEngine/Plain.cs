@@ -57,6 +57,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
     /// <summary>An axis-aligned box (rotation is not applied) for ray hits.</summary>
@@ -282,6 +283,7 @@ namespace UnityEngine
     }
     public static class Physics2D
     {
+        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         /// <summary>Point query (direction zero, as the callers use it): every enabled collider that holds the origin.</summary>
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
             => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && c.OverlapPoint(origin))

@@ -90,6 +90,18 @@ namespace Program.Tests
 
         protected static string ActiveScene => SceneManager.GetActiveScene().name;
 
+        /// <summary>The names of the clips played so far as one-shots on the app's SFX player.</summary>
+        protected static List<string> SfxPlayed => Get<AudioSource>(SFXPlayer.instance, "sfxSource").OneShots.ConvertAll(c => c.name);
+
+        /// <summary>A main camera at the origin looking down z, as a 2D game scene holds.</summary>
+        protected static Camera MainCamera()
+        {
+            var camera = Make<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 0, -10);
+            return camera;
+        }
+
         /// <summary>Runs frames until the scene is active and the loader has finished.</summary>
         protected static bool ArriveAt(string scene) => Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading"));
 
