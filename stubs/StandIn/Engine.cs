@@ -153,15 +153,17 @@ namespace StandIn
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
         public static void Tick(float seconds) { float end = Time.time + seconds; while (Time.time < end - 1e-6f) Frame(Math.Min(FrameTime, end - Time.time)); }
         /// <summary>Runs frames until the condition holds; false once maxSeconds have passed both on the
-        /// engine's clock and in real time (the app's own threads and servers run in real time).</summary>
+        /// engine's clock and in real time (the app's own threads and servers run in real time). While
+        /// the app talks to a server or waits on a web request, the clock runs no faster than real time.</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds = 30f)
         {
-            float end = Time.time + maxSeconds;
+            float start = Time.unscaledTime, end = Time.time + maxSeconds;
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!condition())
             {
                 bool engineTimeUp = Time.time >= end;
                 if (engineTimeUp && clock.Elapsed.TotalSeconds >= maxSeconds) return false;
+                if ((LocalServer.Open > 0 || Busy) && Time.unscaledTime - start > clock.Elapsed.TotalSeconds) { System.Threading.Thread.Sleep(2); continue; }
                 Frame();
                 if (engineTimeUp || Busy) System.Threading.Thread.Sleep(2);
             }

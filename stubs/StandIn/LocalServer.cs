@@ -33,8 +33,12 @@ namespace StandIn
         public string FileListUrl => Url + "/update/fileList.txt";
         public string DeadVersionListUrl => Url + "/update/dead.json";
 
+        /// <summary>How many servers are up: while one is, the engine's clock keeps to real time.</summary>
+        internal static int Open;
+
         public LocalServer()
         {
+            Interlocked.Increment(ref Open);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -91,6 +95,6 @@ namespace StandIn
             r.Close();
         }
 
-        public void Dispose() { try { listener.Stop(); listener.Close(); } catch { } }
+        public void Dispose() { if (listener.IsListening) Interlocked.Decrement(ref Open); try { listener.Stop(); listener.Close(); } catch { } }
     }
 }
