@@ -65,11 +65,21 @@ namespace DTT.BubbleShooter
 
         public void Restart() => StartGame(config);
 
+        /// <summary>Seconds from a shot until the turret holds the next bubble (the kit reloads once the shot settles).</summary>
+        public float reloadDelay = 0.5f;
+
         public void ShootTurret(Vector2 direction)
         {
             if (Turret?.Bubble == null) return;
-            Turret.Shoot(direction);
-            Turret.Reload(NextBubble());
+            Turret turret = Turret;
+            turret.Shoot(direction);
+            StartCoroutine(ReloadLater(turret));
+        }
+
+        System.Collections.IEnumerator ReloadLater(Turret turret)
+        {
+            yield return new WaitForSeconds(reloadDelay);
+            if (turret == Turret) turret.Reload(NextBubble());
         }
 
         /// <summary>Stand-in call: the round ends (the kit decides this from the grid).</summary>
