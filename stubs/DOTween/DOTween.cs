@@ -12,6 +12,16 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum RotateMode { Fast, LocalAxisAdd = 3 }
+    public enum Ease { Unset = 0, Linear = 1 }
+    public enum LoopType { Restart = 0, Yoyo = 1, Incremental = 2 }
+    public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
+
+    /// <summary>Stop-motion easing: time held in steps of 1/motionFps seconds (the stand-in's tweens stay linear).</summary>
+    public static class EaseFactory
+    {
+        public static EaseFunction StopMotion(int motionFps, Ease? ease = null)
+            => (time, duration, overshoot, period) => duration <= 0 ? 1f : (time - time % (1f / motionFps)) / duration;
+    }
 
     public abstract class Tween
     {
@@ -20,6 +30,7 @@ namespace DG.Tweening
         internal bool autoKill = true, playing = true, begun, killed, inSequence;
         internal TweenCallback onComplete;
         internal object target;
+        internal object ease;
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
         /// <summary>Advances by dt; returns true once finished.</summary>
@@ -115,7 +126,16 @@ namespace DG.Tweening
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+        public static T SetEase<T>(this T t, EaseFunction ease) where T : Tween { t.ease = ease; return t; }
+        public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops; return t; }
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
+    }
+
+    public static class TweenExtensions
+    {
+        public static bool IsActive(this Tween t) => !t.killed;
     }
 
     public static class ShortcutExtensions
@@ -143,7 +163,34 @@ namespace DG.Tweening
         }
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
-        public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)
-        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration, bool snapping = false)
+        {
+            Vector3 s = default;
+            return Make(tr, duration, (t, b) =>
+            {
+                if (b) { s = tr.anchoredPosition; return; }
+                Vector2 p = Vector3.LerpUnclamped(s, end, t);
+                tr.anchoredPosition = snapping ? new Vector2(MathF.Round(p.x), MathF.Round(p.y)) : p;
+            });
+        }
+        public static Tweener DOLocalMoveX(this Transform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition.x; else { var p = tr.localPosition; p.x = s + (end - s) * t; tr.localPosition = p; } }); }
+        public static Tweener DOLocalMoveY(this Transform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition.y; else { var p = tr.localPosition; p.y = s + (end - s) * t; tr.localPosition = p; } }); }
+        public static Tweener DOLocalRotate(this Transform tr, Vector3 end, float duration, RotateMode mode = RotateMode.Fast) => tr.DORotate(end, duration, mode);
+        /// <summary>The scale swings by punch, dying out, and ends where it began.</summary>
+        public static Tweener DOPunchScale(this Transform tr, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = t >= 1f ? s : s + punch * (MathF.Sin(t * MathF.PI * vibrato) * (1f - t)); }); }
+        /// <summary>The position shakes by up to strength, dying out, and ends where it began.</summary>
+        public static Tweener DOShakePosition(this Transform tr, float duration, float strength = 1f, int vibrato = 10)
+        {
+            Vector3 s = default;
+            return Make(tr, duration, (t, b) =>
+            {
+                if (b) { s = tr.localPosition; return; }
+                float k = t >= 1f ? 0f : strength * (1f - t);
+                tr.localPosition = s + new Vector3(UnityEngine.Random.Range(-k, k), UnityEngine.Random.Range(-k, k), 0f);
+            });
+        }
     }
 }

@@ -22,6 +22,8 @@ namespace UnityEngine
     }
     public class Sprite : Object
     {
+        /// <summary>The sprite's pixel area in its texture (a blank 100x100 placeholder unless set).</summary>
+        public Rect textureRect { get; set; } = new Rect(0, 0, 100, 100);
     }
     public static class Gizmos
     {
@@ -100,10 +102,13 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
     }
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
     }
 
     /// <summary>A camera that maps screen to world for an orthographic view centred on its position (Screen.height pixels span 2*orthographicSize).</summary>

@@ -68,6 +68,12 @@ namespace UnityEngine
     }
     public static class RectTransformUtility
     {
+        /// <summary>Screen-space overlay canvas: a screen pixel is a world point, taken into the rect's space.</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             var c = new Vector3[4];
@@ -78,6 +84,8 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        /// <summary>Layout is not computed by the stand-in.</summary>
+        public static void ForceUpdateCanvases() { }
     }
     public class CanvasGroup : Behaviour
     {
@@ -167,6 +175,8 @@ namespace UnityEngine.UI
     }
     public class ScrollRect : UIBehaviour
     {
+        public RectTransform content { get; set; }
+        public float horizontalNormalizedPosition { get; set; }
     }
 }
 
@@ -187,6 +197,10 @@ namespace UnityEngine.EventSystems
     }
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 
     /// <summary>The event system: what is under the pointer is set by the Player or a test (PointerOver).</summary>
     public class EventSystem : UIBehaviour

@@ -46,7 +46,7 @@ namespace MarbleSolitaireGame
             // interaction.
             _dto.BoardManager.OnBoardSlotPressed -= OnBoardSlotPressed;
 
-			var gameModeKey = PlayerPrefs.GetString(_dto.GameModeKey);
+			var gameModeKey = PlayerPrefs.GetString(_dto.GameModeKey, _dto.BoardManager.BoardType.ToString());
 			_dto.TimerView.Initialize(_dto.GameTimerKey, gameModeKey);
 		}
 

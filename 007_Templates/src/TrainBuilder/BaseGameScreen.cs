@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace TrainBuilder
 {
-    public enum ScreenTypes { GameScreen, DialogScreen, CreditsScreen, ToyBoxScreen, StartScreen }
-
     public abstract class BaseGameScreen : MonoBehaviour
     {
         public abstract ScreenTypes ScreenType
