@@ -84,7 +84,7 @@ public class HomebaseHideUntilDay : MonoBehaviour, IAdventEEClickToPlay, Interac
                 {
                     if (myColor)
                     {
-                        HelperAlpha.SetAlphaValue(myColor.color, 1f);
+                        myColor.color = HelperAlpha.SetAlphaValue(myColor.color, 1f);
                     }
                 }
                 else

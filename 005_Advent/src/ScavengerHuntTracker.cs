@@ -44,6 +44,12 @@ public class ScavengerHuntTracker : MonoBehaviour
             myPopUp.UpdateText("December "+day.ToString());
 
             PlayerPrefs.SetString(PLAYERPREF_SH_TRACKER_KEY, foundItemsToString(foundItems));
+            // The first find opens the hunt's list once, so the player learns where finds are kept.
+            if (!PlayerPrefs.HasKey(PLAYERPREF_SH_MODAL_SHOWN_KEY))
+            {
+                PlayerPrefs.SetInt(PLAYERPREF_SH_MODAL_SHOWN_KEY, 1);
+                Advent.Core.EventManager.instance.DispatchEvent(ScavengerHuntCanvas.OPEN_SCAVENGER_HUNT_MODAL);
+            }
 
             if (getAllFound())
             {

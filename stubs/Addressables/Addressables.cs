@@ -21,6 +21,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public string name;
         public Action<AsyncOperationHandle<T>> completed;
     }
+    public struct AsyncOperationHandle { }
     public struct AsyncOperationHandle<T> : IEnumerator
     {
         internal HandleState<T> state;

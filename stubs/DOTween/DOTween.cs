@@ -8,93 +8,184 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 
+// Holds a type so that the namespace, which callers import, exists in the assembly.
+namespace DG.Tweening.Core { internal class NamespaceMarker { } }
+
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum RotateMode { Fast, LocalAxisAdd = 3 }
+    public enum Ease { Unset = 0, Linear = 1, InSine = 2, OutSine = 3, InOutSine = 4, InCubic = 8, InOutCubic = 10 }
+    public enum LoopType { Restart = 0, Yoyo = 1, Incremental = 2 }
+
+    public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
+    public enum UpdateType { Normal = 0, Late = 1, Fixed = 2, Manual = 3 }
 
     public abstract class Tween
     {
         internal float delay, elapsed, duration;
         internal int loops = 1, loopsDone;
+        internal LoopType loopType;
         internal bool autoKill = true, playing = true, begun, killed, inSequence;
-        internal TweenCallback onComplete;
+        public bool isBackwards;
+        internal TweenCallback onComplete, onUpdate, onStepComplete;
         internal object target;
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
-        /// <summary>Advances by dt; returns true once finished.</summary>
+        internal virtual void LoopRestart() { }
+        // A yoyo loop plays its odd rounds backwards.
+        internal void ApplyLoop(float t) { Apply(loopType == LoopType.Yoyo && loopsDone % 2 == 1 ? 1f - t : t); onUpdate?.Invoke(); }
+        void EnsureBegun() { if (!begun) { begun = true; Begin(); } }
+        /// <summary>Advances by dt (backwards when isBackwards); returns true once finished.</summary>
         internal bool Step(float dt)
         {
             if (killed) return true;
             if (!playing) return false;
+            if (isBackwards)
+            {
+                EnsureBegun();
+                elapsed -= dt;
+                while (elapsed < 0 && loopsDone > 0) { loopsDone--; elapsed += duration; }
+                if (elapsed <= 0) { elapsed = 0; playing = false; }
+                ApplyLoop(duration <= 0 ? 0f : elapsed / duration);
+                return false;
+            }
             if (delay > 0) { float d = Math.Min(delay, dt); delay -= d; dt -= d; if (delay > 0) return false; }
-            if (!begun) { begun = true; Begin(); }
+            EnsureBegun();
             elapsed += dt;
             while (true)
             {
                 float t = duration <= 0 ? 1f : Math.Min(1f, elapsed / duration);
-                Apply(t);
+                ApplyLoop(t);
                 if (t < 1f) return false;
                 loopsDone++;
+                onStepComplete?.Invoke();
                 if (loops >= 0 && loopsDone >= loops) { onComplete?.Invoke(); return true; }
-                elapsed -= duration; begun = false; Begin(); begun = true;
-                if (duration <= 0) return false;
+                elapsed -= duration;
+                if (loopType != LoopType.Yoyo) LoopRestart();
+                if (duration <= 0 || !playing || killed) return killed;
             }
         }
+        internal void Run() { if (!killed && !inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
         public void Kill(bool complete = false)
         {
             if (killed) return;
-            if (complete) { if (!begun) { begun = true; Begin(); } Apply(1f); onComplete?.Invoke(); }
+            if (complete) { EnsureBegun(); Apply(1f); onComplete?.Invoke(); }
             killed = true;
             DOTween.running.Remove(this);
         }
-        public void Play() { playing = true; }
+        public void Play() { playing = true; Run(); }
+        public void PlayForward() { isBackwards = false; Play(); }
+        public void PlayBackwards() { isBackwards = true; Play(); }
         public Tween Pause() { playing = false; return this; }
-        public void Restart(bool includeDelay) => Restart();
-        public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
+        public void Restart(bool includeDelay = true, float changeDelayTo = -1, bool onlyIfPlaying = false) { if (!onlyIfPlaying || IsPlaying()) Restart(); }
+        public void Restart() { elapsed = 0; loopsDone = 0; isBackwards = false; begun = false; killed = false; playing = true; Run(); }
+        /// <summary>Jumps to a time (loops included) and plays or pauses there.</summary>
+        public void Goto(float to, bool andPlay = false)
+        {
+            EnsureBegun();
+            loopsDone = duration <= 0 ? 0 : (int)(to / duration);
+            if (loops >= 0) loopsDone = Math.Min(loopsDone, Math.Max(0, loops - 1));
+            elapsed = Math.Min(duration, to - loopsDone * duration);
+            ApplyLoop(duration <= 0 ? 1f : elapsed / duration);
+            playing = andPlay;
+            Run();
+        }
+        public int CompletedLoops() => loopsDone;
+        public float Elapsed(bool includeLoops = true) => includeLoops ? loopsDone * duration + elapsed : elapsed;
+        public float Duration(bool includeLoops = true) => !includeLoops ? duration : loops < 0 ? float.PositiveInfinity : duration * loops;
+        public bool IsPlaying() => playing && !killed && begun;
+        public bool IsBackwards() => isBackwards;
     }
     public class Tweener : Tween
     {
         readonly Action<float, bool> apply;
+        internal bool from;
         internal Tweener(Action<float, bool> apply) { this.apply = apply; }
         internal override void Begin() => apply(0, true);
-        internal override void Apply(float t) => apply(t, false);
+        internal override void Apply(float t) => apply(from ? 1f - t : t, false);
     }
+    /// <summary>Parts are placed by time: each step sets every started part to its own time, and
+    /// callbacks run when the playhead passes them (either way, as yoyo loops do).</summary>
     public sealed class Sequence : Tween
     {
-        readonly List<(float at, Tween tween, TweenCallback call)> parts = new List<(float, Tween, TweenCallback)>();
-        float lastStart;
-        internal override void Begin() { foreach (var p in parts) if (p.tween != null) { p.tween.elapsed = 0; p.tween.begun = false; p.tween.loopsDone = 0; p.tween.killed = false; } }
+        class Part { public float at; public Tween tween; public TweenCallback call; public bool done; }
+        readonly List<Part> parts = new List<Part>();
+        float lastStart, playhead = -1f;
+        internal override void Begin() { playhead = -1f; }
+        internal override void LoopRestart() { playhead = -1f; }
         internal override void Apply(float t)
         {
-            float now = t * duration;
-            foreach (var p in parts)
+            float now = t * duration, before = playhead;
+            playhead = now;
+            foreach (var p in parts.ToList())
             {
-                if (now < p.at - 1e-6f) continue;
-                if (p.call != null) { if (!called.Contains(p.call)) { called.Add(p.call); p.call(); } continue; }
+                if (p.call != null)
+                {
+                    if (now >= before ? before < p.at && p.at <= now : now <= p.at && p.at < before) p.call();
+                    continue;
+                }
                 Tween tw = p.tween;
-                if (tw.killed && tw.loopsDone > 0) continue;
-                float local = now - p.at - tw.elapsed - tw.delay;
-                if (local > 0 || !tw.begun) tw.Step(Math.Max(0, local));
+                float local = now - p.at - tw.delay;
+                if (local < 0 && !tw.begun) continue;
+                if (!tw.begun) { tw.begun = true; tw.Begin(); }
+                float span = tw.duration * Math.Max(1, tw.loops);
+                local = Math.Max(0, Math.Min(span, local));
+                tw.loopsDone = tw.duration <= 0 ? 0 : Math.Min(Math.Max(1, tw.loops) - 1, (int)(local / tw.duration));
+                tw.ApplyLoop(tw.duration <= 0 ? 1f : Math.Min(1f, (local - tw.loopsDone * tw.duration) / tw.duration));
+                bool done = local >= span;
+                if (done && !p.done) tw.onComplete?.Invoke();
+                p.done = done;
             }
-            if (t >= 1f) called.Clear();
         }
-        readonly HashSet<TweenCallback> called = new HashSet<TweenCallback>();
         Sequence Add(float at, Tween t)
         {
             DOTween.running.Remove(t);
             t.inSequence = true;
-            parts.Add((at, t, null));
+            parts.Add(new Part { at = at, tween = t });
             lastStart = at;
             duration = Math.Max(duration, at + t.delay + t.duration * Math.Max(1, t.loops));
             return this;
         }
         public Sequence Append(Tween t) => Add(duration, t);
         public Sequence Join(Tween t) => Add(lastStart, t);
+        public Sequence Insert(float atPosition, Tween t) => Add(atPosition, t);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
+        public Sequence AppendCallback(TweenCallback callback) { parts.Add(new Part { at = duration, call = callback }); return this; }
+        /// <summary>Takes the loops, auto-kill and step callback of the parameters (easing stays linear).</summary>
+        public Sequence SetAs(TweenParams tweenParams)
+        {
+            loops = tweenParams.loops; loopType = tweenParams.loopType; autoKill = tweenParams.autoKill;
+            if (tweenParams.onStepComplete != null) onStepComplete = tweenParams.onStepComplete;
+            return this;
+        }
     }
 
-    public static class DOTween
+    /// <summary>Settings to give a tween through SetAs.</summary>
+    public class TweenParams
+    {
+        internal int loops = 1;
+        internal LoopType loopType;
+        internal bool autoKill = true;
+        internal TweenCallback onStepComplete;
+        public TweenParams SetEase(EaseFunction customEase) => this;
+        public TweenParams SetAutoKill(bool autoKillOnCompletion = true) { autoKill = autoKillOnCompletion; return this; }
+        public TweenParams SetLoops(int loops, LoopType loopType = LoopType.Restart) { this.loops = loops; this.loopType = loopType; return this; }
+        public TweenParams SetUpdate(UpdateType updateType, bool isIndependentUpdate = false) => this;
+        public TweenParams OnStepComplete(TweenCallback action) { onStepComplete = action; return this; }
+    }
+    /// <summary>Easing is linear here: the factory's curves are accepted and not applied.</summary>
+    public static class EaseFactory
+    {
+        public static EaseFunction StopMotion(int motionFps, Ease? ease = null) => (time, duration, overshoot, period) => duration <= 0 ? 1f : time / duration;
+    }
+    public static class DOVirtual
+    {
+        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
+            => DOTween.Sequence().AppendInterval(delay).OnComplete(callback);
+    }
+
+    public class DOTween
     {
         internal static readonly List<Tween> running = new List<Tween>();
         static DOTween()
@@ -103,12 +194,15 @@ namespace DG.Tweening
             StandInHooks.OnReset += () => running.Clear();
         }
         internal static T Add<T>(T t) where T : Tween { running.Add(t); return t; }
+        public static void Init() { }
         public static Sequence Sequence() => Add(new Sequence());
         public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration)
         {
             float start = 0;
             return Add(new Tweener((t, begin) => { if (begin) start = getter(); else setter(start + (endValue - start) * t); }) { duration = duration });
         }
+        public static int KillAll(bool complete = false) { var all = running.ToList(); foreach (var t in all) t.Kill(complete); return all.Count; }
+        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false) => running.Any(t => Equals(t.target, targetOrId) && (!alsoCheckIfIsPlaying || t.playing));
     }
 
     public static class TweenSettingsExtensions
@@ -116,6 +210,15 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
+        /// <summary>Easing is linear here: the ease is accepted and not applied.</summary>
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
+        public static T SetEase<T>(this T t, EaseFunction customEase) where T : Tween => t;
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
+        /// <summary>Turns the tween around: the target jumps to the end value now and tweens back to where it was.</summary>
+        public static T From<T>(this T t) where T : Tweener { t.from = true; t.begun = true; t.Begin(); t.Apply(0f); return t; }
     }
 
     public static class ShortcutExtensions
@@ -143,6 +246,27 @@ namespace DG.Tweening
         }
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
+        public static Tweener DOFade(this SpriteRenderer r, float end, float duration)
+        { float s = 0; return Make(r, duration, (t, b) => { if (b) s = r.color.a; else { var c = r.color; c.a = s + (end - s) * t; r.color = c; } }); }
+        public static Tweener DOMoveY(this Transform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.position.y; else { var p = tr.position; p.y = s + (end - s) * t; tr.position = p; } }); }
+        public static Tweener DOMoveZ(this Transform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.position.z; else { var p = tr.position; p.z = s + (end - s) * t; tr.position = p; } }); }
+        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOAnchorPosX(this RectTransform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.x; else tr.anchoredPosition = new Vector2(s + (end - s) * t, tr.anchoredPosition.y); }); }
+        public static Tweener DOAnchorPosY(this RectTransform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.y; else tr.anchoredPosition = new Vector2(tr.anchoredPosition.x, s + (end - s) * t); }); }
+        /// <summary>Kills the tweens made on this component; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            var mine = DOTween.running.Where(t => Equals(t.target, target)).ToList();
+            foreach (var t in mine) t.Kill(complete);
+            return mine.Count;
+        }
         public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
     }

@@ -68,6 +68,7 @@ namespace StandIn
             Directory.CreateDirectory(Application.dataPath);
             PlayerPrefs.Reload();
             Screen.Reset();
+            GUIUtility.systemCopyBuffer = "";
             SystemInfo.deviceType = DeviceType.Desktop;
             StandInHooks.RaiseReset();
         }

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, UpperCase = 16 }
     public enum TextAlignmentOptions
     {
         TopLeft = 257, TopRight = 260, TopJustified = 264,
@@ -63,6 +63,11 @@ namespace TMPro
         }
     }
     public class TextMeshProUGUI : TMP_Text { }
+    /// <summary>A world-space text: drawn by a mesh renderer of its own.</summary>
+    public class TextMeshPro : TMP_Text
+    {
+        public Renderer renderer => GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+    }
 
     public static class TMP_TextUtilities
     {
@@ -107,5 +112,22 @@ namespace TMPro
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
+    }
+
+    /// <summary>A text field: keeps its text (raising onValueChanged) and content type; a test or the
+    /// Player types by setting text and ends the edit with EndEdit.</summary>
+    public class TMP_InputField : Selectable
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public ContentType contentType { get; set; }
+        string t = "";
+        public string text { get => t; set { value ??= ""; if (value == t) return; t = value; onValueChanged.Invoke(value); } }
+        public void ForceLabelUpdate() { }
+        /// <summary>The user leaves the field (stand-in call).</summary>
+        public void EndEdit() => onEndEdit.Invoke(t);
     }
 }

@@ -23,6 +23,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenu : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
@@ -71,6 +72,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => unscaledTime;
@@ -127,6 +129,8 @@ namespace UnityEngine
 
     // ---------- application, screen, device ----------
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
@@ -135,6 +139,9 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static bool isEditor => false;
+        public static string consoleLogPath => System.IO.Path.Combine(persistentDataPath, "Player.log");
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
     }
@@ -166,15 +173,23 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
+        public static string operatingSystem { get; set; } = "Windows 11 (10.0.22631) 64bit";
+        public static OperatingSystemFamily operatingSystemFamily { get; set; } = OperatingSystemFamily.Windows;
+    }
+    /// <summary>The system clipboard, kept in memory.</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     // ---------- input ----------
     public enum KeyCode
     {
-        None = 0, Escape = 27,
+        None = 0, Tab = 9, Return = 13, Escape = 27,
+        D = 100, G = 103,
         H = 104, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightControl = 305, LeftControl,
+        LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323
     }
     public struct Touch { }

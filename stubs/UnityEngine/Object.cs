@@ -193,7 +193,29 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
+
+        // Invoke runs on the engine's clock as a coroutine of this behaviour.
+        readonly List<(string method, Coroutine routine)> invoked = new List<(string, Coroutine)>();
+        IEnumerator InvokeRoutine(string methodName, float time, float repeatRate)
+        {
+            yield return new WaitForSeconds(time);
+            while (true)
+            {
+                Engine.CallMethod(this, methodName, null);
+                if (repeatRate < 0) yield break;
+                yield return new WaitForSeconds(repeatRate);
+            }
+        }
+        public void Invoke(string methodName, float time) => invoked.Add((methodName, StartCoroutine(InvokeRoutine(methodName, time, -1f))));
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => invoked.Add((methodName, StartCoroutine(InvokeRoutine(methodName, time, repeatRate))));
+        public void CancelInvoke() => CancelInvoke(null);
+        public void CancelInvoke(string methodName)
+        {
+            foreach (var i in invoked.Where(i => methodName == null || i.method == methodName).ToList()) { StopCoroutine(i.routine); invoked.Remove(i); }
+        }
     }
 
     public class ScriptableObject : Object
@@ -230,6 +252,7 @@ namespace UnityEngine
             parentRef.children.Insert(Math.Max(0, Math.Min(index, parentRef.children.Count)), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         internal void AdoptFrom(Transform old)
         {
@@ -266,6 +289,7 @@ namespace UnityEngine
             get => parentRef == null ? localPosition : parentRef.TransformPoint(localPosition);
             set => localPosition = parentRef == null ? value : parentRef.InverseTransformPoint(value);
         }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Quaternion rotation
         {
             get => parentRef == null ? localRotation : parentRef.rotation * localRotation;

@@ -100,10 +100,17 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        public int sortingLayerID { get; set; }
+        readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
+        public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.values.Clear(); foreach (var v in block.values) dest.values[v.Key] = v.Value; }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { block.values.Clear(); foreach (var v in properties.values) block.values[v.Key] = v.Value; }
     }
+    public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
     }
 
     /// <summary>A camera that maps screen to world for an orthographic view centred on its position (Screen.height pixels span 2*orthographicSize).</summary>
@@ -129,10 +136,11 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
     }
 
-    public struct AnimatorStateInfo { public float length; }
+    public struct AnimatorStateInfo { public float length; public float normalizedTime; public int fullPathHash; }
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
     /// <summary>Keeps parameters and triggers. In place of a controller asset, the Player or a test may
     /// give a trigger a state (AddState): it is entered once its length has played at the animator's
@@ -163,7 +171,19 @@ namespace UnityEngine
             StandIn.StandInHooks.OnReset += () => playing.Clear();
         }
         public readonly List<string> Triggers = new List<string>();
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        /// <summary>The last state asked for by Play (name or hash), with its normalized start time.</summary>
+        public object PlayedState { get; private set; }
+        float normalizedTime;
         public float speed { get; set; } = 1f;
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
+        public void ResetTrigger(string name) => Triggers.Remove(name);
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { PlayedState = stateName; this.normalizedTime = normalizedTime; }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { PlayedState = stateNameHash; this.normalizedTime = normalizedTime; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = normalizedTime, fullPathHash = PlayedState is int h ? h : (PlayedState as string)?.GetHashCode() ?? 0 };
         public void AddState(string trigger, float length, params Type[] behaviours) => states[trigger] = (length, behaviours);
         public void SetTrigger(string name)
         {
@@ -180,7 +200,14 @@ namespace UnityEngine
         internal float rate = 10f;
         internal bool emitting = true;
         bool playing;
-        public struct ShapeModule { internal ParticleSystem ps; public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; } }
+        public struct ShapeModule { internal ParticleSystem ps; public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; } public SpriteRenderer spriteRenderer { get => ps.shapeSprite; set => ps.shapeSprite = value; } }
+        internal SpriteRenderer shapeSprite;
+        public struct MinMaxGradient { public Gradient gradient; public static implicit operator MinMaxGradient(Gradient g) => new MinMaxGradient { gradient = g }; }
+        public struct ColorOverLifetimeModule { internal ParticleSystem ps; public bool enabled { get => ps.colorOverLifetimeOn; set => ps.colorOverLifetimeOn = value; } public MinMaxGradient color { get => ps.lifetimeColor; set => ps.lifetimeColor = value; } }
+        internal bool colorOverLifetimeOn;
+        internal MinMaxGradient lifetimeColor;
+        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule { ps = this };
+        public float emissionRate { get => rate; set => rate = value; }
         public struct Particle { public Vector3 position, velocity; public float startSize, startLifetime; public Color startColor; }
         public struct EmitParams { public Particle particle; }
         internal float shapeRadius = 1f;
@@ -224,6 +251,7 @@ namespace UnityEngine
         public bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
     }
     public class BoxCollider2D : Collider2D { }
+    public class PolygonCollider2D : Collider2D { }
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
@@ -258,7 +286,16 @@ namespace UnityEngine.Assertions
     {
     }
 }
-namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off } }
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off }
+    /// <summary>The render pipeline's debug window: keeps whether its runtime UI is on.</summary>
+    public class DebugManager
+    {
+        public static DebugManager instance { get; } = new DebugManager();
+        public bool enableRuntimeUI { get; set; } = true;
+    }
+}
 
 namespace UnityEngine.Device
 {

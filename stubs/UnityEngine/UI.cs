@@ -31,6 +31,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { InvokePersistent(); foreach (var c in calls.ToList()) c(); }
     }
@@ -39,6 +40,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg) { InvokePersistent(arg); foreach (var c in calls.ToList()) c(arg); }
     }
@@ -68,7 +70,13 @@ namespace UnityEngine
     }
     public static class RectTransformUtility
     {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        /// <summary>The screen point in the rectangle's local space (a screen-space canvas: no camera projection).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect == null ? screenPoint : (Vector2)rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
         {
             var c = new Vector3[4];
             rect.GetWorldCorners(c);
@@ -78,10 +86,13 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        public static void ForceUpdateCanvases() { }
     }
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -95,6 +106,7 @@ namespace UnityEngine.UI
         public Material material { get; set; } = new Material();
         public RectTransform rectTransform => GetComponent<RectTransform>();
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
     }
     public class MaskableGraphic : Graphic { }
     public class Image : MaskableGraphic
@@ -111,10 +123,23 @@ namespace UnityEngine.UI
         public virtual string text { get; set; } = "";
     }
 
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public float fadeDuration;
+        public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1), pressedColor = new Color(0.78f, 0.78f, 0.78f, 1), selectedColor = new Color(0.96f, 0.96f, 0.96f, 1), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), fadeDuration = 0.1f };
+    }
+    /// <summary>Turning interactable off or on makes the state transition to Disabled or Normal.</summary>
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
+        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
+        bool interactableValue = true;
+        public bool interactable { get => interactableValue; set { if (interactableValue == value) return; interactableValue = value; DoStateTransition(value ? SelectionState.Normal : SelectionState.Disabled, false); } }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public bool IsInteractable() => interactable && isActiveAndEnabled;
+        protected virtual void Start() { }
+        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
     }
     public class Button : Selectable, IPointerClickHandler
     {
@@ -156,6 +181,7 @@ namespace UnityEngine.UI
         public bool wholeNumbers { get; set; }
         float v;
         public float value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float nv, bool notify)
         {
             nv = Mathf.Clamp(nv, minValue, maxValue);
@@ -165,8 +191,16 @@ namespace UnityEngine.UI
             if (notify) onValueChanged.Invoke(nv);
         }
     }
+    /// <summary>Keeps its scroll position (0 left, 1 right) and velocity; nothing is laid out.</summary>
     public class ScrollRect : UIBehaviour
     {
+        public bool horizontal { get; set; } = true;
+        public float horizontalNormalizedPosition { get; set; }
+        public Vector2 velocity { get; set; }
+    }
+    public class HorizontalLayoutGroup : UIBehaviour
+    {
+        public float spacing { get; set; }
     }
 }
 
@@ -187,6 +221,10 @@ namespace UnityEngine.EventSystems
     }
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 
     /// <summary>The event system: what is under the pointer is set by the Player or a test (PointerOver).</summary>
     public class EventSystem : UIBehaviour
@@ -195,6 +233,7 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get => currentRef != null ? currentRef : (currentRef = FindObjectOfType<EventSystem>()); set => currentRef = value; }
         /// <summary>The UI objects under the pointer, topmost first.</summary>
         public List<GameObject> PointerOver { get; } = new List<GameObject>();
+        public bool IsPointerOverGameObject() => PointerOver.Any(g => g != null && g.activeInHierarchy);
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();

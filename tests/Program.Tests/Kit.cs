@@ -93,6 +93,27 @@ namespace Program.Tests
         /// <summary>Runs frames until the scene is active and the loader has finished.</summary>
         protected static bool ArriveAt(string scene) => Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading"));
 
+        /// <summary>What a world scene holds for taps: event system, main camera, the saved-state manager and the interaction manager.</summary>
+        protected static InteractiveObjectDataManager WorldInput(string file = "Homebase")
+        {
+            Make<EventSystem>("EventSystem");
+            Make<Camera>("Main Camera").tag = "MainCamera";
+            var data = Make<InteractiveObjectDataManager>("Scene Data");
+            data.JSONFilename = file;
+            Set(Make<InteractionManager>("Interaction"), "dataManager", data);
+            return data;
+        }
+
+        /// <summary>A tap on a world object: the pointer pressed and released over it.</summary>
+        protected static void Tap(Component target)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+            Input.Press(KeyCode.Mouse0);
+            Engine.Frame();
+            Input.Release(KeyCode.Mouse0);
+            Engine.Frame();
+        }
+
         /// <summary>A folder of its own for the test, made the current directory (the updater's install folder).</summary>
         protected static string InstallFolder()
         {

@@ -1,0 +1,259 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Advent.Core;
+using DG.Tweening;
+using FTRuntime;
+using StandIn;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class HomeSceneTests : AppTest
+    {
+        public HomeSceneTests() => Hooks();
+
+        static void Day(int day, int hour = 12) => DateModel.instance.setOverrides(2026, 12, day, hour, 0, 0);
+        static string SavedState => File.ReadAllText(Path.Combine(Application.persistentDataPath, "Homebase.json"));
+        static float Alpha(Component c) => c.GetComponent<SpriteRenderer>().color.a;
+
+        // ---------- calendar-gated gifts ----------
+        /// <summary>Day 5's gift: a wrapped box with a present inside, its sparkles and, when swf is set, an unwrapping clip that reveals a toggle.</summary>
+        static HomebaseHideUntilDay Gift(bool swf = false) => Engine.Build(() =>
+        {
+            var data = WorldInput();
+            var gift = Make<BoxCollider2D>("Gift 5").gameObject.AddComponent<HomebaseHideUntilDay>();
+            gift.hideUntilDay = 5;
+            gift.GiftBox = Make<SpriteRenderer>("Box", gift).gameObject;
+            gift.Inside = new[] { Make<SpriteRenderer>("Sled", gift).gameObject };
+            gift.Inside[0].AddComponent<Animator>();
+            gift.Inside[0].AddComponent<EasterEggPlayAnimatorUnwrap>();
+            var sparkle = Make<RevealSparkle>("Sparkles", gift);
+            sparkle.SparkleParticles = sparkle.gameObject.AddComponent<ParticleSystem>();
+            sparkle.Blank = Make<SpriteRenderer>("Blank", sparkle);
+            gift.SparkleParticles = sparkle.SparkleParticles;
+            gift.myAudioSource = gift.gameObject.AddComponent<AudioSource>();
+            gift.shimmerSound = Prefabs.Clip("shimmer");
+            gift.SWFClip = new GameObject[0];
+            gift.ToggleObjects = new GameObject[0];
+            Set(gift, "dataManager", data);
+            if (swf)
+            {
+                gift.SWFClip = new[] { Make<SwfClipController>("Unwrap Clip", gift).gameObject };
+                var lights = Make<SpriteRenderer>("Lights").gameObject.AddComponent<EasterEggToggle>();
+                data.Toggles = new List<GameObject> { lights.gameObject };
+                gift.ToggleObjects = new[] { lights.gameObject };
+            }
+            return gift;
+        });
+
+        [Fact]
+        public void ATappedGiftUnwrapsOnceAndStaysOpenOnTheNextVisit()
+        {
+            Day(4);
+            var gift = Gift();
+            Engine.RunFrames(1);
+            Assert.False(gift.gameObject.activeSelf);
+
+            Day(5);
+            gift = Gift();
+            Engine.RunFrames(1);
+            Assert.True(gift.Wrapped && gift.GiftBox.activeSelf);
+            Assert.False(gift.Inside[0].activeSelf);
+            Tap(gift);
+            Assert.True(gift.Inside[0].activeSelf);
+            Assert.Contains("Transition", gift.Inside[0].GetComponent<Animator>().Triggers);
+            Assert.Single(gift.myAudioSource.OneShots);
+            Assert.False(gift.GetComponent<BoxCollider2D>().enabled);
+            Engine.Tick(1.6f);
+            Assert.False(gift.GiftBox.activeSelf);
+            Assert.Equal(1f, Alpha(gift.Inside[0].transform));
+            Assert.True(DateModel.instance.HasPresentBeenOpened(5));
+
+            gift = Gift();
+            gift.Inside[0].GetComponent<SpriteRenderer>().color = Color.clear;
+            Engine.RunFrames(1);
+            Assert.False(gift.Wrapped || gift.GiftBox.activeSelf);
+            Assert.True(gift.Inside[0].activeSelf);
+            Assert.Equal(1f, Alpha(gift.Inside[0].transform));
+            Assert.False(gift.GetComponent<BoxCollider2D>().enabled);
+        }
+
+        [Fact]
+        public void AGiftsUnwrappingClipPlaysOnceThenRevealsAndSavesWhatItHolds()
+        {
+            Day(6);
+            var gift = Gift(swf: true);
+            Engine.RunFrames(1);
+            var clip = gift.SWFClip[0].GetComponent<SwfClipController>();
+            Assert.False(clip.gameObject.activeSelf);
+            Tap(gift);
+            Assert.True(clip.isPlaying && !gift.GiftBox.activeSelf);
+            Engine.Tick(1.1f);
+            Assert.False(clip.gameObject.activeSelf || clip.isPlaying);
+            Assert.True(gift.Inside[0].activeSelf);
+            Assert.Equal("{\"items\":[{\"key\":\"Lights\",\"value\":1}]}", SavedState);
+            Assert.True(gift.ToggleObjects[0].GetComponent<EasterEggToggle>().isActive);
+        }
+
+        // ---------- tap-to-play easter eggs ----------
+        [Fact]
+        public void AToggleEggFadesInOrOutOnATapAndItsStateIsRestored()
+        {
+            // Easter eggs sit on a layer above the scenery, which takes the tap.
+            void Room()
+            {
+                var star = Make<BoxCollider2D>("Star").gameObject;
+                (star.layer, star.AddComponent<SpriteRenderer>().color) = (5, Color.white);
+                WorldInput().Toggles = new List<GameObject> { star };
+                star.AddComponent<EasterEggToggle>();
+            }
+            Engine.Build(Room);
+            Engine.RunFrames(1);
+            var star = Object.FindObjectOfType<EasterEggToggle>();
+            Assert.Equal(0f, Alpha(star));
+            Tap(star);
+            Engine.Tick(1f);
+            Assert.Equal((true, 1f), (star.isActive, Alpha(star)));
+            Assert.Equal("{\"items\":[{\"key\":\"Star\",\"value\":1}]}", SavedState);
+
+            Engine.Build(Room);
+            Engine.RunFrames(1);
+            star = Object.FindObjectsOfType<EasterEggToggle>().Last();
+            Assert.Equal((true, 1f), (star.isActive, Alpha(star)));
+        }
+
+        // ---------- decor by day ----------
+        [Theory]
+        [InlineData(3, false)]
+        [InlineData(4, true)]
+        public void DecorShowsFromItsDayOrOnceThatDaysActivityWasVisited(int day, bool visited)
+        {
+            Day(day);
+            if (visited) DateModel.instance.visitedActivity(4);
+            var (hidden, shownUntil, tallies, tint) = Engine.Build(() =>
+            {
+                var h = Make<MainsceneHideUntilDay>("Door Wreath");
+                h.hideUntilDay = 4;
+                var s = Make<HomebaseHideUntilDayNoWrapping>("Snowman");
+                s.hideUntilDay = 4;
+                s.showUntilDayReached = true;
+                s.Inside = new[] { new GameObject("Hat") };
+                var c = Make<HomebaseCalendar>("Calendar");
+                c.Tallymarks = Enumerable.Range(1, 5).Select(i => new GameObject("Tally " + i)).ToArray();
+                var t = Make<SpriteRenderer>("Sign").gameObject.AddComponent<TintUntilDay>();
+                t.tintUntilDay = 4;
+                t.GetComponent<SpriteRenderer>().color = Color.black;
+                return (h, s, c, t);
+            });
+            Engine.RunFrames(1);
+            Assert.Equal(visited, hidden.gameObject.activeSelf);
+            Assert.Equal(day < 4, shownUntil.gameObject.activeSelf);
+            Assert.Equal(day, tallies.Tallymarks.Count(t => t.activeSelf));
+            Assert.Equal(visited, tint.dayReached);
+            Assert.Equal(visited ? Color.white : Color.black, tint.GetComponent<SpriteRenderer>().color);
+        }
+
+        // ---------- day and night ----------
+        [Fact]
+        public void TheSceneIsTintedAndTheSunTurnedByTheTimeOfDay()
+        {
+            Day(10, 18);
+            var cycle = Engine.Build(() =>
+            {
+                var c = Make<DayNightCycle>("Day Night");
+                c.useRealTime = true;
+                c.backgroundGradient = new Gradient();
+                c.backgroundGradient.SetKeys(new[] { new GradientColorKey(Color.black, 0), new GradientColorKey(Color.white, 1) }, new[] { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) });
+                c.backgroundArray = new List<SpriteRenderer> { Make<SpriteRenderer>("Hills") };
+                c.SunMoon = new GameObject("Sun and Moon");
+                (c.Sun, c.Moon) = (new GameObject("Sun"), new GameObject("Moon"));
+                c.Sun.transform.SetParent(c.SunMoon.transform);
+                var moon = Make<DateModelMoonPhases>("Moon Sprite");
+                moon.gameObject.AddComponent<SpriteRenderer>();
+                moon.MoonSprites = Enumerable.Range(0, 8).Select(i => new Sprite { name = "phase " + i }).ToList();
+                var sunset = Make<AutoSetSunsetSlider>("Sunset");
+                sunset.mSlider = sunset.gameObject.AddComponent<Slider>();
+                return c;
+            });
+            Engine.RunFrames(1);
+            Assert.Equal(0.75f, cycle.backgroundArray[0].color.r, 3);
+            Assert.Equal(270f, cycle.SunMoon.transform.eulerAngles.z, 1);
+            Assert.Equal(0f, cycle.Sun.transform.eulerAngles.z, 1);
+            Assert.Equal(0.75f, Object.FindObjectOfType<AutoSetSunsetSlider>().mSlider.value, 3);
+            // 10 December 2026, 18:00, is 0.063 of a cycle past new moon: 0.5 of the 8 frames rounds to frame 1.
+            Assert.Equal("phase 1", Object.FindObjectOfType<DateModelMoonPhases>().GetComponent<SpriteRenderer>().sprite.name);
+        }
+
+        // ---------- daily prompt ----------
+        static DailyPromptCanvas Prompt() => Engine.Build(() =>
+        {
+            var data = ScriptableObject.CreateInstance<DailyPromptData>();
+            data.dailyPrompts = Enumerable.Range(1, 25).Select(d => new DailyPromptDayInfo(new Sprite { name = "day " + d }, "Prompt " + d)).ToList();
+            var go = new GameObject("Daily Prompt");
+            go.SetActive(false);
+            var p = go.AddComponent<DailyPromptCanvas>();
+            Set(p, "dailyPromptData", data);
+            Set(p, "dailyPromptModal", new GameObject("Modal"));
+            Set(p, "overlay", new GameObject("Overlay"));
+            Set(p, "todayDate", Make<TextMeshProUGUI>("Date", p));
+            Set(p, "text", Make<TextMeshProUGUI>("Text", p));
+            Set(p, "image", Make<Image>("Image", p));
+            Set(p, "button", new GameObject("Play"));
+            Set(p, "lockedText", new GameObject("Locked"));
+            Set(p, "UpsellPrefab", Engine.MakePrefab("Upsell"));
+            go.SetActive(true);
+            return p;
+        });
+
+        [Fact]
+        public void TodaysPromptShowsOnceADayAfterOnboardingAndIsLockedPastTheFreeDays()
+        {
+            Day(3);
+            var prompt = Prompt();
+            Assert.False(Get<GameObject>(prompt, "dailyPromptModal").activeSelf);
+
+            PlayerPrefs.SetInt("GENERAL_ONBOARDING", 1);
+            PlayerPrefs.SetInt("DAY_1_ONBOARDING", 1);
+            prompt = Prompt();
+            Assert.True(Get<GameObject>(prompt, "dailyPromptModal").activeSelf && Get<GameObject>(prompt, "overlay").activeSelf);
+            Assert.Equal(("December 3rd", "Prompt 3", "day 3"), (Get<TextMeshProUGUI>(prompt, "todayDate").text, Get<TextMeshProUGUI>(prompt, "text").text, Get<Image>(prompt, "image").sprite.name));
+            Assert.True(Get<GameObject>(prompt, "button").activeSelf);
+            Assert.False(Get<GameObject>(Prompt(), "dailyPromptModal").activeSelf);
+
+            Day(4);
+            prompt = Prompt();
+            Assert.Equal("December 4th", Get<TextMeshProUGUI>(prompt, "todayDate").text);
+            Assert.True(Get<GameObject>(prompt, "lockedText").activeSelf);
+            Assert.False(Get<GameObject>(prompt, "button").activeSelf);
+            prompt.LearnMoreUpsell();
+            Assert.NotNull(GameObject.Find("Upsell(Clone)"));
+            Assert.False(Get<GameObject>(prompt, "dailyPromptModal").activeSelf);
+
+            Day(5);
+            DateModel.instance.visitedActivity(5);
+            Assert.False(Get<GameObject>(Prompt(), "dailyPromptModal").activeSelf);
+        }
+
+        // ---------- countdown ----------
+        [Fact]
+        public void BeforeTheStartDateTheCountdownShowsTheDaysLeftAndGoesAtTheStart()
+        {
+            DateModel.instance.setOverrides(2026, 11, 28, 9, 0, 0);
+            var countdown = Engine.Build(() =>
+            {
+                var c = Make<PanelCountdown>("Countdown");
+                Set(c, "countdownValue", Make<TextMeshProUGUI>("Value", c));
+                return c;
+            });
+            Assert.Equal("3", Get<TextMeshProUGUI>(countdown, "countdownValue").text);
+            Assert.True(countdown.gameObject.activeSelf);
+            DateModel.instance.setOverrides(2026, 12, 1, 0, 0, 0);
+            EventManager.instance.DispatchEvent(DateModel.DAYCHANGEEVENTKEY);
+            Assert.False(countdown.gameObject.activeSelf);
+        }
+    }
+}
