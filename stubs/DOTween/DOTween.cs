@@ -94,16 +94,22 @@ namespace DG.Tweening
         public int CompletedLoops() => loopsDone;
         public float Elapsed(bool includeLoops = true) => includeLoops ? loopsDone * duration + elapsed : elapsed;
         public float Duration(bool includeLoops = true) => !includeLoops ? duration : loops < 0 ? float.PositiveInfinity : duration * loops;
-        public bool IsPlaying() => playing && !killed && begun;
+        public bool IsPlaying() => playing && !killed && (inSequence || DOTween.running.Contains(this));
+        /// <summary>Back to the start, not playing.</summary>
+        public void Rewind(bool includeDelay = true) { if (begun) Apply(0f); elapsed = 0; loopsDone = 0; playing = false; }
         public bool IsBackwards() => isBackwards;
     }
     public class Tweener : Tween
     {
         readonly Action<float, bool> apply;
-        internal bool from;
+        internal bool reversed;
+        internal (float value, bool relative)? fromScalar;
+        internal Color? fromColor;
+        /// <summary>Set by a shortcut that supports From: puts the start value in place.</summary>
+        internal Action<Tweener> applyFrom;
         internal Tweener(Action<float, bool> apply) { this.apply = apply; }
-        internal override void Begin() => apply(0, true);
-        internal override void Apply(float t) => apply(from ? 1f - t : t, false);
+        internal override void Begin() { apply(0, true); applyFrom?.Invoke(this); }
+        internal override void Apply(float t) => apply(reversed ? 1f - t : t, false);
     }
     /// <summary>Parts are placed by time: each step sets every started part to its own time, and
     /// callbacks run when the playhead passes them (either way, as yoyo loops do).</summary>
@@ -195,6 +201,13 @@ namespace DG.Tweening
         }
         internal static T Add<T>(T t) where T : Tween { running.Add(t); return t; }
         public static void Init() { }
+        /// <summary>Kills the running tweens of the target.</summary>
+        public static int Kill(object target, bool complete = false)
+        {
+            var of = running.Where(t => t.target == target).ToList();
+            foreach (var t in of) t.Kill(complete);
+            return of.Count;
+        }
         public static Sequence Sequence() => Add(new Sequence());
         public static Tweener To(Func<float> getter, Action<float> setter, float endValue, float duration)
         {
@@ -218,18 +231,55 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, EaseFunction customEase) where T : Tween => t;
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
         /// <summary>Turns the tween around: the target jumps to the end value now and tweens back to where it was.</summary>
-        public static T From<T>(this T t) where T : Tweener { t.from = true; t.begun = true; t.Begin(); t.Apply(0f); return t; }
+        public static T From<T>(this T t) where T : Tweener { t.reversed = true; t.begun = true; t.Begin(); t.Apply(0f); return t; }
+        /// <summary>Plays from the given start (relative: added to the end value) to the tween's end value.</summary>
+        public static Tweener From(this Tweener t, float fromValue, bool setImmediately = true, bool isRelative = false) { t.fromScalar = (fromValue, isRelative); return t; }
+        public static Tweener From(this Tweener t, Color fromValue, bool setImmediately = true, bool isRelative = false) { t.fromColor = fromValue; return t; }
     }
 
     public static class ShortcutExtensions
     {
         static Tweener Make(object target, float duration, Action<float, bool> apply) => DOTween.Add(new Tweener(apply) { duration = duration, target = target });
+        static Tweener Scalar(object target, float duration, Func<float> get, Action<float> set, float end)
+        {
+            float s = 0;
+            Tweener tw = null;
+            tw = Make(target, duration, (t, b) => { if (b) s = get(); else set(s + (end - s) * t); });
+            tw.applyFrom = x => { if (x.fromScalar is (float v, bool rel)) { s = rel ? end + v : v; set(s); } };
+            return tw;
+        }
+        static Tweener Tint(object target, float duration, Func<Color> get, Action<Color> set, Color end)
+        {
+            Color s = default;
+            Tweener tw = null;
+            tw = Make(target, duration, (t, b) => { if (b) s = get(); else set(Color.LerpUnclamped(s, end, t)); });
+            tw.applyFrom = x => { if (x.fromColor is Color c) { s = c; set(c); } };
+            return tw;
+        }
+        public static Tweener DOColor(this SpriteRenderer r, Color end, float duration) => Tint(r, duration, () => r.color, c => r.color = c, end);
+        public static Tweener DOColor(this Material m, Color end, string property, float duration) => Tint(m, duration, () => m.GetColor(property), c => m.SetColor(property, c), end);
+        public static Tweener DOFade(this AudioSource a, float end, float duration) => Scalar(a, duration, () => a.volume, v => a.volume = v, end);
+        public static Tweener DOAnchorPos3DY(this RectTransform tr, float end, float duration, bool snapping = false)
+            => Scalar(tr, duration, () => tr.anchoredPosition3D.y, v => tr.anchoredPosition3D = new Vector3(tr.anchoredPosition3D.x, v, tr.anchoredPosition3D.z), end);
+        public static Tweener DOHorizontalNormalizedPos(this ScrollRect s, float end, float duration, bool snapping = false)
+            => Scalar(s, duration, () => s.horizontalNormalizedPosition, v => s.horizontalNormalizedPosition = v, end);
+        /// <summary>Shakes away from the start and settles back on it.</summary>
+        static Tweener Punch(Transform tr, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 punch, int vibrato)
+        {
+            Vector3 s = default;
+            return Make(tr, duration, (t, b) => { if (b) s = get(); else set(t >= 1f ? s : s + punch * (MathF.Sin(t * MathF.PI * Math.Max(1, vibrato)) * (1f - t))); });
+        }
+        public static Tweener DOPunchPosition(this Transform tr, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false) => Punch(tr, duration, () => tr.localPosition, v => tr.localPosition = v, punch, vibrato);
+        public static Tweener DOPunchScale(this Transform tr, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f) => Punch(tr, duration, () => tr.localScale, v => tr.localScale = v, punch, vibrato);
+        public static Tweener DOPunchRotation(this Transform tr, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+        {
+            Quaternion s = default;
+            return Make(tr, duration, (t, b) => { if (b) s = tr.localRotation; else tr.localRotation = t >= 1f ? s : s * Quaternion.Euler(punch * (MathF.Sin(t * MathF.PI * Math.Max(1, vibrato)) * (1f - t))); });
+        }
         public static Tweener DOColor(this Graphic g, Color end, float duration)
         { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
-        public static Tweener DOFade(this Graphic g, float end, float duration)
-        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
-        public static Tweener DOFade(this CanvasGroup g, float end, float duration)
-        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.alpha; else g.alpha = s + (end - s) * t; }); }
+        public static Tweener DOFade(this Graphic g, float end, float duration) => Scalar(g, duration, () => g.color.a, a => { var c = g.color; c.a = a; g.color = c; }, end);
+        public static Tweener DOFade(this CanvasGroup g, float end, float duration) => Scalar(g, duration, () => g.alpha, a => g.alpha = a, end);
         public static Tweener DOText(this TMPro.TMP_Text text, string end, float duration)
         { return Make(text, duration, (t, b) => { if (!b) text.text = end.Substring(0, (int)Math.Round(end.Length * t)); }); }
         public static Tweener DOMove(this Transform tr, Vector3 end, float duration)
@@ -246,8 +296,7 @@ namespace DG.Tweening
         }
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
-        public static Tweener DOFade(this SpriteRenderer r, float end, float duration)
-        { float s = 0; return Make(r, duration, (t, b) => { if (b) s = r.color.a; else { var c = r.color; c.a = s + (end - s) * t; r.color = c; } }); }
+        public static Tweener DOFade(this SpriteRenderer r, float end, float duration) => Scalar(r, duration, () => r.color.a, a => { var c = r.color; c.a = a; r.color = c; }, end);
         public static Tweener DOMoveY(this Transform tr, float end, float duration)
         { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.position.y; else { var p = tr.position; p.y = s + (end - s) * t; tr.position = p; } }); }
         public static Tweener DOMoveZ(this Transform tr, float end, float duration)
@@ -271,3 +320,7 @@ namespace DG.Tweening
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
     }
 }
+
+// Imported by a file that takes nothing from it; a namespace exists in a built assembly only
+// through a type.
+namespace DG.Tweening.Plugins.Core.PathCore { internal static class Marker { } }

@@ -1,6 +1,7 @@
-// Stand-in for the FTRuntime package (the Flash clip player): a clip keeps its tint and current
-// frame; a controller plays its clip's frames on the engine's clock and raises the rewind event when
-// a looping clip starts over, the stop event when a one-shot clip reaches its end. Nothing is drawn.
+// Stand-in for FTRuntime, the Flash (SWF) animation runtime (vendor): a clip keeps its tint and
+// current frame; a clip controller plays its clip's frames on the engine clock at the clip's frame
+// rate and, when the last frame has played, raises OnStopPlayingEvent (loop mode Once) or starts
+// over and raises OnRewindPlayingEvent (loop mode Loop). Nothing is drawn.
 using System;
 using UnityEngine;
 
@@ -8,36 +9,36 @@ namespace FTRuntime
 {
     public class SwfClip : MonoBehaviour
     {
-        public Color tint { get; set; } = Color.white;
-        public int frameCount { get; set; } = 24;
+        public int frameCount = 1;
+        public float frameRate = 24f;
         public int currentFrame { get; set; }
+        public Color tint { get; set; } = Color.white;
     }
 
     public class SwfClipController : MonoBehaviour
     {
         public enum LoopModes { Once, Loop }
-        public LoopModes loopMode = LoopModes.Loop;
-        public float frameRate = 24f;
+        public LoopModes loopMode = LoopModes.Once;
         public event Action<SwfClipController> OnStopPlayingEvent;
         public event Action<SwfClipController> OnRewindPlayingEvent;
-        float frameTime;
-        public SwfClip clip => GetComponent<SwfClip>() ?? gameObject.AddComponent<SwfClip>();
         public bool isPlaying { get; private set; }
+        public SwfClip clip => GetComponent<SwfClip>();
+        float frameTime;
 
-        public void Play(bool rewind) { if (rewind) clip.currentFrame = 0; Play(); }
-        public void Play() { isPlaying = true; frameTime = 0; }
-        public void Stop(bool rewind) { isPlaying = false; if (rewind) clip.currentFrame = 0; }
-        public void GotoAndPlay(int frame) { clip.currentFrame = frame; Play(); }
+        public void GotoAndPlay(int frame) { clip.currentFrame = frame; frameTime = 0f; isPlaying = true; }
         public void GotoAndStop(int frame) { clip.currentFrame = frame; isPlaying = false; }
+        public void Play(bool rewind = false) { if (rewind) clip.currentFrame = 0; frameTime = 0f; isPlaying = true; }
+        public void Stop(bool rewind) { isPlaying = false; if (rewind) clip.currentFrame = 0; }
 
         void Update()
         {
             if (!isPlaying) return;
-            frameTime += Time.deltaTime * frameRate;
-            for (; frameTime >= 1f && isPlaying; frameTime -= 1f)
+            frameTime += Time.deltaTime * clip.frameRate;
+            while (frameTime >= 1f && isPlaying)
             {
-                if (clip.currentFrame + 1 < clip.frameCount) { clip.currentFrame++; continue; }
-                if (loopMode == LoopModes.Loop) { clip.currentFrame = 0; OnRewindPlayingEvent?.Invoke(this); }
+                frameTime -= 1f;
+                if (clip.currentFrame + 1 < clip.frameCount) clip.currentFrame++;
+                else if (loopMode == LoopModes.Loop) { clip.currentFrame = 0; OnRewindPlayingEvent?.Invoke(this); }
                 else { isPlaying = false; OnStopPlayingEvent?.Invoke(this); }
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for more of Unity's engine types that the home scene and its helpers use: Vector4, colour gradients (evaluated for real), property blocks, editor attributes,
+// Stand-in for more of Unity's engine types that the home scene and its helpers use: colour gradients (evaluated for real), property blocks, editor attributes,
 // platform enums, the render volume and the timeline namespace. Nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -6,12 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public struct Vector4
-    {
-        public float x, y, z, w;
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-    }
 
     public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
     public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }

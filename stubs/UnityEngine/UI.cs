@@ -145,6 +145,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public Image image => GetComponent<Image>();
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
     }
     public class Toggle : Selectable, IPointerClickHandler
@@ -194,6 +195,7 @@ namespace UnityEngine.UI
     /// <summary>Keeps its scroll position (0 left, 1 right) and velocity; nothing is laid out.</summary>
     public class ScrollRect : UIBehaviour
     {
+        public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
         public float horizontalNormalizedPosition { get; set; }
         public Vector2 velocity { get; set; }
@@ -234,6 +236,7 @@ namespace UnityEngine.EventSystems
         /// <summary>The UI objects under the pointer, topmost first.</summary>
         public List<GameObject> PointerOver { get; } = new List<GameObject>();
         public bool IsPointerOverGameObject() => PointerOver.Any(g => g != null && g.activeInHierarchy);
+        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();

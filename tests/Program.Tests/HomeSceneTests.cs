@@ -42,13 +42,22 @@ namespace Program.Tests
             Set(gift, "dataManager", data);
             if (swf)
             {
-                gift.SWFClip = new[] { Make<SwfClipController>("Unwrap Clip", gift).gameObject };
+                gift.SWFClip = new[] { Clip("Unwrap Clip", gift) };
                 var lights = Make<SpriteRenderer>("Lights").gameObject.AddComponent<EasterEggToggle>();
                 data.Toggles = new List<GameObject> { lights.gameObject };
                 gift.ToggleObjects = new[] { lights.gameObject };
             }
             return gift;
         });
+
+        /// <summary>A one-second looping Flash clip, as the scene's clips are set.</summary>
+        internal static GameObject Clip(string name, Component parent = null)
+        {
+            var clip = Make<SwfClip>(name, parent);
+            clip.frameCount = 24;
+            clip.gameObject.AddComponent<SwfClipController>().loopMode = SwfClipController.LoopModes.Loop;
+            return clip.gameObject;
+        }
 
         [Fact]
         public void ATappedGiftUnwrapsOnceAndStaysOpenOnTheNextVisit()

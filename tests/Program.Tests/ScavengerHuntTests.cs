@@ -207,7 +207,7 @@ namespace Program.Tests
             {
                 var r = Make<ReindeerFlashSequencer>("Reindeer");
                 r.ReindeerIdle = new GameObject("Idle");
-                r.ReindeerTakeoff = Make<FTRuntime.SwfClipController>("Takeoff").gameObject;
+                r.ReindeerTakeoff = HomeSceneTests.Clip("Takeoff");
                 r.SantaSleigh = new GameObject("Sleigh");
                 r.gameObject.AddComponent<BoxCollider2D>();
                 r.gameObject.AddComponent<Animator>();
