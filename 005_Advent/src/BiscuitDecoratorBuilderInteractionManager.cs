@@ -27,7 +27,7 @@ public class BiscuitDecoratorBuilderInteractionManager : BuilderInteractionManag
 
     public override void ToggleTouched(string category, string item, GameObject tb)
     {
-
+        isDirty = true;
         bool turnedOn = builderManager.ToggleOn(category, item);
         trayHandler.UpdateToggleTrayButton(turnedOn, category, tb);
 

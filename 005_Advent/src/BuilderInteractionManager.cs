@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Advent.Core;
-using Advent.CoreExtensions;
-using DTT.MinigameBoard.TrayButtonSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -54,6 +52,11 @@ public class BuilderInteractionManager : MonoBehaviour
 
 	private bool MobileInputZoomLock;
 
+	// Set by every edit of the design and cleared when it is saved; the exit buttons ask to
+	// confirm while it is set, and send the deselect event to close the edit panel first.
+	public static bool isDirty;
+	public static string DESELECT_PLACEABLE_EVENT = "DeselectPlaceable";
+
 	private struct RaycastHitPlaceableItem
 	{
 		public RaycastHit2D hit;
@@ -71,6 +74,8 @@ public class BuilderInteractionManager : MonoBehaviour
 
 	protected void Start()
 	{
+		isDirty = false;
+		EventManager.instance.AddEventListener(DESELECT_PLACEABLE_EVENT, OnDeselectPlaceable);
 		OnInitializationEvent?.Invoke();
 		trayHandler.FillTrays();
 
@@ -206,6 +211,7 @@ public class BuilderInteractionManager : MonoBehaviour
 					// Handles releasing a valid drag event
 					if (isMouseDragging && draggingThresholdReached)
 					{
+						isDirty = true;
 						isMouseDragging = false;
 						draggingThresholdReached = false;
 
@@ -318,6 +324,7 @@ public class BuilderInteractionManager : MonoBehaviour
 
 				if (DraggedObject != null)
 				{
+					isDirty = true;
 					builderManager.RemovePlaceable(DraggedObject);
 				}
 			}
@@ -457,12 +464,14 @@ public class BuilderInteractionManager : MonoBehaviour
 
 	public virtual void AddPlaceable(float x, float y)
 	{
+		isDirty = true;
 		builderManager.AddPlaceable(currentSelectedOrnament, x, y, 0f, -1f);
 		EventManager.instance.DispatchEvent(BuilderSFX.PLACEOBJECT, currentSelectedOrnament);
 	}
 
 	public virtual void DropPlaceable(float x, float y)
 	{
+		isDirty = true;
 		builderManager.DropPlaceable(currentSelectedOrnament, x, y);
 		EventManager.instance.DispatchEvent(BuilderSFX.PLACEOBJECT, currentSelectedOrnament);
 	}
@@ -486,6 +495,10 @@ public class BuilderInteractionManager : MonoBehaviour
 	/// Returns true only if something was deselected. Callers use this to let a click end edit mode
 	/// without doing anything else.
 	/// </summary>
+	void OnDeselectPlaceable(object e) => DisableEditModeIfActive();
+
+	void OnDestroy() => EventManager.instance.RemoveEventListener(DESELECT_PLACEABLE_EVENT, OnDeselectPlaceable);
+
 	private bool DisableEditModeIfActive()
 	{
 		//If an object is currently selected that has not been moved and is in Edit Mode
@@ -521,6 +534,7 @@ public class BuilderInteractionManager : MonoBehaviour
 
 	public virtual void ToggleTouched(string category, string item, GameObject tb)    //Tray Button version
 	{
+		isDirty = true;
 		bool toggleOn = builderManager.ToggleOn(category, item);
 		trayHandler.UpdateToggleTrayButton(toggleOn, category, tb);
 
@@ -529,6 +543,7 @@ public class BuilderInteractionManager : MonoBehaviour
 
 	public void SelectTouched(string category, string item, GameObject tb)  //Tray Button version
 	{
+		isDirty = true;
 		bool onOff = builderManager.SelectOn(category, item); //If the select call actually turns both of these on
 		trayHandler.UpdateToggleTrayButton(onOff, category, tb);
 	}
@@ -536,6 +551,8 @@ public class BuilderInteractionManager : MonoBehaviour
 	public void SaveButton()
 	{
 		builderManager.SaveToFile();
+		isDirty = false;
+		EventManager.instance.DispatchEvent(BuilderSavedMessage.BUILDER_SAVED_EVENT);
 	}
 
 	public void LoadButton()
@@ -661,6 +678,7 @@ public class BuilderInteractionManager : MonoBehaviour
 		// The limit is checked on the projected x scale. Steps of 0.05 from 0.5 stop at 0.8. Float
 		// drift can leave a step just short of a limit.
 		float ScaleCalc = EditedObject.transform.localScale.x + (IncreaseScale ? scaleModifier : -scaleModifier);
+		isDirty = true;
 
 		if (IncreaseScale)
 		{
@@ -680,6 +698,7 @@ public class BuilderInteractionManager : MonoBehaviour
 
 	public void RotationModify(bool IncreaseAngle)
 	{
+		isDirty = true;
 		if (IncreaseAngle)
 		{
 			// In Unity, a positive z rotation is counter-clockwise, so an increase turns the item
@@ -701,11 +720,13 @@ public class BuilderInteractionManager : MonoBehaviour
 		//   -1 is background normal
 		//	  0 is border
 		//   1 is foreground normal
+		isDirty = true;
 		builderManager.LayerModify(IncreaseLayer, EditedObject);
 	}
 
 	public virtual void FlipModify(bool HorizontalFlip)
 	{
+		isDirty = true;
 		if (HorizontalFlip)
 		{
 			EditedObject.GetComponent<SpriteRenderer>().flipX = !EditedObject.GetComponent<SpriteRenderer>().flipX;
@@ -721,6 +742,7 @@ public class BuilderInteractionManager : MonoBehaviour
 	{
 		// builderManager removes the item while EditedObject still points at it, then edit mode is
 		// closed.
+		isDirty = true;
 		builderManager.RemovePlaceable(EditedObject);
 		DisableEditModeIfActive();
 
@@ -735,7 +757,7 @@ public class BuilderInteractionManager : MonoBehaviour
 	//-----------------------------------------------------------------------------
 	#region BUILDER INITIALIZATION
 
-	[System.NonSerialized] public UnityEvent OnInitializationEvent;
+	[System.NonSerialized] public UnityEvent OnInitializationEvent = new UnityEvent();
 
 	#endregion BUILDER INITIALIZATION
 }

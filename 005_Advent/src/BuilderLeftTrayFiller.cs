@@ -14,6 +14,12 @@ public class BuilderLeftTrayFiller : MonoBehaviour
 	public RectTransform itemMenuParent;
 	public GameObject itemMenuPrefab;
 
+	// The interaction manager raises its initialization event on Start, before it fills the trays.
+	void Awake()
+	{
+		interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
+	}
+
 	public virtual void CreateLeftMenus()
 	{
 		//Destroy all existing children so we can easily backtrack if tileset is changed before saving off changes.

@@ -56,12 +56,12 @@ public class BuilderShare : MonoBehaviour
 
     public IEnumerator OpenShareCanvasDelayed()
     {
-        if (Device.SystemInfo.deviceType == DeviceType.Desktop)
+        if (UnityEngine.Device.SystemInfo.deviceType == DeviceType.Desktop)
         {
             DesktopSaveButton.SetActive(true);
             MobileSaveButton.SetActive(false);
         }
-        else if (Device.SystemInfo.deviceType == DeviceType.Handheld)
+        else if (UnityEngine.Device.SystemInfo.deviceType == DeviceType.Handheld)
         {
             MobileSaveButton.SetActive(true);
             DesktopSaveButton.SetActive(false);

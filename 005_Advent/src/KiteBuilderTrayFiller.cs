@@ -25,6 +25,13 @@ public class KiteBuilderTrayFiller : MonoBehaviour
     
 
     //--------- Make category buttons
+    // The interaction manager raises its initialization event on Start, before it fills the trays.
+    void Awake()
+    {
+        interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
+        interactionManager.OnInitializationEvent.AddListener(CreateRightMenus);
+    }
+
     public virtual void CreateLeftMenus()
     {        
         

@@ -19,7 +19,7 @@ public class LevelSelectCard : MonoBehaviour
     [SerializeField] private GameObject blueRibbon;
     [SerializeField] private GameObject newText;
 
-    public void SetupCard(int level, Sprite image)
+    public void SetupCard(int level, Sprite image = null)
     {
         // Levels are zero-based internally but shown one-based, so level 0 reads "1".
         levelText.text = (level + 1).ToString();

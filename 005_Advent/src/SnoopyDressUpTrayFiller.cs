@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using static BuilderTrayHandler;
 
@@ -30,6 +29,13 @@ public class SnoopyDressUpTrayFiller : MonoBehaviour
     [Header("Item Menus")]
     public RectTransform itemMenuParent;
     public GameObject itemMenuPrefab;
+
+    // The interaction manager raises its initialization event on Start, before it fills the trays.
+    void Awake()
+    {
+        interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
+        interactionManager.OnInitializationEvent.AddListener(CreateRightMenus);
+    }
 
     public virtual void CreateLeftMenus()
     {

@@ -21,7 +21,7 @@ public class SnowflakeHomebase : MonoBehaviour
     void Awake()
     {
         mySpriteRenderer = Snowflake.GetComponent<SpriteRenderer>();
-        Texture2D myTexture = sfm_GrabTextureOnExit.grabTexture;
+        Texture2D myTexture = SnowflakeLineDrawer.grabTexture;
         Debug.Log("TEX " + myTexture);
         if (myTexture != null)
         {

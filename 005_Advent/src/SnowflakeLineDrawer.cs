@@ -3,7 +3,6 @@ using System.Linq;
 using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Profiling;
 using Advent.Core;
 
 /// <summary>

@@ -7,7 +7,7 @@ public class SnowflakeMakerParticleSet : MonoBehaviour
 
 	private void Awake()
 	{
-		Texture2D myTexture = sfm_GrabTextureOnExit.grabTexture;
+		Texture2D myTexture = SnowflakeLineDrawer.grabTexture;
 
 		if (myTexture != null)
 		{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NativeShareNamespace;
 using System.IO;
 using SFB;
 

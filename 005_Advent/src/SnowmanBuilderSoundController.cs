@@ -14,8 +14,8 @@ public class SnowmanBuilderSoundController : MonoBehaviour
     {
         // Listeners are added in Start and removed in OnDestroy, so a destroyed controller is not
         // left subscribed.
-        EventManager.instance.AddEventListener(SnowmanBuilderSoundEvents.OpenLeftTray, OnEvent: PlayOpenLeftTray);
-        EventManager.instance.AddEventListener(SnowmanBuilderSoundEvents.TrayCycle, OnEvent: PlayTrayCycle);
+        EventManager.instance.AddEventListener(SnowmanBuilderSoundEvents.OpenLeftTray, PlayOpenLeftTray);
+        EventManager.instance.AddEventListener(SnowmanBuilderSoundEvents.TrayCycle, PlayTrayCycle);
     }
 
     private void OnDestroy()

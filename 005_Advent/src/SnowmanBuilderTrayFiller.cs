@@ -1,6 +1,4 @@
 using Advent.Core;
-using alverio.advent.lib;
-using alverio.advent.lib.scene;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,6 +21,12 @@ public class SnowmanBuilderTrayFiller : MonoBehaviour
     /// The left buttons are rebuilt from scratch on every call. The tray array is fixed at 6
     /// entries, so more than 6 category infos would overflow it in the second loop.
     /// </summary>
+    // The interaction manager raises its initialization event on Start, before it fills the trays.
+    void Awake()
+    {
+        interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
+    }
+
     public virtual void CreateLeftMenus()
     {
         HelperChildren.DestroyAllChildren(layoutParent);

@@ -1,6 +1,5 @@
 using System;
 using Advent.Core;
-using AO.Models;
 using TMPro;
 using UnityEngine;
 

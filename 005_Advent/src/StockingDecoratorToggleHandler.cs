@@ -1,5 +1,3 @@
-using DTT;
-using DTT.MiniGame;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

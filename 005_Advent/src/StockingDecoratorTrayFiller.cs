@@ -38,6 +38,13 @@ public class StockingDecoratorTrayFiller : MonoBehaviour
     /// Must run before CreateRightMenus because it allocates menuTrays, and the right side writes
     /// into the same array.
     /// </summary>
+    // The interaction manager raises its initialization event on Start, before it fills the trays.
+    void Awake()
+    {
+        interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
+        interactionManager.OnInitializationEvent.AddListener(CreateRightMenus);
+    }
+
     public virtual void CreateLeftMenus()
     {
         // Clears old buttons first so rebuilding does not stack duplicates.

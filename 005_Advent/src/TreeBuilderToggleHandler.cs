@@ -1,5 +1,4 @@
 using System.Linq;
-using DTT.MiniGame;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.U2D;

@@ -19,6 +19,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public T result;
         public AsyncOperationStatus status;
         public string name;
+        public Action run;
         public Action<AsyncOperationHandle<T>> completed;
     }
     public struct AsyncOperationHandle<T> : IEnumerator
@@ -29,6 +30,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone => state != null && state.status != AsyncOperationStatus.None;
         public string DebugName => state == null ? "InvalidHandle" : state.name;
         public bool IsValid() => state != null;
+        /// <summary>Completes the load now (the work it would do on the next frame) and returns its result.</summary>
+        public T WaitForCompletion() { if (!IsDone) state.run?.Invoke(); return Result; }
         public event Action<AsyncOperationHandle<T>> Completed
         {
             add { if (IsDone) value(this); else state.completed += value; }
@@ -91,7 +94,8 @@ namespace UnityEngine.AddressableAssets
         static AsyncOperationHandle<T> Later<T>(string name, Func<(T, bool)> work)
         {
             var h = new AsyncOperationHandle<T> { state = new HandleState<T> { name = name } };
-            nextFrame.Add(() => { var (r, ok) = work(); h.Finish(r, ok); });
+            h.state.run = () => { h.state.run = null; var (r, ok) = work(); h.Finish(r, ok); };
+            nextFrame.Add(() => h.state.run?.Invoke());
             return h;
         }
 

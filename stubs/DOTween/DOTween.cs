@@ -12,6 +12,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum RotateMode { Fast, LocalAxisAdd = 3 }
+    public enum Ease { Unset, Linear, InSine, OutSine }
 
     public abstract class Tween
     {
@@ -19,6 +20,7 @@ namespace DG.Tweening
         internal int loops = 1, loopsDone;
         internal bool autoKill = true, playing = true, begun, killed, inSequence;
         internal TweenCallback onComplete;
+        internal Ease ease = Ease.Unset;
         internal object target;
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
@@ -50,6 +52,9 @@ namespace DG.Tweening
         }
         public void Play() { playing = true; }
         public Tween Pause() { playing = false; return this; }
+        public void Rewind() { elapsed = 0; loopsDone = 0; begun = false; playing = false; }
+        /// <summary>Waits in a coroutine until the tween has completed or been killed.</summary>
+        public CustomYieldInstruction WaitForCompletion() => new WaitUntil(() => killed || loopsDone >= loops && loops >= 0);
         public void Restart(bool includeDelay) => Restart();
         public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
     }
@@ -92,6 +97,7 @@ namespace DG.Tweening
         public Sequence Append(Tween t) => Add(duration, t);
         public Sequence Join(Tween t) => Add(lastStart, t);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
+        public Sequence AppendCallback(TweenCallback callback) { parts.Add((duration, null, callback)); return this; }
     }
 
     public static class DOTween
@@ -115,6 +121,7 @@ namespace DG.Tweening
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
     }
 
@@ -141,6 +148,15 @@ namespace DG.Tweening
                 else tr.localRotation = mode == RotateMode.LocalAxisAdd ? s * Quaternion.Euler(end * t) : Quaternion.Euler(end * t);
             });
         }
+        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOLocalRotate(this Transform tr, Vector3 end, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            Quaternion s = default, e = Quaternion.Euler(end);
+            return Make(tr, duration, (t, b) => { if (b) s = tr.localRotation; else tr.localRotation = t >= 1f ? e : Quaternion.Euler(Vector3.LerpUnclamped(s.eulerAngles, end, t)); });
+        }
+        public static Tweener DOAnchorPosY(this RectTransform tr, float end, float duration, bool snapping = false)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.y; else tr.anchoredPosition = new Vector2(tr.anchoredPosition.x, s + (end - s) * t); }); }
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
         public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)

@@ -106,6 +106,8 @@ namespace StandIn
         /// <summary>Registers an object (a prefab the host would hold) under its Resources path.</summary>
         public static void RegisterResource(string path, Object obj) => resources[path] = obj;
         internal static Object FindResource(string path) => resources.TryGetValue(path, out var o) && o != null ? o : null;
+        /// <summary>The registered objects at path or in its folder (path/name).</summary>
+        internal static IEnumerable<Object> FindResources(string path) => resources.Where(r => r.Value != null && (r.Key == path || r.Key.StartsWith(path.TrimEnd('/') + "/"))).Select(r => r.Value);
 
         /// <summary>Builds a prefab: objects made inside build stay out of every scene and get no life-cycle calls.</summary>
         public static GameObject MakePrefab(string name, Action<GameObject> build = null)

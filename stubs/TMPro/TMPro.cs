@@ -38,6 +38,7 @@ namespace TMPro
     {
         string textValue = "";
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public void SetText(string sourceText) => text = sourceText;
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36;
         public FontStyles fontStyle { get; set; }

@@ -29,6 +29,7 @@ namespace UnityEngine
     {
         public Type[] types;
         public RequireComponent(Type a) { types = new[] { a }; }
+        public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
     }
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
     [AttributeUsage(AttributeTargets.Method)]
@@ -49,6 +50,12 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
+    }
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => !predicate();
     }
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
@@ -137,7 +144,10 @@ namespace UnityEngine
         public static string productName { get; set; } = "Advent";
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
     }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
 
     public struct Resolution
     {
@@ -166,6 +176,8 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
+        public static OperatingSystemFamily operatingSystemFamily { get; set; } = OperatingSystemFamily.Windows;
+        public static string operatingSystem { get; set; } = "Windows 11  (10.0.22000) 64bit";
     }
 
     // ---------- input ----------
@@ -177,7 +189,8 @@ namespace UnityEngine
         RightControl = 305, LeftControl,
         Mouse0 = 323
     }
-    public struct Touch { }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public struct Touch { public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; public int fingerId; }
     /// <summary>Input state: the Player or a test presses keys and buttons; a press lasts one frame for *Down/*Up.</summary>
     public static class Input
     {
@@ -187,6 +200,7 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => touches[index];
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; touches = new Touch[0]; }
         internal static void EndFrame() { down.Clear(); up.Clear(); axes.Remove("Mouse ScrollWheel"); mouseScrollDelta = Vector2.zero; }
         public static void Press(KeyCode k) { held.Add(k); down.Add(k); }
@@ -229,6 +243,17 @@ namespace UnityEngine
             if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(text) { name = name };
             return null;
         }
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var found = Engine.FindResources(path).Select(o => o is T t ? t : (o is GameObject g ? g.GetComponent(typeof(T)) as T : null)).Where(o => o != null).ToList();
+            foreach (string root in Roots())
+            {
+                string dir = Path.Combine(root, path);
+                if (Directory.Exists(dir)) found.AddRange(Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).Select(f => FromFile(f, typeof(T)) as T).Where(o => o != null));
+            }
+            return found.ToArray();
+        }
+        public static void UnloadAsset(Object asset) { }
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)

@@ -8,20 +8,86 @@ using System.Linq;
 namespace UnityEngine
 {
     public class Texture : Object { public int width { get; set; } = 1; public int height { get; set; } = 1; }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    /// <summary>A texture that holds its pixels (row 0 at the bottom, as Unity) and reads and writes
+    /// PNG; nothing is uploaded or drawn. A render target reads back as the clear colour.</summary>
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        Color[] pixels;
+        public TextureWrapMode wrapMode { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public bool isReadable => true;
+        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        public Texture2D(int width, int height, Experimental.Rendering.GraphicsFormat format, Experimental.Rendering.TextureCreationFlags flags) : this(width, height) { }
+        int Index(int x, int y) => Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
+        public Color GetPixel(int x, int y) => pixels[Index(x, y)];
+        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * width), (int)(v * height));
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[Index(x, y)] = c; }
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+        public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
+        public Color32[] GetPixels32() => pixels.Select(c => (Color32)c).ToArray();
+        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        /// <summary>Reads the active render target: it was drawn by nothing, so it reads as clear.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+                for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
+        }
+        public byte[] EncodeToPNG()
+        {
+            var png = BigGustave.PngBuilder.Create(width, height, true);
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = GetPixel(x, height - 1 - y);
+                    png.SetPixel(new BigGustave.Pixel(c.r, c.g, c.b, c.a, false), x, y);
+                }
+            return png.Save();
+        }
+        public bool LoadImage(byte[] data)
+        {
+            var png = BigGustave.Png.Open(data);
+            width = png.Width; height = png.Height; pixels = new Color[width * height];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    var p = png.GetPixel(x, height - 1 - y);
+                    pixels[y * width + x] = new Color32(p.R, p.G, p.B, p.A);
+                }
+            return true;
+        }
     }
-    public enum RenderTextureFormat { ARGB32 = 0 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
     public class RenderTexture : Texture
     {
+        public static RenderTexture active { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth) { }
+        public static RenderTexture GetTemporary(int width, int height, int depth = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default) => new RenderTexture(width, height, depth);
+        public static void ReleaseTemporary(RenderTexture temp) { }
         public bool Create() => true;
         public void Release() { }
     }
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+    }
     public class Sprite : Object
     {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+            => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
     public static class Gizmos
     {
@@ -38,6 +104,7 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => properties[name] = value;
         public void SetInt(string name, int value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
+        public void SetTexture(string name, Texture value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
     }
     public struct Ray
@@ -100,10 +167,27 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
+    public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public Vector2 size { get; set; } = Vector2.one;
+        /// <summary>The sprite's rect in world units at the transform's scale.</summary>
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector2 s = sprite == null ? Vector2.zero : new Vector2(sprite.rect.width / sprite.pixelsPerUnit, sprite.rect.height / sprite.pixelsPerUnit);
+                var scale = transform.lossyScale;
+                return new Bounds(transform.position, new Vector3(Math.Abs(s.x * scale.x), Math.Abs(s.y * scale.y), 0));
+            }
+        }
     }
 
     /// <summary>A camera that maps screen to world for an orthographic view centred on its position (Screen.height pixels span 2*orthographicSize).</summary>
@@ -111,7 +195,12 @@ namespace UnityEngine
     {
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? FindObjectOfType<Camera>();
         public float orthographicSize { get; set; } = 5f;
-        public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
+        float? aspectSet;
+        public float aspect { get => aspectSet ?? (Screen.height == 0 ? 1f : (float)Screen.width / Screen.height); set => aspectSet = value; }
+        public float depth { get; set; }
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public int Rendered { get; private set; }
+        public void Render() => Rendered++;
         public RenderTexture targetTexture { get; set; }
         public RenderTexture activeTexture => targetTexture;
         float UnitsPerPixel => 2f * orthographicSize / Math.Max(1, Screen.height);
@@ -129,6 +218,7 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
     }
 
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public struct AnimatorStateInfo { public float length; }
     public abstract class StateMachineBehaviour : ScriptableObject
     {
@@ -224,10 +314,12 @@ namespace UnityEngine
         public bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
     }
     public class BoxCollider2D : Collider2D { }
+    public class CircleCollider2D : Collider2D { }
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
         public Vector2 point { get; set; }
+        public Transform transform => collider?.transform;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
     public static class Physics2D
@@ -236,6 +328,9 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
             => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && c.OverlapPoint(origin))
                 .Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
+        /// <summary>Point query: the first collider holding the origin (an empty hit when none does).</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
+            => RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
     }
 }
 
@@ -260,11 +355,19 @@ namespace UnityEngine.Assertions
 }
 namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off } }
 
+namespace UnityEngine.Experimental.Rendering
+{
+    public enum GraphicsFormat { R8G8B8A8_UNorm = 8 }
+    public enum TextureCreationFlags { None = 0 }
+}
+
 namespace UnityEngine.Device
 {
     /// <summary>The device's view of SystemInfo; the same values here.</summary>
     public static class SystemInfo
     {
         public static DeviceType deviceType => UnityEngine.SystemInfo.deviceType;
+        public static OperatingSystemFamily operatingSystemFamily => UnityEngine.SystemInfo.operatingSystemFamily;
+        public static string operatingSystem => UnityEngine.SystemInfo.operatingSystem;
     }
 }

@@ -74,14 +74,25 @@ namespace UnityEngine
             rect.GetWorldCorners(c);
             return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
         }
+        /// <summary>The screen point in the rect's local space (an overlay canvas: screen and world coincide).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
     }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
     }
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -105,6 +116,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
     public class Text : MaskableGraphic
     {
@@ -167,6 +179,8 @@ namespace UnityEngine.UI
     }
     public class ScrollRect : UIBehaviour
     {
+        public RectTransform content;
+        public Vector2 velocity { get; set; }
     }
 }
 

@@ -1,0 +1,257 @@
+using System.IO;
+using System.Linq;
+using Advent.Core;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The scene builders' shared framework, as the tree builder scene holds it.</summary>
+    public class BuilderTests : AppTest
+    {
+        BuilderManager manager;
+        BuilderInteractionManager im;
+        ConfirmModal confirm;
+        BuilderExitButton exit;
+        string DesignFile => Path.Combine(Application.persistentDataPath, "TreeBuilderDataX.json");
+
+        public BuilderTests()
+        {
+            foreach (string name in new[] { "ornament_1", "ornament_2" })
+                Engine.RegisterResource("Images/Builders/Tree/placeables_sheet/" + name, Builders.OpaqueSprite(name));
+            Scene("TreeBuilder", () =>
+            {
+                var scene = Builders.Framework<BuilderManager, BuilderInteractionManager, TreeBuilderTrayHandler>(out manager, out im);
+                manager.PlaceablesHandler = manager.gameObject.AddComponent<TreeBuilderPlaceableHandler>();
+                manager.TogglesHandler = manager.gameObject.AddComponent<TreeBuilderToggleHandler>();
+                var filler = Make<BuilderLeftTrayFiller>("Left Tray");
+                filler.interactionManager = im;
+                filler.layoutParent = Make<RectTransform>("Categories");
+                filler.categoryButtonPrefab = Builders.CategoryButton();
+                filler.itemMenuParent = Make<RectTransform>("Menus");
+                filler.itemMenuPrefab = Builders.ItemMenu();
+                filler.categoryButtonInfos = new[]
+                {
+                    new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Ornaments", itemType = BuilderTrayHandler.ItemType.Placeable, spriteNameTemplate = "ornament_", maxSpriteIndex = 2, resourcePath = "Images/Builders/Tree/Icons" },
+                    new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Garland", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "garland", maxSpriteIndex = 2, resourcePath = "Images/Builders/Tree/Icons" },
+                };
+                confirm = im.confirmModal;
+                exit = Make<Button>("Exit").gameObject.AddComponent<BuilderExitButton>();
+                exit.GetComponent<SceneNavigationComponent>().sceneToNavigateTo = "Homebase";
+                Set(exit, "confirmModal", confirm);
+                Make<RectTransform>("Saved Message").gameObject.AddComponent<BuilderSavedMessage>();
+            });
+            Open("TreeBuilder");
+        }
+
+        void Pick(string tray, int index)
+        {
+            Click(GameObject.Find("CAT_" + tray).GetComponent<BuilderCategoryButton>().frame);
+            Click(TrayItem(tray, index).GetComponent<Button>());
+        }
+
+        GameObject TrayItem(string tray, int index) => im.trayHandler.menuTrays.Single(t => t.name == tray).menuObject.GetComponent<ItemScrollMenu>().ScrollingContent.content.GetChild(index).gameObject;
+        GameObject[] Placed => manager.PlaceablesParent.transform.Cast<Transform>().Select(t => t.gameObject).ToArray();
+
+        [Fact]
+        public void CategoryButtonOpensItsTrayAndAnIconDropsThatOrnamentWhereTapped()
+        {
+            Assert.Equal(new[] { "Ornaments", "Garland" }, im.trayHandler.menuTrays.Select(t => t.name));
+            Pick("Ornaments", 1);
+            Assert.True(GameObject.Find("OrnamentsMenu").activeSelf);
+
+            Builders.Tap(new Vector3(1, 1));
+
+            var ornament = Assert.Single(Placed);
+            Assert.Equal("ornament_2", ornament.name);
+            Assert.Equal(new Vector3(1, 1, 0), ornament.transform.localPosition);
+            Assert.True(BuilderInteractionManager.isDirty);
+        }
+
+        [Fact]
+        public void TappedOrnamentIsEditedThenDraggedOutsideTheAreaAndRemoved()
+        {
+            manager.AddPlaceable("ornament_1", 0, 0, 0, 0.6f);
+            manager.AddPlaceable("ornament_2", 0.2f, 0, 0, 0.6f);
+            var bottom = Placed[0];
+            Builders.Tap(new Vector3(-0.2f, 0));
+            Assert.True(im.EditModePanel.activeSelf);
+            Assert.Same(bottom, im.EditedObject);
+
+            im.ScaleModify(true);
+            im.RotationModify(true);
+            im.FlipModify(true);
+            im.LayerModify(true);
+            Assert.Equal(0.65f, bottom.transform.localScale.x, 3);
+            Assert.Equal(340f, bottom.transform.eulerAngles.z, 2);
+            Assert.True(bottom.GetComponent<SpriteRenderer>().flipX);
+            Assert.Equal(6, bottom.GetComponent<SpriteRenderer>().sortingOrder);
+
+            Builders.Drag(new Vector3(-0.2f, 0), new Vector3(2, 2));
+            Assert.True(new Vector3(2.2f, 2, 0) == bottom.transform.position);
+            Builders.Drag(new Vector3(2, 2), new Vector3(9, 2));
+            Engine.RunFrames(1);
+            Assert.Single(Placed);
+            Assert.True(bottom == null);
+        }
+
+        [Fact]
+        public void SavedDesignLoadsBackWhenTheBuilderOpensAgain()
+        {
+            Listen(BuilderSavedMessage.BUILDER_SAVED_EVENT);
+            manager.AddPlaceable("ornament_1", 1.5f, -1, 40, 0.7f, -1, true);
+            im.ToggleTouched("Garland", "garland2", TrayItem("Garland", 1));
+            im.SaveButton();
+            Assert.False(BuilderInteractionManager.isDirty);
+            Assert.Single(Events);
+            Assert.True(File.Exists(DesignFile));
+
+            Open("TreeBuilder");
+            var ornament = Assert.Single(Placed);
+            Assert.Equal(new Vector3(1.5f, -1, 0), ornament.transform.localPosition);
+            Assert.Equal(40f, ornament.transform.eulerAngles.z, 2);
+            Assert.Equal(0.7f, ornament.transform.localScale.y, 3);
+            Assert.True(ornament.GetComponent<SpriteRenderer>().flipX);
+            Assert.Equal("garland2", manager.CurrentActiveToggles["Garland"].name);
+            Assert.True(TrayItem("Garland", 1).transform.GetChild(0).gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ToggleTwiceTurnsItOffAndClearConfirmEmptiesTheSavedDesign()
+        {
+            Pick("Garland", 0);
+            Assert.True(manager.CurrentActiveToggles.ContainsKey("Garland"));
+            Pick("Garland", 0);
+            Assert.Empty(manager.CurrentActiveToggles);
+
+            manager.AddPlaceable("ornament_1", 0, 0, 0);
+            im.OnClickConfirmClear();
+            confirm.onConfirm();
+            Engine.RunFrames(1);
+            Assert.Empty(Placed);
+            Assert.Empty(JsonUtility.FromJson<BuilderDataObject>(File.ReadAllText(DesignFile)).placeables);
+        }
+
+        [Fact]
+        public void ExitAsksToConfirmOnlyWhileTheDesignIsUnsaved()
+        {
+            im.ToggleTouched("Garland", "garland1", TrayItem("Garland", 0));
+            Builders.Tap(new Vector3(0, 0));
+            Click(exit.GetComponent<Button>());
+            Assert.True(confirm.gameObject.activeSelf);
+            Assert.Null(im.EditedObject);
+            confirm.onDecline();
+            Assert.Equal("TreeBuilder", ActiveScene);
+
+            im.SaveButton();
+            Click(exit.GetComponent<Button>());
+            Assert.True(ArriveAt("Homebase"));
+        }
+    }
+
+    /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
+    public static class Builders
+    {
+        public static Sprite OpaqueSprite(string name)
+        {
+            var texture = new Texture2D(4, 4);
+            texture.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray());
+            var sprite = Sprite.Create(texture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 4);
+            sprite.name = name;
+            return sprite;
+        }
+
+        /// <summary>Camera, event system, an interactable area (6x6 at the origin), the manager with its
+        /// interaction manager and tray handler, placeable and toggle bases, confirm modal.</summary>
+        public static GameObject Framework<TManager, TInteraction, TTrays>(out TManager manager, out TInteraction im)
+            where TManager : BuilderManager where TInteraction : BuilderInteractionManager where TTrays : BuilderTrayHandler
+        {
+            AppTest.Make<EventSystem>("EventSystem");
+            var cam = AppTest.Make<Camera>("Main Camera");
+            cam.tag = "MainCamera";
+            var scroll = cam.gameObject.AddComponent<ScrollingSceneCamera>();
+            scroll.enabled = false;
+            var area = AppTest.Make<BoxCollider2D>("Area");
+            area.tag = "BuilderInteractableArea";
+            area.size = new Vector2(6, 6);
+            var root = new GameObject("Builder");
+            manager = root.AddComponent<TManager>();
+            manager.builderInfo = ScriptableObject.CreateInstance<BuilderSpecificInfo>();
+            manager.PlaceablesParent = new GameObject("Placeables");
+            manager.TogglesParent = new GameObject("Toggles");
+            manager.PlaceablesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("PlaceableBase", go =>
+            {
+                go.tag = "BuilderPlaceable";
+                go.AddComponent<SpriteRenderer>();
+                AppTest.Make<SpriteRenderer>("Selection", go.transform).gameObject.SetActive(false);
+            }) };
+            manager.TogglesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("ToggleBase", go => go.AddComponent<SpriteRenderer>()) };
+            im = root.AddComponent<TInteraction>();
+            im.builderManager = manager;
+            im.BuilderCam = scroll;
+            im.EditModePanel = new GameObject("Edit Panel");
+            im.confirmModal = AppTest.Make<ConfirmModal>("Confirm");
+            im.confirmModal.gameObject.SetActive(false);
+            var trays = root.AddComponent<TTrays>();
+            if (trays is TreeBuilderBasedTrayHandler tree)
+            {
+                tree.builderManager = manager;
+                tree.builderInteractionManager = im;
+                tree.TrayButtonPrefab = TrayButton();
+            }
+            im.trayHandler = trays;
+            return root;
+        }
+
+        public static GameObject TrayButton() => Engine.MakePrefab("TrayButton", go =>
+        {
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            go.AddComponent<global::TrayButton>();
+            new GameObject("Check").transform.SetParent(go.transform, false);
+            go.transform.GetChild(0).gameObject.SetActive(false);
+        });
+
+        public static BuilderCategoryButton CategoryButton() => Engine.MakePrefab("Category", go =>
+        {
+            var b = go.AddComponent<BuilderCategoryButton>();
+            b.frame = go.AddComponent<Button>();
+            b.icon = AppTest.Make<Image>("Icon", b);
+            b.selected = AppTest.Make<Image>("Selected", b);
+        }).GetComponent<BuilderCategoryButton>();
+
+        public static GameObject ItemMenu() => Engine.MakePrefab("ItemMenu", go =>
+        {
+            go.AddComponent<RectTransform>();
+            var menu = go.AddComponent<ItemScrollMenu>();
+            menu.ScrollingContent = AppTest.Make<ScrollRect>("Scroll", menu);
+            menu.ScrollingContent.content = AppTest.Make<RectTransform>("Content", menu.ScrollingContent);
+            AppTest.Make<Button>("CloseButton", menu);
+        });
+
+        static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+        public static void Tap(Vector3 world)
+        {
+            Input.mousePosition = Screen(world);
+            Input.Press(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+            Input.Release(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+        }
+
+        public static void Drag(Vector3 from, Vector3 to)
+        {
+            Input.mousePosition = Screen(from);
+            Input.Press(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+            Input.mousePosition = Screen(to);
+            Engine.RunFrames(1);
+            Input.Release(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+        }
+    }
+}
