@@ -1,6 +1,6 @@
 // Stand-in for the Unity parts the builders and creative tools use: sprite atlases, masks, grid
-// layout, gradients, 32-bit colours, polygon colliders, particle renderers and two editor
-// attributes. Plain: they keep their values and draw nothing.
+// layout, gradients, 32-bit colours, polygon colliders, particle renderers and the multiline
+// attribute. Plain: they keep their values and draw nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 
     public struct Color32
     {
