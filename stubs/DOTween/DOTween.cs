@@ -29,6 +29,7 @@ namespace DG.Tweening
         internal bool autoKill = true, playing = true, begun, killed, inSequence;
         public bool isBackwards;
         internal TweenCallback onComplete, onUpdate, onStepComplete;
+        internal Ease ease = Ease.Unset;
         internal object target;
         internal virtual void Begin() { }
         internal abstract void Apply(float t);
@@ -98,6 +99,8 @@ namespace DG.Tweening
         /// <summary>Back to the start, not playing.</summary>
         public void Rewind(bool includeDelay = true) { if (begun) Apply(0f); elapsed = 0; loopsDone = 0; playing = false; }
         public bool IsBackwards() => isBackwards;
+        /// <summary>Waits in a coroutine until the tween has completed or been killed.</summary>
+        public CustomYieldInstruction WaitForCompletion() => new WaitUntil(() => killed || loopsDone >= loops && loops >= 0);
     }
     public class Tweener : Tween
     {
@@ -222,12 +225,12 @@ namespace DG.Tweening
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
-        /// <summary>Easing is linear here: the ease is accepted and not applied.</summary>
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
+        /// <summary>Easing is linear here: a custom ease is accepted and not applied.</summary>
         public static T SetEase<T>(this T t, EaseFunction customEase) where T : Tween => t;
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
         /// <summary>Turns the tween around: the target jumps to the end value now and tweens back to where it was.</summary>
@@ -294,6 +297,15 @@ namespace DG.Tweening
                 else tr.localRotation = mode == RotateMode.LocalAxisAdd ? s * Quaternion.Euler(end * t) : Quaternion.Euler(end * t);
             });
         }
+        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOLocalRotate(this Transform tr, Vector3 end, float duration, RotateMode mode = RotateMode.Fast)
+        {
+            Quaternion s = default, e = Quaternion.Euler(end);
+            return Make(tr, duration, (t, b) => { if (b) s = tr.localRotation; else tr.localRotation = t >= 1f ? e : Quaternion.Euler(Vector3.LerpUnclamped(s.eulerAngles, end, t)); });
+        }
+        public static Tweener DOAnchorPosY(this RectTransform tr, float end, float duration, bool snapping = false)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.y; else tr.anchoredPosition = new Vector2(tr.anchoredPosition.x, s + (end - s) * t); }); }
         public static Tweener DOOrthoSize(this Camera cam, float end, float duration)
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
         public static Tweener DOFade(this SpriteRenderer r, float end, float duration) => Scalar(r, duration, () => r.color.a, a => { var c = r.color; c.a = a; r.color = c; }, end);
@@ -301,14 +313,10 @@ namespace DG.Tweening
         { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.position.y; else { var p = tr.position; p.y = s + (end - s) * t; tr.position = p; } }); }
         public static Tweener DOMoveZ(this Transform tr, float end, float duration)
         { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.position.z; else { var p = tr.position; p.z = s + (end - s) * t; tr.position = p; } }); }
-        public static Tweener DOLocalMove(this Transform tr, Vector3 end, float duration)
-        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition; else tr.localPosition = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DOAnchorPosX(this RectTransform tr, float end, float duration)
         { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.x; else tr.anchoredPosition = new Vector2(s + (end - s) * t, tr.anchoredPosition.y); }); }
-        public static Tweener DOAnchorPosY(this RectTransform tr, float end, float duration)
-        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.y; else tr.anchoredPosition = new Vector2(tr.anchoredPosition.x, s + (end - s) * t); }); }
         /// <summary>Kills the tweens made on this component; returns how many.</summary>
         public static int DOKill(this Component target, bool complete = false)
         {

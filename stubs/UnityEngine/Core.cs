@@ -30,6 +30,7 @@ namespace UnityEngine
     {
         public Type[] types;
         public RequireComponent(Type a) { types = new[] { a }; }
+        public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
     }
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
     [AttributeUsage(AttributeTargets.Method)]
@@ -50,6 +51,12 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
+    }
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => !predicate();
     }
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
@@ -141,11 +148,11 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
         public static bool isEditor => false;
         public static string consoleLogPath => System.IO.Path.Combine(persistentDataPath, "Player.log");
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
     }
 
     public struct Resolution
@@ -194,7 +201,7 @@ namespace UnityEngine
         Mouse0 = 323
     }
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public struct Touch { public int fingerId { get; set; } public Vector2 position { get; set; } public TouchPhase phase { get; set; } }
+    public struct Touch { public int fingerId { get; set; } public Vector2 position { get; set; } public Vector2 deltaPosition { get; set; } public TouchPhase phase { get; set; } }
     /// <summary>Input state: the Player or a test presses keys and buttons; a press lasts one frame for *Down/*Up.</summary>
     public static class Input
     {
@@ -204,6 +211,7 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => touches[index];
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; touches = new Touch[0]; }
         internal static void EndFrame() { down.Clear(); up.Clear(); axes.Remove("Mouse ScrollWheel"); mouseScrollDelta = Vector2.zero; }
         public static void Press(KeyCode k) { held.Add(k); down.Add(k); }
@@ -215,7 +223,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
-        public static Touch GetTouch(int index) => touches[index];
         static KeyCode Named(string name) => Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
         public static bool GetKey(string name) => GetKey(Named(name));
         public static bool GetKeyDown(string name) => GetKeyDown(Named(name));
@@ -253,16 +260,15 @@ namespace UnityEngine
         /// <summary>Every asset of the type in the folder (registered ones first, then the files of every Resources root).</summary>
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            var all = new List<T>();
+            var found = Engine.FindResources(path).Select(o => o is T t ? t : (o is GameObject g ? g.GetComponent(typeof(T)) as T : null)).Where(o => o != null).ToList();
             foreach (string root in Roots())
             {
                 string dir = Path.Combine(root, path);
-                if (!Directory.Exists(dir)) continue;
-                foreach (string f in Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
-                    if (FromFile(f, typeof(T)) is T o) all.Add(o);
+                if (Directory.Exists(dir)) found.AddRange(Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal).Select(f => FromFile(f, typeof(T)) as T).Where(o => o != null));
             }
-            return all.ToArray();
+            return found.ToArray();
         }
+        public static void UnloadAsset(Object asset) { }
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)

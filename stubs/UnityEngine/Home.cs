@@ -1,4 +1,4 @@
-// Stand-in for more of Unity's engine types that the home scene and its helpers use: colour gradients (evaluated for real), property blocks, editor attributes,
+// Stand-in for more of Unity's engine types that the home scene and its helpers use: property blocks, editor attributes,
 // platform enums, the render volume and the timeline namespace. Nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -6,28 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-
-    public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
-    public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
-    /// <summary>Colour and alpha keys blended linearly by time, as Unity's gradient in blend mode.</summary>
-    [Serializable]
-    public class Gradient
-    {
-        public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
-        public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-        static float Blend<T>(T[] keys, Func<T, float> time, Func<T, float> value, float t)
-        {
-            var k = keys.OrderBy(time).ToArray();
-            if (t <= time(k[0])) return value(k[0]);
-            for (int i = 1; i < k.Length; i++)
-                if (t <= time(k[i])) return Mathf.Lerp(value(k[i - 1]), value(k[i]), (t - time(k[i - 1])) / Math.Max(1e-6f, time(k[i]) - time(k[i - 1])));
-            return value(k[k.Length - 1]);
-        }
-        public Color Evaluate(float time) => new Color(
-            Blend(colorKeys, c => c.time, c => c.color.r, time), Blend(colorKeys, c => c.time, c => c.color.g, time),
-            Blend(colorKeys, c => c.time, c => c.color.b, time), Blend(alphaKeys, a => a.time, a => a.alpha, time));
-    }
 
     /// <summary>Per-renderer shader values, kept by name.</summary>
     public class MaterialPropertyBlock

@@ -295,6 +295,7 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         [JsonIgnore] public Vector2 size => new Vector2(width, height);
+        [JsonIgnore] public Vector2 min => new Vector2(x, y);
 
         public bool Equals(Rect o) => x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height);
         public override bool Equals(object obj) => obj is Rect r && Equals(r);

@@ -70,23 +70,26 @@ namespace UnityEngine
     }
     public static class RectTransformUtility
     {
-        /// <summary>The screen point in the rectangle's local space (a screen-space canvas: no camera projection).</summary>
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect == null ? screenPoint : (Vector2)rect.InverseTransformPoint(screenPoint);
-            return true;
-        }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
         {
             var c = new Vector3[4];
             rect.GetWorldCorners(c);
             return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
         }
+        /// <summary>The screen point in the rect's local space (an overlay canvas: screen and world coincide).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
     }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public static void ForceUpdateCanvases() { }
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
     }
     public class CanvasGroup : Behaviour
     {
@@ -117,6 +120,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
     public class Text : MaskableGraphic
     {
