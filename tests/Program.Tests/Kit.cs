@@ -90,8 +90,41 @@ namespace Program.Tests
 
         protected static string ActiveScene => SceneManager.GetActiveScene().name;
 
+        /// <summary>The names of the clips played so far as one-shots on the app's SFX player.</summary>
+        protected static List<string> SfxPlayed => Get<AudioSource>(SFXPlayer.instance, "sfxSource").OneShots.ConvertAll(c => c.name);
+
+        /// <summary>A main camera at the origin looking down z, as a 2D game scene holds.</summary>
+        protected static Camera MainCamera()
+        {
+            var camera = Make<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 0, -10);
+            return camera;
+        }
+
         /// <summary>Runs frames until the scene is active and the loader has finished.</summary>
         protected static bool ArriveAt(string scene) => Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading"));
+
+        /// <summary>What a world scene holds for taps: event system, main camera, the saved-state manager and the interaction manager.</summary>
+        protected static InteractiveObjectDataManager WorldInput(string file = "Homebase")
+        {
+            Make<EventSystem>("EventSystem");
+            Make<Camera>("Main Camera").tag = "MainCamera";
+            var data = Make<InteractiveObjectDataManager>("Scene Data");
+            data.JSONFilename = file;
+            Set(Make<InteractionManager>("Interaction"), "dataManager", data);
+            return data;
+        }
+
+        /// <summary>A tap on a world object: the pointer pressed and released over it.</summary>
+        protected static void Tap(Component target)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+            Input.Press(KeyCode.Mouse0);
+            Engine.Frame();
+            Input.Release(KeyCode.Mouse0);
+            Engine.Frame();
+        }
 
         /// <summary>A folder of its own for the test, made the current directory (the updater's install folder).</summary>
         protected static string InstallFolder()
