@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, UpperCase = 16 }
     public enum TextAlignmentOptions
     {
         TopLeft = 257, TopRight = 260, TopJustified = 264,
@@ -64,6 +64,11 @@ namespace TMPro
         }
     }
     public class TextMeshProUGUI : TMP_Text { }
+    /// <summary>A world-space text: drawn by a mesh renderer of its own.</summary>
+    public class TextMeshPro : TMP_Text
+    {
+        public Renderer renderer => GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+    }
 
     public static class TMP_TextUtilities
     {

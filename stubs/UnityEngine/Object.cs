@@ -148,7 +148,8 @@ namespace UnityEngine
             return default;
         }
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        /// <summary>As Unity: the object's own components are found even while it is inactive.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive = false) => components.Where(c => !c.destroyed).OfType<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
             => Descendants(includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
 
@@ -206,6 +207,26 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
+
+        // Invoke runs on the engine's clock as a coroutine of this behaviour.
+        readonly List<(string method, Coroutine routine)> invoked = new List<(string, Coroutine)>();
+        IEnumerator InvokeRoutine(string methodName, float time, float repeatRate)
+        {
+            yield return new WaitForSeconds(time);
+            while (true)
+            {
+                Engine.CallMethod(this, methodName, null);
+                if (repeatRate < 0) yield break;
+                yield return new WaitForSeconds(repeatRate);
+            }
+        }
+        public void Invoke(string methodName, float time) => invoked.Add((methodName, StartCoroutine(InvokeRoutine(methodName, time, -1f))));
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => invoked.Add((methodName, StartCoroutine(InvokeRoutine(methodName, time, repeatRate))));
+        public void CancelInvoke() => CancelInvoke(null);
+        public void CancelInvoke(string methodName)
+        {
+            foreach (var i in invoked.Where(i => methodName == null || i.method == methodName).ToList()) { StopCoroutine(i.routine); invoked.Remove(i); }
+        }
     }
 
     public class ScriptableObject : Object
@@ -242,6 +263,7 @@ namespace UnityEngine
             parentRef.children.Insert(Math.Max(0, Math.Min(index, parentRef.children.Count)), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         internal void AdoptFrom(Transform old)
         {
@@ -284,6 +306,9 @@ namespace UnityEngine
             set => localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value;
         }
 
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
         public void Translate(Vector3 translation) => localPosition += localRotation * translation;
