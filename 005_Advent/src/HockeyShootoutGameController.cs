@@ -28,7 +28,7 @@ public class HockeyShootoutGameController : MonoBehaviour
     public TMP_Text timeRemainingText;
     public TMP_Text goalsMadeText;
     public TMP_Text shotsTakenText;
-    private SceneNavigationComponent sceneNav;
+    [SerializeField] private SceneNavigationComponent sceneNav;
     
     public int goalsMade;
 

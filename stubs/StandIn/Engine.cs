@@ -47,6 +47,7 @@ namespace StandIn
             foreach (var go in gameObjects.ToList()) go.destroyed = true;
             gameObjects = new List<GameObject>();
             routines = new List<Routine>();
+            fixedTime = 0f;
             toDestroy = new List<(Object, float)>();
             lock (waiting) waiting.Clear();
             resources.Clear();
@@ -132,6 +133,9 @@ namespace StandIn
             RunFinishedTasks();
             CallStarts();
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
+            // FixedUpdate runs once per whole fixed step that the frame covers, as in Unity.
+            for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
+                foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "FixedUpdate", null);
             StandInHooks.RaiseFrame();
             StepRoutines(Wait.Frame);
             CallStarts();
@@ -203,6 +207,7 @@ namespace StandIn
         internal static string PathOf(GameObject g) => g.transform.parent == null ? "/" + g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name;
 
         static int building;
+        static float fixedTime;
         /// <summary>Creates objects as a scene load does: every Awake/OnEnable runs once all are built
         /// (so [SerializeField] fields can be set first), then Start on the next frame.</summary>
         public static void Build(Action build)
