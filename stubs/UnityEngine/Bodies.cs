@@ -1,9 +1,10 @@
 // Stand-in for Unity's physics bodies and collisions (2D and 3D), line renderers, animation curves,
 // clips and override controllers, and the editor's ContextMenu attribute. Bodies get the plainest
-// motion that the games' input paths need for a hit: each frame a simulated 2D body falls under
+// motion that the games' input paths need for a hit: each frame a dynamic 2D body falls under
 // gravity and a 3D body moves by its velocity; where its colliders' bounds meet another collider
-// it stops (a solid one) and OnCollisionEnter(2D)/OnTriggerEnter(2D) are sent to both, once per
-// contact. No rotation, bounce or friction.
+// it stops (a solid one), and OnCollision/OnTrigger Enter (new contact) and Stay (every frame of
+// a contact), 2D or 3D, are sent to both; a kinematic 2D body only reports its contacts. No
+// rotation, bounce or friction.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,8 +33,9 @@ namespace UnityEngine
         {
             foreach (var mb in go.GetComponents<MonoBehaviour>()) if (mb.isActiveAndEnabled) StandIn.Engine.CallMethod(mb, message, new[] { arg });
         }
-        /// <summary>Moves the body by delta; returns false (and leaves it) when it runs into a solid collider.</summary>
-        internal static bool Move<TCollider>(Component body, Vector3 delta, Func<TCollider, Bounds> bounds, Func<TCollider, bool> trigger, Func<TCollider, object> hitOn, string collision, string triggerEnter) where TCollider : Component
+        /// <summary>Moves the body by delta and reports its contacts: Enter for a new one, Stay for every
+        /// current one. A dynamic body (block) that runs into a solid collider is put back and false returned.</summary>
+        internal static bool Move<TCollider>(Component body, Vector3 delta, bool block, Func<TCollider, Bounds> bounds, Func<TCollider, bool> trigger, Func<TCollider, object> hitOn, string suffix) where TCollider : Component
         {
             Transform t = body.transform;
             Vector3 before = t.position;
@@ -52,15 +54,15 @@ namespace UnityEngine
                     now.Add(key);
                     bool isTrigger = trigger(c) || trigger(other);
                     if (!isTrigger) blocked = true;
-                    if (touching.Contains(key)) continue;
-                    touching.Add(key);
-                    Send(c.gameObject, isTrigger ? triggerEnter : collision, isTrigger ? (object)other : hitOn(other));
-                    Send(other.gameObject, isTrigger ? triggerEnter : collision, isTrigger ? (object)c : hitOn(c));
+                    string phase = touching.Add(key) ? "Enter" : "Stay";
+                    string message = (isTrigger ? "OnTrigger" : "OnCollision") + phase + suffix;
+                    Send(c.gameObject, message, isTrigger ? (object)other : hitOn(other));
+                    Send(other.gameObject, message, isTrigger ? (object)c : hitOn(c));
                 }
             }
             touching.RemoveWhere(k => (mine.Contains(k.Item1) || mine.Contains(k.Item2)) && !now.Contains(k));
-            if (blocked) t.position = before;
-            return !blocked;
+            if (blocked && block) { t.position = before; return false; }
+            return true;
         }
     }
     public class Rigidbody2D : Component
@@ -72,13 +74,16 @@ namespace UnityEngine
                 if (Time.deltaTime <= 0) return;
                 foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
                 {
-                    if (!rb.simulated || rb.isKinematic) continue;
-                    rb.velocity += Physics2D.gravity * (rb.gravityScale * Time.deltaTime);
-                    if (!Contacts.Move<Collider2D>(rb, rb.velocity * Time.deltaTime, c => c.bounds, c => c.isTrigger, c => new Collision2D { collider = c }, "OnCollisionEnter2D", "OnTriggerEnter2D"))
+                    if (!rb.simulated) continue;
+                    if (!rb.isKinematic) rb.velocity += Physics2D.gravity * (rb.gravityScale * Time.deltaTime);
+                    Vector2 delta = rb.isKinematic ? Vector2.zero : rb.velocity * Time.deltaTime;
+                    if (!Contacts.Move<Collider2D>(rb, delta, !rb.isKinematic, c => Flat(c.bounds), c => c.isTrigger, c => new Collision2D { collider = c }, "2D"))
                         rb.velocity = Vector2.zero;
                 }
             };
         }
+        /// <summary>2D contacts ignore depth.</summary>
+        static Bounds Flat(Bounds b) => new Bounds(new Vector3(b.center.x, b.center.y, 0), new Vector3(b.size.x, b.size.y, 0));
         public bool isKinematic { get; set; }
         public float gravityScale { get; set; } = 1f;
         public bool simulated { get; set; } = true;
@@ -112,7 +117,7 @@ namespace UnityEngine
             {
                 if (Time.deltaTime <= 0) return;
                 foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
-                    if (rb.linearVelocity != Vector3.zero && !Contacts.Move<Collider>(rb, rb.linearVelocity * Time.deltaTime, c => c.bounds, c => c.isTrigger, c => new Collision { collider = c }, "OnCollisionEnter", "OnTriggerEnter"))
+                    if (!Contacts.Move<Collider>(rb, rb.linearVelocity * Time.deltaTime, true, c => c.bounds, c => c.isTrigger, c => new Collision { collider = c }, ""))
                         rb.linearVelocity = Vector3.zero;
             };
         }

@@ -15,14 +15,17 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        [Serializable] class PersistentCall { public Object target; public string methodName; }
+        [Serializable] class PersistentCall { public Object target; public string methodName; public string stringArgument; }
         [SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        /// <summary>A listener set in the inspector: kept through Instantiate and pointed at the copy.</summary>
-        public void AddPersistentListener(Object target, string methodName) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        /// <summary>A listener set in the inspector: kept through Instantiate and pointed at the copy; a
+        /// string argument set there is what the method gets.</summary>
+        public void AddPersistentListener(Object target, string methodName, string stringArgument = null) => persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, stringArgument = stringArgument });
         protected void InvokePersistent(params object[] args)
         {
             foreach (var call in persistentCalls.ToList())
-                if (call.target != null)
+                if (call.target != null && call.stringArgument != null)
+                    StandIn.Engine.CallMethod(call.target, call.methodName, new object[] { call.stringArgument });
+                else if (call.target != null)
                     StandIn.Engine.CallMethod(call.target, call.methodName, StandIn.Engine.FindMethod(call.target, call.methodName, args.Length) != null ? args : null);
         }
     }
