@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class NativeShare
 {
     public static readonly List<NativeShare> Shared = new List<NativeShare>();
+    static NativeShare() => StandIn.StandInHooks.OnReset += Shared.Clear;
     public readonly List<string> files = new List<string>();
     public string subject, text;
 

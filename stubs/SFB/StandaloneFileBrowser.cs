@@ -8,6 +8,7 @@ namespace SFB
     {
         /// <summary>The path the next save dialog answers with; null answers as a cancelled dialog.</summary>
         public static string NextSavePath;
+        static StandaloneFileBrowser() => StandIn.StandInHooks.OnReset += () => NextSavePath = null;
 
         public static void SaveFilePanelAsync(string title, string directory, string defaultName, string extension, Action<string> cb)
         {

@@ -69,6 +69,8 @@ namespace StandIn
             PlayerPrefs.Reload();
             Screen.Reset();
             SystemInfo.deviceType = DeviceType.Desktop;
+            SystemInfo.operatingSystemFamily = OperatingSystemFamily.Windows;
+            Application.platform = RuntimePlatform.WindowsPlayer;
             StandInHooks.RaiseReset();
         }
 

@@ -232,6 +232,9 @@ namespace Program.Tests
             AppTest.Make<Button>("CloseButton", menu);
         });
 
+        /// <summary>The clips the scene's audio sources are playing.</summary>
+        public static string[] Playing() => Object.FindObjectsOfType<AudioSource>().Where(s => s.clip != null && s.isPlaying).Select(s => s.clip.name).ToArray();
+
         static Vector3 Screen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
         public static void Tap(Vector3 world)
