@@ -267,5 +267,33 @@ namespace Program.Tests
             Get<ConfirmModal>(ui, "exitConfirmModal").onConfirm();
             Assert.True(ArriveAt(SceneNavigator.mainScene.sceneName));
         }
+
+        [Fact]
+        public void LevelToolLoadsALevelAndSavesItsJsonAndImageBack()
+        {
+            string folder = Path.Combine(Application.temporaryCachePath, "Levels");
+            Directory.CreateDirectory(folder);
+            var tool = Make<BiscuitDecoratorLevelBuilderManager>("Level Tool");
+            tool.builderManager = builder;
+            tool.uiManager = ui;
+            tool.builderCapture = game.builderShare;
+            tool.gameInfoToEdit = game.gameInfo;
+            tool.levelSelector = Make<TMP_Dropdown>("Levels");
+            tool.pathToLevels = tool.pathToImages = folder;
+            Engine.RunFrames(1);
+            Assert.Equal("frosting1", builder.CurrentActiveToggles["Frosting"].name);
+            Assert.Equal(3, tool.levelSelector.options.Count);
+
+            builder.AddPlaceable("sprinkle2", -1, 0, 0);
+            tool.SaveLevel();
+            Engine.RunUntil(() => File.Exists(Path.Combine(folder, "Level1.png")), 5);
+            var saved = JsonUtility.FromJson<BiscuitDecoratorDataObject>(File.ReadAllText(Path.Combine(folder, "Level1.json")));
+            Assert.Equal(new[] { "sprinkle1", "sprinkle2" }, saved.placeables.Select(p => p.PrefabName));
+
+            tool.levelSelector.value = 1;
+            tool.onDropdownValueChanged();
+            Assert.Equal("icing2", builder.CurrentActiveToggles["Icing"].name);
+            Assert.Equal(2, builder.builderIndex);
+        }
     }
 }

@@ -16,6 +16,7 @@ namespace Program.Tests
         BuilderInteractionManager im;
         ConfirmModal confirm;
         BuilderExitButton exit;
+        BuilderShare share;
         string DesignFile => Path.Combine(Application.persistentDataPath, "TreeBuilderDataX.json");
 
         public BuilderTests()
@@ -43,6 +44,17 @@ namespace Program.Tests
                 exit.GetComponent<SceneNavigationComponent>().sceneToNavigateTo = "Homebase";
                 Set(exit, "confirmModal", confirm);
                 Make<RectTransform>("Saved Message").gameObject.AddComponent<BuilderSavedMessage>();
+                share = Make<Camera>("Share Camera").gameObject.AddComponent<BuilderShare>();
+                share.cam = share.GetComponent<Camera>();
+                share.ShareBuilder = Builders.Manager<BuilderManager>("Share Builder");
+                share.ShareBuilder.DisplayMode = true;
+                share.ShareBuilder.PlaceablesHandler = share.ShareBuilder.gameObject.AddComponent<TreeBuilderPlaceableHandler>();
+                share.ShareBuilder.TogglesHandler = share.ShareBuilder.gameObject.AddComponent<TreeBuilderToggleHandler>();
+                share.previewImage = Make<RawImage>("Preview");
+                share.ShareCanvas = new GameObject("Share Canvas");
+                share.DesktopSaveButton = new GameObject("Desktop Save");
+                share.MobileSaveButton = new GameObject("Mobile Save");
+                share.InteractionManager = im;
             });
             Open("TreeBuilder");
         }
@@ -150,6 +162,74 @@ namespace Program.Tests
             Click(exit.GetComponent<Button>());
             Assert.True(ArriveAt("Homebase"));
         }
+
+        [Fact]
+        public void ShareRendersTheSavedDesignAndSavesItOnDesktopOrSharesItOnMobile()
+        {
+            manager.AddPlaceable("ornament_1", 0, 0, 0);
+            im.SaveButton();
+            share.OpenShareCanvas();
+            Engine.RunFrames(2);
+            Assert.True(share.ShareCanvas.activeSelf);
+            Assert.True(share.DesktopSaveButton.activeSelf);
+            Assert.Single(share.ShareBuilder.CurrentActivePlaceables);
+            Assert.Equal(1080, share.previewImage.texture.width);
+
+            string picked = Path.Combine(Application.temporaryCachePath, "mine.png");
+            SFB.StandaloneFileBrowser.NextSavePath = picked;
+            share.DesktopSaveImage();
+            Assert.Equal(1080, Builders.Png(picked).width);
+
+            Application.platform = RuntimePlatform.Android;
+            share.MobileSaveImage();
+            string cached = Path.Combine(Application.temporaryCachePath, "saveimage_treebuilder.png");
+            Assert.True(File.Exists(cached));
+            Assert.Equal(cached, Assert.Single(NativeShare.Shared).files.Single());
+            share.CloseShareCanvas();
+            Assert.False(share.ShareCanvas.activeSelf);
+        }
+
+        [Fact]
+        public void GalleryPutsADesignOnDisplayAndOpensAnotherInTheBuilder()
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"XPosition\":2,\"Scale\":1}],\"toggles\":[]}");
+            var info = manager.builderInfo;
+            GalleryDisplayButton[] displays = null;
+            Scene("TreeBuilder_Gallery", () =>
+            {
+                Builders.Framework<BuilderManager, BuilderInteractionManager, TreeBuilderTrayHandler>(out _, out _);
+                displays = new[] { 1, 2 }.Select(n =>
+                {
+                    var frame = Make<BoxCollider2D>("TreeToEdit" + n);
+                    frame.transform.position = new Vector3(n * 4, 0);
+                    frame.gameObject.AddComponent<GalleryEditValue>().builderEditValue = "TreeBuilderData" + n;
+                    var button = Make<BoxCollider2D>("DisplayButton" + n);
+                    button.transform.position = new Vector3(n * 4, -2);
+                    var display = button.gameObject.AddComponent<GalleryDisplayButton>();
+                    Set(display, "OnDisplayButton", new GameObject("On"));
+                    Set(display, "NotOnDisplayButton", new GameObject("Off"));
+                    Set(display, "filename", "TreeBuilderData" + n);
+                    Set(display, "builderInfo", info);
+                    return display;
+                }).ToArray();
+                var gallery = Make<GalleryManager>("Gallery");
+                Set(gallery, "DisplayButtons", displays.Select(d => d.gameObject).ToList());
+                Set(gallery, "builderInfo", info);
+            });
+            Open("TreeBuilder_Gallery");
+            Assert.True(Get<GameObject>(displays[1], "OnDisplayButton").activeSelf);
+            Assert.True(Get<GameObject>(displays[0], "NotOnDisplayButton").activeSelf);
+
+            Builders.Tap(new Vector3(4, -2));
+            Assert.Equal("TreeBuilderData1", PlayerPrefs.GetString("TreeOnDisplay"));
+            Assert.True(Get<GameObject>(displays[0], "OnDisplayButton").activeSelf);
+            Assert.False(Get<GameObject>(displays[1], "OnDisplayButton").activeSelf);
+
+            Builders.Tap(new Vector3(4, 0));
+            Assert.True(ArriveAt("TreeBuilder"));
+            Assert.Equal("TreeBuilderData1", manager.JsonFilename);
+            Assert.Equal("ornament_2", Assert.Single(Placed).name);
+        }
     }
 
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
@@ -177,18 +257,8 @@ namespace Program.Tests
             var area = AppTest.Make<BoxCollider2D>("Area");
             area.tag = "BuilderInteractableArea";
             area.size = new Vector2(6, 6);
-            var root = new GameObject("Builder");
-            manager = root.AddComponent<TManager>();
-            manager.builderInfo = ScriptableObject.CreateInstance<BuilderSpecificInfo>();
-            manager.PlaceablesParent = new GameObject("Placeables");
-            manager.TogglesParent = new GameObject("Toggles");
-            manager.PlaceablesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("PlaceableBase", go =>
-            {
-                go.tag = "BuilderPlaceable";
-                go.AddComponent<SpriteRenderer>();
-                AppTest.Make<SpriteRenderer>("Selection", go.transform).gameObject.SetActive(false);
-            }) };
-            manager.TogglesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("ToggleBase", go => go.AddComponent<SpriteRenderer>()) };
+            manager = Manager<TManager>("Builder");
+            var root = manager.gameObject;
             im = root.AddComponent<TInteraction>();
             im.builderManager = manager;
             im.BuilderCam = scroll;
@@ -204,6 +274,23 @@ namespace Program.Tests
             }
             im.trayHandler = trays;
             return root;
+        }
+
+        /// <summary>A builder with its info asset, parents and the placeable and toggle bases.</summary>
+        public static T Manager<T>(string name) where T : BuilderManager
+        {
+            var manager = new GameObject(name).AddComponent<T>();
+            manager.builderInfo = ScriptableObject.CreateInstance<BuilderSpecificInfo>();
+            manager.PlaceablesParent = new GameObject("Placeables");
+            manager.TogglesParent = new GameObject("Toggles");
+            manager.PlaceablesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("PlaceableBase", go =>
+            {
+                go.tag = "BuilderPlaceable";
+                go.AddComponent<SpriteRenderer>();
+                AppTest.Make<SpriteRenderer>("Selection", go.transform).gameObject.SetActive(false);
+            }) };
+            manager.TogglesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("ToggleBase", go => go.AddComponent<SpriteRenderer>()) };
+            return manager;
         }
 
         public static GameObject TrayButton() => Engine.MakePrefab("TrayButton", go =>
@@ -231,6 +318,13 @@ namespace Program.Tests
             menu.ScrollingContent.content = AppTest.Make<RectTransform>("Content", menu.ScrollingContent);
             AppTest.Make<Button>("CloseButton", menu);
         });
+
+        public static Texture2D Png(string path)
+        {
+            var texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(path));
+            return texture;
+        }
 
         /// <summary>The clips the scene's audio sources are playing.</summary>
         public static string[] Playing() => Object.FindObjectsOfType<AudioSource>().Where(s => s.clip != null && s.isPlaying).Select(s => s.clip.name).ToArray();
