@@ -5,10 +5,10 @@ using System;
 /// </summary>
 public interface ITimer
 {
-	TimeSpan TimePassed { get; }
+	TimeSpan TimePassed();
 
-	void Begin();
-	void Stop();
+	void StartTimer();
+	void StopTimer();
 	void Pause();
 	void Resume();
 }

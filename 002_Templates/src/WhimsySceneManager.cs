@@ -32,7 +32,7 @@ public partial class WhimsySceneManager : MonoBehaviour
 
     public TextMeshProUGUI WinTimeText;
 
-    public GameStateMachine GameStateMachine;
+    public WhimsicalPuzzle.GameStateMachine GameStateMachine;
 
     public Toggle Snap_Toggle_On;
 
@@ -67,7 +67,7 @@ public partial class WhimsySceneManager : MonoBehaviour
         LevelsButton.onClick.AddListener(OnLevelsButton);
         if (GameStateMachine == null)
         {
-            GameStateMachine = UnityEngine.Object.FindFirstObjectByType<GameStateMachine>();
+            GameStateMachine = UnityEngine.Object.FindFirstObjectByType<WhimsicalPuzzle.GameStateMachine>();
         }
         if (PlayerPrefs.HasKey(_HintVisabelPrefsKey))
         {

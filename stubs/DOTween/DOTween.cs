@@ -129,6 +129,8 @@ namespace DG.Tweening
         { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.alpha; else g.alpha = s + (end - s) * t; }); }
         public static Tweener DOText(this TMPro.TMP_Text text, string end, float duration)
         { return Make(text, duration, (t, b) => { if (!b) text.text = end.Substring(0, (int)Math.Round(end.Length * t)); }); }
+        public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DOMove(this Transform tr, Vector3 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.position; else tr.position = Vector3.LerpUnclamped(s, end, t); }); }
         public static Tweener DORotate(this Transform tr, Vector3 end, float duration, RotateMode mode = RotateMode.Fast)

@@ -3,21 +3,21 @@ using System.Diagnostics;
 using Templates.Whimsy.Games.Puzzle;
 using UnityEngine;
 
-public class Timer : MonoBehaviour, ITimer
+public class WhimsyTimer : MonoBehaviour, ITimer
 {
-    public TimeSpan TimePassed => _stopwatch.Elapsed;
+    public TimeSpan TimePassed() => _stopwatch.Elapsed;
 
     private readonly Stopwatch _stopwatch = new Stopwatch();
 
     /// <summary>
     /// Restart zeroes the elapsed time and starts counting.
     /// </summary>
-    public void Begin()
+    public void StartTimer()
     {
         _stopwatch.Restart();
     }
 
-    public void Stop()
+    public void StopTimer()
     {
         _stopwatch.Stop();
     }
@@ -28,7 +28,7 @@ public class Timer : MonoBehaviour, ITimer
     }
 
     /// <summary>
-    /// Continues from the time reached when Pause or Stop was called.
+    /// Continues from the time reached when Pause or StopTimer was called.
     /// </summary>
     public void Resume()
     {
