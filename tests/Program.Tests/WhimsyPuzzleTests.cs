@@ -18,7 +18,7 @@ namespace Program.Tests
     /// From Templates.Whimsy.Games the end popup's SoundEffectsComponent is the global one.</summary>
     public class WhimsyPuzzleTests : AppTest
     {
-        const string Puzzle = "PuzzleTemplate";
+        const string Puzzle = "WhimsyPuzzleTemplate";
         GameStateMachine machine;
         UIManager ui;
         GameTypeSelectPopup picker;
