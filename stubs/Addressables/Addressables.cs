@@ -22,6 +22,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public Action run;
         public Action<AsyncOperationHandle<T>> completed;
     }
+    public struct AsyncOperationHandle { }
     public struct AsyncOperationHandle<T> : IEnumerator
     {
         internal HandleState<T> state;

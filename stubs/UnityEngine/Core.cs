@@ -20,9 +20,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class NonReorderable : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Header : Attribute { public Header(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Tooltip : Attribute { public Tooltip(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } public Space(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenu : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
@@ -79,10 +80,10 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         internal static float levelLoadTime;
         internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = levelLoadTime = 0; timeScale = 1f; }
         internal static void Advance(float dt)
@@ -137,6 +138,8 @@ namespace UnityEngine
 
     // ---------- application, screen, device ----------
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
@@ -145,12 +148,12 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
+        public static bool isEditor => false;
+        public static string consoleLogPath => System.IO.Path.Combine(persistentDataPath, "Player.log");
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
     }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum OperatingSystemFamily { Other = 0, MacOSX = 1, Windows = 2, Linux = 3 }
 
     public struct Resolution
     {
@@ -179,15 +182,20 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
+        public static string operatingSystem { get; set; } = "Windows 11 (10.0.22631) 64bit";
         public static OperatingSystemFamily operatingSystemFamily { get; set; } = OperatingSystemFamily.Windows;
-        public static string operatingSystem { get; set; } = "Windows 11  (10.0.22000) 64bit";
+    }
+    /// <summary>The system clipboard, kept in memory.</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     // ---------- input ----------
     public enum KeyCode
     {
-        None = 0, Escape = 27, Space = 32, Minus = 45, Equals = 61,
-        A = 97, D = 100, H = 104, R = 114, S = 115,
+        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Minus = 45, Equals = 61,
+        A = 97, D = 100, G = 103, H = 104, R = 114, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
         LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323

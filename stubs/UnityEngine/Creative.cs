@@ -21,10 +21,12 @@ namespace UnityEngine
     public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
     public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
     /// <summary>Blends between its keys, as Unity's does.</summary>
+    [System.Serializable]
     public class Gradient
     {
         public GradientColorKey[] colorKeys = new GradientColorKey[0];
         public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
         public Color Evaluate(float t)
         {
             Color c = Blend(colorKeys.Select(k => (k.time, k.color)).ToArray(), t, Color.white);

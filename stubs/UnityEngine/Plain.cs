@@ -86,6 +86,8 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
+        /// <summary>The sprite's area in its texture (sprites are not packed, so its rect).</summary>
+        public Rect textureRect => rect;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
             => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
@@ -171,14 +173,20 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        public int sortingLayerID { get; set; }
+        readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
+        public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.values.Clear(); foreach (var v in block.values) dest.values[v.Key] = v.Value; }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { block.values.Clear(); foreach (var v in properties.values) block.values[v.Key] = v.Value; }
         public string sortingLayerName { get; set; } = "Default";
         /// <summary>A unit square at the object, scaled with it (nothing is drawn).</summary>
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
         public bool flipY { get; set; }
@@ -228,13 +236,15 @@ namespace UnityEngine
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public struct AnimatorStateInfo
     {
-        public float length;
+        public float length, normalizedTime;
+        public int fullPathHash;
         internal string state;
         public bool IsName(string name) => state == name;
     }
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
     /// <summary>Keeps parameters and triggers. In place of a controller asset, the Player or a test may
     /// give a trigger a state (AddState): it is entered once its length has played at the animator's
@@ -265,16 +275,23 @@ namespace UnityEngine
             StandIn.StandInHooks.OnReset += () => playing.Clear();
         }
         public readonly List<string> Triggers = new List<string>();
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        float normalizedTime;
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        /// <summary>The state last played (PlayInFixedTime), "Idle" until then.</summary>
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
+        public void ResetTrigger(string name) => Triggers.Remove(name);
+        /// <summary>The state last played (Play or PlayInFixedTime), "Idle" until then.</summary>
         public string CurrentState { get; private set; } = "Idle";
         public void PlayInFixedTime(string stateName, int layer, float fixedTime) => CurrentState = stateName;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { state = CurrentState };
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { CurrentState = stateName; this.normalizedTime = normalizedTime; }
+        /// <summary>Replays the current state when given its hash (the one GetCurrentAnimatorStateInfo reports).</summary>
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { if (stateNameHash != CurrentState.GetHashCode()) CurrentState = stateNameHash.ToString(); this.normalizedTime = normalizedTime; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { state = CurrentState, fullPathHash = CurrentState.GetHashCode(), normalizedTime = normalizedTime };
         public void AddState(string trigger, float length, params Type[] behaviours) => states[trigger] = (length, behaviours);
         public void SetTrigger(string name)
         {
@@ -291,7 +308,14 @@ namespace UnityEngine
         internal float rate = 10f;
         internal bool emitting = true;
         bool playing;
-        public struct ShapeModule { internal ParticleSystem ps; public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; } }
+        public struct ShapeModule { internal ParticleSystem ps; public float radius { get => ps.shapeRadius; set => ps.shapeRadius = value; } public SpriteRenderer spriteRenderer { get => ps.shapeSprite; set => ps.shapeSprite = value; } }
+        internal SpriteRenderer shapeSprite;
+        public struct MinMaxGradient { public Gradient gradient; public static implicit operator MinMaxGradient(Gradient g) => new MinMaxGradient { gradient = g }; }
+        public struct ColorOverLifetimeModule { internal ParticleSystem ps; public bool enabled { get => ps.colorOverLifetimeOn; set => ps.colorOverLifetimeOn = value; } public MinMaxGradient color { get => ps.lifetimeColor; set => ps.lifetimeColor = value; } }
+        internal bool colorOverLifetimeOn;
+        internal MinMaxGradient lifetimeColor;
+        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule { ps = this };
+        public float emissionRate { get => rate; set => rate = value; }
         public struct Particle { public Vector3 position, velocity; public float startSize, startLifetime; public Color startColor; }
         public struct EmitParams { public Particle particle; }
         internal float shapeRadius = 1f;
@@ -432,7 +456,16 @@ namespace UnityEngine.Assertions
     {
     }
 }
-namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off } }
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off }
+    /// <summary>The render pipeline's debug window: keeps whether its runtime UI is on.</summary>
+    public class DebugManager
+    {
+        public static DebugManager instance { get; } = new DebugManager();
+        public bool enableRuntimeUI { get; set; } = true;
+    }
+}
 
 namespace UnityEngine.Experimental.Rendering
 {
