@@ -107,6 +107,7 @@ namespace UnityEngine
         public void SetInt(string name, int value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
         public void SetTexture(string name, Texture value) => properties[name] = value;
+        public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
         public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : Color.clear;
         public Vector2 mainTextureOffset { get; set; }

@@ -230,6 +230,39 @@ namespace Program.Tests
             Assert.Equal("TreeBuilderData1", manager.JsonFilename);
             Assert.Equal("ornament_2", Assert.Single(Placed).name);
         }
+
+        [Theory]
+        [InlineData(typeof(TreeBuilderSpecialStepRules), "TreeBuilder")]
+        [InlineData(typeof(WreathBuilderStepRule), "WreathBuilder")]
+        [InlineData(typeof(KiteBuilderStepRule), "KiteDecorator")]
+        [InlineData(typeof(SnowmanBuilderStepRule), "SnowmanBuilder")]
+        [InlineData(typeof(StockingDecorartorStepRule), "StockingDecorator")]
+        [InlineData(typeof(SnoopyDressUpStepRule), "SnoopyDressup")]
+        [InlineData(typeof(SnowflakeMakerStepRule), "SnowflakeBuilder")]
+        public void FirstRunTourGoesOnToItsBuilderAtTheThirdStep(System.Type rule, string builderScene)
+        {
+            Open("Homebase");
+            var onboarding = Engine.Build(() =>
+            {
+                var m = Make<OnboardingManager>("Onboarding");
+                var rules = (StepRules)m.gameObject.AddComponent(rule);
+                foreach (var f in new[] { "onClickSound", "GetStartedButton", "Nextbutton" })
+                    if (rule.GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
+                        Set(rules, f, f == "onClickSound" ? (object)m.gameObject.AddComponent<OnClickSound>() : new GameObject(f));
+                Set(m, "OnboardingSteps", Enumerable.Range(0, 3).Select(i => Make<OnboardingStep>("Step " + i)).ToList());
+                Set(m, "OnboardingCanvas", new GameObject("Canvas"));
+                Set(m, "StepRuleClass", rules);
+                Set(m, "PlayerPrefsFirstRunFlag", builderScene + "_ONBOARDING");
+                Set(m, "Overlay", new GameObject("Overlay"));
+                Set(m, "InvisibleOverlay", new GameObject("Invisible"));
+                return rules;
+            });
+            Engine.RunFrames(1);
+            onboarding.CompleteStep();
+            Assert.Equal("Homebase", ActiveScene);
+            onboarding.CompleteStep();
+            Assert.True(ArriveAt(builderScene));
+        }
     }
 
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
