@@ -375,6 +375,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 
 	public void LoadColoringSheet(ColoringSheetEntry entry)
 	{
+		BuilderInteractionManager.isDirty = false;
 		this.coloringSheetName = entry.name;
 		this.shareScreenshotFileName = entry.shareFileName;
 
@@ -466,6 +467,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 	public void SaveColoringSheetToDisk()
 	{
 		ColoringSheetStorageManager.SaveColoringSheetToDisk(rt, tempPalette, ColoringSheetFileName);
+		BuilderInteractionManager.isDirty = false;
 	}
 	
 	public RenderTexture GetColoringSheetRenderTexture => rt;
@@ -546,6 +548,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 
 	void UpdateHistories(int paletteIndex, Color oldColor, Color newColor)
 	{
+		BuilderInteractionManager.isDirty = true;
 		history.AddEntry(paletteIndex, oldColor, newColor);
 
 		// Erasing to the clear colour does not add to the recent colours list.
@@ -560,6 +563,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 	{
 		clearModal.SetupModal(() =>
 		{
+			BuilderInteractionManager.isDirty = true;
 			ClearImageFast();
 			ColoringSheetSoundEffects.PlaySound(ColoringSheetSoundEffects.SoundEffect.ClearSheet);
 		}, () => { });
@@ -700,6 +704,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 		// A colorIndex of -1 means there is nothing further to step to.
 		if (entry.colorIndex == -1) return;
 
+		BuilderInteractionManager.isDirty = true;
 		var prevColor = entry.from;
 
 		var index = entry.colorIndex;
@@ -720,6 +725,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 
 		if (entry.colorIndex == -1) return;
 
+		BuilderInteractionManager.isDirty = true;
 		var nxtColor = entry.to;
 
 		var index = entry.colorIndex;

@@ -69,6 +69,8 @@ namespace UnityEngine.U2D
 namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
+    [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour { public bool showMaskGraphic = true; public RectTransform rectTransform => transform as RectTransform; }
+    [RequireComponent(typeof(RectTransform))]
     public class GridLayoutGroup : UIBehaviour { public Vector2 cellSize; public int constraintCount; }
 }

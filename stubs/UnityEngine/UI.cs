@@ -236,6 +236,7 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         static EventSystem currentRef;
+        static EventSystem() => StandIn.StandInHooks.OnReset += () => currentRef = null;
         public static EventSystem current { get => currentRef != null ? currentRef : (currentRef = FindObjectOfType<EventSystem>()); set => currentRef = value; }
         /// <summary>The UI objects under the pointer, topmost first.</summary>
         public List<GameObject> PointerOver { get; } = new List<GameObject>();
