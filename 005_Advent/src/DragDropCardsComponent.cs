@@ -50,9 +50,9 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
         for (int index = 0; index < raycastResults.Count; index++) {
             CardComponent cardComponent = raycastResults[index].gameObject.GetComponent<CardComponent>();
             if (cardComponent != null) {
-                // An ace outside the talon is skipped unless a card is already selected, so the
+                // A stack's blank place outside the talon is skipped unless a card is already selected, so the
                 // raycast falls through to the next hit object.
-                if (cardComponent.stack is SolitaireEngine.Talon || cardComponent.card.rank != SolitaireEngine.Rank.Ace || CardComponent.SelectedInstance != null) {
+                if (cardComponent.stack is SolitaireEngine.Talon || cardComponent.card.rank != SolitaireEngine.Rank.Unknown || CardComponent.SelectedInstance != null) {
                     pointerObject = raycastResults[index].gameObject;
                     cardComponent.OnPointerDown();
                     break;
@@ -77,7 +77,7 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
     }
 
     /// <summary>
-    /// Uses the hovered list rather than a fresh raycast, with the same ace rule as OnPointerDown.
+    /// Uses the hovered list rather than a fresh raycast, with the same place rule as OnPointerDown.
     /// </summary>
     public void OnPointerUp(PointerEventData eventData) {
         pointerObject = null;
@@ -85,7 +85,7 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
         for (int index = 0; index < eventData.hovered.Count; index++) {
             CardComponent cardComponent = eventData.hovered[index].GetComponent<CardComponent>();
             if (cardComponent != null) {
-                if (cardComponent.stack is SolitaireEngine.Talon || cardComponent.card.rank != SolitaireEngine.Rank.Ace || CardComponent.SelectedInstance != null) {
+                if (cardComponent.stack is SolitaireEngine.Talon || cardComponent.card.rank != SolitaireEngine.Rank.Unknown || CardComponent.SelectedInstance != null) {
                     pointerObject = eventData.hovered[index];
                     cardComponent.OnPointerUp();
                     break;

@@ -1,4 +1,3 @@
-using DTT;
 using SolitaireEngine;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,7 +22,7 @@ public class KlondikeSolGame : SolGame {
     /// </summary>
     private void AutoPlayCard(SolStack stack) {
         // When double-click is off, every click on a selected card auto-plays it.
-        if (CardComponent.SelectedInstance != null && (Time.time - lastTimeClicked < maxTimeBetweenClick || !doubleClickOn)) {//if the player clicks a card within a certain time after they click another card we assume they want that card to be auto sent somewhere
+        if (CardComponent.SelectedInstance != null && (UnityEngine.Time.time - lastTimeClicked < maxTimeBetweenClick || !doubleClickOn)) {//if the player clicks a card within a certain time after they click another card we assume they want that card to be auto sent somewhere
             List<Move> moves = solver.FindMoves();
             int index = -1;
             for (int i = 0; i < stack.Count; i++) {
@@ -56,7 +55,7 @@ public class KlondikeSolGame : SolGame {
             }
         }
         // Updated on every call, so the window is measured from the previous click on any stack.
-        lastTimeClicked = Time.time;
+        lastTimeClicked = UnityEngine.Time.time;
     }
 
 

@@ -460,7 +460,7 @@ public class SolitaireComponent : MonoBehaviour {
                     visible = (visCount > (stack.Count - ((int)showCards) - 3));
                 }
 
-                if (stack.orientation == SolitaireEngine.Stack.Orientation.Right) {
+                if (stack.orientation == SolitaireEngine.StackOrientation.Horizontal) {
                     xOffsetOrientation = (xRandom * 0.35f);
                     yOffsetShowCount = 0.0f;
                 }
@@ -872,7 +872,7 @@ public class SolitaireComponent : MonoBehaviour {
 
                         CardComponent cardComponent = go.gameObject.GetComponent<CardComponent>();
 
-                        if (cardComponent == null || cardComponent.card.suit == SolitaireEngine.Card.Suit.None) {
+                        if (cardComponent == null || cardComponent.card.suit == SolitaireEngine.Suit.Unknown) {
                             continue;
                         }
                         SpriteRenderer[] cardGroupSR = cardComponent.GetComponentsInChildren<SpriteRenderer>();

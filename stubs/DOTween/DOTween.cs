@@ -50,6 +50,8 @@ namespace DG.Tweening
         }
         public void Play() { playing = true; }
         public Tween Pause() { playing = false; return this; }
+        /// <summary>Back to the start, paused.</summary>
+        public void Rewind() { elapsed = 0; loopsDone = 0; begun = false; playing = false; }
         public void Restart(bool includeDelay) => Restart();
         public void Restart() { elapsed = 0; loopsDone = 0; begun = false; killed = false; playing = true; if (!inSequence && !DOTween.running.Contains(this)) DOTween.running.Add(this); }
     }
@@ -124,6 +126,8 @@ namespace DG.Tweening
         public static Tweener DOColor(this Graphic g, Color end, float duration)
         { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
         public static Tweener DOFade(this Graphic g, float end, float duration)
+        { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
+        public static Tweener DOFade(this SpriteRenderer g, float end, float duration)
         { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.color.a; else { var c = g.color; c.a = s + (end - s) * t; g.color = c; } }); }
         public static Tweener DOFade(this CanvasGroup g, float end, float duration)
         { float s = 0; return Make(g, duration, (t, b) => { if (b) s = g.alpha; else g.alpha = s + (end - s) * t; }); }

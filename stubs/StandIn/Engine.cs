@@ -128,6 +128,7 @@ namespace StandIn
             Time.Advance(dt);
             RunFinishedTasks();
             CallStarts();
+            foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "FixedUpdate", null);
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
             StandInHooks.RaiseFrame();
             StepRoutines(Wait.Frame);

@@ -96,7 +96,10 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
+
+    public class MissingComponentException : Exception { public MissingComponentException(string message) : base(message) { } }
 
     // ---------- PlayerPrefs ----------
     public static class PlayerPrefs
@@ -117,6 +120,7 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save()
         {
@@ -172,7 +176,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Escape = 27,
-        H = 104, S = 115,
+        A = 97, B = 98, C = 99, H = 104, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
         RightControl = 305, LeftControl,
         Mouse0 = 323
@@ -184,6 +188,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; set; }
+        public static bool anyKey => held.Count > 0;
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;

@@ -10,7 +10,19 @@ namespace UnityEngine
     public class Texture : Object { public int width { get; set; } = 1; public int height { get; set; } = 1; }
     public class Texture2D : Texture
     {
+        Color[] pixels;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        Color[] Pixels => pixels ??= new Color[width * height];
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = Pixels[(y + j) * width + x + i];
+            return block;
+        }
+        public void SetPixels(Color[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
+        public Color GetPixel(int x, int y) => Pixels[y * width + x];
+        public void Apply() { }
     }
     public enum RenderTextureFormat { ARGB32 = 0 }
     public class RenderTexture : Texture
@@ -22,6 +34,12 @@ namespace UnityEngine
     }
     public class Sprite : Object
     {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; } = new Rect(0, 0, 100, 100);
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+            => new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
     }
     public static class Gizmos
     {
@@ -100,10 +118,12 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        public bool enabled { get; set; } = true;
     }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
     }
 
     /// <summary>A camera that maps screen to world for an orthographic view centred on its position (Screen.height pixels span 2*orthographicSize).</summary>
@@ -236,6 +256,20 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
             => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && c.OverlapPoint(origin))
                 .Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
+        public static Collider2D OverlapPoint(Vector2 point)
+            => Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.isActiveAndEnabled && c.OverlapPoint(point));
+        /// <summary>The enabled collider nearest the point among those whose box the circle touches.</summary>
+        public static Collider2D OverlapCircle(Vector2 point, float radius)
+            => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && Distance(c, point) <= radius)
+                .OrderBy(c => ((Vector2)c.bounds.center - point).magnitude).FirstOrDefault();
+        static float Distance(Collider2D c, Vector2 p)
+        {
+            Bounds b = c.bounds;
+            float dx = Math.Max(Math.Max(b.min.x - p.x, 0), p.x - b.max.x), dy = Math.Max(Math.Max(b.min.y - p.y, 0), p.y - b.max.y);
+            return MathF.Sqrt(dx * dx + dy * dy);
+        }
+        /// <summary>Layers are not kept apart: every collider is a query target.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
     }
 }
 

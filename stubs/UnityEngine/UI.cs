@@ -78,10 +78,13 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        public Camera worldCamera { get; set; }
     }
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool interactable { get; set; } = true;
     }
 }
 
@@ -168,6 +171,13 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
     }
+    public class Dropdown : Selectable
+    {
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        int v;
+        public int value { get => v; set { if (v == value) return; v = value; onValueChanged.Invoke(value); } }
+    }
 }
 
 namespace UnityEngine.EventSystems
@@ -184,9 +194,18 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
+        /// <summary>The objects the pointer is over, as the sender sets them.</summary>
+        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    /// <summary>Turns pointer hits on 2D colliders on and off; hits themselves come from PointerOver.</summary>
+    public class Physics2DRaycaster : UIBehaviour { }
 
     /// <summary>The event system: what is under the pointer is set by the Player or a test (PointerOver).</summary>
     public class EventSystem : UIBehaviour

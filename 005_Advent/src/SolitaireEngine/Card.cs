@@ -44,6 +44,13 @@ namespace SolitaireEngine
     public Suit suit;
     public Rank rank;
     public bool open;
+    /// <summary>
+    /// The card's object on the board and where the layout puts it; delayAnimation is the number
+    /// of animation frames the card waits before it moves.
+    /// </summary>
+    public UnityEngine.GameObject gameObject;
+    public float x, y;
+    public int delayAnimation;
     //-------------------------------------
     public Card()
       {
@@ -57,6 +64,28 @@ namespace SolitaireEngine
       suit = s;
       rank = r;
       }
+    //-------------------------------------
+    /// <summary>
+    /// Reads a number written by GetHash.
+    /// </summary>
+    public Card(int hash)
+      {
+      open = (hash & 1) != 0;
+      rank = (Rank)((hash >> 1) & 15);
+      suit = (Suit)(hash >> 5);
+      }
+    //-------------------------------------
+    /// <summary>
+    /// Suit, rank and the open flag in one number: suit * 32 + rank * 2 + open.
+    /// </summary>
+    public int GetHash()
+      { return ((int)suit << 5) | ((int)rank << 1) | (open ? 1 : 0); }
+    //-------------------------------------
+    /// <summary>
+    /// The card's sprite index: Clubs, Diamonds, Hearts, Spades, each Ace to King (0-51).
+    /// </summary>
+    public int GetIndex()
+      { return ((int)suit - 1) * 13 + (int)rank - 1; }
     //-------------------------------------
     public Card(string note)
       {

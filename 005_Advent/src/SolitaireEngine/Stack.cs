@@ -11,7 +11,7 @@ namespace SolitaireEngine
   public class Stack
     {
     public List<Card> cards;
-    public System.Object gameObject;
+    public UnityEngine.GameObject gameObject;
     public List<Stack> attachments;
     public float x;
     public float y;
