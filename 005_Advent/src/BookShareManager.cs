@@ -114,8 +114,7 @@ public class BookShareManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Releases texHandle even when the image arrived through Open rather than through an
-    /// addressable load.
+    /// Releases texHandle only when the image came through an addressable load.
     /// </summary>
     public void Close()
     {
@@ -130,7 +129,8 @@ public class BookShareManager : MonoBehaviour
         desktopImagePreview.texture = null;
         mobileImagePreview.texture = null;
 
-        Addressables.Release(texHandle);
+        if (texHandle.IsValid())
+            Addressables.Release(texHandle);
     }
 
     public void DownloadImage()

@@ -8,6 +8,7 @@ namespace Advent.Core
     /// (alpha 0) while the camera scrolls; AdjustPosition then places it beside its target, on the
     /// side away from where its arrow points, and fades it in.
     /// </summary>
+    [RequireComponent(typeof(RectTransform))]
     public class OnboardingPanel : MonoBehaviour
     {
         public SpecialPositioningOptions positioning = SpecialPositioningOptions.PointToRectTransform;

@@ -15,7 +15,7 @@ namespace Program.Tests
     {
         /// <summary>A book as its scene holds it: covers, two page anchors with pages p0.. alternating
         /// left and right, and the buttons wired to the book's methods.</summary>
-        static T MakeBook<T>(int pages, Action<T> setup = null) where T : Book => Engine.Build(() =>
+        internal static T MakeBook<T>(int pages, Action<T> setup = null) where T : Book => Engine.Build(() =>
         {
             var book = Make<T>("Book");
             var ui = book.bookUI = Make<BookUIElements>("UI", book);
@@ -38,7 +38,7 @@ namespace Program.Tests
         });
 
         static BookPage Page(Book book, int i) => book.GetComponentsInChildren<BookPage>(true).First(p => p.pageID == "p" + i);
-        static string Shown(Book book) => string.Join(",", book.GetComponentsInChildren<BookPage>().Select(p => p.pageID).OrderBy(id => id));
+        internal static string Shown(Book book) => string.Join(",", book.GetComponentsInChildren<BookPage>().Select(p => p.pageID).OrderBy(id => id));
         static void NoErrors() => Assert.DoesNotContain(Engine.Log, line => line.StartsWith("Exception") || line.StartsWith("Error"));
 
         static Button Contents<T>(Book book, string pageID) where T : TableOfContentsButton
