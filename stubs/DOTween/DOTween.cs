@@ -240,6 +240,11 @@ namespace DG.Tweening
         public static Tweener From(this Tweener t, Color fromValue, bool setImmediately = true, bool isRelative = false) { t.fromColor = fromValue; return t; }
     }
 
+    public static class TweenExtensions
+    {
+        public static bool IsActive(this Tween t) => !t.killed;
+    }
+
     public static class ShortcutExtensions
     {
         static Tweener Make(object target, float duration, Action<float, bool> apply) => DOTween.Add(new Tweener(apply) { duration = duration, target = target });
@@ -326,6 +331,32 @@ namespace DG.Tweening
         }
         public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
+        /// <summary>With snapping, the position is kept on whole units.</summary>
+        public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration, bool snapping)
+        {
+            Vector3 s = default;
+            return Make(tr, duration, (t, b) =>
+            {
+                if (b) { s = tr.anchoredPosition; return; }
+                Vector2 p = Vector3.LerpUnclamped(s, end, t);
+                tr.anchoredPosition = snapping ? new Vector2(MathF.Round(p.x), MathF.Round(p.y)) : p;
+            });
+        }
+        public static Tweener DOLocalMoveX(this Transform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition.x; else { var p = tr.localPosition; p.x = s + (end - s) * t; tr.localPosition = p; } }); }
+        public static Tweener DOLocalMoveY(this Transform tr, float end, float duration)
+        { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.localPosition.y; else { var p = tr.localPosition; p.y = s + (end - s) * t; tr.localPosition = p; } }); }
+        /// <summary>The position shakes by up to strength, dying out, and ends where it began.</summary>
+        public static Tweener DOShakePosition(this Transform tr, float duration, float strength = 1f, int vibrato = 10)
+        {
+            Vector3 s = default;
+            return Make(tr, duration, (t, b) =>
+            {
+                if (b) { s = tr.localPosition; return; }
+                float k = t >= 1f ? 0f : strength * (1f - t);
+                tr.localPosition = s + new Vector3(UnityEngine.Random.Range(-k, k), UnityEngine.Random.Range(-k, k), 0f);
+            });
+        }
     }
 }
 

@@ -70,6 +70,8 @@ namespace StandIn
             Screen.Reset();
             GUIUtility.systemCopyBuffer = "";
             SystemInfo.deviceType = DeviceType.Desktop;
+            SystemInfo.operatingSystemFamily = OperatingSystemFamily.Windows;
+            Application.platform = RuntimePlatform.WindowsPlayer;
             StandInHooks.RaiseReset();
         }
 

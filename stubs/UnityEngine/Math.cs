@@ -13,6 +13,8 @@ namespace UnityEngine
 
         public static Vector2 zero => new Vector2(0f, 0f);
         public static Vector2 one => new Vector2(1f, 1f);
+        public static Vector2 left => new Vector2(-1f, 0f);
+        public static Vector2 right => new Vector2(1f, 0f);
 
         public float this[int index]
         {
@@ -216,7 +218,9 @@ namespace UnityEngine
     {
         public const float Epsilon = float.Epsilon;
         public const float PI = MathF.PI;
+        public const float Deg2Rad = MathF.PI / 180f;
         public static float Sin(float f) => MathF.Sin(f);
+        public static float Cos(float f) => MathF.Cos(f);
         public static float Floor(float f) => MathF.Floor(f);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;

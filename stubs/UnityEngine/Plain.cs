@@ -86,6 +86,8 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
+        /// <summary>The sprite's area in its texture (sprites are not packed, so its rect).</summary>
+        public Rect textureRect => rect;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
             => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
@@ -180,9 +182,11 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
+        public SpriteMaskInteraction maskInteraction { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
         public bool flipY { get; set; }
