@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, UpperCase = 16 }
     public enum TextAlignmentOptions
     {
         TopLeft = 257, TopRight = 260, TopJustified = 264,
@@ -38,6 +38,7 @@ namespace TMPro
     {
         string textValue = "";
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public void SetText(string sourceText) => text = sourceText;
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36;
         public FontStyles fontStyle { get; set; }
@@ -63,6 +64,11 @@ namespace TMPro
         }
     }
     public class TextMeshProUGUI : TMP_Text { }
+    /// <summary>A world-space text: drawn by a mesh renderer of its own.</summary>
+    public class TextMeshPro : TMP_Text
+    {
+        public Renderer renderer => GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+    }
 
     public static class TMP_TextUtilities
     {
@@ -95,6 +101,7 @@ namespace TMPro
         public TMP_Text captionText { get; set; }
         int v;
         public int value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
         void Set(int nv, bool notify)
         {
             nv = options.Count == 0 ? 0 : Mathf.Clamp(nv, 0, options.Count - 1);
@@ -107,5 +114,14 @@ namespace TMPro
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
+    }
+    public class TMP_InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEngine.Events.UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public Graphic placeholder { get; set; }
+        string textValue = "";
+        public string text { get => textValue; set { string v = value ?? ""; if (v == textValue) return; textValue = v; onValueChanged.Invoke(v); } }
+        public void SetTextWithoutNotify(string input) => textValue = input ?? "";
     }
 }

@@ -20,15 +20,17 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class NonReorderable : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Header : Attribute { public Header(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Tooltip : Attribute { public Tooltip(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } public Space(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenu : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines, int maxLines) { } }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
         public Type[] types;
         public RequireComponent(Type a) { types = new[] { a }; }
+        public RequireComponent(Type a, Type b) { types = new[] { a, b }; }
     }
     public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
     [AttributeUsage(AttributeTargets.Method)]
@@ -50,12 +52,19 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
     }
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+        public override bool keepWaiting => !predicate();
+    }
     public sealed class WaitForSecondsRealtime : CustomYieldInstruction
     {
         public float waitTime; float until = -1;
         public WaitForSecondsRealtime(float time) { waitTime = time; }
         public override bool keepWaiting { get { if (until < 0) until = Time.realtimeSinceStartup + waitTime; return Time.realtimeSinceStartup < until; } }
     }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction { internal bool done; }
     public class AsyncOperation : YieldInstruction
     {
@@ -71,6 +80,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup => unscaledTime;
@@ -97,11 +107,12 @@ namespace UnityEngine
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
+    // ---------- PlayerPrefs ----------
     public class MissingComponentException : Exception { public MissingComponentException(string message) : base(message) { } }
 
-    // ---------- PlayerPrefs ----------
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values = new Dictionary<string, object>();
@@ -131,6 +142,8 @@ namespace UnityEngine
 
     // ---------- application, screen, device ----------
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
@@ -139,8 +152,11 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
+        public static bool isEditor => false;
+        public static string consoleLogPath => System.IO.Path.Combine(persistentDataPath, "Player.log");
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
     }
 
     public struct Resolution
@@ -170,18 +186,26 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
+        public static string operatingSystem { get; set; } = "Windows 11 (10.0.22631) 64bit";
+        public static OperatingSystemFamily operatingSystemFamily { get; set; } = OperatingSystemFamily.Windows;
+    }
+    /// <summary>The system clipboard, kept in memory.</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     // ---------- input ----------
     public enum KeyCode
     {
-        None = 0, Escape = 27,
-        A = 97, B = 98, C = 99, H = 104, S = 115,
+        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Minus = 45, Equals = 61,
+        A = 97, B = 98, C = 99, D = 100, G = 103, H = 104, R = 114, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightControl = 305, LeftControl,
+        LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323
     }
-    public struct Touch { }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public struct Touch { public int fingerId { get; set; } public Vector2 position { get; set; } public Vector2 deltaPosition { get; set; } public TouchPhase phase { get; set; } }
     /// <summary>Input state: the Player or a test presses keys and buttons; a press lasts one frame for *Down/*Up.</summary>
     public static class Input
     {
@@ -192,6 +216,7 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => touches[index];
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; touches = new Touch[0]; }
         internal static void EndFrame() { down.Clear(); up.Clear(); axes.Remove("Mouse ScrollWheel"); mouseScrollDelta = Vector2.zero; }
         public static void Press(KeyCode k) { held.Add(k); down.Add(k); }
@@ -203,6 +228,9 @@ namespace UnityEngine
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
+        static KeyCode Named(string name) => Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
+        public static bool GetKey(string name) => GetKey(Named(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(Named(name));
         public static float GetAxis(string axis) => axes.TryGetValue(axis, out var v) ? v : 0f;
     }
 
@@ -234,6 +262,18 @@ namespace UnityEngine
             if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(text) { name = name };
             return null;
         }
+        /// <summary>Every asset of the type in the folder (registered ones first, then the files of every Resources root).</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var found = Engine.FindResources(path).Select(o => o is T t ? t : (o is GameObject g ? g.GetComponent(typeof(T)) as T : null)).Where(o => o != null).ToList();
+            foreach (string root in Roots())
+            {
+                string dir = Path.Combine(root, path);
+                if (Directory.Exists(dir)) found.AddRange(Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal).Select(f => FromFile(f, typeof(T)) as T).Where(o => o != null));
+            }
+            return found.ToArray();
+        }
+        public static void UnloadAsset(Object asset) { }
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)

@@ -31,6 +31,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { InvokePersistent(); foreach (var c in calls.ToList()) c(); }
     }
@@ -39,6 +40,7 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg) { InvokePersistent(arg); foreach (var c in calls.ToList()) c(arg); }
     }
@@ -68,23 +70,32 @@ namespace UnityEngine
     }
     public static class RectTransformUtility
     {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
         {
             var c = new Vector3[4];
             rect.GetWorldCorners(c);
             return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
         }
+        /// <summary>The screen point in the rect's local space (an overlay canvas: screen and world coincide).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
     }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        public static void ForceUpdateCanvases() { }
+        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
     }
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool blocksRaycasts { get; set; } = true;
         public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -98,6 +109,7 @@ namespace UnityEngine.UI
         public Material material { get; set; } = new Material();
         public RectTransform rectTransform => GetComponent<RectTransform>();
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
     }
     public class MaskableGraphic : Graphic { }
     public class Image : MaskableGraphic
@@ -108,21 +120,36 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
     }
 
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public float fadeDuration;
+        public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1), pressedColor = new Color(0.78f, 0.78f, 0.78f, 1), selectedColor = new Color(0.96f, 0.96f, 0.96f, 1), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), fadeDuration = 0.1f };
+    }
+    /// <summary>Turning interactable off or on makes the state transition to Disabled or Normal.</summary>
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
+        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
+        bool interactableValue = true;
+        public bool interactable { get => interactableValue; set { if (interactableValue == value) return; interactableValue = value; DoStateTransition(value ? SelectionState.Normal : SelectionState.Disabled, false); } }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public bool IsInteractable() => interactable && isActiveAndEnabled;
+        protected virtual void Start() { }
+        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
     }
     public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public Image image => GetComponent<Image>();
         public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
     }
     public class Toggle : Selectable, IPointerClickHandler
@@ -159,6 +186,7 @@ namespace UnityEngine.UI
         public bool wholeNumbers { get; set; }
         float v;
         public float value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float nv, bool notify)
         {
             nv = Mathf.Clamp(nv, minValue, maxValue);
@@ -168,15 +196,24 @@ namespace UnityEngine.UI
             if (notify) onValueChanged.Invoke(nv);
         }
     }
-    public class ScrollRect : UIBehaviour
-    {
-    }
+    /// <summary>Keeps its scroll position (0 left, 1 right) and velocity; nothing is laid out.</summary>
     public class Dropdown : Selectable
     {
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         int v;
         public int value { get => v; set { if (v == value) return; v = value; onValueChanged.Invoke(value); } }
+    }
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content { get; set; }
+        public bool horizontal { get; set; } = true;
+        public float horizontalNormalizedPosition { get; set; }
+        public Vector2 velocity { get; set; }
+    }
+    public class HorizontalLayoutGroup : UIBehaviour
+    {
+        public float spacing { get; set; }
     }
 }
 
@@ -200,6 +237,8 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
@@ -214,6 +253,8 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get => currentRef != null ? currentRef : (currentRef = FindObjectOfType<EventSystem>()); set => currentRef = value; }
         /// <summary>The UI objects under the pointer, topmost first.</summary>
         public List<GameObject> PointerOver { get; } = new List<GameObject>();
+        public bool IsPointerOverGameObject() => PointerOver.Any(g => g != null && g.activeInHierarchy);
+        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
