@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using Advent.Core;
 using UnityEngine.UI;
-using NativeShareNamespace;
 
 /// <summary>
 /// Drives the sign-in scene: the landing animation, then which sign-in, register, activation or

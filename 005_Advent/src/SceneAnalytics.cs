@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Advent.Core;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 
 /// <summary>

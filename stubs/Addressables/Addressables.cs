@@ -74,6 +74,8 @@ namespace UnityEngine.AddressableAssets
         [SerializeField] string m_AssetGUID;
         public AssetReference() { }
         public string AssetGUID => m_AssetGUID;
+        public AssetReference(string guid) { m_AssetGUID = guid; }
+        public AsyncOperationHandle<T> LoadAssetAsync<T>() => Addressables.LoadAssetAsync<T>(this);
     }
 
     public static class Addressables
@@ -112,7 +114,8 @@ namespace UnityEngine.AddressableAssets
                 if (k == null || !Known(k)) return (default(T), false);
                 object asset = typeof(T) == typeof(AudioClip) ? new AudioClip { name = k }
                     : typeof(T) == typeof(Sprite) ? new Sprite { name = k }
-                    : typeof(T) == typeof(Texture2D) ? new Texture2D(1, 1) { name = k } : null;
+                    : typeof(T) == typeof(Texture2D) ? new Texture2D(1, 1) { name = k }
+                    : typeof(T) == typeof(Video.VideoClip) ? new Video.VideoClip { name = k } : null;
                 return ((T)asset, asset != null);
             });
         }

@@ -12,6 +12,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum RotateMode { Fast, LocalAxisAdd = 3 }
+    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic }
 
     public abstract class Tween
     {
@@ -92,6 +93,8 @@ namespace DG.Tweening
         public Sequence Append(Tween t) => Add(duration, t);
         public Sequence Join(Tween t) => Add(lastStart, t);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
+        public Sequence AppendCallback(TweenCallback callback) { parts.Add((duration, null, callback)); return this; }
+        public Sequence InsertCallback(float atPosition, TweenCallback callback) { parts.Add((atPosition, null, callback)); duration = Math.Max(duration, atPosition); return this; }
     }
 
     public static class DOTween
@@ -116,10 +119,35 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKill = true) where T : Tween { t.autoKill = autoKill; return t; }
+        /// <summary>Kept for the caller; the stand-in eases linearly.</summary>
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
+        /// <summary>Runs from the given end value back to the current one (float shortcuts).</summary>
+        public static Tweener From(this Tweener t) { if (ShortcutExtensions.Floats.TryGetValue(t, out var f)) f.MakeFrom(); return t; }
     }
 
     public static class ShortcutExtensions
     {
+        internal class FloatTween
+        {
+            internal Func<float> get; internal Action<float> set; internal float start, end;
+            internal void MakeFrom() { float current = get(); set(end); end = current; }
+            internal void Apply(float t, bool begin) { if (begin) start = get(); else set(start + (end - start) * t); }
+        }
+        internal static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Tween, FloatTween> Floats = new System.Runtime.CompilerServices.ConditionalWeakTable<Tween, FloatTween>();
+        internal static Tweener Float(object target, float duration, Func<float> get, Action<float> set, float end)
+        {
+            var f = new FloatTween { get = get, set = set, end = end };
+            Tweener tw = Make(target, duration, f.Apply);
+            Floats.Add(tw, f);
+            return tw;
+        }
+        public static Tweener DOAnchorPosX(this RectTransform tr, float end, float duration) => Float(tr, duration, () => tr.anchoredPosition.x, v => tr.anchoredPosition = new Vector2(v, tr.anchoredPosition.y), end);
+        public static Tweener DOAnchorPosY(this RectTransform tr, float end, float duration) => Float(tr, duration, () => tr.anchoredPosition.y, v => tr.anchoredPosition = new Vector2(tr.anchoredPosition.x, v), end);
+        public static Tweener DOScaleX(this Transform tr, float end, float duration) => Float(tr, duration, () => tr.localScale.x, v => tr.localScale = new Vector3(v, tr.localScale.y, tr.localScale.z), end);
+        public static Tweener DOScaleY(this Transform tr, float end, float duration) => Float(tr, duration, () => tr.localScale.y, v => tr.localScale = new Vector3(tr.localScale.x, v, tr.localScale.z), end);
+        public static Tweener DOScale(this Transform tr, float end, float duration) => Float(tr, duration, () => tr.localScale.x, v => tr.localScale = new Vector3(v, v, v), end);
+        public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
+        { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
         static Tweener Make(object target, float duration, Action<float, bool> apply) => DOTween.Add(new Tweener(apply) { duration = duration, target = target });
         public static Tweener DOColor(this Graphic g, Color end, float duration)
         { Color s = default; return Make(g, duration, (t, b) => { if (b) s = g.color; else g.color = Color.LerpUnclamped(s, end, t); }); }
@@ -145,5 +173,12 @@ namespace DG.Tweening
         { float s = 0; return Make(cam, duration, (t, b) => { if (b) s = cam.orthographicSize; else cam.orthographicSize = s + (end - s) * t; }); }
         public static Tweener DOAnchorPos(this RectTransform tr, Vector2 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition; else tr.anchoredPosition = Vector3.LerpUnclamped(s, end, t); }); }
+    }
+
+    /// <summary>DOTween's UI module: the same shortcuts, called as static methods.</summary>
+    public static class DOTweenModuleUI
+    {
+        public static Tweener DOAnchorPosY(RectTransform target, float endValue, float duration) => target.DOAnchorPosY(endValue, duration);
+        public static Tweener DOFade(CanvasGroup target, float endValue, float duration) => ShortcutExtensions.Float(target, duration, () => target.alpha, v => target.alpha = v, endValue);
     }
 }

@@ -68,6 +68,8 @@ namespace StandIn
             Directory.CreateDirectory(Application.dataPath);
             PlayerPrefs.Reload();
             Screen.Reset();
+            Application.Reset();
+            GUIUtility.systemCopyBuffer = "";
             SystemInfo.deviceType = DeviceType.Desktop;
             StandInHooks.RaiseReset();
         }

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, UpperCase = 16 }
     public enum TextAlignmentOptions
     {
         TopLeft = 257, TopRight = 260, TopJustified = 264,
@@ -40,6 +40,11 @@ namespace TMPro
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36;
+        public void SetText(string sourceText) => text = sourceText;
+        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
+        public Material fontMaterial { get; set; } = new Material();
+        /// <summary>Lines of the text at 1.2 × the font size each (nothing is laid out).</summary>
+        public float preferredHeight => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length * fontSize * 1.2f;
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public float lineSpacing { get; set; }
@@ -107,5 +112,22 @@ namespace TMPro
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
+    }
+
+    /// <summary>A text field: keeps its text (raising onValueChanged) and content type; a test or the
+    /// Player types by setting text and ends the edit with EndEdit.</summary>
+    public class TMP_InputField : Selectable
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public ContentType contentType { get; set; }
+        string t = "";
+        public string text { get => t; set { value ??= ""; if (value == t) return; t = value; onValueChanged.Invoke(value); } }
+        public void ForceLabelUpdate() { }
+        /// <summary>The user leaves the field (stand-in call).</summary>
+        public void EndEdit() => onEndEdit.Invoke(t);
     }
 }

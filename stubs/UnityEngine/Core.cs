@@ -23,6 +23,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class Space : Attribute { public Space() { } }
     [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenu : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
+    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int minLines, int maxLines) { } }
+    [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
     [AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
@@ -117,6 +119,7 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save()
         {
@@ -127,6 +130,9 @@ namespace UnityEngine
 
     // ---------- application, screen, device ----------
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
@@ -135,6 +141,15 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
+        public static string identifier { get; set; } = "com.example.advent";
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The URL the app was opened with (a deep link); the Player or a test sets it.</summary>
+        public static string absoluteURL { get; set; } = "";
+        public static event Action<string> deepLinkActivated;
+        /// <summary>The system opens the app on a deep link while it runs (stand-in call).</summary>
+        public static void OpenDeepLink(string url) { absoluteURL = url; deepLinkActivated?.Invoke(url); }
+        internal static void Reset() { absoluteURL = ""; deepLinkActivated = null; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; platform = RuntimePlatform.WindowsPlayer; }
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
     }
@@ -166,15 +181,23 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
+        public static string operatingSystem { get; set; } = "Windows 11 (10.0.22631) 64bit";
+        public static OperatingSystemFamily operatingSystemFamily { get; set; } = OperatingSystemFamily.Windows;
+    }
+    /// <summary>The system clipboard, kept in memory.</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
     }
 
     // ---------- input ----------
     public enum KeyCode
     {
-        None = 0, Escape = 27,
+        None = 0, Tab = 9, Return = 13, Escape = 27,
+        D = 100, G = 103,
         H = 104, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightControl = 305, LeftControl,
+        LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323
     }
     public struct Touch { }

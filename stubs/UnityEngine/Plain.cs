@@ -39,6 +39,7 @@ namespace UnityEngine
         public void SetInt(string name, int value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
+        public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : default;
     }
     public struct Ray
     {
@@ -113,6 +114,7 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float aspect => Screen.height == 0 ? 1f : (float)Screen.width / Screen.height;
         public RenderTexture targetTexture { get; set; }
+        public Color backgroundColor { get; set; }
         public RenderTexture activeTexture => targetTexture;
         float UnitsPerPixel => 2f * orthographicSize / Math.Max(1, Screen.height);
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -126,6 +128,7 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
             return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
+        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
     }
 

@@ -1,3 +1,4 @@
+global using Start;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,32 +50,9 @@ namespace Program.Tests
         }
 
         /// <summary>Sets a serialized field, as the engine's loader does from the scene file.</summary>
-        public static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException(field);
-        }
-
-        public static T Get<T>(object target, string field)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(target);
-            }
-            throw new ArgumentException(field);
-        }
-
-        public static T Make<T>(string name, Component parent = null) where T : Component
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
-        }
+        public static void Set(object target, string field, object value) => Scenes.Set(target, field, value);
+        public static T Get<T>(object target, string field) => Scenes.Get<T>(target, field);
+        public static T Make<T>(string name, Component parent = null) where T : Component => Scenes.Make<T>(name, parent);
 
         public static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
 
@@ -100,77 +78,6 @@ namespace Program.Tests
             Directory.CreateDirectory(dir);
             Environment.CurrentDirectory = dir;
             return Environment.CurrentDirectory;
-        }
-    }
-
-    /// <summary>The prefabs the host's Resources/Prefabs folder holds.</summary>
-    public static class Prefabs
-    {
-        public static void Register()
-        {
-            Engine.RegisterResource("Prefabs/EventManager", Engine.MakePrefab("EventManager", go => go.AddComponent<EventManager>()));
-            Engine.RegisterResource("Prefabs/LoaderManager", Engine.MakePrefab("LoaderManager", Loader));
-            Engine.RegisterResource("Prefabs/Pop-Up Windows", Engine.MakePrefab("Pop-Up Windows", PopUps));
-            Engine.RegisterResource("Prefabs/SFX Player", Engine.MakePrefab("SFX Player", go =>
-            {
-                var sfx = go.AddComponent<SFXPlayer>();
-                AppTest.Set(sfx, "sfxSource", go.AddComponent<AudioSource>());
-                AppTest.Set(sfx, "interruptableSFXPrefab", Engine.MakePrefab("Interruptable", source => source.AddComponent<AudioSource>()));
-            }));
-            Engine.RegisterResource("Prefabs/Music Player", Engine.MakePrefab("Music Player", go =>
-            {
-                var music = go.AddComponent<MusicPlayer>();
-                music.musicSource = go.AddComponent<AudioSource>();
-                music.audioMixer = new UnityEngine.Audio.AudioMixer();
-            }));
-        }
-
-        /// <summary>A blank clip, as the inspector would hold.</summary>
-        public static AudioClip Clip(string name) => new AudioClip { name = name };
-
-        static void Loader(GameObject go)
-        {
-            var loader = go.AddComponent<LoaderManager>();
-            loader.loaderTransition = go.AddComponent<Animator>();
-            loader.transitionTime = 0.5f;
-            loader.sceneTransition = AppTest.Make<LoaderCanvas>("Canvas", loader);
-            loader.sceneTransition.backgroundImage = loader.sceneTransition.gameObject.AddComponent<Image>();
-            var snow = AppTest.Make<SnowSceneTransition>("Snow", loader);
-            snow.fadeOverlay = AppTest.Make<Image>("Fade", snow);
-            snow.darkeningOverlay = AppTest.Make<Image>("Darken", snow);
-            snow.fadeEffectSnowParticles = AppTest.Make<ParticleSystem>("Particles", snow);
-            snow.renderCamera = AppTest.Make<Camera>("Snow Camera", snow);
-            snow.renderImage = AppTest.Make<RawImage>("Snow Image", snow);
-            snow.fadeTime = 0.5f;
-            snow.snowwait = 0.5f;
-            snow.gameObject.SetActive(false);
-            loader.snowSceneTransition = snow;
-            loader.loadingBar = AppTest.Make<LoadingBar>("Loading Bar", loader);
-            loader.loadingBar.slider = loader.loadingBar.gameObject.AddComponent<Slider>();
-            loader.loadingBar.displayText = AppTest.Make<TextMeshProUGUI>("Percent", loader.loadingBar);
-            loader.UpsellPrefab = Engine.MakePrefab("Upsell");
-            AppTest.Set(loader, "externalDataLoader", go.AddComponent<ExternalDataLoader>());
-        }
-
-        static void PopUps(GameObject go)
-        {
-            var windows = go.AddComponent<GlobalPopUpWindows>();
-            windows.background = AppTest.Make<RectTransform>("Background", windows);
-            windows.background.gameObject.SetActive(false);
-            windows.modalPopup = AppTest.Make<ModalPopupWindow>("Modal", windows);
-            windows.modalPopup.window = AppTest.Make<RectTransform>("Window", windows.modalPopup);
-            windows.modalPopup.window.gameObject.SetActive(false);
-            windows.modalPopup.message = AppTest.Make<TextMeshProUGUI>("Message", windows.modalPopup.window);
-            windows.modalPopup.button = AppTest.Make<Button>("Button", windows.modalPopup.window);
-            windows.modalPopup.buttonText = AppTest.Make<TextMeshProUGUI>("Text", windows.modalPopup.button);
-            var two = windows.modalTwoOptionPopup = AppTest.Make<ModalTwoOptionPopupWindow>("Two Option Modal", windows);
-            two.window = AppTest.Make<RectTransform>("Window", two);
-            two.window.gameObject.SetActive(false);
-            two.message = AppTest.Make<TextMeshProUGUI>("Message", two.window);
-            two.leftButton = AppTest.Make<Button>("Left", two.window);
-            two.leftButtonText = AppTest.Make<TextMeshProUGUI>("Text", two.leftButton);
-            two.rightButton = AppTest.Make<Button>("Right", two.window);
-            two.rightButtonText = AppTest.Make<TextMeshProUGUI>("Text", two.rightButton);
         }
     }
 }

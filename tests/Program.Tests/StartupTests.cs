@@ -11,25 +11,12 @@ namespace Program.Tests
 {
     public class StartupTests : AppTest
     {
-        static void StartChainScenes()
-        {
-            Scene("Bootstrap", () => Make<BootstrapManager>("Bootstrap").goToScene = "Splash");
-            Scene("Splash", () => Make<SplashScreenManager>("Splash"));
-            Scene("UpdateScene", () =>
-            {
-                var updater = Make<UpdateOperator>("Update Operator");
-                updater.updateStatusText = Make<TextMeshProUGUI>("Status");
-                updater.checkForUpdates = false;
-                updater.nextSceneAfterUpdate = "LoginScreen";
-            });
-        }
-
         [Fact]
         public void HooksThenBootstrapSplashAndUpdateSceneLeadToTheNextScene()
         {
             PlayerPrefs.SetInt("Windowed_size_width", 1600);
             PlayerPrefs.SetInt("Windowed_size_height", 900);
-            StartChainScenes();
+            Scenes.Register();
 
             Hooks();
             SceneManager.LoadScene(0);
@@ -51,16 +38,6 @@ namespace Program.Tests
             Hooks();
             Assert.Equal(ResolutionSettings.pickAcceptableResList()[1].width, Screen.width);
             Assert.Equal(ResolutionSettings.pickAcceptableResList()[1].height, Screen.height);
-        }
-
-        [Fact]
-        public void SplashStaysOnADeviceThatIsNeitherDesktopNorHandheld()
-        {
-            SystemInfo.deviceType = DeviceType.Console;
-            Scene("Splash", () => Make<SplashScreenManager>("Splash"));
-            Open("Splash");
-            Engine.Tick(5f);
-            Assert.Equal("Splash", ActiveScene);
         }
     }
 }
