@@ -1,17 +1,15 @@
-// Stand-in for the NativeShare plugin (the system share sheet): a share is recorded in Shared,
-// nothing is shown.
+// Stand-in for the NativeShare plugin: the mobile share sheet. Nothing is shown; each Share() is
+// kept in Shared so the host or a test can see what the user was offered.
 using System.Collections.Generic;
 
 public class NativeShare
 {
-    /// <summary>What each Share() handed to the system: text, subject and files.</summary>
     public static readonly List<NativeShare> Shared = new List<NativeShare>();
-    static NativeShare() { StandIn.StandInHooks.OnReset += () => Shared.Clear(); }
-    public string Text { get; private set; }
-    public string Subject { get; private set; }
-    public readonly List<string> Files = new List<string>();
-    public NativeShare SetText(string text) { Text = text; return this; }
-    public NativeShare SetSubject(string subject) { Subject = subject; return this; }
-    public NativeShare AddFile(string filePath, string mime = null) { Files.Add(filePath); return this; }
+    public readonly List<string> files = new List<string>();
+    public string subject, text;
+
+    public NativeShare AddFile(string filePath, string mime = null) { files.Add(filePath); return this; }
+    public NativeShare SetSubject(string subject) { this.subject = subject; return this; }
+    public NativeShare SetText(string text) { this.text = text; return this; }
     public void Share() => Shared.Add(this);
 }

@@ -38,9 +38,9 @@ namespace TMPro
     {
         string textValue = "";
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public void SetText(string sourceText) => text = sourceText;
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36;
-        public void SetText(string sourceText) => text = sourceText;
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
         public Material fontMaterial { get; set; } = new Material();
         /// <summary>Lines of the text at 1.2 × the font size each (nothing is laid out).</summary>
@@ -68,6 +68,11 @@ namespace TMPro
         }
     }
     public class TextMeshProUGUI : TMP_Text { }
+    /// <summary>A world-space text: drawn by a mesh renderer of its own.</summary>
+    public class TextMeshPro : TMP_Text
+    {
+        public Renderer renderer => GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+    }
 
     public static class TMP_TextUtilities
     {
@@ -100,6 +105,7 @@ namespace TMPro
         public TMP_Text captionText { get; set; }
         int v;
         public int value { get => v; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
         void Set(int nv, bool notify)
         {
             nv = options.Count == 0 ? 0 : Mathf.Clamp(nv, 0, options.Count - 1);
@@ -113,21 +119,20 @@ namespace TMPro
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = options.Count > v ? options[v].text : ""; }
     }
-
-    /// <summary>A text field: keeps its text (raising onValueChanged) and content type; a test or the
-    /// Player types by setting text and ends the edit with EndEdit.</summary>
     public class TMP_InputField : Selectable
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEngine.Events.UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEngine.Events.UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public ContentType contentType { get; set; }
-        string t = "";
-        public string text { get => t; set { value ??= ""; if (value == t) return; t = value; onValueChanged.Invoke(value); } }
         public void ForceLabelUpdate() { }
         /// <summary>The user leaves the field (stand-in call).</summary>
-        public void EndEdit() => onEndEdit.Invoke(t);
+        public void EndEdit() => onEndEdit.Invoke(textValue);
+        public Graphic placeholder { get; set; }
+        string textValue = "";
+        public string text { get => textValue; set { string v = value ?? ""; if (v == textValue) return; textValue = v; onValueChanged.Invoke(v); } }
+        public void SetTextWithoutNotify(string input) => textValue = input ?? "";
     }
 }

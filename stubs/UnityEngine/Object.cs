@@ -58,6 +58,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original) => Engine.Clone(original, null, false, null, null);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static Object FindFirstObjectByType(Type type) => FindObjectOfType(type);
@@ -139,8 +140,16 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T found && found != null) return found;
+            return default;
+        }
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        /// <summary>As Unity: the object's own components are found even while it is inactive.</summary>
+        public T GetComponentInChildren<T>(bool includeInactive = false) => components.Where(c => !c.destroyed).OfType<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
             => Descendants(includeInactive).SelectMany(g => g.components).Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
 
@@ -166,16 +175,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
     }
 
     public class Behaviour : Component
@@ -202,9 +204,29 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
-        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
-        IEnumerator InvokeLater(string methodName, float time) { yield return new WaitForSeconds(time); Engine.CallMethod(this, methodName, null); }
+
+        // Invoke runs on the engine's clock as a coroutine of this behaviour.
+        readonly List<(string method, Coroutine routine)> invoked = new List<(string, Coroutine)>();
+        IEnumerator InvokeRoutine(string methodName, float time, float repeatRate)
+        {
+            yield return new WaitForSeconds(time);
+            while (true)
+            {
+                Engine.CallMethod(this, methodName, null);
+                if (repeatRate < 0) yield break;
+                yield return new WaitForSeconds(repeatRate);
+            }
+        }
+        public void Invoke(string methodName, float time) => invoked.Add((methodName, StartCoroutine(InvokeRoutine(methodName, time, -1f))));
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => invoked.Add((methodName, StartCoroutine(InvokeRoutine(methodName, time, repeatRate))));
+        public void CancelInvoke() => CancelInvoke(null);
+        public void CancelInvoke(string methodName)
+        {
+            foreach (var i in invoked.Where(i => methodName == null || i.method == methodName).ToList()) { StopCoroutine(i.routine); invoked.Remove(i); }
+        }
     }
 
     public class ScriptableObject : Object
@@ -241,6 +263,7 @@ namespace UnityEngine
             parentRef.children.Insert(Math.Max(0, Math.Min(index, parentRef.children.Count)), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         internal void AdoptFrom(Transform old)
         {
@@ -283,6 +306,19 @@ namespace UnityEngine
             set => localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value;
         }
 
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 right => rotation * Vector3.right;
+        public void Translate(Vector3 translation) => localPosition += localRotation * translation;
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+        public Vector3 InverseTransformVector(Vector3 v)
+        {
+            Vector3 local = Quaternion.Inverse(rotation) * v;
+            Vector3 s = WorldScale;
+            return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+        }
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(WorldScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
