@@ -187,6 +187,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ASlowerSolveKeepsTheBestTime()
+        {
+            PlayerPrefs.SetInt("Puzzle_Tree", 2);
+            Pick(0);
+            Drag(Piece(0), Slot(0).transform.position);
+            Engine.Tick(3f);
+            Drag(Piece(1), Slot(1).transform.position);
+            Assert.Equal(" Best Time: 00:02 | Time: 00:03", Get<TextMeshProUGUI>(end, "_timeTxt").text);
+            Assert.Equal(2, PlayerPrefs.GetInt("Puzzle_Tree"));
+        }
+
+        [Fact]
         public void EndPopupPlaysAgainPicksAnotherPuzzleOrGoesHome()
         {
             Pick(1);
