@@ -71,6 +71,8 @@ namespace StandIn
             Application.Reset();
             GUIUtility.systemCopyBuffer = "";
             SystemInfo.deviceType = DeviceType.Desktop;
+            SystemInfo.operatingSystemFamily = OperatingSystemFamily.Windows;
+            Application.platform = RuntimePlatform.WindowsPlayer;
             StandInHooks.RaiseReset();
         }
 
