@@ -144,6 +144,7 @@ namespace UnityEngine
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
@@ -152,11 +153,19 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
+        public static string identifier { get; set; } = "com.example.advent";
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The URL the app was opened with (a deep link); the Player or a test sets it.</summary>
+        public static string absoluteURL { get; set; } = "";
+        public static event Action<string> deepLinkActivated;
+        /// <summary>The system opens the app on a deep link while it runs (stand-in call).</summary>
+        public static void OpenDeepLink(string url) { absoluteURL = url; deepLinkActivated?.Invoke(url); }
+        internal static void Reset() { absoluteURL = ""; deepLinkActivated = null; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; platform = RuntimePlatform.WindowsPlayer; }
         public static bool isEditor => false;
         public static string consoleLogPath => System.IO.Path.Combine(persistentDataPath, "Player.log");
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
     }
 
     public struct Resolution

@@ -227,6 +227,7 @@ namespace UnityEngine
         public int Rendered { get; private set; }
         public void Render() => Rendered++;
         public RenderTexture targetTexture { get; set; }
+        public Color backgroundColor { get; set; }
         public RenderTexture activeTexture => targetTexture;
         float UnitsPerPixel => 2f * orthographicSize / Math.Max(1, Screen.height);
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -240,6 +241,7 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
             return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
+        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
     }
 
