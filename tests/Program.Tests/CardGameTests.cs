@@ -45,7 +45,6 @@ namespace Program.Tests
             setup?.Invoke(table);
             go.SetActive(true);
             sol = table;
-            Engine.Tick(1);
             return table;
         }
 
@@ -74,11 +73,15 @@ namespace Program.Tests
         }
 
         /// <summary>Presses and releases on a card, then lets the board settle.</summary>
-        protected void Tap(Card card)
+        protected void Tap(Card card, int times = 1)
         {
             var e = Over(card.gameObject);
-            Pointer.OnPointerDown(e);
-            Pointer.OnPointerUp(e);
+            for (int i = 0; i < times; i++)
+            {
+                Pointer.OnPointerDown(e);
+                Pointer.OnPointerUp(e);
+                Engine.RunFrames(1);
+            }
             Engine.Tick(1.5f);
         }
 
@@ -94,11 +97,25 @@ namespace Program.Tests
             Input.mousePosition = cam.WorldToScreenPoint(target.transform.position);
             Pointer.OnDrag(e);
             Engine.RunFrames(1);
-            Pointer.OnEndDrag(e);
             Pointer.OnPointerUp(e);
+            Pointer.OnEndDrag(e);
             Engine.Tick(1.5f);
         }
 
-        protected string Board => string.Join("|", game.stacks.Select(s => s.Print()));
+        /// <summary>Lays out a board through the game's own loader: the cards of each stack in stack order
+        /// (suit then rank, ? face down, "" empty).</summary>
+        protected void Lay(params string[] stacks)
+        {
+            var states = Make<SolitaireStateManager>("States");
+            states.solitairegame = sol;
+            var lines = new System.Collections.Generic.List<string> { "###Notation readable" };
+            for (int i = 0; i < game.stacks.Count; i++)
+                lines.Add(game.stacks[i].GetType().Name + ": " + (i < stacks.Length && stacks[i] != "" ? stacks[i] : "EMPTY"));
+            states.LoadBoardStateFromText(string.Join("\n", lines));
+            Engine.Tick(1);
+        }
+
+        /// <summary>All thirteen cards of a suit, Ace first, face up.</summary>
+        protected static string Run(char suit, int count = 13) => string.Join(",", "A23456789TJQK".Take(count).Select(r => suit + "" + r));
     }
 }

@@ -17,6 +17,7 @@ namespace Program.Tests
         public TriPeaksTests()
         {
             table = Table<TripeaksSolitaireComponent>(SolitaireGame.TRIPEAKS, t => t.gameFile = "tripeaks");
+            Engine.Tick(1);
             states = Make<SolitaireStateManager>("States");
             states.solitairegame = table;
         }
