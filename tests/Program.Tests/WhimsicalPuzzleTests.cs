@@ -29,6 +29,7 @@ namespace Program.Tests
         GameStateMachine machine;
         WhimsySceneManager manager;
         ZoomController zoom;
+        OptionsPopup options;
         Transform boards;
 
         public WhimsicalPuzzleTests()
@@ -68,6 +69,15 @@ namespace Program.Tests
                 sfx.Select = new List<AudioClip> { Prefabs.Clip("select1"), Prefabs.Clip("select2") };
                 zoom = Make<ZoomController>("Zoom");
                 zoom._boardContainer = boards;
+                options = Make<OptionsPopup>("Options Popup");
+                options.game = machine;
+                options.ShowHintOn = Make<Toggle>("Show Hint On", options);
+                options.ShowHintOff = Make<Toggle>("Show Hint Off", options);
+                options.SnappableOn = Make<Toggle>("Snappable On", options);
+                options.SnappableOff = Make<Toggle>("Snappable Off", options);
+                Set(options, "ModalWindow", new GameObject("Options Window"));
+                Set(options, "overlay", new GameObject("Overlay"));
+                Set(options, "_resetModal", WhimsyPuzzleTests.Hidden<ConfirmModal>("Options Reset Modal"));
             });
             Open(Level);
         }
@@ -252,6 +262,27 @@ namespace Program.Tests
             Assert.True(Board().HintVisable);
             Assert.True(HintImage.gameObject.activeSelf);
             Assert.True(manager.Hint_Toggle_On.isOn);
+        }
+
+        [Fact]
+        public void OptionsPopupSavesTheHintAtOnceAndSnappingOnItsConfirmWithAReload()
+        {
+            Play(0);
+            Tap(options.ShowHintOn);
+            Engine.Tick(3.5f);
+            Assert.Equal(1, PlayerPrefs.GetInt("WHIMSICAL_PUZZLE_HINT"));
+            Assert.True(Board().HintVisable);
+            Assert.True(HintImage.gameObject.activeSelf);
+
+            var first = Board();
+            Tap(options.SnappableOff);
+            Assert.False(Get<GameObject>(options, "ModalWindow").activeSelf);
+            Get<ConfirmModal>(options, "_resetModal").onConfirm();
+            Engine.RunFrames(2);
+            Assert.True(first == null);
+            Assert.Equal(0, PlayerPrefs.GetInt("WHIMSICAL_PUZZLE_SNAPPABLE"));
+            Assert.False(Board().Snappable);
+            Assert.True(options.SnappableOff.isOn);
         }
 
         [Fact]
