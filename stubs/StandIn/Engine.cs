@@ -68,6 +68,7 @@ namespace StandIn
             Directory.CreateDirectory(Application.dataPath);
             PlayerPrefs.Reload();
             Screen.Reset();
+            Application.Reset();
             GUIUtility.systemCopyBuffer = "";
             SystemInfo.deviceType = DeviceType.Desktop;
             SystemInfo.operatingSystemFamily = OperatingSystemFamily.Windows;
@@ -133,6 +134,7 @@ namespace StandIn
             Time.Advance(dt);
             RunFinishedTasks();
             CallStarts();
+            foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "FixedUpdate", null);
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
             StandInHooks.RaiseFrame();
             StepRoutines(Wait.Frame);
