@@ -15,7 +15,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum RotateMode { Fast, LocalAxisAdd = 3 }
-    public enum Ease { Unset = 0, Linear = 1, InSine = 2, OutSine = 3, InOutSine = 4, InCubic = 8, InOutCubic = 10 }
+    public enum Ease { Unset = 0, Linear = 1, InSine = 2, OutSine = 3, InOutSine = 4, InCubic = 8, OutCubic = 9, InOutCubic = 10 }
     public enum LoopType { Restart = 0, Yoyo = 1, Incremental = 2 }
 
     public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
@@ -161,6 +161,7 @@ namespace DG.Tweening
         public Sequence Insert(float atPosition, Tween t) => Add(atPosition, t);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
         public Sequence AppendCallback(TweenCallback callback) { parts.Add(new Part { at = duration, call = callback }); return this; }
+        public Sequence InsertCallback(float atPosition, TweenCallback callback) { parts.Add(new Part { at = atPosition, call = callback }); duration = Math.Max(duration, atPosition); return this; }
         /// <summary>Takes the loops, auto-kill and step callback of the parameters (easing stays linear).</summary>
         public Sequence SetAs(TweenParams tweenParams)
         {
@@ -320,6 +321,9 @@ namespace DG.Tweening
         { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.position.z; else { var p = tr.position; p.z = s + (end - s) * t; tr.position = p; } }); }
         public static Tweener DOScale(this Transform tr, Vector3 end, float duration)
         { Vector3 s = default; return Make(tr, duration, (t, b) => { if (b) s = tr.localScale; else tr.localScale = Vector3.LerpUnclamped(s, end, t); }); }
+        public static Tweener DOScale(this Transform tr, float end, float duration) => tr.DOScale(new Vector3(end, end, end), duration);
+        public static Tweener DOScaleX(this Transform tr, float end, float duration) => Scalar(tr, duration, () => tr.localScale.x, v => tr.localScale = new Vector3(v, tr.localScale.y, tr.localScale.z), end);
+        public static Tweener DOScaleY(this Transform tr, float end, float duration) => Scalar(tr, duration, () => tr.localScale.y, v => tr.localScale = new Vector3(tr.localScale.x, v, tr.localScale.z), end);
         public static Tweener DOAnchorPosX(this RectTransform tr, float end, float duration)
         { float s = 0; return Make(tr, duration, (t, b) => { if (b) s = tr.anchoredPosition.x; else tr.anchoredPosition = new Vector2(s + (end - s) * t, tr.anchoredPosition.y); }); }
         /// <summary>Kills the tweens made on this component; returns how many.</summary>
@@ -357,6 +361,13 @@ namespace DG.Tweening
                 tr.localPosition = s + new Vector3(UnityEngine.Random.Range(-k, k), UnityEngine.Random.Range(-k, k), 0f);
             });
         }
+    }
+
+    /// <summary>DOTween's UI module: the same shortcuts, called as static methods.</summary>
+    public static class DOTweenModuleUI
+    {
+        public static Tweener DOAnchorPosY(RectTransform target, float endValue, float duration, bool snapping = false) => target.DOAnchorPosY(endValue, duration, snapping);
+        public static Tweener DOFade(CanvasGroup target, float endValue, float duration) => target.DOFade(endValue, duration);
     }
 }
 

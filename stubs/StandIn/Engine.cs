@@ -69,8 +69,11 @@ namespace StandIn
             Directory.CreateDirectory(Application.dataPath);
             PlayerPrefs.Reload();
             Screen.Reset();
+            Application.Reset();
             GUIUtility.systemCopyBuffer = "";
             SystemInfo.deviceType = DeviceType.Desktop;
+            SystemInfo.operatingSystemFamily = OperatingSystemFamily.Windows;
+            Application.platform = RuntimePlatform.WindowsPlayer;
             StandInHooks.RaiseReset();
         }
 
@@ -132,6 +135,7 @@ namespace StandIn
             Time.Advance(dt);
             RunFinishedTasks();
             CallStarts();
+            foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "FixedUpdate", null);
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
             // FixedUpdate runs once per whole fixed step that the frame covers, as in Unity.
             for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)

@@ -41,6 +41,10 @@ namespace TMPro
         public void SetText(string sourceText) => text = sourceText;
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36;
+        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
+        public Material fontMaterial { get; set; } = new Material();
+        /// <summary>Lines of the text at 1.2 × the font size each (nothing is laid out).</summary>
+        public float preferredHeight => string.IsNullOrEmpty(text) ? 0 : text.Split('\n').Length * fontSize * 1.2f;
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public float lineSpacing { get; set; }
@@ -117,8 +121,15 @@ namespace TMPro
     }
     public class TMP_InputField : Selectable
     {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class OnChangeEvent : UnityEngine.Events.UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEngine.Events.UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public ContentType contentType { get; set; }
+        public void ForceLabelUpdate() { }
+        /// <summary>The user leaves the field (stand-in call).</summary>
+        public void EndEdit() => onEndEdit.Invoke(textValue);
         public Graphic placeholder { get; set; }
         string textValue = "";
         public string text { get => textValue; set { string v = value ?? ""; if (v == textValue) return; textValue = v; onValueChanged.Invoke(v); } }

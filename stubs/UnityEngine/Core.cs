@@ -106,10 +106,13 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     // ---------- PlayerPrefs ----------
+    public class MissingComponentException : Exception { public MissingComponentException(string message) : base(message) { } }
+
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values = new Dictionary<string, object>();
@@ -128,6 +131,7 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save()
         {
@@ -140,6 +144,7 @@ namespace UnityEngine
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.GetTempPath();
@@ -148,11 +153,19 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Advent";
+        public static string identifier { get; set; } = "com.example.advent";
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The URL the app was opened with (a deep link); the Player or a test sets it.</summary>
+        public static string absoluteURL { get; set; } = "";
+        public static event Action<string> deepLinkActivated;
+        /// <summary>The system opens the app on a deep link while it runs (stand-in call).</summary>
+        public static void OpenDeepLink(string url) { absoluteURL = url; deepLinkActivated?.Invoke(url); }
+        internal static void Reset() { absoluteURL = ""; deepLinkActivated = null; internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; platform = RuntimePlatform.WindowsPlayer; }
         public static bool isEditor => false;
         public static string consoleLogPath => System.IO.Path.Combine(persistentDataPath, "Player.log");
         public static void OpenURL(string url) { Engine.OpenedUrls.Add(url); Debug.Log("[OpenURL] " + url); }
         public static void Quit() => Engine.Quit();
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
     }
 
     public struct Resolution
@@ -195,7 +208,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Minus = 45, Equals = 61,
-        A = 97, D = 100, G = 103, H = 104, R = 114, S = 115,
+        A = 97, B = 98, C = 99, D = 100, G = 103, H = 104, R = 114, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
         LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323
@@ -208,6 +221,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; set; }
+        public static bool anyKey => held.Count > 0;
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;

@@ -27,6 +27,13 @@ namespace UnityEngine
         public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * width), (int)(v * height));
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[Index(x, y)] = c; }
         public Color[] GetPixels() => (Color[])pixels.Clone();
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return block;
+        }
         public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
         public Color32[] GetPixels32() => pixels.Select(c => (Color32)c).ToArray();
         public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
@@ -88,6 +95,8 @@ namespace UnityEngine
         public float pixelsPerUnit { get; private set; } = 100f;
         /// <summary>The sprite's area in its texture (sprites are not packed, so its rect).</summary>
         public Rect textureRect => rect;
+        /// <summary>The rect in world units (a blank sprite made with new is one unit square).</summary>
+        public Bounds bounds => new Bounds(Vector3.zero, rect.width > 0 ? new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0) : new Vector3(1, 1, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
             => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
@@ -107,6 +116,7 @@ namespace UnityEngine
         public void SetInt(string name, int value) => properties[name] = value;
         public void SetFloat(string name, float value) => properties[name] = value;
         public void SetTexture(string name, Texture value) => properties[name] = value;
+        public Texture GetTexture(string name) => properties.TryGetValue(name, out var v) ? v as Texture : null;
         public float GetFloat(string name) => properties.TryGetValue(name, out var v) ? (float)v : 0f;
         public Color GetColor(string name) => properties.TryGetValue(name, out var v) ? (Color)v : Color.clear;
         public Vector2 mainTextureOffset { get; set; }
@@ -173,6 +183,7 @@ namespace UnityEngine
     {
         public Material material { get; set; } = new Material();
         public int sortingOrder { get; set; }
+        public bool enabled { get; set; } = true;
         public int sortingLayerID { get; set; }
         readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
         public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.values.Clear(); foreach (var v in block.values) dest.values[v.Key] = v.Value; }
@@ -217,6 +228,7 @@ namespace UnityEngine
         public int Rendered { get; private set; }
         public void Render() => Rendered++;
         public RenderTexture targetTexture { get; set; }
+        public Color backgroundColor { get; set; }
         public RenderTexture activeTexture => targetTexture;
         float UnitsPerPixel => 2f * orthographicSize / Math.Max(1, Screen.height);
         public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -230,6 +242,7 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
             return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
+        public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
         public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / Math.Max(1, Screen.width), s.y / Math.Max(1, Screen.height), s.z); }
     }
 
@@ -405,6 +418,11 @@ namespace UnityEngine
         static IEnumerable<Collider2D> Live(int layerMask) => Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0);
         internal static bool Meet(Bounds a, Bounds b) => a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = -1) => Live(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
+        /// <summary>The collider nearest the point among those whose bounds come within radius of it.</summary>
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = -1)
+            => OverlapCircleAll(point, radius, layerMask).OrderBy(c => ((Vector2)c.bounds.center - point).magnitude).FirstOrDefault();
+        /// <summary>Layers are not kept apart: every collider stays a query target.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
         /// <summary>Colliders whose bounds come within radius of the point.</summary>
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -1)
             => Live(layerMask).Where(c => { Bounds b = c.bounds; float dx = Math.Max(b.min.x - point.x, Math.Max(0, point.x - b.max.x)), dy = Math.Max(b.min.y - point.y, Math.Max(0, point.y - b.max.y)); return dx * dx + dy * dy <= radius * radius; }).ToArray();

@@ -11,6 +11,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -47,6 +48,14 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg) { InvokePersistent(arg); foreach (var c in calls.ToList()) c(arg); }
     }
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        readonly List<UnityAction<T0, T1, T2>> calls = new List<UnityAction<T0, T1, T2>>();
+        public void AddListener(UnityAction<T0, T1, T2> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => calls.Remove(call);
+        public void Invoke(T0 a, T1 b, T2 c) { InvokePersistent(a, b, c); foreach (var call in calls.ToList()) call(a, b, c); }
+    }
 }
 
 namespace UnityEngine
@@ -79,6 +88,12 @@ namespace UnityEngine
             rect.GetWorldCorners(c);
             return screenPoint.x >= c[0].x && screenPoint.x <= c[2].x && screenPoint.y >= c[0].y && screenPoint.y <= c[2].y;
         }
+        /// <summary>The screen point on the rectangle's plane (a screen-space canvas: no camera projection).</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            return true;
+        }
         /// <summary>The screen point in the rect's local space (an overlay canvas: screen and world coincide).</summary>
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
@@ -100,6 +115,9 @@ namespace UnityEngine
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
+    public class Font : Object { }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }
 
 namespace UnityEngine.UI
@@ -128,7 +146,21 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
+        public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
+        public FontStyle fontStyle { get; set; }
+        public TextAnchor alignment { get; set; }
     }
+    public class LayoutElement : UIBehaviour
+    {
+        public float minHeight { get; set; } = -1;
+    }
+    public class Shadow : UIBehaviour
+    {
+        public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
+        public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
+    }
+    public class Outline : Shadow { }
 
     [Serializable]
     public struct ColorBlock
@@ -200,6 +232,13 @@ namespace UnityEngine.UI
         }
     }
     /// <summary>Keeps its scroll position (0 left, 1 right) and velocity; nothing is laid out.</summary>
+    public class Dropdown : Selectable
+    {
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        int v;
+        public int value { get => v; set { if (v == value) return; v = value; onValueChanged.Invoke(value); } }
+    }
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
@@ -227,21 +266,31 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
+        /// <summary>The objects the pointer is over, as the sender sets them.</summary>
+        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    /// <summary>Turns pointer hits on 2D colliders on and off; hits themselves come from PointerOver.</summary>
+    public class Physics2DRaycaster : UIBehaviour { }
 
     /// <summary>The event system: what is under the pointer is set by the Player or a test (PointerOver).</summary>
     public class EventSystem : UIBehaviour
     {
         static EventSystem currentRef;
+        static EventSystem() => StandIn.StandInHooks.OnReset += () => currentRef = null;
         public static EventSystem current { get => currentRef != null ? currentRef : (currentRef = FindObjectOfType<EventSystem>()); set => currentRef = value; }
         /// <summary>The UI objects under the pointer, topmost first.</summary>
         public List<GameObject> PointerOver { get; } = new List<GameObject>();
+        public GameObject currentSelectedGameObject { get; private set; }
+        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
         public bool IsPointerOverGameObject() => PointerOver.Any(g => g != null && g.activeInHierarchy);
         public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
