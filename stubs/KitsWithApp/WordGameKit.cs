@@ -65,6 +65,9 @@ namespace ZaldaTix.WordGame
         public List<UIScreen> uiScreens = new List<UIScreen>();
         public string CurrentScreenId { get; private set; }
 
+        /// <summary>Each screen is initialized once, as the controller starts.</summary>
+        void Start() { foreach (UIScreen screen in uiScreens) screen.Initialize(); }
+
         public void Show(string id) => Show(id, false, false, false, Tween.TweenStyle.EaseIn, null, null);
         public void ShowDefault(string id) => Show(id);
 
