@@ -35,7 +35,8 @@ namespace DG.Tweening
         internal abstract void Apply(float t);
         internal virtual void LoopRestart() { }
         // A yoyo loop plays its odd rounds backwards.
-        internal void ApplyLoop(float t) { Apply(loopType == LoopType.Yoyo && loopsDone % 2 == 1 ? 1f - t : t); onUpdate?.Invoke(); }
+        internal void ApplyLoop(float t) => ApplyLoop(t, loopsDone);
+        internal void ApplyLoop(float t, int loop) { Apply(loopType == LoopType.Yoyo && loop % 2 == 1 ? 1f - t : t); onUpdate?.Invoke(); }
         void EnsureBegun() { if (!begun) { begun = true; Begin(); } }
         /// <summary>Advances by dt (backwards when isBackwards); returns true once finished.</summary>
         internal bool Step(float dt)
@@ -57,9 +58,12 @@ namespace DG.Tweening
             while (true)
             {
                 float t = duration <= 0 ? 1f : Math.Min(1f, elapsed / duration);
-                ApplyLoop(t);
+                // As DOTween, a loop counts as completed when its last step is applied (callbacks
+                // placed at its end already see it).
+                int loop = loopsDone;
+                if (t >= 1f) loopsDone++;
+                ApplyLoop(t, loop);
                 if (t < 1f) return false;
-                loopsDone++;
                 onStepComplete?.Invoke();
                 if (loops >= 0 && loopsDone >= loops) { onComplete?.Invoke(); return true; }
                 elapsed -= duration;

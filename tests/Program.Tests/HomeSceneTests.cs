@@ -135,6 +135,164 @@ namespace Program.Tests
             Assert.Equal((true, 1f), (star.isActive, Alpha(star)));
         }
 
+        /// <summary>A room of easter eggs on the eggs' layer, each at its own place: toggles, a cycle of two pieces and tap-to-play ones.</summary>
+        static void EggRoom()
+        {
+            Engine.RegisterResource("UI/Click_1_18_10", Prefabs.Clip("click"));
+            var data = WorldInput();
+            T Egg<T>(string name, int x) where T : Component
+            {
+                var c = Make<BoxCollider2D>(name);
+                (c.gameObject.layer, c.transform.position) = (5, new Vector3(x * 2, 0, 0));
+                return c.gameObject.AddComponent<T>();
+            }
+            var lights = Egg<HomebaseTwinkleLights>("Lights", 0);
+            (lights.staticLightsOff, lights.staticLightsOn, lights.animatedLights) = (new GameObject("Off"), new GameObject("On"), new GameObject("Twinkle"));
+            var fire = Egg<FireplaceFlicker>("Fire", 1);
+            (fire.flames, fire.glow, fire.highlights) = (Make<SpriteRenderer>("Flames"), Make<SpriteRenderer>("Glow"), Make<SpriteRenderer>("Highlights"));
+            fire.embers = Make<ParticleSystem>("Embers");
+            Egg<Animator>("Snowglobe", 2).gameObject.AddComponent<EasterEggToggleAnimator>();
+            var group = Egg<EasterEggToggleGroup>("Garland", 3);
+            for (int i = 0; i < 3; i++) Make<SpriteRenderer>("Bulb " + i, group);
+            group.gameObject.AddComponent<AudioSource>();
+            var pillows = Egg<EasterEggCycleMultiple>("Pillows", 4);
+            pillows.MultiDecor = Enumerable.Range(0, 2).Select(i => new EasterEggCycleMultiple.Decor
+            {
+                decorSprite = Make<SpriteRenderer>("Pillow " + i),
+                decorOptions = Enumerable.Range(0, 3).Select(o => new Sprite { name = $"pillow {i}.{o}" }).ToList()
+            }).ToList();
+            data.Toggles = new List<GameObject> { lights.gameObject, fire.gameObject, GameObject.Find("Snowglobe"), group.gameObject };
+            data.Cycles = new List<GameObject> { pillows.gameObject };
+            Egg<Animator>("Clock", 5).gameObject.AddComponent<EasterEggClock>();
+            (Object.FindObjectOfType<EasterEggClock>().hourHand, Object.FindObjectOfType<EasterEggClock>().minuteHand) = (new GameObject("Hour"), new GameObject("Minute"));
+            Egg<Animator>("Cat", 6).gameObject.AddComponent<EasterEggPlayAnimator>();
+        }
+
+        [Fact]
+        public void EasterEggsChangeOnATapAndTheirSavedStatesComeBackOnTheNextVisit()
+        {
+            Scene("Homebase", EggRoom);
+            Open("Homebase");
+            var lights = Object.FindObjectOfType<HomebaseTwinkleLights>();
+            var fire = Object.FindObjectOfType<FireplaceFlicker>();
+            var group = Object.FindObjectOfType<EasterEggToggleGroup>();
+            var pillows = Object.FindObjectOfType<EasterEggCycleMultiple>();
+            Assert.True(lights.staticLightsOff.activeSelf);
+            Tap(lights);
+            Tap(lights);
+            Assert.True(lights.animatedLights.activeSelf && !lights.staticLightsOn.activeSelf);
+            Tap(fire);
+            Tap(fire);
+            Assert.True(fire.isActive);
+            Engine.Tick(1f);
+            Assert.Equal((1f, 20f), (fire.flames.color.a, fire.embers.emission.rateOverTime));
+            Assert.InRange(fire.glow.color.a, 0.6f, 1f);
+            Tap(Object.FindObjectOfType<EasterEggToggleAnimator>());
+            Tap(group);
+            Engine.Tick(1f);
+            Assert.All(group.GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(1f, r.color.a));
+            Tap(pillows);
+            Tap(pillows);
+            Tap(pillows);
+            Tap(pillows);
+            Assert.Equal(new[] { "pillow 0.1", "pillow 1.1" }, pillows.MultiDecor.Select(d => d.decorSprite.sprite.name));
+            Assert.Equal("{\"items\":[{\"key\":\"Lights\",\"value\":2},{\"key\":\"Fire\",\"value\":1},{\"key\":\"Snowglobe\",\"value\":1},{\"key\":\"Garland\",\"value\":1},{\"key\":\"Pillows\",\"value\":202}]}", SavedState);
+
+            Open("Homebase");
+            Assert.True(Object.FindObjectOfType<HomebaseTwinkleLights>().animatedLights.activeSelf);
+            Assert.Equal(1f, Object.FindObjectOfType<FireplaceFlicker>().flames.color.a);
+            Assert.Equal(1, GameObject.Find("Snowglobe").GetComponent<Animator>().GetInteger("NewState"));
+            Assert.Equal(new[] { "pillow 0.1", "pillow 1.1" }, Object.FindObjectOfType<EasterEggCycleMultiple>().MultiDecor.Select(d => d.decorSprite.sprite.name));
+        }
+
+        [Fact]
+        public void TapToPlayEggsPlayTheirAnimationAndTheClockSpinsBackToTheTime()
+        {
+            Day(10, 3);
+            Engine.Build(EggRoom);
+            Engine.RunFrames(1);
+            var clock = Object.FindObjectOfType<EasterEggClock>();
+            Assert.Equal(360f - 90f, clock.hourHand.transform.eulerAngles.z, 1);
+            Tap(clock);
+            Engine.Tick(0.5f);
+            Assert.Equal(90f, clock.hourHand.transform.eulerAngles.z, 0);
+            Engine.Tick(1.7f);
+            Assert.Equal(270f, clock.hourHand.transform.eulerAngles.z, 1);
+            Assert.Contains("Transition", clock.GetComponent<Animator>().Triggers);
+            Tap(GameObject.Find("Cat").transform);
+            Assert.Contains("Transition", GameObject.Find("Cat").GetComponent<Animator>().Triggers);
+        }
+
+        [Fact]
+        public void ShufflingTheDecorAsksFirstThenSavesARandomPickForEachCycle()
+        {
+            var shuffle = Engine.Build(() =>
+            {
+                EggRoom();
+                var r = Make<RandomDecor>("Shuffle");
+                Set(r, "dataManager", Object.FindObjectOfType<InteractiveObjectDataManager>());
+                Set(r, "confirmModal", Make<ConfirmModal>("Confirm"));
+                return r;
+            });
+            Engine.RunFrames(1);
+            shuffle.ConfirmShuffle();
+            var modal = Get<ConfirmModal>(shuffle, "confirmModal");
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Homebase.json")));
+            modal.onConfirm();
+            Assert.Matches("{\"items\":\\[{\"key\":\"Pillows\",\"value\":[1-3]0[1-3]}]}", SavedState);
+            shuffle.ConfirmShuffle();
+            Assert.True(Get<bool>(shuffle, "skipModal"));
+        }
+
+        // ---------- walkers ----------
+        static Walker MakeWalker(string name, bool sequenced = false)
+        {
+            var w = Make<SpriteRenderer>(name).gameObject;
+            w.AddComponent<Animator>();
+            w.SetActive(false);
+            var walker = w.AddComponent<Walker>();
+            (walker.EndPosition, walker.Duration, walker.loopPauseRange, walker.numberOfWalkerStates, walker.Sequencing) = (new Vector3(4, 0, 0), 1f, new Vector2(0.5f, 0.5f), 2, sequenced);
+            w.SetActive(true);
+            return walker;
+        }
+
+        [Fact]
+        public void AWalkerCrossesPausesTurnsAndWalksBackAsAnotherCharacter()
+        {
+            var walker = MakeWalker("Skater");
+            var renderer = walker.GetComponent<SpriteRenderer>();
+            Engine.Tick(0.5f);
+            Assert.Equal(2f, walker.transform.position.x, 1);
+            Engine.Tick(0.55f);
+            Assert.Equal(4f, walker.transform.position.x, 3);
+            Assert.True(renderer.flipX && !walker.IsPlaying());
+            Assert.Equal(new[] { "SwitchWalker", "SwitchWalker" }, walker.myAnimator.Triggers);
+            Engine.Tick(0.4f);
+            Assert.Equal(4f, walker.transform.position.x, 3);
+            Engine.Tick(1.2f);
+            Assert.Equal(0f, walker.transform.position.x, 3);
+            Assert.False(renderer.flipX);
+            Assert.Equal(3, walker.myAnimator.Triggers.Count);
+        }
+
+        [Fact]
+        public void SequencedWalkersWaitAndTheSequencerSendsOneOutAtATime()
+        {
+            var sequencer = Engine.Build(() =>
+            {
+                var s = Make<WalkerSequencer>("Riders");
+                s.WalkingPeople = new List<Walker> { MakeWalker("Rider 1", true), MakeWalker("Rider 2", true) };
+                s.WalkingPeople.ForEach(w => w.myWalkerSequencer = s);
+                return s;
+            });
+            Engine.Tick(0.5f);
+            Assert.Single(sequencer.WalkingPeople, w => w.IsPlaying());
+            Engine.Tick(0.6f);
+            Assert.DoesNotContain(sequencer.WalkingPeople, w => w.IsPlaying());
+            Engine.Tick(0.6f);
+            Assert.Single(sequencer.WalkingPeople, w => w.IsPlaying());
+        }
+
         // ---------- decor by day ----------
         [Theory]
         [InlineData(3, false)]
