@@ -286,6 +286,7 @@ using UnityEngine.Purchasing.Security;
         public void RestoreTransactions()
         {
             restoreTransactionsStartedEvent?.Invoke();
+            extensions.GetExtension<IAppleExtensions>().RestoreTransactions(OnTransactionsRestored);
         }
 
         private void RefreshAppReceipt()

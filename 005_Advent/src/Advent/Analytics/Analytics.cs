@@ -117,7 +117,7 @@ namespace Advent.Analytics
                 return;
             }
 
-            var custom = new CustomEvent(AnalyticsEvents.SceneExit);
+            var custom = new CustomEvent(eventName);
 
             if (_params != null)
             {
