@@ -92,7 +92,7 @@ namespace StandIn
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); } catch { return; }
                 try { Answer(ctx); }
-                catch (Exception e) { Write(ctx.Response, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); }
+                catch (Exception e) { try { Write(ctx.Response, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); } catch { } }
             }
         }
 
