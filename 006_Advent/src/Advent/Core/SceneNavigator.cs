@@ -94,10 +94,11 @@ namespace Advent.Core
             GoToScene(PlayerPrefs.GetString(LAST_SCENE_VISIT_KEY, mainScene.sceneName), transitionType);
         }
 
-        /// <summary>Opens the video room on a day's video; LoaderManager reads the day back for its freemium check.</summary>
+        /// <summary>Opens the video room on a day's video (the video scene plays the day it is handed); LoaderManager reads the day back for its freemium check.</summary>
         public static void GoToGenericVideoScene(int day, SceneTransitionType transitionType = SceneTransitionType.COLOR)
         {
             PlayerPrefs.SetInt(CURRENT_VIDEO_INDEX_KEY, day);
+            VideoScene.PrepareVideoScene(day);
             GoToScene(genericVideoScene.sceneName, transitionType);
         }
     }
