@@ -106,10 +106,13 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogException(Exception e) => Write("Exception: ", e);
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     // ---------- PlayerPrefs ----------
+    public class MissingComponentException : Exception { public MissingComponentException(string message) : base(message) { } }
+
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values = new Dictionary<string, object>();
@@ -205,7 +208,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Minus = 45, Equals = 61,
-        A = 97, D = 100, G = 103, H = 104, R = 114, S = 115,
+        A = 97, B = 98, C = 99, D = 100, G = 103, H = 104, R = 114, S = 115,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
         LeftShift = 304, RightControl = 305, LeftControl,
         Mouse0 = 323
@@ -218,6 +221,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; set; }
+        public static bool anyKey => held.Count > 0;
         public static Vector2 mouseScrollDelta { get; set; }
         public static Touch[] touches { get; set; } = new Touch[0];
         public static int touchCount => touches.Length;

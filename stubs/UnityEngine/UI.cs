@@ -229,6 +229,13 @@ namespace UnityEngine.UI
         }
     }
     /// <summary>Keeps its scroll position (0 left, 1 right) and velocity; nothing is laid out.</summary>
+    public class Dropdown : Selectable
+    {
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        int v;
+        public int value { get => v; set { if (v == value) return; v = value; onValueChanged.Invoke(value); } }
+    }
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
@@ -256,6 +263,8 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
+        /// <summary>The objects the pointer is over, as the sender sets them.</summary>
+        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
@@ -264,6 +273,10 @@ namespace UnityEngine.EventSystems
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    /// <summary>Turns pointer hits on 2D colliders on and off; hits themselves come from PointerOver.</summary>
+    public class Physics2DRaycaster : UIBehaviour { }
 
     /// <summary>The event system: what is under the pointer is set by the Player or a test (PointerOver).</summary>
     public class EventSystem : UIBehaviour
