@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Advent.Core;
-using DTT.UI;
 using UnityEngine;
 using Unity.Services.Analytics;
 using Unity.Services.Core;
@@ -118,7 +117,7 @@ namespace Advent.Analytics
                 return;
             }
 
-            var custom = new CustomEvent(AnalyticsEvents.SceneExit);
+            var custom = new CustomEvent(eventName);
 
             if (_params != null)
             {
