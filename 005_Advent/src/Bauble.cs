@@ -93,7 +93,7 @@ public class Bauble : MonoBehaviour, IAdventClickable
 		}
 		else
 		{
-			// Locked days ignore presses, with no sound or event.
+			// Locked days show the locked-day popup instead, with no sound.
 			if (dayEnabled)
 			{
 				if (OnInteract != null)
@@ -102,6 +102,10 @@ public class Bauble : MonoBehaviour, IAdventClickable
 				}
 				SFXPlayer.instance.PlayOneShot(baubleSFX);
 				EventManager.instance.DispatchEvent(VideoTransitionCanvas.SHOW_VIDEO_TRANSITION_MODAL_EVENT, new ShowVideoTransitionModalEvent(day, false));
+			}
+			else
+			{
+				EventManager.instance.DispatchEvent(BaubleLockedPopupManager.SHOW_LOCKED_BAUBLE_POPUP, day);
 			}
 		}
 	}

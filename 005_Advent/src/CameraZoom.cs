@@ -62,11 +62,12 @@ public class CameraZoom : MonoBehaviour
                     if (go.name == "UpsellButton")
                     {
                         // The upsell button is hidden again on desktop or when the full calendar
-                        // is unlocked, and otherwise stays hidden from the zoom-in.
+                        // is unlocked, and otherwise comes back as the other objects do.
                         if (SystemInfo.deviceType == DeviceType.Desktop || AccessControl.FullCalendarExperienceUnlocked())
                         {
                             go.SetActive(false);
                         }
+                        else go.SetActive(true);
                     }
                     else
                     {

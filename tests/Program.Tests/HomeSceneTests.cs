@@ -20,6 +20,177 @@ namespace Program.Tests
         static string SavedState => File.ReadAllText(Path.Combine(Application.persistentDataPath, "Homebase.json"));
         static float Alpha(Component c) => c.GetComponent<SpriteRenderer>().color.a;
 
+        // ---------- baubles ----------
+        static readonly Sprite Today = new Sprite { name = "today" }, Past = new Sprite { name = "past" }, Locked = new Sprite { name = "locked" };
+
+        /// <summary>The main scene's tree: baubles for days 0 (homebase), 2, 3, 4 and 99 (meet the gang), their manager, the locked-day popup and the gang's modal.</summary>
+        static BaubleManager Tree() => Engine.Build(() =>
+        {
+            WorldInput();
+            var gang = Make<MeetTheGangCanvas>("Meet The Gang");
+            (gang.desktopModal, gang.mobileModal, gang.overlay) = (new GameObject("Desktop"), new GameObject("Mobile"), new GameObject("Overlay"));
+            gang.desktopScrollRect = Make<ScrollRect>("Scroll", gang);
+            (gang.desktopLeftButton, gang.desktopRightButton) = (new GameObject("Left"), new GameObject("Right"));
+            var manager = Make<BaubleManager>("Baubles");
+            manager.DesktopBaubleButtonIcon = Make<Image>("Bauble Button");
+            (manager.BaublesCurrentlyOnSprite, manager.BaublesCurrentlyOffSprite) = (new Sprite { name = "on" }, new Sprite { name = "off" });
+            manager.baubles = new[] { 0, 2, 3, 4, 99 }.Select(day =>
+            {
+                var b = Make<BoxCollider2D>("Bauble " + day).gameObject;
+                b.transform.position = new Vector3(day % 10 * 2, 0, 0);
+                b.SetActive(false);
+                var bauble = b.AddComponent<Bauble>();
+                bauble.day = day;
+                bauble.baubleBG = b.AddComponent<SpriteRenderer>();
+                bauble.dayText = Make<TextMeshPro>("Day", bauble);
+                (bauble.currentSprite, bauble.activeSprite, bauble.disabledSprite) = (Today, Past, Locked);
+                (bauble.homebaseSprite, bauble.infoPopupSprite) = (new Sprite { name = "home" }, new Sprite { name = "guide" });
+                bauble.baubleSFX = Prefabs.Clip("ting");
+                bauble.MTGCanvas = gang;
+                if (day != 99) b.AddComponent<SceneNavigationComponent>().sceneToNavigateTo = "Homebase";
+                b.AddComponent<BaubleAudioEventHandler>().m_Clip = Prefabs.Clip("bells " + day);
+                b.SetActive(true);
+                return bauble;
+            }).ToList();
+            var popup = Make<BaubleLockedPopupManager>("Locked Popup");
+            var prompts = ScriptableObject.CreateInstance<DailyPromptData>();
+            prompts.dailyPrompts = Enumerable.Range(1, 25).Select(d => new DailyPromptDayInfo(new Sprite { name = "day " + d }, "Prompt " + d)).ToList();
+            Set(popup, "data", prompts);
+            Set(popup, "container", popup.gameObject.AddComponent<CanvasGroup>());
+            Set(popup, "icon", Make<Image>("Icon", popup));
+            Set(popup, "text", Make<TextMeshProUGUI>("Text", popup));
+            Set(popup, "baubleText", Make<TextMeshProUGUI>("Day", popup));
+            return manager;
+        });
+
+        static Bauble Bauble(BaubleManager m, int day) => m.baubles.First(b => b.day == day);
+
+        [Fact]
+        public void AnOpenDaysBaubleOpensItsDayALockedOneShowsWhatIsComingAndTheHomeBaubleGoesHome()
+        {
+            Day(3);
+            Open(SceneNavigator.mainScene.sceneName);
+            Listen(VideoTransitionCanvas.SHOW_VIDEO_TRANSITION_MODAL_EVENT);
+            var tree = Tree();
+            Engine.RunFrames(1);
+            Assert.Equal(new[] { "home", "past", "today", "locked", "guide" }, tree.baubles.Select(b => b.baubleBG.sprite.name));
+            Assert.Equal("4", Bauble(tree, 4).dayText.text);
+
+            Tap(Bauble(tree, 2));
+            var opened = Assert.IsType<ShowVideoTransitionModalEvent>(Assert.Single(Events).data);
+            Assert.Equal((2, false), (opened.day, opened.inVideoScene));
+            Assert.Equal(new[] { "bells 2", "ting" }, SFXPlayer.instance.GetComponent<AudioSource>().OneShots.Select(c => c.name));
+
+            var popup = Object.FindObjectOfType<BaubleLockedPopupManager>();
+            Assert.Equal(0f, popup.GetComponent<CanvasGroup>().alpha);
+            Tap(Bauble(tree, 4));
+            Engine.Tick(0.6f);
+            Assert.Single(Events);
+            Assert.Equal((1f, "Prompt 4", "4"), (popup.GetComponent<CanvasGroup>().alpha, Get<TextMeshProUGUI>(popup, "text").text, Get<TextMeshProUGUI>(popup, "baubleText").text));
+            popup.ToggleModal(false);
+
+            Tap(Bauble(tree, 99));
+            Assert.True(Bauble(tree, 99).MTGCanvas.desktopModal.activeSelf);
+            Tap(Bauble(tree, 0));
+            Assert.True(ArriveAt("Homebase"));
+        }
+
+        [Fact]
+        public void TheBaubleButtonHidesTheBaublesAndTheChoiceIsKeptForTheNextVisit()
+        {
+            Day(3);
+            var tree = Tree();
+            Engine.RunFrames(1);
+            Assert.Equal(0.5f, Bauble(tree, 2).transform.localScale.x);
+            tree.ToggleBaublesShownPreference();
+            Engine.Tick(0.5f);
+            Assert.All(tree.baubles, b => Assert.False(b.gameObject.activeSelf));
+            Assert.Equal(("off", 0), (tree.DesktopBaubleButtonIcon.sprite.name, PlayerPrefs.GetInt("baubles_shown")));
+
+            tree = Tree();
+            Engine.Tick(0.1f);
+            Assert.All(tree.baubles, b => Assert.False(b.gameObject.activeSelf));
+            tree.ToggleBaublesShownPreference();
+            Engine.Tick(0.5f);
+            Assert.All(tree.baubles, b => Assert.True(b.gameObject.activeSelf && b.baubleBG.color.a == 1f));
+        }
+
+        /// <summary>The main scene's camera with its parallax layers and zoom, the zoom button, a bauble tree and the objects that hide on zoom.</summary>
+        static CameraZoom Zoom() => Engine.Build(() =>
+        {
+            var tree = Tree();
+            var cam = Camera.main;
+            var paralax = cam.gameObject.AddComponent<ParalaxHelper>();
+            (paralax.level1, paralax.level2, paralax.level3, paralax.level4) = (new GameObject("L1"), new GameObject("L2"), new GameObject("L3"), new GameObject("L4"));
+            var zoom = cam.gameObject.AddComponent<CameraZoom>();
+            (zoom.paralax, zoom.baubleManager, zoom.zoomMultipler) = (paralax, tree, new Vector3(0.1f, 0.2f, 0.3f));
+            zoom.ObjectsToHideOnZoom = new List<GameObject> { new GameObject("Menu"), new GameObject("UpsellButton") };
+            var button = Make<ZoomButton>("Zoom Button");
+            Set(button, "icon", Make<Image>("Icon", button));
+            Set(button, "zoomInIcon", new Sprite { name = "zoom in" });
+            Set(button, "zoomOutIcon", new Sprite { name = "zoom out" });
+            return zoom;
+        });
+
+        [Theory]
+        [InlineData(DeviceType.Desktop, false)]
+        [InlineData(DeviceType.Handheld, true)]
+        public void ZoomingInHidesTheMenuAndBaublesAndZoomingOutBringsThemBackTheUpsellOnlyForLockedHandhelds(DeviceType device, bool upsellBack)
+        {
+            Day(3);
+            SystemInfo.deviceType = device;
+            var zoom = Zoom();
+            Engine.RunFrames(1);
+            var icon = Get<Image>(Object.FindObjectOfType<ZoomButton>(), "icon");
+            zoom.Zoom();
+            Assert.All(zoom.ObjectsToHideOnZoom, g => Assert.False(g.activeSelf));
+            Assert.All(zoom.baubleManager.baubles, b => Assert.False(b.gameObject.activeSelf));
+            Assert.Equal("zoom out", icon.sprite.name);
+            Engine.Tick(1.1f);
+            Assert.Equal(2.39f, Camera.main.orthographicSize, 3);
+            Assert.Equal(0.1f, zoom.paralax.skymultiplier, 3);
+            zoom.baubleManager.ToggleBaublesShownPreference();
+            Assert.False(PlayerPrefs.HasKey("baubles_shown"));
+
+            zoom.Zoom();
+            Engine.Tick(1.1f);
+            Assert.Equal(5.4f, Camera.main.orthographicSize, 3);
+            Assert.Equal(0.48f, zoom.paralax.skymultiplier, 3);
+            Assert.True(zoom.ObjectsToHideOnZoom[0].activeSelf);
+            Assert.Equal(upsellBack, zoom.ObjectsToHideOnZoom[1].activeSelf);
+            Assert.All(zoom.baubleManager.baubles, b => Assert.True(b.gameObject.activeSelf));
+            Assert.Equal("zoom in", icon.sprite.name);
+        }
+
+        [Fact]
+        public void TheCalendarsDayHelperOpensItsDayAndTheCardAndLinkObjectsOpenTheirPages()
+        {
+            Listen(VideoTransitionCanvas.SHOW_VIDEO_TRANSITION_MODAL_EVENT);
+            var (card, link) = Engine.Build(() =>
+            {
+                WorldInput();
+                var c = Make<BoxCollider2D>("Card Shop");
+                c.gameObject.AddComponent<OpenCAC>();
+                var l = Make<BoxCollider2D>("Book Link");
+                l.transform.position = new Vector3(3, 0, 0);
+                Set(l.gameObject.AddComponent<OpenURLInBrowser>(), "url", "https://books.example/advent");
+                return (c, l);
+            });
+            var helper = Make<PeanutsActivityCalendarHelper>("Day 6 Helper");
+            var item = Make<ActivityCalendarItem>("Day 6");
+            item.day = 6;
+            Set(helper, "item", item);
+            Engine.RunFrames(1);
+            helper.OnClick();
+            Assert.Equal(6, Assert.IsType<ShowVideoTransitionModalEvent>(Assert.Single(Events).data).day);
+
+            Tap(card);
+            Tap(link);
+            PlayerPrefs.SetString("OauthToken", "tok>?~x>?");
+            Tap(card);
+            Assert.Equal(new[] { LoginConfig.CreateACardURL, "https://books.example/advent", LoginConfig.CreateACardURL + "?r=dG9rPj9-eD4_" }, Engine.OpenedUrls);
+        }
+
         // ---------- calendar-gated gifts ----------
         /// <summary>Day 5's gift: a wrapped box with a present inside, its sparkles and, when swf is set, an unwrapping clip that reveals a toggle.</summary>
         static HomebaseHideUntilDay Gift(bool swf = false) => Engine.Build(() =>

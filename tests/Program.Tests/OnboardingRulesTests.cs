@@ -130,6 +130,49 @@ namespace Program.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("GENERAL_ONBOARDING"));
         }
 
+        [Theory]
+        [InlineData(0, 12, 1, false)]
+        [InlineData(1, 12, 1, true)]
+        [InlineData(1, 11, 28, false)]
+        public void TheDayOneTourRunsAfterTheGeneralTourOnceTheCalendarHasStartedAndItsOrnamentOpensDayOne(int general, int month, int day, bool runs)
+        {
+            PlayerPrefs.SetInt("GENERAL_ONBOARDING", general);
+            DateModel.instance.setOverrides(2026, month, day, 12, 0, 0);
+            Listen(VideoTransitionCanvas.SHOW_VIDEO_TRANSITION_MODAL_EVENT);
+            var (manager, rules) = Engine.Build(() =>
+            {
+                Make<Camera>("Main Camera").tag = "MainCamera";
+                var m = Make<OnboardingManager>("Day One Tour");
+                var r = m.gameObject.AddComponent<DayOneOnboardingStepRules>();
+                var ornament = new GameObject("Day One Ornament").transform;
+                ornament.position = new Vector3(7, 3, 0);
+                Set(r, "dayOneOrnament", ornament);
+                Set(r, "canvasOrnamentImage", Make<Image>("Ornament Image"));
+                Set(r, "redOrnament", new Sprite { name = "red" });
+                Set(r, "greenOrnament", new Sprite { name = "green" });
+                Set(m, "OnboardingSteps", new List<OnboardingStep> { Make<OnboardingStep>("Step") });
+                Set(m, "OnboardingCanvas", new GameObject("Canvas"));
+                Set(m, "StepRuleClass", r);
+                Set(m, "PlayerPrefsFirstRunFlag", "DAY_1_ONBOARDING");
+                Set(m, "Overlay", new GameObject("Overlay"));
+                Set(m, "InvisibleOverlay", new GameObject("Invisible"));
+                return (m, r);
+            });
+            Camera.main.transform.position = new Vector3(0, 0, -10);
+            Engine.RunFrames(2);
+            Assert.Equal(runs, manager.InProgress);
+            if (!runs) return;
+            Assert.Equal(1, PlayerPrefs.GetInt("DAY_1_ONBOARDING"));
+            Assert.Equal("red", Field<Image>(rules, "canvasOrnamentImage").sprite.name);
+            Assert.Equal(new Vector3(7, 3, -10), Camera.main.transform.position);
+            rules.OnOrnamentClicked();
+            Assert.Equal(1, Assert.IsType<ShowVideoTransitionModalEvent>(Assert.Single(Events).data).day);
+            manager.CloseOnboarding();
+            Camera.main.transform.position = Vector3.zero;
+            Engine.Frame();
+            Assert.Equal(Vector3.zero, Camera.main.transform.position);
+        }
+
         [Fact]
         public void HomebaseTourHidesItsCloseButtonsOnlyOnTheFirstRun()
         {
