@@ -25,11 +25,13 @@ public class KiteBuilderTrayFiller : MonoBehaviour
     
 
     //--------- Make category buttons
-    // The interaction manager raises its initialization event on Start, before it fills the trays.
+    // A scene holds two of these, one per side. The interaction manager raises its initialization
+    // event on Start, before it fills the trays: the left filler (first in the scene) makes the tray
+    // array and its menus, the right filler adds its menus after them.
+    public bool rightSide;
     void Awake()
     {
-        interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
-        interactionManager.OnInitializationEvent.AddListener(CreateRightMenus);
+        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : (UnityEngine.Events.UnityAction)CreateLeftMenus);
     }
 
     public virtual void CreateLeftMenus()

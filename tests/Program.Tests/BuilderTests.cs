@@ -44,6 +44,11 @@ namespace Program.Tests
                 exit.GetComponent<SceneNavigationComponent>().sceneToNavigateTo = "Homebase";
                 Set(exit, "confirmModal", confirm);
                 Make<RectTransform>("Saved Message").gameObject.AddComponent<BuilderSavedMessage>();
+                var sfx = Make<BuilderSFX_Tree>("Builder SFX");
+                sfx.FirstColumnSelection = Prefabs.Clip("tray");
+                sfx.SecondColumnSelection = Prefabs.Clip("item");
+                sfx.SnoopyAudioClips.Add(Prefabs.Clip("snoopy"));
+                sfx.GarlandsAudioClips.Add(Prefabs.Clip("garland"));
                 share = Make<Camera>("Share Camera").gameObject.AddComponent<BuilderShare>();
                 share.cam = share.GetComponent<Camera>();
                 share.ShareBuilder = Builders.Manager<BuilderManager>("Share Builder");
@@ -81,6 +86,7 @@ namespace Program.Tests
             Assert.Equal("ornament_2", ornament.name);
             Assert.Equal(new Vector3(1, 1, 0), ornament.transform.localPosition);
             Assert.True(BuilderInteractionManager.isDirty);
+            Assert.Equal(new[] { "tray", "item", "snoopy" }, Builders.OneShots());
         }
 
         [Fact]
@@ -263,6 +269,65 @@ namespace Program.Tests
             onboarding.CompleteStep();
             Assert.True(ArriveAt(builderScene));
         }
+
+        [Fact]
+        public void KitePickedInTheSelectorIsDecoratedFromBothTraysWithTheirSoundsAndReopensSaved()
+        {
+            Engine.RegisterResource("Images/Builders/Kite/Toggles/ColorBaseAtlas", new UnityEngine.U2D.SpriteAtlas { sprites = { new Sprite { name = "butterfly_top" }, new Sprite { name = "butterfly_crossbar" } } });
+            Engine.RegisterResource("Images/Builders/KiteBuilder/Placeables/sticker_1", Builders.OpaqueSprite("sticker_1"));
+            KiteBuilderManager kite = null;
+            BuilderInteractionManager kim = null;
+            Scene("KiteSelect", () =>
+            {
+                Make<EventSystem>("EventSystem");
+                Make<Camera>("Main Camera");
+                Make<BoxCollider2D>("KiteDecorator").gameObject.AddComponent<KiteSelector>();
+            });
+            Scene("KiteDecorator", () =>
+            {
+                Builders.Framework<KiteBuilderManager, BuilderInteractionManager, KiteBuilderTrayHandler>(out kite, out kim);
+                kite.builderInfo.builderFilename = "KiteData1";
+                kite.TogglesOptions = new[] { "top_color", "crossbar_color" }.Select(n => Engine.MakePrefab(n, go => go.AddComponent<SpriteRenderer>())).ToList();
+                kite.PlaceablesHandler = kite.gameObject.AddComponent<KiteBuilderPlaceableHandler>();
+                kite.TogglesHandler = kite.handler = kite.gameObject.AddComponent<KiteBuilderToggleHandler>();
+                kite.handler.colorTable = new System.Collections.Generic.List<Color> { Color.white, Color.red, Color.blue };
+                BuilderTrayHandler.CategoryButtonInfo Tray(string name, string template, int max) => new BuilderTrayHandler.CategoryButtonInfo
+                { categoryName = name, spriteNameTemplate = template, maxSpriteIndex = max, itemType = name == "Stickers" ? BuilderTrayHandler.ItemType.Placeable : BuilderTrayHandler.ItemType.Toggle };
+                foreach (var (side, infos) in new[] { (false, new[] { Tray("Top_Color", "top", 2), Tray("Bottom_Color", "bottom", 0), Tray("Crossbar_Color", "crossbar", 0), Tray("Top_Pattern", "toppattern", 0) }),
+                                                      (true, new[] { Tray("Stickers", "sticker_", 1), Tray("Bows", "bow", 0), Tray("Tails", "tail", 0), Tray("Bottom_Pattern", "bottompattern", 0) }) })
+                {
+                    var filler = Make<KiteBuilderTrayFiller>(side ? "Right Tray" : "Left Tray");
+                    filler.rightSide = side;
+                    filler.interactionManager = kim;
+                    filler.layoutParent = Make<RectTransform>("Categories", filler);
+                    filler.categoryButtonPrefab = Builders.CategoryButton();
+                    filler.itemMenuParent = Make<RectTransform>("Menus", filler);
+                    filler.itemMenuPrefab = Builders.ItemMenu();
+                    filler.categoryButtonInfos = infos;
+                }
+                var sounds = Make<KiteBuilderSoundController>("Sounds");
+                Set(sounds, "openTraySfx", Prefabs.Clip("open"));
+                Set(sounds, "leftTrayCycleSfx", new System.Collections.Generic.List<AudioClip> { Prefabs.Clip("left") });
+                Set(sounds, "rightTrayCycleSfx", new System.Collections.Generic.List<AudioClip> { Prefabs.Clip("right") });
+            });
+            Open("KiteSelect");
+            Builders.Tap(Vector3.zero);
+            Assert.True(ArriveAt("KiteDecorator"));
+
+            Click(GameObject.Find("CAT_Top_Color").GetComponent<BuilderCategoryButton>().frame);
+            Click(GameObject.Find("Top_ColorMenu").GetComponent<ItemScrollMenu>().ScrollingContent.content.GetChild(2).GetComponent<Button>());
+            Assert.Equal(Color.blue, kite.CurrentActiveToggles["Top_Color"].GetComponent<SpriteRenderer>().color);
+            Click(GameObject.Find("CAT_Stickers").GetComponent<BuilderCategoryButton>().frame);
+            Click(GameObject.Find("StickersMenu").GetComponent<ItemScrollMenu>().ScrollingContent.content.GetChild(0).GetComponent<Button>());
+            Builders.Tap(new Vector3(-1, 2));
+            Assert.Equal(new[] { "open", "left", "open" }, Builders.OneShots());
+            kim.SaveButton();
+
+            Open("KiteDecorator");
+            Assert.Equal("top2", kite.CurrentActiveToggles["Top_Color"].name);
+            Assert.Equal("sticker_1", Assert.Single(kite.CurrentActivePlaceables).name);
+            Assert.True(kite.TogglesParent.transform.Cast<Transform>().Any(t => t.name.StartsWith("crossbar") && t.gameObject.activeSelf));
+        }
     }
 
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
@@ -358,6 +423,8 @@ namespace Program.Tests
             texture.LoadImage(File.ReadAllBytes(path));
             return texture;
         }
+
+        public static string[] OneShots() => AppTest.Get<AudioSource>(SFXPlayer.instance, "sfxSource").OneShots.Select(c => c.name).ToArray();
 
         /// <summary>The clips the scene's audio sources are playing.</summary>
         public static string[] Playing() => Object.FindObjectsOfType<AudioSource>().Where(s => s.clip != null && s.isPlaying).Select(s => s.clip.name).ToArray();
