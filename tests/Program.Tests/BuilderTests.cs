@@ -328,6 +328,86 @@ namespace Program.Tests
             Assert.Equal("sticker_1", Assert.Single(kite.CurrentActivePlaceables).name);
             Assert.True(kite.TogglesParent.transform.Cast<Transform>().Any(t => t.name.StartsWith("crossbar") && t.gameObject.activeSelf));
         }
+
+        [Fact]
+        public void SamplerShowsTheFrameAndBackgroundItsFileNamesWithDefaultAndPickedToggles()
+        {
+            BuilderManager sampler = null;
+            BuilderInteractionManager sim = null;
+            GameObject[] frames = null;
+            Scene("SamplerBuilder", () =>
+            {
+                Builders.Framework<BuilderManager, BuilderInteractionManager, SamplerBuilderTrayHandler>(out sampler, out sim);
+                sampler.builderInfo.builderFilename = "SamplerData3";
+                sampler.builderInfo.extractBuilderIndexFromFileName = true;
+                sampler.builderInfo.defaultToggles = new[] { new BuilderSpecificInfo.DefaultToggle { type = BuilderTrayHandler.ItemType.Select, category = "Lights", item = "light1" } };
+                sampler.BackgroundOptions = Enumerable.Range(1, 3).Select(n => new Sprite { name = "background" + n }).ToList();
+                sampler.Background = Make<SpriteRenderer>("Background");
+                sampler.frameLoader = Make<SamplerBuilderFrameLoader>("Frames");
+                frames = Enumerable.Range(1, 5).Select(n => new GameObject("frame" + n)).ToArray();
+                for (int n = 0; n < 5; n++) Set(sampler.frameLoader, "frame" + (n + 1), frames[n]);
+                sampler.PlaceablesHandler = sampler.gameObject.AddComponent<SamplerBuilderPlaceableHandler>();
+                var toggles = sampler.gameObject.AddComponent<SamplerBuilderToggleHandler>();
+                toggles.bowSortOrder = 7;
+                toggles.lightSortOrder = 3;
+                sampler.TogglesHandler = toggles;
+                var filler = Make<BuilderLeftTrayFiller>("Left Tray");
+                filler.interactionManager = sim;
+                filler.layoutParent = Make<RectTransform>("Categories");
+                filler.categoryButtonPrefab = Builders.CategoryButton();
+                filler.itemMenuParent = Make<RectTransform>("Menus");
+                filler.itemMenuPrefab = Builders.ItemMenu();
+                filler.categoryButtonInfos = new[] { new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Bows", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "bow", maxSpriteIndex = 2 } };
+            });
+            Open("SamplerBuilder");
+            Assert.Equal(new[] { false, false, true, false, false }, frames.Select(f => f.activeSelf));
+            Assert.Equal("background3", sampler.Background.sprite.name);
+            Assert.Equal(3, sampler.CurrentActiveToggles["Lights"].GetComponent<SpriteRenderer>().sortingOrder);
+
+            Click(GameObject.Find("CAT_Bows").GetComponent<BuilderCategoryButton>().frame);
+            Click(GameObject.Find("BowsMenu").GetComponent<ItemScrollMenu>().ScrollingContent.content.GetChild(1).GetComponent<Button>());
+            Assert.Equal(7, sampler.CurrentActiveToggles["Bows"].GetComponent<SpriteRenderer>().sortingOrder);
+            sim.SaveButton();
+            Open("SamplerBuilder");
+            Assert.Equal(new[] { "light1", "bow2" }, sampler.GetToggleNamesForUI());
+        }
+
+        [Fact]
+        public void WreathBowIsToggledOnItsLayerAndPlacementsCycleTheirSounds()
+        {
+            Engine.RegisterResource("Images/Builders/WreathBuilder/Placeables/holly_1", Builders.OpaqueSprite("holly_1"));
+            WreathBuilderManager wreath = null;
+            BuilderInteractionManager wim = null;
+            Scene("WreathBuilder", () =>
+            {
+                Builders.Framework<WreathBuilderManager, BuilderInteractionManager, TreeBuilderTrayHandler>(out wreath, out wim);
+                wreath.TogglesOptions.Add(Engine.MakePrefab("bow1", go => go.AddComponent<SpriteRenderer>()));
+                wreath.PlaceablesHandler = wreath.gameObject.AddComponent<WreathBuilderPlaceableHandler>();
+                wreath.TogglesHandler = wreath.gameObject.AddComponent<WreathBuilderToggleHandler>();
+                var filler = Make<BuilderLeftTrayFiller>("Left Tray");
+                filler.interactionManager = wim;
+                filler.layoutParent = Make<RectTransform>("Categories");
+                filler.categoryButtonPrefab = Builders.CategoryButton();
+                filler.itemMenuParent = Make<RectTransform>("Menus");
+                filler.itemMenuPrefab = Builders.ItemMenu();
+                filler.categoryButtonInfos = new[] { new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Bows", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "bow", maxSpriteIndex = 1 } };
+                var sfx = Make<BuilderSFX_Wreath>("SFX");
+                sfx.FirstColumnSelection = sfx.SecondColumnSelection = sfx.SelectPlacedObject = Prefabs.Clip("select");
+                sfx.PlacementClips = new System.Collections.Generic.List<AudioClip> { Prefabs.Clip("place1"), Prefabs.Clip("place2") };
+            });
+            Open("WreathBuilder");
+            wim.ToggleTouched("Bows", "bow1", Object.Instantiate(Builders.TrayButton()));
+            Assert.Equal("Middleground", wreath.CurrentActiveToggles["Bows"].GetComponent<SpriteRenderer>().sortingLayerName);
+            wim.OrnamentIconClicked("holly_1", Object.Instantiate(Builders.TrayButton()));
+            Builders.Tap(new Vector3(1, 0));
+            Builders.Tap(new Vector3(-1, 0));
+            Builders.Tap(new Vector3(0, 2));
+            Assert.Equal(3, wreath.CurrentActivePlaceables.Count);
+            Assert.False(wreath.CurrentActivePlaceables[0].transform.GetChild(0).gameObject.activeSelf);
+            Assert.Equal(new[] { "place1", "place2", "place1" }, Builders.OneShots().Where(c => c.StartsWith("place")));
+            Assert.False(wreath.ToggleOn("Bows", "bow1"));
+            Assert.Empty(wreath.CurrentActiveToggles);
+        }
     }
 
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
