@@ -13,19 +13,22 @@ namespace Program.Tests
 {
     public class SkiTests : AppTest
     {
-        SkiGameController game;
-        Player player;
-        GameScreenController screens;
-        GameScreen title, play;
-        ResultsScreen results;
-        SkiGameWinModal winModal;
+        internal SkiGameController game;
+        internal Player player;
+        internal GameScreenController screens;
+        internal GameScreen title, play;
+        internal ResultsScreen results;
+        internal SkiGameWinModal winModal;
         AwardModal awards;
         GameExpandUIController menu;
         PeanutsSkiGameStepRules rules;
         SkiGameOptionsModal options;
         ControlsHint hint;
 
-        public SkiTests()
+        public SkiTests() : this(false) { }
+
+        /// <summary>The ski scene, or with helicopter the helicopter game's (the same engine with the helicopter player).</summary>
+        internal SkiTests(bool helicopter)
         {
             Hooks();
             Engine.Build(() =>
@@ -40,7 +43,7 @@ namespace Program.Tests
                 difficulty.runTimeInterval = 10f;
                 Make<SkiGameSaveDataController>("Save Data");
 
-                player = Make<Player>("Player");
+                player = helicopter ? Helicopter() : Make<Player>("Player");
                 player.tag = "Player";
                 player.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
                 player.hitCollider = player.gameObject.AddComponent<BoxCollider2D>();
@@ -125,6 +128,24 @@ namespace Program.Tests
                 hint.waitTime = hint.fadeTime = 0.5f;
             });
             Engine.RunFrames(2);
+        }
+
+        static Player Helicopter()
+        {
+            var copter = Make<HelicopterPlayer>("Player");
+            copter.gravity = -2f;
+            copter.elevateForce = 6f;
+            copter.maxVelocity = new Vector2(-1, 1);
+            copter.superMaxVelocity = new Vector2(-2, 2);
+            copter.bailoutAnimation = Make<HelicopterPilotBailout>("Bailout", copter);
+            copter.bailoutAnimation.pilot = Make<SpriteRenderer>("Pilot").gameObject;
+            copter.bailoutAnimation.launchSpeed = new Vector3(1, 5, 0);
+            copter.bailoutAnimation.gravity = 9f;
+            copter.snowEffects = Make<PlayerSnowEffects>("Effects", copter);
+            foreach (string particles in new[] { "landingBurstParticles", "snowExplosionParticles", "sprayParticles", "trailParticles" })
+                Set(copter.snowEffects, particles, Make<ParticleSystem>(particles, copter.snowEffects));
+            copter.pilotObjects = new[] { Make<SpriteRenderer>("Seated Pilot", copter).gameObject };
+            return copter;
         }
 
         static LevelObjectManager.PoolEntry Pool<T>(string name, bool trigger) where T : LevelObject
