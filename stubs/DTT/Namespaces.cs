@@ -2,5 +2,4 @@
 // from (the kits themselves are not here). A namespace only exists in a built assembly through a
 // type, so each holds an internal marker.
 namespace DTT.WhimsyPuzzle { internal static class Marker { } }
-namespace DTT.Utils.Extensions { internal static class Marker { } }
 namespace DTT.MiniGame.WordFinder.Utility.Helpers { internal static class Marker { } }

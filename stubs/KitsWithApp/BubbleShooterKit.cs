@@ -82,6 +82,10 @@ namespace DTT.BubbleShooter
             if (turret == Turret) turret.Reload(NextBubble());
         }
 
+        /// <summary>Stand-in call: shot bubbles popped in the grid; the customized kit tells the app
+        /// through its event manager under POPPED_BUBBLES_KEY, with the count.</summary>
+        public void PopBubbles(int count) => Advent.Core.EventManager.instance.DispatchEvent(HexagonGrid.POPPED_BUBBLES_KEY, count);
+
         /// <summary>Stand-in call: the round ends (the kit decides this from the grid).</summary>
         public void EndRound(bool hasWon, int score)
         {

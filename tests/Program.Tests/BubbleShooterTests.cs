@@ -158,8 +158,13 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AScorePopUpShowsThePointsRisesFadesAndGoes()
+        public void PoppedBubblesMakeWoodstockCelebrateAndAScorePopUpShowsThePointsRisesFadesAndGoes()
         {
+            var woodstock = Make<WoodstockAnimationManager>("Woodstock");
+            Engine.Frame();
+            manager.PopBubbles(3);
+            Assert.Contains("Celebrate", woodstock.GetComponent<Animator>().Triggers);
+
             var text = Make<TextMeshProUGUI>("Score Pop Up");
             var script = text.gameObject.AddComponent<AdventScorePopUpScript>();
             script.Setup(50, 2f, 0.5f, 1f);

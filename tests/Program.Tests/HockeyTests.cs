@@ -83,6 +83,7 @@ namespace Program.Tests
                 Set(sounds, "shotBlockedSfx", Prefabs.Clip("blocked"));
                 Set(sounds, "gameFinishedDefault", Prefabs.Clip("finished"));
             });
+            Make<Animator>("Woodstock").gameObject.AddComponent<WoodstockAnimationController>();
             Listen("VictoryAnimationTriggered");
             Engine.Tick(1f);
         }
@@ -110,6 +111,7 @@ namespace Program.Tests
             Engine.Tick(1f);
             Assert.True(puck.goalText.activeSelf);
             Assert.Equal("1", game.goalsMadeText.text);
+            Assert.Contains("Goal", Object.FindObjectOfType<WoodstockAnimationController>().GetComponent<Animator>().Triggers);
             Engine.Tick(1.5f);
             Assert.Equal("1 of 1", game.shotsTakenText.text);
             Assert.Equal(new Vector3(0, -3, 0), puck.transform.position);
