@@ -135,7 +135,6 @@ namespace StandIn
             Time.Advance(dt);
             RunFinishedTasks();
             CallStarts();
-            foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "FixedUpdate", null);
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) CallMethod(b, "Update", null);
             // FixedUpdate runs once per whole fixed step that the frame covers, as in Unity.
             for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
@@ -301,15 +300,16 @@ namespace StandIn
         }
 
         // ---------- reflection calls ----------
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static MethodInfo FindMethod(object target, string name, int argCount)
         {
-            for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
-            {
-                var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+            var key = (target.GetType(), name, argCount);
+            if (methods.TryGetValue(key, out var found)) return found;
+            MethodInfo m = null;
+            for (Type t = target.GetType(); t != null && t != typeof(object) && m == null; t = t.BaseType)
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == argCount);
-                if (m != null) return m;
-            }
-            return null;
+            return methods[key] = m;
         }
         public static object CallMethod(object target, string name, object[] args)
         {

@@ -135,7 +135,8 @@ namespace StandIn
         {
             var q = ctx.Request.QueryString;
             string method = ctx.Request.HttpMethod;
-            Dictionary<string, string> form = Form(ctx.Request);
+            string body = Body(ctx.Request);
+            Dictionary<string, string> form = Form(ctx.Request, body);
             tokens.TryGetValue(q["oauth_token"] ?? form.GetValueOrDefault("oauth_token") ?? "", out Account user);
             string[] parts = path.Trim('/').Split('/');
 
@@ -202,7 +203,7 @@ namespace StandIn
             }
             else if (parts.Length == 4 && parts[2] == "outbox" && int.TryParse(parts[3], out int n) && n >= 1 && n <= Outbox.Count)
             {
-                if (method == "PUT") Outbox[n - 1]["send_status"] = Body(ctx.Request);
+                if (method == "PUT") Outbox[n - 1]["send_status"] = body;
                 Json(ctx.Response, new { item = new { website_pickup_url = "https://www.cardshop.example/pickup/" + user.Id + "-" + n, send_status = Outbox[n - 1].GetValueOrDefault("send_status") } });
             }
             else if (parts.Length == 3 && parts[0] == "catalog" && parts[1] == "content")
@@ -224,13 +225,13 @@ namespace StandIn
         {
             if (path == "/playlist")
             {
-                string data = Form(ctx.Request).GetValueOrDefault("data") ?? "";
+                string data = Form(ctx.Request, Body(ctx.Request)).GetValueOrDefault("data") ?? "";
                 string choice = Newtonsoft.Json.Linq.JObject.Parse(data)["choices"]?["c0"]?.ToString() ?? "";
-                Json(ctx.Response, new { playlist_url = "//playlist.smashup.example/media/" + choice + ".m3u8", vtt_url = "https://playlist.smashup.example/media/" + choice + ".vtt" });
+                Json(ctx.Response, new { playlist_url = "//playlist.smashup.example/media/" + choice + "/master.m3u8", vtt_url = "https://playlist.smashup.example/media/" + choice + "/english.vtt" });
             }
             else if (path.EndsWith(".vtt"))
             {
-                string name = GreetingNames.ElementAtOrDefault(int.TryParse(Path.GetFileNameWithoutExtension(path).TrimStart('n'), out int i) ? i : -1) ?? "friend";
+                string name = GreetingNames.ElementAtOrDefault(int.TryParse(path.Split('/')[2].TrimStart('n'), out int i) ? i : -1) ?? "friend";
                 Write(ctx.Response, 200, "text/vtt", Encoding.UTF8.GetBytes("WEBVTT\n\n00:00.500 --> 00:03.000 align:middle\nMerry Christmas, " + name + "!\n\n00:03.500 --> 00:06.000\nHappy holidays!\n"));
             }
             else
@@ -240,11 +241,10 @@ namespace StandIn
         static string Body(HttpListenerRequest r) { using var reader = new StreamReader(r.InputStream, Encoding.UTF8); return reader.ReadToEnd(); }
 
         /// <summary>The fields of a url-encoded or multipart form body.</summary>
-        static Dictionary<string, string> Form(HttpListenerRequest r)
+        static Dictionary<string, string> Form(HttpListenerRequest r, string body)
         {
             var fields = new Dictionary<string, string>();
-            if (!r.HasEntityBody) return fields;
-            string type = r.ContentType ?? "", body = Body(r);
+            string type = r.ContentType ?? "";
             if (type.StartsWith("multipart/form-data"))
             {
                 string boundary = "--" + type.Substring(type.IndexOf("boundary=") + 9).Trim('"');

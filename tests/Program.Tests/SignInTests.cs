@@ -13,12 +13,21 @@ namespace Program.Tests
     {
         const string Email = "sally@example.com", Password = "Passw0rd!";
 
-        SignInScene OpenSignIn()
+        /// <summary>The sign-in scene with its sign-in page open: through the landing page's continue
+        /// button (and its animation), or else straight, as its back buttons open it.</summary>
+        SignInScene OpenSignIn(bool landing = false)
         {
             _ = Server;
             SignInScene s = null;
             Scene("LoginScreen", () => s = Scenes.SignIn());
             Open("LoginScreen");
+            Assert.True(Engine.RunUntil(() => s.manager.enabled));
+            Engine.RunFrames(2);
+            if (!landing)
+            {
+                s.ui.OpenInitialPage();
+                return s;
+            }
             Assert.True(Engine.RunUntil(() => s.continueButton.interactable));
             Click(s.continueButton);
             Assert.True(Engine.RunUntil(() => s.signIn.GetComponent<CanvasGroup>().interactable));
@@ -30,9 +39,9 @@ namespace Program.Tests
         static string ErrorOf(LoginInput input) => Get<TextMeshProUGUI>(input, "errorText").text;
         static bool Shown(LoginPage page) => page.GetComponent<CanvasGroup>().alpha == 1;
 
-        SignInScene SignInAs(string email, string password)
+        SignInScene SignInAs(string email, string password, bool landing = false)
         {
-            var s = OpenSignIn();
+            var s = OpenSignIn(landing);
             s.email.InputField.text = email;
             s.password.InputField.text = password;
             Click(Submit(s.signIn));
@@ -68,7 +77,7 @@ namespace Program.Tests
         {
             var account = Server.AddAccount(Email, Password);
             Listen("onLoginSuccessful", LoginManager.LOGIN_GO_TO_PURGATORY_KEY);
-            var s = SignInAs(Email, Password);
+            var s = SignInAs(Email, Password, landing: true);
 
             Assert.True(Engine.RunUntil(() => Shown(s.activate)));
             Assert.Equal(account.Id, PlayerPrefs.GetString("JANUSUserID"));

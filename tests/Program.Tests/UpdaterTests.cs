@@ -37,6 +37,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheUpdaterScreenFillsItsBarPerFileAndPromptsWhenTheUpdateIsReady()
+        {
+            Directory.CreateDirectory(Path.Combine(install, "data"));
+            File.WriteAllText(Path.Combine(install, "data/level.txt"), "level 1");
+            var scene = Engine.SceneContents["UpdateScene"];
+            UpdaterUIManager ui = null;
+            Engine.SceneContents["UpdateScene"] = s => { scene(s); ui = Scenes.UpdaterUI(); };
+            Open("UpdateScene");
+            Assert.True(Get<GameObject>(ui, "loaderObjects").activeSelf);
+            Assert.False(Get<GameObject>(ui, "loadingBar").activeSelf);
+
+            Assert.True(Engine.RunUntil(() => Get<GameObject>(ui, "updatePrompt").activeSelf, 20f));
+            Assert.Equal(1f, Get<UnityEngine.UI.Image>(ui, "loaderFill").fillAmount);
+            Assert.True(Get<GameObject>(ui, "loadingBar").activeSelf);
+            Assert.False(Get<GameObject>(ui, "loaderObjects").activeSelf);
+        }
+
+        [Fact]
         public void UpToDateFilesLeadToTheNextScene()
         {
             Directory.CreateDirectory(Path.Combine(install, "data"));
