@@ -131,7 +131,7 @@ namespace Program.Tests
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal("good work. you won!", Get<TextMeshProUGUI>(popup, "_titleText").text);
             Assert.Equal(900, PlayerPrefs.GetInt(AdventPopup.BUBBLE_SHOOTER_HIGH_SCORE_KEY));
-            Assert.Contains(Events, e => e.name == "VictoryAnimationTriggered");
+            Assert.Single(Events, e => e.name == "VictoryAnimationTriggered");
 
             Events.Clear();
             manager.EndRound(false, 300);

@@ -77,10 +77,6 @@ namespace Advent.Games.BubbleShooter
 			string content = (results.hasWon ? "Play again to improve your score." : "Try again to improve your score.");
 			_scoreText.text = $"Score: {results.score}";
 			_highScoreText.text = $"High Score: {highScore}";
-			if (results.hasWon)
-			{
-				EventManager.instance.DispatchEvent("VictoryAnimationTriggered", null);
-			}
 			Show(title, content);
 		}
 
