@@ -464,6 +464,68 @@ namespace Program.Tests
             Assert.Single(sequencer.WalkingPeople, w => w.IsPlaying());
         }
 
+        // ---------- helpers ----------
+        [Theory]
+        [InlineData(DeviceType.Desktop, 1500, 1000)]
+        [InlineData(DeviceType.Handheld, 2400, 1000)]
+        public void ScreenAndPlatformHelpersPickWhatTheDeviceShows(DeviceType device, int width, int height)
+        {
+            SystemInfo.deviceType = device;
+            (Screen.width, Screen.height) = (width, height);
+            bool handheld = device == DeviceType.Handheld;
+            var (hide, mobileOnly, place, swap) = Engine.Build(() =>
+            {
+                var h = Make<HideByPlatform>("Hide On Desktop");
+                h.goToAdjust = new List<GameObject> { new GameObject("Keyboard Hint") };
+                h.platformToHideOn = HideByPlatform.PlatformHide.Desktop;
+                var m = Make<HideOnStartOnDesktop>("Touch Hint");
+                var p = Make<AdjustPositionByAspectRatio>("Sign");
+                (p.defaultPosition, p.adjustedPosition, p.autoRepositionIfScreenResolutionChanges) = (new Vector3(5, 0, 0), new Vector3(2, 0, 0), true);
+                var e = Make<EnableGameObjectByAspectRatio>("Frame");
+                (e.enableWhenLessThanThreshold, e.enableWhenGreaterThanThreshold) = (new GameObject("Narrow Frame"), new GameObject("Wide Frame"));
+                return (h, m, p, e);
+            });
+            Engine.RunFrames(1);
+            Assert.Equal(handheld, hide.goToAdjust[0].activeSelf);
+            Assert.Equal(handheld, mobileOnly.gameObject.activeSelf);
+            // Exactly 1.5 takes the adjusted position; only wider screens keep the default.
+            Assert.Equal(handheld ? 5f : 2f, place.transform.position.x);
+            Assert.Equal(handheld, swap.enableWhenGreaterThanThreshold.activeSelf);
+            (Screen.width, Screen.height) = (1000, 1000);
+            Engine.Frame();
+            Assert.Equal(2f, place.transform.position.x);
+            Assert.True(swap.enableWhenLessThanThreshold.activeSelf);
+        }
+
+        [Fact]
+        public void TheSledsTakeTurnsOneClipAtATimeWithAPauseBetween()
+        {
+            var sleds = Engine.Build(() =>
+            {
+                var s = Make<SledFlashSequencer>("Sleds");
+                s.loopPauseRange = new Vector2(0.5f, 0.5f);
+                for (int i = 0; i < 3; i++) Clip("Sled " + i, s);
+                return s;
+            });
+            var clips = sleds.GetComponentsInChildren<SwfClipController>();
+            Engine.Tick(0.55f);
+            Assert.Single(clips, c => c.isPlaying);
+            Engine.Tick(1f);
+            Assert.DoesNotContain(clips, c => c.isPlaying);
+            Engine.Tick(0.5f);
+            Assert.Single(clips, c => c.isPlaying);
+        }
+
+        [Fact]
+        public void TheLoadingSoundPlaysWhenTheSceneChanges()
+        {
+            Open(SceneNavigator.mainScene.sceneName);
+            var loading = Make<LoadingSFX>("Loading Sound");
+            Set(loading, "sfx", Prefabs.Clip("whoosh"));
+            SceneNavigator.GoToHomebase();
+            Assert.Equal("whoosh", SFXPlayer.instance.GetComponent<AudioSource>().OneShots.Single().name);
+        }
+
         // ---------- decor by day ----------
         [Theory]
         [InlineData(3, false)]
