@@ -8,10 +8,11 @@ public partial class StockingDecoratorToggleHandler
 
 public partial class StockingDecoratorTrayHandler
 {
-    /// <summary>"monogramN" (N from 1 to 26) gives "monogram_" and the Nth letter.</summary>
+    /// <summary>"monogramN" (N from 1 to 26) gives "monogram_" and the Nth letter; a name already
+    /// lettered (a saved toggle, "monogram_C") is kept.</summary>
     public static string GetMonogramLeter(string item)
     {
         string number = System.Text.RegularExpressions.Regex.Replace(item, "[^0-9]", "");
-        return "monogram_" + ConvertNumberToLetter(number.Length == 0 ? 0 : int.Parse(number));
+        return number.Length == 0 ? item : "monogram_" + ConvertNumberToLetter(int.Parse(number));
     }
 }

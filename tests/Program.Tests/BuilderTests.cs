@@ -476,8 +476,10 @@ namespace Program.Tests
             go.AddComponent<Image>();
             go.AddComponent<Button>();
             go.AddComponent<global::TrayButton>();
-            new GameObject("Check").transform.SetParent(go.transform, false);
-            go.transform.GetChild(0).gameObject.SetActive(false);
+            var check = new GameObject("Check");
+            check.transform.SetParent(go.transform, false);
+            new GameObject("Mark").transform.SetParent(check.transform, false);
+            check.SetActive(false);
         });
 
         public static BuilderCategoryButton CategoryButton() => Engine.MakePrefab("Category", go =>
