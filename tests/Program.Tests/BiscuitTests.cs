@@ -295,5 +295,32 @@ namespace Program.Tests
             Assert.Equal("icing2", builder.CurrentActiveToggles["Icing"].name);
             Assert.Equal(2, builder.builderIndex);
         }
+
+        [Fact]
+        public void CompletionModalSharesTheCardAndLeavesForLevelSelectAsTheBackButtonDoes()
+        {
+            game.StartGame(0);
+            Finish();
+            var modal = Modal;
+            modal.OnShareClicked();
+            Engine.RunFrames(2);
+            var share = game.builderShare;
+            Assert.True(share.ShareCanvas.activeSelf);
+            Assert.Equal("1", Get<TextMeshProUGUI>(Get<LevelSelectCard>(share, "infoCard"), "levelText").text);
+            Assert.Same(Get<RawImage>(modal, "userBiscuitImage").texture, Get<RawImage>(share, "biscuitImage").texture);
+            modal.OnSelectLevelClicked();
+            Engine.RunFrames(1);
+            Assert.True(select.gameObject.activeSelf);
+            Assert.True(modal == null);
+
+            game.StartGame(1);
+            var back = Make<BackToLevelSelectButton>("Back");
+            Set(back, "confirmModal", Get<ConfirmModal>(ui, "exitConfirmModal"));
+            Set(back, "levelSelectCanvas", Get<Canvas>(ui, "levelSelectCanvas"));
+            back.goBackToLevelSelect();
+            Get<ConfirmModal>(ui, "exitConfirmModal").onConfirm();
+            Assert.True(select.gameObject.activeSelf);
+            Assert.Equal("BiscuitDecorator", ActiveScene);
+        }
     }
 }

@@ -408,6 +408,26 @@ namespace Program.Tests
             Assert.False(wreath.ToggleOn("Bows", "bow1"));
             Assert.Empty(wreath.CurrentActiveToggles);
         }
+
+        [Fact]
+        public void GalleryBackButtonReturnsToTheSceneItWasEnteredFromUnlessExcluded()
+        {
+            PlayerPrefs.SetString("LAST_SCENE_VISIT", "VideoScene");
+            var back = Make<BuilderGalleryBackToLastSceneButton>("Back");
+            back.galleryKey = "Tree";
+            back.excludedScenes = new[] { "TreeBuilder" };
+            Engine.RunFrames(1);
+            back.OnClick();
+            Assert.True(ArriveAt("VideoScene"));
+
+            PlayerPrefs.SetString("LAST_SCENE_VISIT", "TreeBuilder");
+            var other = Make<BuilderGalleryBackToLastSceneButton>("Other Back");
+            other.galleryKey = "Wreath";
+            other.excludedScenes = new[] { "TreeBuilder" };
+            Engine.RunFrames(1);
+            other.OnClick();
+            Assert.True(ArriveAt("Homebase"));
+        }
     }
 
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
