@@ -52,7 +52,8 @@ namespace Program.Tests
                 }).ToArray();
                 var texture = new Texture2D(4, 4);
                 texture.SetPixels32(Enumerable.Range(0, 16).Select(i => new Color32(i % 4 == 0 ? (byte)255 : (byte)0, (byte)(i < 8 ? 5 : 6), 0, 255)).ToArray());
-                sheet.coloringSheetEntries = new[] { new ColoringSheetInteractionManager.ColoringSheetEntry { name = "pic1", shareFileName = "Coloring Sheet", paletteTexture = texture } };
+                sheet.coloringSheetEntries = new[] { new ColoringSheetInteractionManager.ColoringSheetEntry { name = "pic1", shareFileName = "Coloring Sheet", paletteTexture = texture },
+                                                     new ColoringSheetInteractionManager.ColoringSheetEntry { name = "pic2", addressableTextureKey = "sheet2" } };
                 palette = Make<ColorPaletteGenerator>("Palette", sheet);
                 palette.buttonPrefab = swatch;
                 palette.colorList = "FF0000\n0000FF\n";
@@ -220,6 +221,17 @@ namespace Program.Tests
             var offered = Assert.Single(NativeShare.Shared);
             Assert.Equal(Path.Combine(Application.temporaryCachePath, "Coloring Sheet.png"), offered.files.Single());
             Assert.Equal(1080, Builders.Png(offered.files.Single()).width);
+        }
+
+        [Fact]
+        public void ASheetKeptAsAnAddressableLoadsAtOnceAndIsReleasedOnLeaving()
+        {
+            UnityEngine.AddressableAssets.Addressables.Catalog["coloring"] = new System.Collections.Generic.List<string> { "sheet2" };
+            screens.GoToWorkshopScreen(1);
+            Assert.Equal("pic2", sheet.ColoringSheetFileName);
+            Assert.Same(sheet.GetColoringSheetRenderTexture, sheet.coloringSheetImage.texture);
+            screens.GoToGalleryScreen();
+            Assert.Equal(1, UnityEngine.AddressableAssets.Addressables.Released);
         }
     }
 }
