@@ -41,6 +41,7 @@ namespace Program.Tests
                 difficulty.playerSpeedCurve = AnimationCurve.Linear(0, 0, 1, 0);
                 difficulty.jumpDurationCurve = AnimationCurve.Linear(0, 0, 1, 0);
                 difficulty.runTimeInterval = 10f;
+                difficulty.itemTable = new[] { "SANTAHAT" };
                 Make<SkiGameSaveDataController>("Save Data");
 
                 player = helicopter ? Helicopter() : Make<Player>("Player");
@@ -95,7 +96,7 @@ namespace Program.Tests
                 game.difficultyLevels = new[] { new DifficultyLevel { name = "Easy", maxScore = 100000 } };
                 var manager = Make<LevelObjectManager>("Level Objects");
                 manager.storageTransform = Make<Transform>("Storage");
-                manager.poolEntries = new[] { Pool<Obstacle>("ROCK", false), Pool<HealthPickup>("HEART", true), Pool<PresentPickup>("PRESENT", true), Pool<Obstacle>("ERROR", false) };
+                manager.poolEntries = new[] { Pool<Obstacle>("ROCK", false), Pool<HealthPickup>("HEART", true), Pool<PresentPickup>("PRESENT", true), Pool<ItemPickup>("SNOWFLAKE", true), Pool<SantaHat>("SANTAHAT", true), Pool<Obstacle>("ERROR", false) };
                 manager.poolSubstitutions = new LevelObjectManager.PoolSubstitution[0];
                 var designer = manager.gameObject.AddComponent<LevelDesigner>();
                 designer.levelSetBoundsX = new Vector2(-25, 25);
@@ -259,6 +260,40 @@ namespace Program.Tests
             Nudge();
             Engine.Tick(1.2f);
             Assert.Equal(0f, hint.GetComponent<CanvasGroup>().alpha);
+        }
+
+        [Fact]
+        public void DifficultyGrowsWithTimeAndJumpsDropsWithHitsAndCollectedItemsEarnAReplacementInTheNextSet()
+        {
+            var difficulty = game.difficultyManager;
+            difficulty.currentDifficultyLevelIncreaseOverTime = 10f;
+            difficulty.currentDifficultyIncreaseOnJump = 20f;
+            difficulty.decreaseDifficultyByHealthTable = new[] { 0f, 15f };
+            difficulty.itemsCollectionInterval = 2;
+            screens.GoToScreen("Game");
+            Engine.Tick(1f);
+            Nudge();
+            Engine.Tick(1f);
+            Assert.InRange(difficulty.currentDifficultyLevel, 9f, 11f);
+            Input.Press(KeyCode.UpArrow);
+            Engine.Frame();
+            Input.Release(KeyCode.UpArrow);
+            Assert.InRange(difficulty.currentDifficultyLevel, 29f, 32f);
+            game.HitObstacle(null);
+            Assert.Equal(1, player.health);
+            Assert.InRange(difficulty.currentDifficultyLevel, 14f, 17f);
+
+            var pickup = Object.FindObjectsOfType<ItemPickup>(true).First();
+            game.CollectItem(pickup);
+            game.CollectItem(pickup);
+            Assert.Equal(1, difficulty.storedItemReplacements);
+            var designer = game.levelObjectManager.levelDesigner;
+            designer.dynamicDifficultyMode = true;
+            ObjectSetData set = designer.GenerateRandomSetOrStageFromLoadedLevelData().Single();
+            Assert.Equal(4, set.levelObjects.Count);
+            Assert.Single(set.levelObjects, o => o is SantaHat);
+            Assert.Single(set.levelObjects, o => o.GetType() == typeof(ItemPickup));
+            Assert.Equal(0, difficulty.storedItemReplacements);
         }
     }
 }
