@@ -110,7 +110,6 @@ namespace Program.Tests
             Start();
             BoardPiece gap = Controller.emptyPiece;
             BoardPiece next = Pieces.First(p => (p.transform.position - gap.transform.position).magnitude < Controller.scaledBoardSize * 1.1f && p != gap);
-            BoardPiece away = Pieces.First(p => p.transform.position.x != gap.transform.position.x && p.transform.position.y != gap.transform.position.y);
             Tile tile = next.currentTile;
 
             Click(next);
@@ -122,6 +121,7 @@ namespace Program.Tests
             Assert.True(board.firstMoveMade);
             Assert.True(ui.time > 0);
 
+            BoardPiece away = Pieces.First(p => p.transform.position.x != next.transform.position.x && p.transform.position.y != next.transform.position.y);
             Vector3 at = away.currentTile.transform.position;
             Click(away);
             Assert.Equal("1", ui.moveCount.text);

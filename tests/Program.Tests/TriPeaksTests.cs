@@ -37,6 +37,8 @@ namespace Program.Tests
         [Fact]
         public void DealsThePeaksAndPlaysAnOpenCardOneRankAwayOntoTheWaste()
         {
+            table.NewGame(20261214);
+            Engine.Tick(1);
             Assert.Equal(30, game.stacks.Count);
             Assert.All(game.stacks.Skip(1).Take(28), s => Assert.Equal(1, s.Count));
             Assert.Equal(10, game.stacks.Skip(1).Take(28).Count(s => s.TopCard().open));
