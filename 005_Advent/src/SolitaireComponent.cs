@@ -194,9 +194,11 @@ public class SolitaireComponent : MonoBehaviour {
     }
 
     protected void OnEnable() {
+        EventManager.instance.AddEventListener(SceneNavigator.PRENAVIGATION_EVENT, OnExitScene);
     }
 
     protected void OnDisable() {
+        EventManager.instance.RemoveEventListener(SceneNavigator.PRENAVIGATION_EVENT, OnExitScene);
     }
 
     /// <summary>

@@ -184,7 +184,7 @@ public class SolitaireStateManager : MonoBehaviour {
                     {
                         builder.Append('?');
                     }
-                    builder.Append(card.GetNotation());
+                    builder.Append(new Card(card.GetHash() | 1).GetNotation());
                 }
 
                 ///////////////////////////////////

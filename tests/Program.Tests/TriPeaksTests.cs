@@ -74,6 +74,8 @@ namespace Program.Tests
             Lay(new Dictionary<int, string> { [0] = "?C2,?D9", [1] = "S7", [20] = "H6", [21] = "C5", [28] = "HJ", [Waste] = "D4" });
             game.comboBonusCardLocations.Clear();
             game.comboBonusCardLocations.Add(20);
+            table.Hint();
+            Assert.Same(game.stacks[21].TopCard().gameObject.transform, UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Single(r => r.name.StartsWith("Hint Pulse")).transform.parent);
 
             Tap(game.stacks[21].TopCard());
             Assert.Equal(1, game.score);
