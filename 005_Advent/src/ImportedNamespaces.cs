@@ -1,7 +1,11 @@
-// Own namespaces that the arcade games' files import (`using`) but take nothing from: declared
-// here so that the imports resolve.
+// Own namespaces that the arcade games' and the account, purchase and video files import (`using`)
+// but take nothing from: declared here so that the imports resolve.
 namespace Utils { }
 namespace Advent.Utilities { }
 namespace Advent.Core.Minigame { }
 namespace Advent.Analytics { }
 namespace Advent.IAP { }
+namespace Advent.Audio { }
+namespace Advent.Dialog.UI { }
+namespace Advent.Cap { }
+namespace AG.Purchasing { }
