@@ -187,6 +187,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnUnlockedDeviceSkipsSignInForTheMainScene()
+        {
+            Hooks();
+            AccessControl.SetFullCalendarExperienceUnlock();
+            _ = Server;
+            Scene("LoginScreen", () => Scenes.SignIn());
+            Open("LoginScreen");
+            Assert.True(ArriveAt(SceneNavigator.mainScene.sceneName));
+        }
+
+        [Fact]
         public void GuestPlayIsOnlyOfferedOnMobile()
         {
             var s = OpenSignIn();
