@@ -24,7 +24,6 @@ public class KiteBuilderTrayFiller : MonoBehaviour
     public GameObject itemMenuPrefab;
     
 
-    //--------- Make category buttons
     // A scene holds two of these, one per side. The interaction manager raises its initialization
     // event on Start, before it fills the trays: the left filler (first in the scene) makes the tray
     // array and its menus, the right filler adds its menus after them.
@@ -34,6 +33,7 @@ public class KiteBuilderTrayFiller : MonoBehaviour
         interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : (UnityEngine.Events.UnityAction)CreateLeftMenus);
     }
 
+    //--------- Make category buttons
     public virtual void CreateLeftMenus()
     {        
         

@@ -17,16 +17,16 @@ public class SnowmanBuilderTrayFiller : MonoBehaviour
     public RectTransform itemMenuParent;
     public GameObject itemMenuPrefab;
 
-    /// <summary>
-    /// The left buttons are rebuilt from scratch on every call. The tray array is fixed at 6
-    /// entries, so more than 6 category infos would overflow it in the second loop.
-    /// </summary>
     // The interaction manager raises its initialization event on Start, before it fills the trays.
     void Awake()
     {
         interactionManager.OnInitializationEvent.AddListener(CreateLeftMenus);
     }
 
+    /// <summary>
+    /// The left buttons are rebuilt from scratch on every call. The tray array is fixed at 6
+    /// entries, so more than 6 category infos would overflow it in the second loop.
+    /// </summary>
     public virtual void CreateLeftMenus()
     {
         HelperChildren.DestroyAllChildren(layoutParent);

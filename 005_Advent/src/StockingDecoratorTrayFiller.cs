@@ -34,10 +34,6 @@ public class StockingDecoratorTrayFiller : MonoBehaviour
     /// </summary>
     private int leftCategories = 4;
 
-    /// <summary>
-    /// Must run before CreateRightMenus because it allocates menuTrays, and the right side writes
-    /// into the same array.
-    /// </summary>
     // A scene holds two of these, one per side. The interaction manager raises its initialization
     // event on Start, before it fills the trays: the left filler (first in the scene) makes the tray
     // array and its menus, the right filler adds its menus after them.
@@ -47,6 +43,10 @@ public class StockingDecoratorTrayFiller : MonoBehaviour
         interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : (UnityEngine.Events.UnityAction)CreateLeftMenus);
     }
 
+    /// <summary>
+    /// Must run before CreateRightMenus because it allocates menuTrays, and the right side writes
+    /// into the same array.
+    /// </summary>
     public virtual void CreateLeftMenus()
     {
         // Clears old buttons first so rebuilding does not stack duplicates.
