@@ -198,7 +198,7 @@ namespace Program.Tests
         [Fact]
         public void GalleryPutsADesignOnDisplayAndOpensAnotherInTheBuilder()
         {
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"XPosition\":2,\"Scale\":1}],\"toggles\":[]}");
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"XPosition\":2,\"Scale\":1,\"SortingNumber\":5}],\"toggles\":[]}");
             var info = manager.builderInfo;
             GalleryDisplayButton[] displays = null;
             Scene("TreeBuilder_Gallery", () =>
@@ -427,6 +427,33 @@ namespace Program.Tests
             Engine.RunFrames(1);
             other.OnClick();
             Assert.True(ArriveAt("Homebase"));
+        }
+
+        [Fact]
+        public void DesignOnDisplayIsBuiltInTheHomeSceneOnceTheBuilderHasBeenUsed()
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"Scale\":1,\"SortingNumber\":5}],\"toggles\":[]}");
+            PlayerPrefs.SetString("TreeOnDisplay", "TreeBuilderData1");
+            PlayerPrefs.SetInt("TreeBuilt", 1);
+            BuilderShowDefault Home(string flag) => Engine.Build(() =>
+            {
+                var tree = Builders.Manager<BuilderManager>("Home Tree");
+                tree.DisplayMode = true;
+                tree.PlaceablesHandler = tree.gameObject.AddComponent<TreeBuilderPlaceableHandler>();
+                tree.TogglesHandler = tree.gameObject.AddComponent<TreeBuilderToggleHandler>();
+                var show = Make<BuilderShowDefault>("Show");
+                show.defaultGameObject = new GameObject("Default Tree");
+                show.builderPrefab = tree.gameObject;
+                show.PlayerPrefsFlag = flag;
+                return show;
+            });
+            var used = Home("TreeBuilt");
+            var unused = Home("WreathBuilt");
+            Engine.RunFrames(2);
+            Assert.False(used.defaultGameObject.activeSelf);
+            Assert.Equal("ornament_2", Assert.Single(used.builderPrefab.GetComponent<BuilderManager>().CurrentActivePlaceables).name);
+            Assert.True(unused.defaultGameObject.activeSelf);
+            Assert.False(unused.builderPrefab.activeSelf);
         }
     }
 
