@@ -1,12 +1,11 @@
-// Stand-in for more of Unity's engine types that the home scene and its helpers use: property blocks, editor attributes,
-// platform enums, the render volume and the timeline namespace. Nothing is drawn.
+// Stand-in for more of Unity's engine types that the home scene and its helpers use: property
+// blocks, shader ids, editor attributes, the render volume and the timeline namespace. Nothing is
+// drawn.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
-
     /// <summary>Per-renderer shader values, kept by name.</summary>
     public class MaterialPropertyBlock
     {
