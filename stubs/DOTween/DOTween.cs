@@ -1,6 +1,6 @@
 // Stand-in for the DOTween package: a tween runs on the engine's clock, sets its end value when its
-// time is up and raises OnUpdate/OnComplete; sequences run their parts in order; Kill, Pause, Play
-// and Restart work. Easing is linear.
+// time is up and raises OnUpdate/OnComplete; sequences run their parts in order; loops (restart or
+// yoyo), Goto, playing backwards, Kill, Pause, Play and Restart work. Easing is linear.
 using System;
 using System.Collections.Generic;
 using System.Linq;
