@@ -131,7 +131,7 @@ namespace Program.Tests
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal("good work. you won!", Get<TextMeshProUGUI>(popup, "_titleText").text);
             Assert.Equal(900, PlayerPrefs.GetInt(AdventPopup.BUBBLE_SHOOTER_HIGH_SCORE_KEY));
-            Assert.Contains(Events, e => e.name == "VictoryAnimationTriggered");
+            Assert.Single(Events, e => e.name == "VictoryAnimationTriggered");
 
             Events.Clear();
             manager.EndRound(false, 300);
@@ -158,8 +158,13 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AScorePopUpShowsThePointsRisesFadesAndGoes()
+        public void PoppedBubblesMakeWoodstockCelebrateAndAScorePopUpShowsThePointsRisesFadesAndGoes()
         {
+            var woodstock = Make<WoodstockAnimationManager>("Woodstock");
+            Engine.Frame();
+            manager.PopBubbles(3);
+            Assert.Contains("Celebrate", woodstock.GetComponent<Animator>().Triggers);
+
             var text = Make<TextMeshProUGUI>("Score Pop Up");
             var script = text.gameObject.AddComponent<AdventScorePopUpScript>();
             script.Setup(50, 2f, 0.5f, 1f);

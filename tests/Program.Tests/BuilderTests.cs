@@ -198,7 +198,7 @@ namespace Program.Tests
         [Fact]
         public void GalleryPutsADesignOnDisplayAndOpensAnotherInTheBuilder()
         {
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"XPosition\":2,\"Scale\":1}],\"toggles\":[]}");
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"XPosition\":2,\"Scale\":1,\"SortingNumber\":5}],\"toggles\":[]}");
             var info = manager.builderInfo;
             GalleryDisplayButton[] displays = null;
             Scene("TreeBuilder_Gallery", () =>
@@ -408,6 +408,53 @@ namespace Program.Tests
             Assert.False(wreath.ToggleOn("Bows", "bow1"));
             Assert.Empty(wreath.CurrentActiveToggles);
         }
+
+        [Fact]
+        public void GalleryBackButtonReturnsToTheSceneItWasEnteredFromUnlessExcluded()
+        {
+            PlayerPrefs.SetString("LAST_SCENE_VISIT", "VideoScene");
+            var back = Make<BuilderGalleryBackToLastSceneButton>("Back");
+            back.galleryKey = "Tree";
+            back.excludedScenes = new[] { "TreeBuilder" };
+            Engine.RunFrames(1);
+            back.OnClick();
+            Assert.True(ArriveAt("VideoScene"));
+
+            PlayerPrefs.SetString("LAST_SCENE_VISIT", "TreeBuilder");
+            var other = Make<BuilderGalleryBackToLastSceneButton>("Other Back");
+            other.galleryKey = "Wreath";
+            other.excludedScenes = new[] { "TreeBuilder" };
+            Engine.RunFrames(1);
+            other.OnClick();
+            Assert.True(ArriveAt("Homebase"));
+        }
+
+        [Fact]
+        public void DesignOnDisplayIsBuiltInTheHomeSceneOnceTheBuilderHasBeenUsed()
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "TreeBuilderData1.json"), "{\"placeables\":[{\"PrefabName\":\"ornament_2\",\"Scale\":1,\"SortingNumber\":5}],\"toggles\":[]}");
+            PlayerPrefs.SetString("TreeOnDisplay", "TreeBuilderData1");
+            PlayerPrefs.SetInt("TreeBuilt", 1);
+            BuilderShowDefault Home(string flag) => Engine.Build(() =>
+            {
+                var tree = Builders.Manager<BuilderManager>("Home Tree");
+                tree.DisplayMode = true;
+                tree.PlaceablesHandler = tree.gameObject.AddComponent<TreeBuilderPlaceableHandler>();
+                tree.TogglesHandler = tree.gameObject.AddComponent<TreeBuilderToggleHandler>();
+                var show = Make<BuilderShowDefault>("Show");
+                show.defaultGameObject = new GameObject("Default Tree");
+                show.builderPrefab = tree.gameObject;
+                show.PlayerPrefsFlag = flag;
+                return show;
+            });
+            var used = Home("TreeBuilt");
+            var unused = Home("WreathBuilt");
+            Engine.RunFrames(2);
+            Assert.False(used.defaultGameObject.activeSelf);
+            Assert.Equal("ornament_2", Assert.Single(used.builderPrefab.GetComponent<BuilderManager>().CurrentActivePlaceables).name);
+            Assert.True(unused.defaultGameObject.activeSelf);
+            Assert.False(unused.builderPrefab.activeSelf);
+        }
     }
 
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
@@ -476,8 +523,10 @@ namespace Program.Tests
             go.AddComponent<Image>();
             go.AddComponent<Button>();
             go.AddComponent<global::TrayButton>();
-            new GameObject("Check").transform.SetParent(go.transform, false);
-            go.transform.GetChild(0).gameObject.SetActive(false);
+            var check = new GameObject("Check");
+            check.transform.SetParent(go.transform, false);
+            new GameObject("Mark").transform.SetParent(check.transform, false);
+            check.SetActive(false);
         });
 
         public static BuilderCategoryButton CategoryButton() => Engine.MakePrefab("Category", go =>
