@@ -20,6 +20,177 @@ namespace Program.Tests
         static string SavedState => File.ReadAllText(Path.Combine(Application.persistentDataPath, "Homebase.json"));
         static float Alpha(Component c) => c.GetComponent<SpriteRenderer>().color.a;
 
+        // ---------- baubles ----------
+        static readonly Sprite Today = new Sprite { name = "today" }, Past = new Sprite { name = "past" }, Locked = new Sprite { name = "locked" };
+
+        /// <summary>The main scene's tree: baubles for days 0 (homebase), 2, 3, 4 and 99 (meet the gang), their manager, the locked-day popup and the gang's modal.</summary>
+        static BaubleManager Tree() => Engine.Build(() =>
+        {
+            WorldInput();
+            var gang = Make<MeetTheGangCanvas>("Meet The Gang");
+            (gang.desktopModal, gang.mobileModal, gang.overlay) = (new GameObject("Desktop"), new GameObject("Mobile"), new GameObject("Overlay"));
+            gang.desktopScrollRect = Make<ScrollRect>("Scroll", gang);
+            (gang.desktopLeftButton, gang.desktopRightButton) = (new GameObject("Left"), new GameObject("Right"));
+            var manager = Make<BaubleManager>("Baubles");
+            manager.DesktopBaubleButtonIcon = Make<Image>("Bauble Button");
+            (manager.BaublesCurrentlyOnSprite, manager.BaublesCurrentlyOffSprite) = (new Sprite { name = "on" }, new Sprite { name = "off" });
+            manager.baubles = new[] { 0, 2, 3, 4, 99 }.Select(day =>
+            {
+                var b = Make<BoxCollider2D>("Bauble " + day).gameObject;
+                b.transform.position = new Vector3(day % 10 * 2, 0, 0);
+                b.SetActive(false);
+                var bauble = b.AddComponent<Bauble>();
+                bauble.day = day;
+                bauble.baubleBG = b.AddComponent<SpriteRenderer>();
+                bauble.dayText = Make<TextMeshPro>("Day", bauble);
+                (bauble.currentSprite, bauble.activeSprite, bauble.disabledSprite) = (Today, Past, Locked);
+                (bauble.homebaseSprite, bauble.infoPopupSprite) = (new Sprite { name = "home" }, new Sprite { name = "guide" });
+                bauble.baubleSFX = Prefabs.Clip("ting");
+                bauble.MTGCanvas = gang;
+                if (day != 99) b.AddComponent<SceneNavigationComponent>().sceneToNavigateTo = "Homebase";
+                b.AddComponent<BaubleAudioEventHandler>().m_Clip = Prefabs.Clip("bells " + day);
+                b.SetActive(true);
+                return bauble;
+            }).ToList();
+            var popup = Make<BaubleLockedPopupManager>("Locked Popup");
+            var prompts = ScriptableObject.CreateInstance<DailyPromptData>();
+            prompts.dailyPrompts = Enumerable.Range(1, 25).Select(d => new DailyPromptDayInfo(new Sprite { name = "day " + d }, "Prompt " + d)).ToList();
+            Set(popup, "data", prompts);
+            Set(popup, "container", popup.gameObject.AddComponent<CanvasGroup>());
+            Set(popup, "icon", Make<Image>("Icon", popup));
+            Set(popup, "text", Make<TextMeshProUGUI>("Text", popup));
+            Set(popup, "baubleText", Make<TextMeshProUGUI>("Day", popup));
+            return manager;
+        });
+
+        static Bauble Bauble(BaubleManager m, int day) => m.baubles.First(b => b.day == day);
+
+        [Fact]
+        public void AnOpenDaysBaubleOpensItsDayALockedOneShowsWhatIsComingAndTheHomeBaubleGoesHome()
+        {
+            Day(3);
+            Open(SceneNavigator.mainScene.sceneName);
+            Listen(VideoTransitionCanvas.SHOW_VIDEO_TRANSITION_MODAL_EVENT);
+            var tree = Tree();
+            Engine.RunFrames(1);
+            Assert.Equal(new[] { "home", "past", "today", "locked", "guide" }, tree.baubles.Select(b => b.baubleBG.sprite.name));
+            Assert.Equal("4", Bauble(tree, 4).dayText.text);
+
+            Tap(Bauble(tree, 2));
+            var opened = Assert.IsType<ShowVideoTransitionModalEvent>(Assert.Single(Events).data);
+            Assert.Equal((2, false), (opened.day, opened.inVideoScene));
+            Assert.Equal(new[] { "bells 2", "ting" }, SFXPlayer.instance.GetComponent<AudioSource>().OneShots.Select(c => c.name));
+
+            var popup = Object.FindObjectOfType<BaubleLockedPopupManager>();
+            Assert.Equal(0f, popup.GetComponent<CanvasGroup>().alpha);
+            Tap(Bauble(tree, 4));
+            Engine.Tick(0.6f);
+            Assert.Single(Events);
+            Assert.Equal((1f, "Prompt 4", "4"), (popup.GetComponent<CanvasGroup>().alpha, Get<TextMeshProUGUI>(popup, "text").text, Get<TextMeshProUGUI>(popup, "baubleText").text));
+            popup.ToggleModal(false);
+
+            Tap(Bauble(tree, 99));
+            Assert.True(Bauble(tree, 99).MTGCanvas.desktopModal.activeSelf);
+            Tap(Bauble(tree, 0));
+            Assert.True(ArriveAt("Homebase"));
+        }
+
+        [Fact]
+        public void TheBaubleButtonHidesTheBaublesAndTheChoiceIsKeptForTheNextVisit()
+        {
+            Day(3);
+            var tree = Tree();
+            Engine.RunFrames(1);
+            Assert.Equal(0.5f, Bauble(tree, 2).transform.localScale.x);
+            tree.ToggleBaublesShownPreference();
+            Engine.Tick(0.5f);
+            Assert.All(tree.baubles, b => Assert.False(b.gameObject.activeSelf));
+            Assert.Equal(("off", 0), (tree.DesktopBaubleButtonIcon.sprite.name, PlayerPrefs.GetInt("baubles_shown")));
+
+            tree = Tree();
+            Engine.Tick(0.1f);
+            Assert.All(tree.baubles, b => Assert.False(b.gameObject.activeSelf));
+            tree.ToggleBaublesShownPreference();
+            Engine.Tick(0.5f);
+            Assert.All(tree.baubles, b => Assert.True(b.gameObject.activeSelf && b.baubleBG.color.a == 1f));
+        }
+
+        /// <summary>The main scene's camera with its parallax layers and zoom, the zoom button, a bauble tree and the objects that hide on zoom.</summary>
+        static CameraZoom Zoom() => Engine.Build(() =>
+        {
+            var tree = Tree();
+            var cam = Camera.main;
+            var paralax = cam.gameObject.AddComponent<ParalaxHelper>();
+            (paralax.level1, paralax.level2, paralax.level3, paralax.level4) = (new GameObject("L1"), new GameObject("L2"), new GameObject("L3"), new GameObject("L4"));
+            var zoom = cam.gameObject.AddComponent<CameraZoom>();
+            (zoom.paralax, zoom.baubleManager, zoom.zoomMultipler) = (paralax, tree, new Vector3(0.1f, 0.2f, 0.3f));
+            zoom.ObjectsToHideOnZoom = new List<GameObject> { new GameObject("Menu"), new GameObject("UpsellButton") };
+            var button = Make<ZoomButton>("Zoom Button");
+            Set(button, "icon", Make<Image>("Icon", button));
+            Set(button, "zoomInIcon", new Sprite { name = "zoom in" });
+            Set(button, "zoomOutIcon", new Sprite { name = "zoom out" });
+            return zoom;
+        });
+
+        [Theory]
+        [InlineData(DeviceType.Desktop, false)]
+        [InlineData(DeviceType.Handheld, true)]
+        public void ZoomingInHidesTheMenuAndBaublesAndZoomingOutBringsThemBackTheUpsellOnlyForLockedHandhelds(DeviceType device, bool upsellBack)
+        {
+            Day(3);
+            SystemInfo.deviceType = device;
+            var zoom = Zoom();
+            Engine.RunFrames(1);
+            var icon = Get<Image>(Object.FindObjectOfType<ZoomButton>(), "icon");
+            zoom.Zoom();
+            Assert.All(zoom.ObjectsToHideOnZoom, g => Assert.False(g.activeSelf));
+            Assert.All(zoom.baubleManager.baubles, b => Assert.False(b.gameObject.activeSelf));
+            Assert.Equal("zoom out", icon.sprite.name);
+            Engine.Tick(1.1f);
+            Assert.Equal(2.39f, Camera.main.orthographicSize, 3);
+            Assert.Equal(0.1f, zoom.paralax.skymultiplier, 3);
+            zoom.baubleManager.ToggleBaublesShownPreference();
+            Assert.False(PlayerPrefs.HasKey("baubles_shown"));
+
+            zoom.Zoom();
+            Engine.Tick(1.1f);
+            Assert.Equal(5.4f, Camera.main.orthographicSize, 3);
+            Assert.Equal(0.48f, zoom.paralax.skymultiplier, 3);
+            Assert.True(zoom.ObjectsToHideOnZoom[0].activeSelf);
+            Assert.Equal(upsellBack, zoom.ObjectsToHideOnZoom[1].activeSelf);
+            Assert.All(zoom.baubleManager.baubles, b => Assert.True(b.gameObject.activeSelf));
+            Assert.Equal("zoom in", icon.sprite.name);
+        }
+
+        [Fact]
+        public void TheCalendarsDayHelperOpensItsDayAndTheCardAndLinkObjectsOpenTheirPages()
+        {
+            Listen(VideoTransitionCanvas.SHOW_VIDEO_TRANSITION_MODAL_EVENT);
+            var (card, link) = Engine.Build(() =>
+            {
+                WorldInput();
+                var c = Make<BoxCollider2D>("Card Shop");
+                c.gameObject.AddComponent<OpenCAC>();
+                var l = Make<BoxCollider2D>("Book Link");
+                l.transform.position = new Vector3(3, 0, 0);
+                Set(l.gameObject.AddComponent<OpenURLInBrowser>(), "url", "https://books.example/advent");
+                return (c, l);
+            });
+            var helper = Make<PeanutsActivityCalendarHelper>("Day 6 Helper");
+            var item = Make<ActivityCalendarItem>("Day 6");
+            item.day = 6;
+            Set(helper, "item", item);
+            Engine.RunFrames(1);
+            helper.OnClick();
+            Assert.Equal(6, Assert.IsType<ShowVideoTransitionModalEvent>(Assert.Single(Events).data).day);
+
+            Tap(card);
+            Tap(link);
+            PlayerPrefs.SetString("OauthToken", "tok>?~x>?");
+            Tap(card);
+            Assert.Equal(new[] { LoginConfig.CreateACardURL, "https://books.example/advent", LoginConfig.CreateACardURL + "?r=dG9rPj9-eD4_" }, Engine.OpenedUrls);
+        }
+
         // ---------- calendar-gated gifts ----------
         /// <summary>Day 5's gift: a wrapped box with a present inside, its sparkles and, when swf is set, an unwrapping clip that reveals a toggle.</summary>
         static HomebaseHideUntilDay Gift(bool swf = false) => Engine.Build(() =>
@@ -133,6 +304,226 @@ namespace Program.Tests
             Engine.RunFrames(1);
             star = Object.FindObjectsOfType<EasterEggToggle>().Last();
             Assert.Equal((true, 1f), (star.isActive, Alpha(star)));
+        }
+
+        /// <summary>A room of easter eggs on the eggs' layer, each at its own place: toggles, a cycle of two pieces and tap-to-play ones.</summary>
+        static void EggRoom()
+        {
+            Engine.RegisterResource("UI/Click_1_18_10", Prefabs.Clip("click"));
+            var data = WorldInput();
+            T Egg<T>(string name, int x) where T : Component
+            {
+                var c = Make<BoxCollider2D>(name);
+                (c.gameObject.layer, c.transform.position) = (5, new Vector3(x * 2, 0, 0));
+                return c.gameObject.AddComponent<T>();
+            }
+            var lights = Egg<HomebaseTwinkleLights>("Lights", 0);
+            (lights.staticLightsOff, lights.staticLightsOn, lights.animatedLights) = (new GameObject("Off"), new GameObject("On"), new GameObject("Twinkle"));
+            var fire = Egg<FireplaceFlicker>("Fire", 1);
+            (fire.flames, fire.glow, fire.highlights) = (Make<SpriteRenderer>("Flames"), Make<SpriteRenderer>("Glow"), Make<SpriteRenderer>("Highlights"));
+            fire.embers = Make<ParticleSystem>("Embers");
+            Egg<Animator>("Snowglobe", 2).gameObject.AddComponent<EasterEggToggleAnimator>();
+            var group = Egg<EasterEggToggleGroup>("Garland", 3);
+            for (int i = 0; i < 3; i++) Make<SpriteRenderer>("Bulb " + i, group);
+            group.gameObject.AddComponent<AudioSource>();
+            var pillows = Egg<EasterEggCycleMultiple>("Pillows", 4);
+            pillows.MultiDecor = Enumerable.Range(0, 2).Select(i => new EasterEggCycleMultiple.Decor
+            {
+                decorSprite = Make<SpriteRenderer>("Pillow " + i),
+                decorOptions = Enumerable.Range(0, 3).Select(o => new Sprite { name = $"pillow {i}.{o}" }).ToList()
+            }).ToList();
+            data.Toggles = new List<GameObject> { lights.gameObject, fire.gameObject, GameObject.Find("Snowglobe"), group.gameObject };
+            data.Cycles = new List<GameObject> { pillows.gameObject };
+            Egg<Animator>("Clock", 5).gameObject.AddComponent<EasterEggClock>();
+            (Object.FindObjectOfType<EasterEggClock>().hourHand, Object.FindObjectOfType<EasterEggClock>().minuteHand) = (new GameObject("Hour"), new GameObject("Minute"));
+            Egg<Animator>("Cat", 6).gameObject.AddComponent<EasterEggPlayAnimator>();
+        }
+
+        [Fact]
+        public void EasterEggsChangeOnATapAndTheirSavedStatesComeBackOnTheNextVisit()
+        {
+            Scene("Homebase", EggRoom);
+            Open("Homebase");
+            var lights = Object.FindObjectOfType<HomebaseTwinkleLights>();
+            var fire = Object.FindObjectOfType<FireplaceFlicker>();
+            var group = Object.FindObjectOfType<EasterEggToggleGroup>();
+            var pillows = Object.FindObjectOfType<EasterEggCycleMultiple>();
+            Assert.True(lights.staticLightsOff.activeSelf);
+            Tap(lights);
+            Tap(lights);
+            Assert.True(lights.animatedLights.activeSelf && !lights.staticLightsOn.activeSelf);
+            Tap(fire);
+            Tap(fire);
+            Assert.True(fire.isActive);
+            Engine.Tick(1f);
+            Assert.Equal((1f, 20f), (fire.flames.color.a, fire.embers.emission.rateOverTime));
+            Assert.InRange(fire.glow.color.a, 0.6f, 1f);
+            Tap(Object.FindObjectOfType<EasterEggToggleAnimator>());
+            Tap(group);
+            Engine.Tick(1f);
+            Assert.All(group.GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(1f, r.color.a));
+            Tap(pillows);
+            Tap(pillows);
+            Tap(pillows);
+            Tap(pillows);
+            Assert.Equal(new[] { "pillow 0.1", "pillow 1.1" }, pillows.MultiDecor.Select(d => d.decorSprite.sprite.name));
+            Assert.Equal("{\"items\":[{\"key\":\"Lights\",\"value\":2},{\"key\":\"Fire\",\"value\":1},{\"key\":\"Snowglobe\",\"value\":1},{\"key\":\"Garland\",\"value\":1},{\"key\":\"Pillows\",\"value\":202}]}", SavedState);
+
+            Open("Homebase");
+            Assert.True(Object.FindObjectOfType<HomebaseTwinkleLights>().animatedLights.activeSelf);
+            Assert.Equal(1f, Object.FindObjectOfType<FireplaceFlicker>().flames.color.a);
+            Assert.Equal(1, GameObject.Find("Snowglobe").GetComponent<Animator>().GetInteger("NewState"));
+            Assert.Equal(new[] { "pillow 0.1", "pillow 1.1" }, Object.FindObjectOfType<EasterEggCycleMultiple>().MultiDecor.Select(d => d.decorSprite.sprite.name));
+        }
+
+        [Fact]
+        public void TapToPlayEggsPlayTheirAnimationAndTheClockSpinsBackToTheTime()
+        {
+            Day(10, 3);
+            Engine.Build(EggRoom);
+            Engine.RunFrames(1);
+            var clock = Object.FindObjectOfType<EasterEggClock>();
+            Assert.Equal(360f - 90f, clock.hourHand.transform.eulerAngles.z, 1);
+            Tap(clock);
+            Engine.Tick(0.5f);
+            Assert.Equal(90f, clock.hourHand.transform.eulerAngles.z, 0);
+            Engine.Tick(1.7f);
+            Assert.Equal(270f, clock.hourHand.transform.eulerAngles.z, 1);
+            Assert.Contains("Transition", clock.GetComponent<Animator>().Triggers);
+            Tap(GameObject.Find("Cat").transform);
+            Assert.Contains("Transition", GameObject.Find("Cat").GetComponent<Animator>().Triggers);
+        }
+
+        [Fact]
+        public void ShufflingTheDecorAsksFirstThenSavesARandomPickForEachCycle()
+        {
+            var shuffle = Engine.Build(() =>
+            {
+                EggRoom();
+                var r = Make<RandomDecor>("Shuffle");
+                Set(r, "dataManager", Object.FindObjectOfType<InteractiveObjectDataManager>());
+                Set(r, "confirmModal", Make<ConfirmModal>("Confirm"));
+                return r;
+            });
+            Engine.RunFrames(1);
+            shuffle.ConfirmShuffle();
+            var modal = Get<ConfirmModal>(shuffle, "confirmModal");
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Homebase.json")));
+            modal.onConfirm();
+            Assert.Matches("{\"items\":\\[{\"key\":\"Pillows\",\"value\":[1-3]0[1-3]}]}", SavedState);
+            shuffle.ConfirmShuffle();
+            Assert.True(Get<bool>(shuffle, "skipModal"));
+        }
+
+        // ---------- walkers ----------
+        static Walker MakeWalker(string name, bool sequenced = false)
+        {
+            var w = Make<SpriteRenderer>(name).gameObject;
+            w.AddComponent<Animator>();
+            w.SetActive(false);
+            var walker = w.AddComponent<Walker>();
+            (walker.EndPosition, walker.Duration, walker.loopPauseRange, walker.numberOfWalkerStates, walker.Sequencing) = (new Vector3(4, 0, 0), 1f, new Vector2(0.5f, 0.5f), 2, sequenced);
+            w.SetActive(true);
+            return walker;
+        }
+
+        [Fact]
+        public void AWalkerCrossesPausesTurnsAndWalksBackAsAnotherCharacter()
+        {
+            var walker = MakeWalker("Skater");
+            var renderer = walker.GetComponent<SpriteRenderer>();
+            Engine.Tick(0.5f);
+            Assert.Equal(2f, walker.transform.position.x, 1);
+            Engine.Tick(0.55f);
+            Assert.Equal(4f, walker.transform.position.x, 3);
+            Assert.True(renderer.flipX && !walker.IsPlaying());
+            Assert.Equal(new[] { "SwitchWalker", "SwitchWalker" }, walker.myAnimator.Triggers);
+            Engine.Tick(0.4f);
+            Assert.Equal(4f, walker.transform.position.x, 3);
+            Engine.Tick(1.2f);
+            Assert.Equal(0f, walker.transform.position.x, 3);
+            Assert.False(renderer.flipX);
+            Assert.Equal(3, walker.myAnimator.Triggers.Count);
+        }
+
+        [Fact]
+        public void SequencedWalkersWaitAndTheSequencerSendsOneOutAtATime()
+        {
+            var sequencer = Engine.Build(() =>
+            {
+                var s = Make<WalkerSequencer>("Riders");
+                s.WalkingPeople = new List<Walker> { MakeWalker("Rider 1", true), MakeWalker("Rider 2", true) };
+                s.WalkingPeople.ForEach(w => w.myWalkerSequencer = s);
+                return s;
+            });
+            Engine.Tick(0.5f);
+            Assert.Single(sequencer.WalkingPeople, w => w.IsPlaying());
+            Engine.Tick(0.6f);
+            Assert.DoesNotContain(sequencer.WalkingPeople, w => w.IsPlaying());
+            Engine.Tick(0.6f);
+            Assert.Single(sequencer.WalkingPeople, w => w.IsPlaying());
+        }
+
+        // ---------- helpers ----------
+        [Theory]
+        [InlineData(DeviceType.Desktop, 1500, 1000)]
+        [InlineData(DeviceType.Handheld, 2400, 1000)]
+        public void ScreenAndPlatformHelpersPickWhatTheDeviceShows(DeviceType device, int width, int height)
+        {
+            SystemInfo.deviceType = device;
+            (Screen.width, Screen.height) = (width, height);
+            bool handheld = device == DeviceType.Handheld;
+            var (hide, mobileOnly, place, swap) = Engine.Build(() =>
+            {
+                var h = Make<HideByPlatform>("Hide On Desktop");
+                h.goToAdjust = new List<GameObject> { new GameObject("Keyboard Hint") };
+                h.platformToHideOn = HideByPlatform.PlatformHide.Desktop;
+                var m = Make<HideOnStartOnDesktop>("Touch Hint");
+                var p = Make<AdjustPositionByAspectRatio>("Sign");
+                (p.defaultPosition, p.adjustedPosition, p.autoRepositionIfScreenResolutionChanges) = (new Vector3(5, 0, 0), new Vector3(2, 0, 0), true);
+                var e = Make<EnableGameObjectByAspectRatio>("Frame");
+                (e.enableWhenLessThanThreshold, e.enableWhenGreaterThanThreshold) = (new GameObject("Narrow Frame"), new GameObject("Wide Frame"));
+                return (h, m, p, e);
+            });
+            Engine.RunFrames(1);
+            Assert.Equal(handheld, hide.goToAdjust[0].activeSelf);
+            Assert.Equal(handheld, mobileOnly.gameObject.activeSelf);
+            // Exactly 1.5 takes the adjusted position; only wider screens keep the default.
+            Assert.Equal(handheld ? 5f : 2f, place.transform.position.x);
+            Assert.Equal(handheld, swap.enableWhenGreaterThanThreshold.activeSelf);
+            (Screen.width, Screen.height) = (1000, 1000);
+            Engine.Frame();
+            Assert.Equal(2f, place.transform.position.x);
+            Assert.True(swap.enableWhenLessThanThreshold.activeSelf);
+        }
+
+        [Fact]
+        public void TheSledsTakeTurnsOneClipAtATimeWithAPauseBetween()
+        {
+            var sleds = Engine.Build(() =>
+            {
+                var s = Make<SledFlashSequencer>("Sleds");
+                s.loopPauseRange = new Vector2(0.5f, 0.5f);
+                for (int i = 0; i < 3; i++) Clip("Sled " + i, s);
+                return s;
+            });
+            var clips = sleds.GetComponentsInChildren<SwfClipController>();
+            Engine.Tick(0.55f);
+            Assert.Single(clips, c => c.isPlaying);
+            Engine.Tick(1f);
+            Assert.DoesNotContain(clips, c => c.isPlaying);
+            Engine.Tick(0.5f);
+            Assert.Single(clips, c => c.isPlaying);
+        }
+
+        [Fact]
+        public void TheLoadingSoundPlaysWhenTheSceneChanges()
+        {
+            Open(SceneNavigator.mainScene.sceneName);
+            var loading = Make<LoadingSFX>("Loading Sound");
+            Set(loading, "sfx", Prefabs.Clip("whoosh"));
+            SceneNavigator.GoToHomebase();
+            Assert.Equal("whoosh", SFXPlayer.instance.GetComponent<AudioSource>().OneShots.Single().name);
         }
 
         // ---------- decor by day ----------
