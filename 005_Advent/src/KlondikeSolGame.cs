@@ -1,3 +1,4 @@
+using DTT;
 using SolitaireEngine;
 using System.Collections.Generic;
 using UnityEngine;

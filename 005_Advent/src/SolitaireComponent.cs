@@ -1245,6 +1245,7 @@ public class SolitaireComponent : MonoBehaviour {
 
     public virtual void OnWin() {
         this.game.IsWon();
+        this.statsComponent.IncrementGamesWon(this.gameFile);
         SolitaireEngine.Utility.Log("Hey this is where we call cloudscriot for the win!");
 
         bool shouldDisplayGameOverModal = true;

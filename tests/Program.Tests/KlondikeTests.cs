@@ -97,6 +97,7 @@ namespace Program.Tests
             Assert.Equal(3, PlayerPrefs.GetInt("Klondike_BestMoveCount"));
             Assert.Equal(game.Time, PlayerPrefs.GetFloat("Klondike_BestTime"));
             Assert.Equal("Score: 3\nHigh Score: 3", table.gameWinScoreText.text);
+            Assert.Equal(1, PlayerPrefs.GetInt("klondike1.won"));
             Assert.True(table.gameResultPopup.activeSelf);
         }
     }
