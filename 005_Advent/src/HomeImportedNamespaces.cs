@@ -1,4 +1,3 @@
-// Own namespaces that the home-scene, scavenger-hunt and daily-prompt files import (`using`) but take
-// nothing from: declared here so that the imports resolve.
+// An own namespace that the scavenger-hunt and menu files import (`using`) but take nothing from:
+// declared here so that the imports resolve (DisplayUnlocker is declared in Advent/ImportedNamespaces.cs).
 namespace Advent.Scavenger { }
-namespace DisplayUnlocker { }
