@@ -2,6 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 using Advent.Core;
 using UnityEngine.UI;
+using NativeShareNamespace;
 
 /// <summary>
 /// Drives the sign-in scene: the landing animation, then which sign-in, register, activation or

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 using Advent.Core;
+using NativeShareNamespace;
 
 /// <summary>
 /// Registration form: all fields are cleared on show and the manager is called only after every

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Advent.Core;
 using UnityEngine;
+using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 
 /// <summary>

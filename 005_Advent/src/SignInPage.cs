@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 using Advent.Core;
+using NativeShareNamespace;
 using System.Text.RegularExpressions;
 
 /// <summary>

@@ -3,3 +3,4 @@
 // type, so each holds an internal marker.
 namespace DTT.WhimsyPuzzle { internal static class Marker { } }
 namespace DTT.MiniGame.WordFinder.Utility.Helpers { internal static class Marker { } }
+namespace DTT.UI { internal static class Marker { } }

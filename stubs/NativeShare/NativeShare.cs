@@ -14,3 +14,6 @@ public class NativeShare
     public NativeShare SetText(string text) { this.text = text; return this; }
     public void Share() => Shared.Add(this);
 }
+
+// Imported by files that take nothing from it; a namespace exists in a built assembly only through a type.
+namespace NativeShareNamespace { internal static class Marker { } }

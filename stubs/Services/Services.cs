@@ -70,3 +70,7 @@ namespace AltaNix
         public void TrackEvent(string eventName, Dictionary<string, object> parameters) => Tracked.Add((eventName, parameters));
     }
 }
+
+// Imported by a file that takes nothing from it; a namespace exists in a built assembly only
+// through a type.
+namespace UnityEngine.Analytics { internal static class Marker { } }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Advent.Core;
+using DTT.UI;
 using UnityEngine;
 using Unity.Services.Analytics;
 using Unity.Services.Core;
