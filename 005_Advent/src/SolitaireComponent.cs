@@ -194,9 +194,11 @@ public class SolitaireComponent : MonoBehaviour {
     }
 
     protected void OnEnable() {
+        EventManager.instance.AddEventListener(SceneNavigator.PRENAVIGATION_EVENT, OnExitScene);
     }
 
     protected void OnDisable() {
+        EventManager.instance.RemoveEventListener(SceneNavigator.PRENAVIGATION_EVENT, OnExitScene);
     }
 
     /// <summary>
@@ -1243,6 +1245,7 @@ public class SolitaireComponent : MonoBehaviour {
 
     public virtual void OnWin() {
         this.game.IsWon();
+        this.statsComponent.IncrementGamesWon(this.gameFile);
         SolitaireEngine.Utility.Log("Hey this is where we call cloudscriot for the win!");
 
         bool shouldDisplayGameOverModal = true;
