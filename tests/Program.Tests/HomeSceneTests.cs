@@ -283,11 +283,10 @@ namespace Program.Tests
         [Fact]
         public void AToggleEggFadesInOrOutOnATapAndItsStateIsRestored()
         {
-            // Easter eggs sit on a layer above the scenery, which takes the tap.
             void Room()
             {
                 var star = Make<BoxCollider2D>("Star").gameObject;
-                (star.layer, star.AddComponent<SpriteRenderer>().color) = (5, Color.white);
+                star.AddComponent<SpriteRenderer>().color = Color.white;
                 WorldInput().Toggles = new List<GameObject> { star };
                 star.AddComponent<EasterEggToggle>();
             }

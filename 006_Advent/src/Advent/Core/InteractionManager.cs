@@ -103,6 +103,7 @@ namespace Advent.Core
                                     continue;
 
                                 if (newHighInteractiveObject is IAdventClickable ||
+                                    newHighInteractiveObject is IAdventEEToggle ||
                                     newHighInteractiveObject is IAdventEEClickToPlay || 
                                     newHighInteractiveObject is IAdventEECycle)
                                 {
