@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Advent.Core;
+using Advent.CoreExtensions;
+using DTT.MinigameBoard.TrayButtonSystem;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

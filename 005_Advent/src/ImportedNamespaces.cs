@@ -1,5 +1,5 @@
-// Own namespaces that the arcade games', the account, purchase and video and the home-scene files
-// import (`using`) but take nothing from: declared here so that the imports resolve.
+// Own namespaces that 005's files import (`using`) but take nothing from: declared here so that
+// the imports resolve.
 namespace Utils { }
 namespace Advent.Utilities { }
 namespace Advent.Core.Minigame { }
@@ -11,3 +11,4 @@ namespace Advent.Cap { }
 namespace AG.Purchasing { }
 namespace Advent.Scavenger { }
 namespace DisplayUnlocker { }
+namespace Advent.CoreExtensions { }

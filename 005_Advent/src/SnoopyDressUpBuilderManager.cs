@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using UnityEngine.Serialization;
 using UnityEngine.UI;
 using AdventCoreNamespace = Advent.Core;
 

@@ -5,6 +5,7 @@ using UnityEngine.U2D;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using UnityEngine.Events;
+using UnityEngine.Serialization;
 
 /// <summary>
 /// Creates dress-up toggles from sprite atlases, named by category plus item number.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using NativeShareNamespace;
 using System.IO;
 using SFB;
 

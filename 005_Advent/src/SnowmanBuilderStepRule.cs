@@ -1,5 +1,6 @@
 using System;
 using Advent.Core;
+using AO.Models;
 using TMPro;
 using UnityEngine;
 

@@ -1,4 +1,6 @@
 using Advent.Core;
+using alverio.advent.lib;
+using alverio.advent.lib.scene;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;

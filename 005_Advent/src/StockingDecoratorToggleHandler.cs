@@ -1,3 +1,5 @@
+using DTT;
+using DTT.MiniGame;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,5 @@
 using System.Linq;
+using DTT.MiniGame;
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.U2D;

@@ -75,7 +75,7 @@ namespace UnityEngine
                 foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
                 {
                     if (!rb.simulated) continue;
-                    if (!rb.isKinematic) rb.velocity += Physics2D.gravity * (rb.gravityScale * Time.deltaTime);
+                    if (!rb.isKinematic) rb.velocity += Physics2D.gravity * Time.deltaTime;
                     Vector2 delta = rb.isKinematic ? Vector2.zero : rb.velocity * Time.deltaTime;
                     if (!Contacts.Move<Collider2D>(rb, delta, !rb.isKinematic, c => Flat(c.bounds), c => c.isTrigger, c => new Collision2D { collider = c }, "2D"))
                         rb.velocity = Vector2.zero;
@@ -85,7 +85,6 @@ namespace UnityEngine
         /// <summary>2D contacts ignore depth.</summary>
         static Bounds Flat(Bounds b) => new Bounds(new Vector3(b.center.x, b.center.y, 0), new Vector3(b.size.x, b.size.y, 0));
         public bool isKinematic { get; set; }
-        public float gravityScale { get; set; } = 1f;
         public bool simulated { get; set; } = true;
         public Vector2 velocity { get; set; }
         public float mass { get; set; } = 1f;

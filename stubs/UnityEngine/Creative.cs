@@ -70,7 +70,7 @@ namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
     [RequireComponent(typeof(RectTransform))]
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; public RectTransform rectTransform => transform as RectTransform; }
+    public class Mask : UIBehaviour { public RectTransform rectTransform => transform as RectTransform; }
     [RequireComponent(typeof(RectTransform))]
-    public class GridLayoutGroup : UIBehaviour { public Vector2 cellSize; public int constraintCount; }
+    public class GridLayoutGroup : UIBehaviour { public Vector2 cellSize; }
 }

@@ -29,6 +29,8 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }
 
+namespace UnityEngine.Profiling { internal static class Marker { } }
+
 namespace UnityEngine.Rendering
 {
     /// <summary>A post-processing volume: keeps its weight.</summary>

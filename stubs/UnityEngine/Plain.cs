@@ -226,8 +226,7 @@ namespace UnityEngine
         public float aspect { get => aspectSet ?? (Screen.height == 0 ? 1f : (float)Screen.width / Screen.height); set => aspectSet = value; }
         public float depth { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int Rendered { get; private set; }
-        public void Render() => Rendered++;
+        public void Render() { }
         public RenderTexture targetTexture { get; set; }
         public Color backgroundColor { get; set; }
         public RenderTexture activeTexture => targetTexture;

@@ -218,14 +218,12 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public float minValue { get; set; } = 0f;
         public float maxValue { get; set; } = 1f;
-        public bool wholeNumbers { get; set; }
         float v;
         public float value { get => v; set => Set(value, true); }
         public void SetValueWithoutNotify(float input) => Set(input, false);
         void Set(float nv, bool notify)
         {
             nv = Mathf.Clamp(nv, minValue, maxValue);
-            if (wholeNumbers) nv = (float)Math.Round(nv);
             if (nv == v) return;
             v = nv;
             if (notify) onValueChanged.Invoke(nv);

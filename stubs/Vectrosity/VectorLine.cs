@@ -17,7 +17,6 @@ namespace Vectrosity
 
         public VectorLine(string name, List<Vector3> points, float width) { this.name = name; points3 = points; this.width = width; }
         public float GetWidth(int index) => width;
-        public void SetWidth(float width) => this.width = width;
         public void SetCanvas(GameObject canvas) => this.canvas = canvas;
         public void Draw() { }
         public static void Destroy(ref VectorLine line) => line = null;

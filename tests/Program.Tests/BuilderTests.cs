@@ -28,17 +28,11 @@ namespace Program.Tests
                 var scene = Builders.Framework<BuilderManager, BuilderInteractionManager, TreeBuilderTrayHandler>(out manager, out im);
                 manager.PlaceablesHandler = manager.gameObject.AddComponent<TreeBuilderPlaceableHandler>();
                 manager.TogglesHandler = manager.gameObject.AddComponent<TreeBuilderToggleHandler>();
-                var filler = Make<BuilderLeftTrayFiller>("Left Tray");
-                filler.interactionManager = im;
-                filler.layoutParent = Make<RectTransform>("Categories");
-                filler.categoryButtonPrefab = Builders.CategoryButton();
-                filler.itemMenuParent = Make<RectTransform>("Menus");
-                filler.itemMenuPrefab = Builders.ItemMenu();
-                filler.categoryButtonInfos = new[]
+                Builders.LeftFiller(im, new[]
                 {
                     new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Ornaments", itemType = BuilderTrayHandler.ItemType.Placeable, spriteNameTemplate = "ornament_", maxSpriteIndex = 2, resourcePath = "Images/Builders/Tree/Icons" },
                     new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Garland", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "garland", maxSpriteIndex = 2, resourcePath = "Images/Builders/Tree/Icons" },
-                };
+                });
                 confirm = im.confirmModal;
                 exit = Make<Button>("Exit").gameObject.AddComponent<BuilderExitButton>();
                 exit.GetComponent<SceneNavigationComponent>().sceneToNavigateTo = "Homebase";
@@ -351,13 +345,7 @@ namespace Program.Tests
                 toggles.bowSortOrder = 7;
                 toggles.lightSortOrder = 3;
                 sampler.TogglesHandler = toggles;
-                var filler = Make<BuilderLeftTrayFiller>("Left Tray");
-                filler.interactionManager = sim;
-                filler.layoutParent = Make<RectTransform>("Categories");
-                filler.categoryButtonPrefab = Builders.CategoryButton();
-                filler.itemMenuParent = Make<RectTransform>("Menus");
-                filler.itemMenuPrefab = Builders.ItemMenu();
-                filler.categoryButtonInfos = new[] { new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Bows", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "bow", maxSpriteIndex = 2 } };
+                Builders.LeftFiller(sim, new[] { new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Bows", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "bow", maxSpriteIndex = 2 } });
             });
             Open("SamplerBuilder");
             Assert.Equal(new[] { false, false, true, false, false }, frames.Select(f => f.activeSelf));
@@ -384,13 +372,7 @@ namespace Program.Tests
                 wreath.TogglesOptions.Add(Engine.MakePrefab("bow1", go => go.AddComponent<SpriteRenderer>()));
                 wreath.PlaceablesHandler = wreath.gameObject.AddComponent<WreathBuilderPlaceableHandler>();
                 wreath.TogglesHandler = wreath.gameObject.AddComponent<WreathBuilderToggleHandler>();
-                var filler = Make<BuilderLeftTrayFiller>("Left Tray");
-                filler.interactionManager = wim;
-                filler.layoutParent = Make<RectTransform>("Categories");
-                filler.categoryButtonPrefab = Builders.CategoryButton();
-                filler.itemMenuParent = Make<RectTransform>("Menus");
-                filler.itemMenuPrefab = Builders.ItemMenu();
-                filler.categoryButtonInfos = new[] { new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Bows", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "bow", maxSpriteIndex = 1 } };
+                Builders.LeftFiller(wim, new[] { new BuilderTrayHandler.CategoryButtonInfo { categoryName = "Bows", itemType = BuilderTrayHandler.ItemType.Toggle, spriteNameTemplate = "bow", maxSpriteIndex = 1 } });
                 var sfx = Make<BuilderSFX_Wreath>("SFX");
                 sfx.FirstColumnSelection = sfx.SecondColumnSelection = sfx.SelectPlacedObject = Prefabs.Clip("select");
                 sfx.PlacementClips = new System.Collections.Generic.List<AudioClip> { Prefabs.Clip("place1"), Prefabs.Clip("place2") };
@@ -460,6 +442,15 @@ namespace Program.Tests
     /// <summary>What the builder scenes hold in common, and a player's taps and drags on them.</summary>
     public static class Builders
     {
+        /// <summary>The left tray filler, its category and menu parents and prefabs.</summary>
+        public static void LeftFiller(BuilderInteractionManager im, BuilderTrayHandler.CategoryButtonInfo[] infos)
+        {
+            var filler = AppTest.Make<BuilderLeftTrayFiller>("Left Tray");
+            (filler.interactionManager, filler.categoryButtonInfos) = (im, infos);
+            (filler.layoutParent, filler.itemMenuParent) = (AppTest.Make<RectTransform>("Categories"), AppTest.Make<RectTransform>("Menus"));
+            (filler.categoryButtonPrefab, filler.itemMenuPrefab) = (CategoryButton(), ItemMenu());
+        }
+
         public static Sprite OpaqueSprite(string name)
         {
             var texture = new Texture2D(4, 4);

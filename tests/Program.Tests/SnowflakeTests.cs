@@ -16,6 +16,16 @@ namespace Program.Tests
         SnowflakeLineWeightSelectorGroup weights;
         string Saved(string ext) => Path.Combine(Application.persistentDataPath, "Snowflake1." + ext);
 
+        /// <summary>The drawing wedges (6x6 areas) at the given angles.</summary>
+        static System.Collections.Generic.List<GameObject> Wedges(params float[] angles) => angles.Select(angle =>
+        {
+            var wedge = Make<BoxCollider2D>("Wedge");
+            wedge.tag = "SnowflakeWedge";
+            wedge.size = new Vector2(6, 6);
+            wedge.transform.localRotation = Quaternion.Euler(0, 0, angle);
+            return wedge.gameObject;
+        }).ToList();
+
         public SnowflakeTests()
         {
             Scene("SnowflakeBuilder", () =>
@@ -27,14 +37,7 @@ namespace Program.Tests
                 drawer.canvas = Make<Canvas>("Canvas");
                 drawer.snowflakeCanvas = Make<Canvas>("Snowflake Canvas");
                 drawer.snowflakeRenderTextureCamera = Make<Camera>("Snowflake Camera");
-                drawer.wedgeParents = new[] { 0f, 180f }.Select(angle =>
-                {
-                    var wedge = Make<BoxCollider2D>("Wedge");
-                    wedge.tag = "SnowflakeWedge";
-                    wedge.size = new Vector2(6, 6);
-                    wedge.transform.localRotation = Quaternion.Euler(0, 0, angle);
-                    return wedge.gameObject;
-                }).ToList();
+                drawer.wedgeParents = Wedges(0f, 180f);
                 drawer.canvasWedgeParents = drawer.wedgeParents.Select(w => new GameObject("Canvas Wedge")).ToList();
                 drawer.mainMouseProxy = new GameObject("Mouse Proxy");
                 drawer.snowflakeLinePrefab = Engine.MakePrefab("SnowflakeLine", go =>
@@ -173,14 +176,7 @@ namespace Program.Tests
                 mask.size = new Vector2(6, 6);
                 maker = Make<SnowflakeMakerManager>("Maker");
                 maker.PlaceablesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("star", go => go.AddComponent<SpriteRenderer>()) };
-                maker.PlaceablesParents = new[] { 0f, 60f }.Select(angle =>
-                {
-                    var wedge = Make<BoxCollider2D>("Wedge");
-                    wedge.tag = "SnowflakeWedge";
-                    wedge.size = new Vector2(6, 6);
-                    wedge.transform.localRotation = Quaternion.Euler(0, 0, angle);
-                    return wedge.gameObject;
-                }).ToList();
+                maker.PlaceablesParents = Wedges(0f, 60f);
                 im = Make<SnowflakeMakerInteractionManager>("Interaction");
                 im.snowflakeMakerManager = maker;
                 im.BuilderCam = cam.gameObject.AddComponent<ScrollingSceneCamera>();
