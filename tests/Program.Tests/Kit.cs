@@ -83,6 +83,16 @@ namespace Program.Tests
         /// <summary>Runs frames until the scene is active and the loader has finished.</summary>
         protected static bool ArriveAt(string scene) => Engine.RunUntil(() => ActiveScene == scene && !Get<bool>(LoaderManager.instance, "isLoading"));
 
+        /// <summary>A day's "Play Game": from the main scene, SceneNavigator.GoToScene as the game transition calls it,
+        /// through the loader and its freemium gate; true once the game's scene is open.</summary>
+        protected static bool PlayGame(string scene)
+        {
+            Hooks();
+            Open(SceneNavigator.mainScene.sceneName);
+            SceneNavigator.GoToScene(scene);
+            return ArriveAt(scene);
+        }
+
         /// <summary>What a world scene holds for taps: event system, main camera, the saved-state manager and the interaction manager.</summary>
         protected static InteractiveObjectDataManager WorldInput(string file = "Homebase")
         {
