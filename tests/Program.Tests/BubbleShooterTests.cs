@@ -19,43 +19,54 @@ namespace Program.Tests
         TurretShooter turret;
         AdventPopup popup;
         AdventTrajectoryTracer tracer;
+        WoodstockAnimationManager woodstock;
         readonly List<RuntimeAnimatorController> hats = new List<RuntimeAnimatorController> { new AnimatorOverrideController { name = "hat0" }, new AnimatorOverrideController { name = "hat1" } };
 
+        readonly BubbleShooterConfig config = ScriptableObject.CreateInstance<BubbleShooterConfig>();
+
+        /// <summary>The cannon (with the spawn point and the aim line under it) and the kit's turret place at (0, -4);
+        /// a grid 4 wide and 6 deep whose top row, at y -0.88, starts with two red bubbles at x -1.05 and -0.45.</summary>
         public BubbleShooterTests()
         {
-            Engine.Build(() =>
+            config.colors = new[] { Color.red, Color.red };
+            config.columns = 4;
+            config.rows = 6;
+            Scene("BubbleShooter", () =>
         {
             MainCamera();
+            var bubble = Engine.MakePrefab("Bubble", go =>
+            {
+                go.AddComponent<SpriteRenderer>();
+                go.AddComponent<AdventBubbleMovement>().enabled = false;
+                go.AddComponent<AdventBubbleController>();
+            }).GetComponent<AdventBubbleController>();
+            var grid = Make<AdventGridRenderer>("Grid");
             manager = Make<BubbleShooterManager>("Manager");
+            manager.transform.position = new Vector3(0, -4, 0);
             manager.SpriteDictionary[Color.red] = new SpriteInfo { sprite = new Sprite { name = "red" }, index = 1 };
-            var config = ScriptableObject.CreateInstance<BubbleShooterConfig>();
-            config.colors = new[] { Color.red };
+            manager.gridRenderer = grid;
+            manager.bubblePrefab = bubble;
 
             turret = Make<TurretShooter>("Turret");
-            Make<Transform>("Cannon", turret);
-            var spawn = Make<Transform>("Spawn", turret);
-            var grid = Make<AdventGridRenderer>("Grid");
+            turret.transform.position = new Vector3(0, -4, 0);
+            var cannon = Make<Transform>("Cannon", turret);
+            var spawn = Make<Transform>("Spawn", cannon);
             Set(grid, "_manager", manager);
             Set(turret, "_manager", manager);
             Set(turret, "_renderer", grid);
             Set(turret, "_inputManager", Make<InputManager>("Input"));
             Set(turret, "_spawnPoint", spawn);
-            Set(turret, "_controllerTemplate", Engine.MakePrefab("Bubble", go =>
-            {
-                go.AddComponent<SpriteRenderer>();
-                go.AddComponent<AdventBubbleMovement>().enabled = false;
-                go.AddComponent<AdventBubbleController>();
-            }).GetComponent<AdventBubbleController>());
+            Set(turret, "_controllerTemplate", bubble);
             Set(turret, "heldBubbleSprite", Make<SpriteRenderer>("Held"));
             Set(turret, "animator", Make<Animator>("Thrower"));
             Set(turret, "hatAnimator", Make<Animator>("Hat"));
             Set(turret, "hatAnimatorControllers", hats.Cast<AnimatorOverrideController>().ToList());
 
-            tracer = Make<AdventTrajectoryTracer>("Tracer");
+            tracer = Make<AdventTrajectoryTracer>("Tracer", cannon);
             Set(tracer, "lineRendererPrefab", Engine.MakePrefab("Line", go => go.AddComponent<LineRenderer>()).GetComponent<LineRenderer>());
             var wall = Make<BoxCollider2D>("Right Wall");
             wall.size = new Vector2(1, 40);
-            wall.transform.position = new Vector3(4.5f, 0, 0);
+            wall.transform.position = new Vector3(1.85f, 0, 0);
 
             popup = Make<AdventPopup>("Popup");
             foreach (string text in new[] { "_titleText", "_contentText", "_scoreText", "_highScoreText" }) Set(popup, text, Make<TextMeshProUGUI>(text, popup));
@@ -68,6 +79,7 @@ namespace Program.Tests
             Set(popups, "_manager", manager);
             Set(popups, "_popup", popup);
             Set(Make<BubbleShooterSFXManager>("SFX"), "shootSFX", Prefabs.Clip("shoot"));
+            woodstock = Make<WoodstockAnimationManager>("Woodstock");
 
             game = Make<AdventGameManager>("Game");
             Set(game, "manager", manager);
@@ -75,79 +87,117 @@ namespace Program.Tests
             Set(game, "exitModal", Make<ConfirmModal>("Exit"));
             Set(game, "restartModal", Make<ConfirmModal>("Restart"));
             });
-            Listen("VictoryAnimationTriggered");
-            Engine.RunFrames(2);
+        }
+
+        void Play()
+        {
+            Open("BubbleShooter");
+            Listen("VictoryAnimationTriggered", HexagonGrid.POPPED_BUBBLES_KEY);
+        }
+
+        /// <summary>Points at a place in the world and clicks there.</summary>
+        static void ShootAt(float x, float y)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+            Input.Press(KeyCode.Mouse0);
+            Engine.Frame();
+            Input.Release(KeyCode.Mouse0);
+            Engine.Frame();
         }
 
         Animator Thrower => Get<Animator>(turret, "animator");
         SpriteRenderer Held => Get<SpriteRenderer>(turret, "heldBubbleSprite");
 
         [Fact]
-        public void StartLoadsTheBubbleAndHatMouseAimsThePoseAndAClickShootsTheBubble()
+        public void ThePointerPosesAndAimsTheThrowerAShotThatMakesNoGroupSettlesAndOneThatMakesFourPopsThemAndWins()
         {
+            Assert.True(PlayGame("BubbleShooter"));
+            Listen("VictoryAnimationTriggered", HexagonGrid.POPPED_BUBBLES_KEY);
             Assert.Equal("red", Held.sprite.name);
             Assert.Equal("hat1", Get<Animator>(turret, "hatAnimator").runtimeAnimatorController.name);
-            Input.mousePosition = new Vector3(620, 300, 0);
+            Input.mousePosition = new Vector3(Screen.width * 0.48f, 300, 0);
             Engine.Frame();
             Assert.Equal("Throw_Up_Left", Thrower.CurrentState);
-            Input.mousePosition = new Vector3(100, 300, 0);
+            Input.mousePosition = new Vector3(Screen.width * 0.1f, 300, 0);
             Engine.Frame();
             Assert.Equal("Throw_Left", Thrower.CurrentState);
-            Input.mousePosition = new Vector3(1200, 300, 0);
+            Input.mousePosition = new Vector3(Screen.width * 0.9f, 300, 0);
             Engine.Frame();
             Assert.Equal("Throw_Right", Thrower.CurrentState);
 
-            Input.Press(KeyCode.Mouse0);
-            Engine.Frame();
-            Input.Release(KeyCode.Mouse0);
-            Engine.Frame();
+            ShootAt(0.75f, -0.88f);
             Assert.Equal(1f, Thrower.speed);
             Engine.Tick(0.35f);
-            AdventBubbleController shot = Object.FindObjectOfType<AdventBubbleController>();
+            AdventBubbleController shot = Object.FindObjectsOfType<AdventBubbleController>().Single(c => c.Movement.enabled);
             Assert.Equal("red", shot.SpriteRenderer.sprite.name);
-            Assert.True(shot.Movement.enabled);
             Assert.Contains("shoot", SfxPlayed);
             Assert.Null(Held.sprite);
             Engine.Tick(0.5f);
-            Assert.True(shot.transform.position.y > 1f);
+            Assert.Equal(new Vector3(0.75f, -0.88f, 0), shot.transform.position, new Near());
+            Assert.False(shot.Movement.enabled);
+            Assert.Equal(3, Object.FindObjectsOfType<AdventBubbleController>().Length);
+            Assert.Empty(Events);
             Assert.Equal("red", Held.sprite.name);
-        }
 
-        [Fact]
-        public void TheAimLineReflectsOffAWall()
-        {
-            tracer.transform.rotation = Quaternion.Euler(0, 0, -45);
-            Engine.Frame();
-            LineRenderer[] legs = tracer.GetComponentsInChildren<LineRenderer>();
-            Assert.True(legs.Length >= 2);
-            Assert.Equal(4f, legs[0].GetPosition(1).x, 3);
-            Assert.True(legs[1].GetPosition(1).x < 4f);
-        }
-
-        [Fact]
-        public void AWinShowsThePopupSavesTheBestScoreAndRaisesTheVictoryEventALossKeepsTheBest()
-        {
-            manager.EndRound(true, 900);
+            ShootAt(0.15f, -0.88f);
+            Engine.Tick(0.9f);
+            Assert.Equal((HexagonGrid.POPPED_BUBBLES_KEY, (object)4), Events[0]);
+            Assert.Contains("Celebrate", woodstock.GetComponent<Animator>().Triggers);
+            Assert.Empty(Object.FindObjectsOfType<AdventBubbleController>());
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal("good work. you won!", Get<TextMeshProUGUI>(popup, "_titleText").text);
-            Assert.Equal(900, PlayerPrefs.GetInt(AdventPopup.BUBBLE_SHOOTER_HIGH_SCORE_KEY));
-            Assert.Single(Events, e => e.name == "VictoryAnimationTriggered");
+            Assert.Equal("Score: 40", Get<TextMeshProUGUI>(popup, "_scoreText").text);
+            Assert.Equal(40, PlayerPrefs.GetInt(AdventPopup.BUBBLE_SHOOTER_HIGH_SCORE_KEY));
+            Assert.Equal("VictoryAnimationTriggered", Events[1].name);
+        }
 
-            Events.Clear();
-            manager.EndRound(false, 300);
+        class Near : IEqualityComparer<Vector3>
+        {
+            public bool Equals(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.01f;
+            public int GetHashCode(Vector3 v) => 0;
+        }
+
+        [Fact]
+        public void TheAimLineTurnsWithThePointerAndReflectsOffAWall()
+        {
+            Play();
+            Input.mousePosition = new Vector3(Screen.width * 0.1f, Screen.height / 2, 0);
+            Engine.RunFrames(2);
+            Assert.True(tracer.GetComponentsInChildren<LineRenderer>()[0].GetPosition(1).x < -5f);
+            Input.mousePosition = new Vector3(Screen.width * 0.55f, Screen.height / 2, 0);
+            Engine.RunFrames(2);
+            LineRenderer[] legs = tracer.GetComponentsInChildren<LineRenderer>();
+            Assert.Equal(1.35f, legs[0].GetPosition(1).x, 3);
+            Assert.True(legs[1].GetPosition(1).x < 1.35f);
+        }
+
+        [Fact]
+        public void ABubbleSettlingPastTheBottomRowLosesAndTheBestScoreStaysAndRestartLaysTheGridAgain()
+        {
+            config.rows = 1;
+            PlayerPrefs.SetInt(AdventPopup.BUBBLE_SHOOTER_HIGH_SCORE_KEY, 900);
+            Play();
+            ShootAt(0.75f, -3.48f);
+            Engine.Tick(0.9f);
+            Assert.False(popup.gameObject.activeSelf);
+            ShootAt(0.75f, -3.48f);
+            Engine.Tick(0.9f);
             Assert.Equal("nice try. you lost!", Get<TextMeshProUGUI>(popup, "_titleText").text);
+            Assert.Equal("Score: 0", Get<TextMeshProUGUI>(popup, "_scoreText").text);
             Assert.Equal("High Score: 900", Get<TextMeshProUGUI>(popup, "_highScoreText").text);
             Assert.Empty(Events);
 
             Click(Get<Button>(popup, "_restartButton"));
             Assert.False(popup.gameObject.activeSelf);
             Engine.Frame();
+            Assert.Equal(2, Object.FindObjectsOfType<AdventBubbleController>().Length);
             Assert.Equal("red", Held.sprite.name);
         }
 
         [Fact]
         public void RestartAndExitGoThroughConfirmModals()
         {
+            Play();
             Turret first = manager.Turret;
             game.Restart();
             Get<ConfirmModal>(game, "restartModal").onConfirm();
@@ -158,13 +208,8 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void PoppedBubblesMakeWoodstockCelebrateAndAScorePopUpShowsThePointsRisesFadesAndGoes()
+        public void AScorePopUpShowsThePointsRisesFadesAndGoes()
         {
-            var woodstock = Make<WoodstockAnimationManager>("Woodstock");
-            Engine.Frame();
-            manager.PopBubbles(3);
-            Assert.Contains("Celebrate", woodstock.GetComponent<Animator>().Triggers);
-
             var text = Make<TextMeshProUGUI>("Score Pop Up");
             var script = text.gameObject.AddComponent<AdventScorePopUpScript>();
             script.Setup(50, 2f, 0.5f, 1f);

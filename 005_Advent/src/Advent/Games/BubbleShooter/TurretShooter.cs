@@ -119,6 +119,9 @@ namespace Advent.Games.BubbleShooter
 
 		private void OnMouseMovement(Vector2 mousePosition)
 		{
+			// The cannon turns toward the pointer; the spawn point and the aim line sit under it.
+			Vector2 aim = Camera.main.ScreenToWorldPoint(mousePosition) - _canonTransform.position;
+			_canonTransform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(-aim.x, aim.y) * Mathf.Rad2Deg);
 			// The middle 20% of the width is split at the centre into up-left and up-right. For a
 			// width of 1000 the bounds are 400, 500 and 600.
 			float center = Screen.width / 2f;
