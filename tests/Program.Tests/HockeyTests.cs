@@ -18,7 +18,7 @@ namespace Program.Tests
 
         public HockeyTests()
         {
-            Engine.Build(() =>
+            Scene("HockeyShootout", () =>
             {
                 MainCamera();
                 Make<EventSystem>("EventSystem");
@@ -82,10 +82,9 @@ namespace Program.Tests
                 Set(sounds, "goalScoredSfx", new List<AudioClip> { Prefabs.Clip("goal") });
                 Set(sounds, "shotBlockedSfx", Prefabs.Clip("blocked"));
                 Set(sounds, "gameFinishedDefault", Prefabs.Clip("finished"));
+                Make<Animator>("Woodstock").gameObject.AddComponent<WoodstockAnimationController>();
             });
-            Make<Animator>("Woodstock").gameObject.AddComponent<WoodstockAnimationController>();
             Listen("VictoryAnimationTriggered");
-            Engine.Tick(1f);
         }
 
         void Shoot(float dragPixels)
@@ -103,6 +102,7 @@ namespace Program.Tests
         [Fact]
         public void ArcadeShotIntoTheGoalScoresAndTheEndModalShowsTheResultWithTheVictoryEvent()
         {
+            Assert.True(PlayGame("HockeyShootout"));
             Assert.True(game.modeSelectMenu.activeSelf);
             modes.OnShootoutToggleSelected();
             modes.OnPlayGameClicked();
@@ -125,6 +125,8 @@ namespace Program.Tests
         [Fact]
         public void TheGoalieBlocksAShotAndATimeTrialEndsAfterThirtySecondsWithTheHighScore()
         {
+            Open("HockeyShootout");
+            Engine.Tick(1f);
             PlayerPrefs.SetInt(HockeyShootoutGameController.HockeyTimeTrialHighscoreKey, 3);
             modes.OnTimeTrialToggleSelected();
             modes.OnPlayGameClicked();
@@ -145,6 +147,8 @@ namespace Program.Tests
         [Fact]
         public void AShortDragDoesNotShootAndTheGoalieOnlyMovesWhilePlaying()
         {
+            Open("HockeyShootout");
+            Engine.Tick(1f);
             modes.OnPlayGameClicked();
             Engine.Tick(1.1f);
             Shoot(10);
@@ -161,6 +165,8 @@ namespace Program.Tests
         [Fact]
         public void OnboardingRelabelsTheStartButtonOnceAGameIsUnderWay()
         {
+            Open("HockeyShootout");
+            Engine.Tick(1f);
             var rule = onboarding.gameObject.AddComponent<HockeyStepRule>();
             rule.hockeyController = game;
             rule.startButtonText = Make<TextMeshProUGUI>("Start");

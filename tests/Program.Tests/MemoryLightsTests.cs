@@ -18,7 +18,7 @@ namespace Program.Tests
 
         public MemoryLightsTests()
         {
-            Engine.Build(() =>
+            Scene("MemoryLights", () =>
             {
                 game = Make<GameController>("Game");
                 var text = game.gameObject.AddComponent<TextController>();
@@ -53,7 +53,6 @@ namespace Program.Tests
                 Set(popup, "highScorePopup", Make<RectTransform>("Slide", popup));
             });
             Listen("VictoryAnimationTriggered");
-            Engine.RunFrames(2);
         }
 
         static ButtonFade Fader(string name)
@@ -84,6 +83,7 @@ namespace Program.Tests
         [Fact]
         public void ThePlayerRepeatsTheComputersGrowingSequenceAndAMistakeEndsWithTheBestScoreAndWinModal()
         {
+            Assert.True(PlayGame("MemoryLights"));
             Begin(selection.SelectClassic);
             Assert.Equal(0f, selection.group.alpha);
             Repeat();
@@ -111,6 +111,7 @@ namespace Program.Tests
         [Fact]
         public void TimedRunsOutMemoryReplaysOnlyTheNewestLightAndEachModeKeepsItsOwnBest()
         {
+            Open("MemoryLights");
             Begin(selection.SelectTimed);
             WaitForTurn(GameState.PlayerTurn);
             Engine.Tick(10.5f);
@@ -131,6 +132,7 @@ namespace Program.Tests
         [Fact]
         public void InMultiThePlayersTakeTurnsAddingALight()
         {
+            Open("MemoryLights");
             Begin(selection.SelectMulti);
             Assert.Equal(GameState.PlayerOne, game.State);
             Click(Get<Button>(game.Buttons[2], "btn"));
@@ -147,6 +149,7 @@ namespace Program.Tests
         [Fact]
         public void BeatingAStoredBestSlidesInTheHighScorePopupOnce()
         {
+            Open("MemoryLights");
             PlayerPrefs.SetFloat(GameController.BestTimeKey_Classic, 1f);
             var slide = Get<RectTransform>(popup, "highScorePopup");
             float hidden = slide.anchoredPosition.x;
@@ -164,6 +167,7 @@ namespace Program.Tests
         [Fact]
         public void GoingBackToTheMenuAsksToConfirm()
         {
+            Open("MemoryLights");
             Begin(selection.SelectClassic);
             game.BackButton();
             selection.ExitConfirm.onConfirm();

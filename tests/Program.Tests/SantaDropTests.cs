@@ -13,64 +13,66 @@ namespace Program.Tests
 {
     public class SantaDropTests : AppTest
     {
-        readonly Advent.Games.SantaDrop.GameManager game;
-        readonly PieceDropper dropper;
-        readonly UIManager ui;
-        readonly BoxCollider2D loseArea;
-        readonly FreePiecePowerup freePiece;
-        readonly DestroyOnePowerup destroyOne;
+        Advent.Games.SantaDrop.GameManager game;
+        PieceDropper dropper;
+        UIManager ui;
+        BoxCollider2D loseArea;
+        FreePiecePowerup freePiece;
+        DestroyOnePowerup destroyOne;
 
         public SantaDropTests()
         {
-            MainCamera();
-            Make<EventSystem>("EventSystem");
-            Make<BoxCollider2D>("Floor").size = new Vector2(20, 1);
-            GameObject.Find("Floor").transform.position = new Vector3(0, -5, 0);
-            loseArea = Make<BoxCollider2D>("Lose Area");
-            loseArea.isTrigger = true;
-            loseArea.size = new Vector2(20, 0.5f);
-            loseArea.transform.position = new Vector3(0, 4, 0);
-            var config = ScriptableObject.CreateInstance<GameConfig>();
-            config.GamePieceData = new[] { 1, 2, 4, 8 }.Select((points, i) => new GamePieceInfo { GamePiecePrefab = Piece("Piece" + i), MergePoints = points, GamePieceNextIcon = new Sprite { name = "icon" + i } }).ToArray();
-            config.FreePieceData = new GamePieceInfo { GamePiecePrefab = Piece("Star") };
-            config.BiggestInitialPieceToSpawn = 1;
+            Scene("SantaDrop", () =>
+            {
+                MainCamera();
+                Make<EventSystem>("EventSystem");
+                Make<BoxCollider2D>("Floor").size = new Vector2(20, 1);
+                GameObject.Find("Floor").transform.position = new Vector3(0, -5, 0);
+                loseArea = Make<BoxCollider2D>("Lose Area");
+                loseArea.isTrigger = true;
+                loseArea.size = new Vector2(20, 0.5f);
+                loseArea.transform.position = new Vector3(0, 4, 0);
+                var config = ScriptableObject.CreateInstance<GameConfig>();
+                config.GamePieceData = new[] { 1, 2, 4, 8 }.Select((points, i) => new GamePieceInfo { GamePiecePrefab = Piece("Piece" + i), MergePoints = points, GamePieceNextIcon = new Sprite { name = "icon" + i } }).ToArray();
+                config.FreePieceData = new GamePieceInfo { GamePiecePrefab = Piece("Star") };
+                config.BiggestInitialPieceToSpawn = 1;
 
-            dropper = Make<PieceDropper>("Dropper");
-            dropper.transform.position = new Vector3(0, 6, 0);
-            Set(dropper, "minXPosition", -4f);
-            Set(dropper, "maxXPosition", 4f);
-            Set(dropper, "minYPosition", 6f);
-            Set(dropper, "maxYPosition", 6f);
-            Set(dropper, "dropperSpeed", 3f);
+                dropper = Make<PieceDropper>("Dropper");
+                dropper.transform.position = new Vector3(0, 6, 0);
+                Set(dropper, "minXPosition", -4f);
+                Set(dropper, "maxXPosition", 4f);
+                Set(dropper, "minYPosition", 6f);
+                Set(dropper, "maxYPosition", 6f);
+                Set(dropper, "dropperSpeed", 3f);
 
-            ui = Make<UIManager>("UI");
-            Set(ui, "NextPieceIcon", Make<SpriteRenderer>("Next"));
-            foreach (string text in new[] { "scoreText", "santaText", "gameOverScoreText", "gameOverSantasText" }) Set(ui, text, Make<TextMeshProUGUI>(text));
-            var gameOver = Make<CanvasGroup>("Game Over").gameObject;
-            Set(ui, "gameOverContainer", gameOver);
-            Set(ui, "exitConfirmModal", Make<ConfirmModal>("Exit"));
-            Set(ui, "restartConfirmModal", Make<ConfirmModal>("Restart"));
+                ui = Make<UIManager>("UI");
+                Set(ui, "NextPieceIcon", Make<SpriteRenderer>("Next"));
+                foreach (string text in new[] { "scoreText", "santaText", "gameOverScoreText", "gameOverSantasText" }) Set(ui, text, Make<TextMeshProUGUI>(text));
+                var gameOver = Make<CanvasGroup>("Game Over").gameObject;
+                Set(ui, "gameOverContainer", gameOver);
+                Set(ui, "exitConfirmModal", Make<ConfirmModal>("Exit"));
+                Set(ui, "restartConfirmModal", Make<ConfirmModal>("Restart"));
 
-            var sfx = Make<SFXManager>("SFX");
-            Set(sfx, "PieceDroppedSFX", new[] { Prefabs.Clip("drop") });
-            Set(sfx, "PieceCombinationSFX", new[] { Prefabs.Clip("merge1"), Prefabs.Clip("merge2") });
-            Set(sfx, "FreePieceCombinationSFX", Prefabs.Clip("starMerge"));
-            Set(sfx, "OnGameStartSFX", Prefabs.Clip("start"));
-            Set(sfx, "OnGameEndSFX", Prefabs.Clip("end"));
-            freePiece = PowerupButton<FreePiecePowerup>("Free Piece");
-            destroyOne = PowerupButton<DestroyOnePowerup>("Destroy One");
+                var sfx = Make<SFXManager>("SFX");
+                Set(sfx, "PieceDroppedSFX", new[] { Prefabs.Clip("drop") });
+                Set(sfx, "PieceCombinationSFX", new[] { Prefabs.Clip("merge1"), Prefabs.Clip("merge2") });
+                Set(sfx, "FreePieceCombinationSFX", Prefabs.Clip("starMerge"));
+                Set(sfx, "OnGameStartSFX", Prefabs.Clip("start"));
+                Set(sfx, "OnGameEndSFX", Prefabs.Clip("end"));
+                freePiece = PowerupButton<FreePiecePowerup>("Free Piece");
+                destroyOne = PowerupButton<DestroyOnePowerup>("Destroy One");
 
-            game = Make<Advent.Games.SantaDrop.GameManager>("Game");
-            Set(game, "Dropper", dropper);
-            Set(game, "UIManager", ui);
-            Set(game, "loseAreaCollider", loseArea);
-            Set(game, "gameConfig", config);
-            Set(game, "freePiecePowerup", freePiece);
-            Set(game, "destroyOnePowerup", destroyOne);
-            Set(game, "SparkleFX", Engine.MakePrefab("Sparkle", go => go.AddComponent<SparkleFX>().animatior = go.AddComponent<Animator>()));
-            Set(game, "santaOverlay", Make<SpriteRenderer>("Santa Overlay"));
-            Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.zero);
-            Engine.RunFrames(2);
+                game = Make<Advent.Games.SantaDrop.GameManager>("Game");
+                Set(game, "Dropper", dropper);
+                Set(game, "UIManager", ui);
+                Set(game, "loseAreaCollider", loseArea);
+                Set(game, "gameConfig", config);
+                Set(game, "freePiecePowerup", freePiece);
+                Set(game, "destroyOnePowerup", destroyOne);
+                Set(game, "SparkleFX", Engine.MakePrefab("Sparkle", go => go.AddComponent<SparkleFX>().animatior = go.AddComponent<Animator>()));
+                Set(game, "santaOverlay", Make<SpriteRenderer>("Santa Overlay"));
+                Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.zero);
+            });
         }
 
         static GameObject Piece(string name) => Engine.MakePrefab(name, go =>
@@ -109,6 +111,7 @@ namespace Program.Tests
         [Fact]
         public void KeysAndMouseMoveTheDropperAndTwoSamePiecesMergeIntoTheNextWithScore()
         {
+            Assert.True(PlayGame("SantaDrop"));
             Input.Press(KeyCode.D);
             Engine.Tick(0.5f);
             Input.Release(KeyCode.D);
@@ -130,6 +133,7 @@ namespace Program.Tests
         [Fact]
         public void MergesChargeThePowerupsFreePieceSwapsTheHeldPieceAndDestroyOneRemovesAClickedPiece()
         {
+            Open("SantaDrop");
             freePiece.OnClick();
             Assert.Equal(0, Held.Type);
             DropAndLand();
@@ -158,6 +162,7 @@ namespace Program.Tests
         [Fact]
         public void APieceLeftInTheLoseAreaEndsTheGameSavesTheHighScoresAndShowsTheModal()
         {
+            Open("SantaDrop");
             PlayerPrefs.SetInt("SantaDrop_HighScore", 1);
             DropAndLand();
             DropAndLand();
@@ -177,6 +182,7 @@ namespace Program.Tests
         [Fact]
         public void NewGameAndExitGoThroughConfirmModalsThatPauseTheDropper()
         {
+            Open("SantaDrop");
             DropAndLand();
             DropAndLand();
             ui.ConfirmNewGame();
@@ -199,6 +205,7 @@ namespace Program.Tests
         [Fact]
         public void OnboardingDisablesTheDropperUntilItCloses()
         {
+            Open("SantaDrop");
             var rules = Make<SantaDropStepRules>("Rules");
             Set(rules, "dropper", dropper);
             rules.PrepareOnboarding();

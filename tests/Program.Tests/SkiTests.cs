@@ -30,8 +30,7 @@ namespace Program.Tests
         /// <summary>The ski scene, or with helicopter the helicopter game's (the same engine with the helicopter player).</summary>
         internal SkiTests(bool helicopter)
         {
-            Hooks();
-            Engine.Build(() =>
+            Scene("SkiGame", () =>
             {
                 Make<Camera>("Camera").tag = "MainCamera";
                 var sfx = Make<SkiGameSFXManager>("SFX");
@@ -128,7 +127,11 @@ namespace Program.Tests
                 hint.keyboardControls = Make<Image>("Keys", hint).gameObject;
                 hint.waitTime = hint.fadeTime = 0.5f;
             });
-            Engine.RunFrames(2);
+            if (helicopter)
+            {
+                Hooks();
+                Open("SkiGame");
+            }
         }
 
         static Player Helicopter()
@@ -176,6 +179,7 @@ namespace Program.Tests
         [Fact]
         public void FromTheTitleTheRunLoadsItsLevelFromResourcesAndCollectsHitsAndEndsOnTheResultsScreen()
         {
+            Assert.True(PlayGame("SkiGame"));
             Assert.True(title.gameObject.activeSelf);
             rules.StartGameIfOnTitleScreen();
             Engine.Tick(1f);
@@ -208,6 +212,8 @@ namespace Program.Tests
         [Fact]
         public void TheAwardsShowTheSevenAchievementsFromTheSavedData()
         {
+            Hooks();
+            Open("SkiGame");
             Storage.SetStringStringDictionary("SkiGameSaveData", new Dictionary<string, string>
             {
                 ["highScore"] = "12000", ["collectedSantaHat"] = "1", ["timesPlayed"] = "3", ["totalHeartsCollected"] = "2", ["uniquePresentsCollected"] = "1111100000"
@@ -225,6 +231,8 @@ namespace Program.Tests
         [Fact]
         public void ExitAndNewGamePauseBehindConfirmModals()
         {
+            Hooks();
+            Open("SkiGame");
             screens.GoToScreen("Game");
             Engine.Tick(1f);
             menu.NewGameButtonPressed();
@@ -247,6 +255,8 @@ namespace Program.Tests
         [Fact]
         public void TheOptionsSaveTheMobileHintChoiceAndTheHintFadesOnceThePlayerMoves()
         {
+            Hooks();
+            Open("SkiGame");
             options.showModal();
             Assert.True(Get<GameObject>(options, "desktopModal").activeSelf);
             Assert.True(options.mobileControlButtonsInactive[0].activeSelf);
@@ -265,6 +275,8 @@ namespace Program.Tests
         [Fact]
         public void DifficultyGrowsWithTimeAndJumpsDropsWithHitsAndCollectedItemsEarnAReplacementInTheNextSet()
         {
+            Hooks();
+            Open("SkiGame");
             var difficulty = game.difficultyManager;
             difficulty.currentDifficultyLevelIncreaseOverTime = 10f;
             difficulty.currentDifficultyIncreaseOnJump = 20f;

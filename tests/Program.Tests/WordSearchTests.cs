@@ -21,7 +21,7 @@ namespace Program.Tests
 
         public WordSearchTests()
         {
-            Engine.Build(() =>
+            Scene("WordFinder", () =>
             {
                 MainCamera();
                 easy = ScriptableObject.CreateInstance<WordFinderLevel>();
@@ -59,7 +59,6 @@ namespace Program.Tests
                 rules.manager = game;
             });
             Listen("VictoryAnimationTriggered");
-            Engine.RunFrames(2);
         }
 
         string Timer => Get<TextMeshProUGUI>(game.adventTimer, "timerText").text;
@@ -68,6 +67,7 @@ namespace Program.Tests
         [Fact]
         public void OnboardingStartsTheFirstRunTheTimerRunsAndTheHardToggleSavesAndRestarts()
         {
+            Open("WordFinder");
             rules.PrepareOnboarding();
             rules.CloseOnboarding();
             Assert.Same(easy, game.CurrentLevel);
@@ -86,6 +86,7 @@ namespace Program.Tests
         [Fact]
         public void LettersStepThroughTheirSoundsAndAWrongOrFoundWordPlaysItsSound()
         {
+            Open("WordFinder");
             rules.PrepareOnboarding();
             rules.CloseOnboarding();
             game.SelectLetter();
@@ -100,6 +101,7 @@ namespace Program.Tests
         [Fact]
         public void FindingEveryWordSavesTheBestTimeShowsItAndRaisesTheVictoryEvent()
         {
+            Assert.True(PlayGame("WordFinder"));
             PlayerPrefs.SetFloat("WordFinder_BestTime", 30f);
             rules.PrepareOnboarding();
             rules.CloseOnboarding();
@@ -115,6 +117,7 @@ namespace Program.Tests
         [Fact]
         public void PlayAgainDifficultyChangeAndExitAskToConfirm()
         {
+            Open("WordFinder");
             game.StartGame();
             game.SubmitWord("SNOW");
             ui.ConfirmPlayAgain();
