@@ -15,7 +15,7 @@ namespace Program.Tests
 
         public CarolTests()
         {
-            Engine.Build(() =>
+            Scene("MusicSequencer", () =>
             {
                 MainCamera();
                 Make<EventSystem>("EventSystem");
@@ -42,7 +42,7 @@ namespace Program.Tests
                 stage.carolButton = stage.carolButtonCG.gameObject.AddComponent<Button>();
                 stage.carolButton.onClick.AddPersistentListener(stage, "PlayChristmasCarol");
             });
-            Engine.RunFrames(2);
+            Open("MusicSequencer");
         }
 
         static SwfClipController Clip(string name, Component parent, int frames)
@@ -89,6 +89,7 @@ namespace Program.Tests
         [Fact]
         public void TheCarolPlaysEveryPartWithTheSongAndEndsWithApplause()
         {
+            Assert.True(PlayGame("MusicSequencer"));
             Engine.Tick(2f);
             Click(stage.carolButton);
             Assert.All(kids, k => Assert.Equal(MusicSequencerCharacter.CharacterState.Carolling, k.currentState));

@@ -21,11 +21,11 @@ namespace Program.Tests
         Smashup_LoginManager login;
 
         /// <summary>The video-greeting scene, as it holds the desktop and mobile panels and its sign-in.</summary>
-        void GreetingScene()
+        public GreetingTests()
         {
-            _ = Server;
-            Engine.Build(() =>
+            Scene("SmashUp", () =>
             {
+                _ = Server;
                 login = Make<Smashup_LoginManager>("Login Manager");
                 login.loginStatus = Make<TextMeshProUGUI>("Login Status").gameObject;
                 var loginUI = Make<LoginUIManager_smashups>("Login UI");
@@ -49,6 +49,11 @@ namespace Program.Tests
                 }
                 ui = api.SelectionPanel_Desk;
             });
+        }
+
+        void GreetingScene()
+        {
+            Open("SmashUp");
             Assert.True(Engine.RunUntil(() => ui.NameSelectionMenu.activeSelf));
         }
 
@@ -126,7 +131,8 @@ namespace Program.Tests
         public void ASignedInBuyerSendsTheGreetingByEmailAndBySms()
         {
             SignedIn();
-            GreetingScene();
+            Assert.True(PlayGame("SmashUp"));
+            Assert.True(Engine.RunUntil(() => ui.NameSelectionMenu.activeSelf));
             ChooseName(1);
             ui.PersonalMessageInputField.InputField.text = "Have a cozy one!";
             ui.OnSendOrShareButtonPressed();

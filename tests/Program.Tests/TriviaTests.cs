@@ -16,10 +16,9 @@ namespace Program.Tests
 
         public TriviaTests()
         {
-            Hooks();
-            DateModel.instance.setOverrides(2026, 12, 3, 12, 0, 0);
-            Engine.Build(() =>
+            Scene("Trivia", () =>
             {
+                DateModel.instance.setOverrides(2026, 12, 3, 12, 0, 0);
                 quiz = Make<QuizGame>("Quiz");
                 quiz.DebugPlayQuizFromThisDay = 0;
                 var menu = ScriptableObject.CreateInstance<TriviaMenu>();
@@ -73,7 +72,6 @@ namespace Program.Tests
                 quiz.Days = days;
             });
             Listen("VictoryAnimationTriggered");
-            Engine.RunFrames(2);
         }
 
         static TriviaDay Day(int day)
@@ -116,6 +114,7 @@ namespace Program.Tests
         [Fact]
         public void TheMonthMenuLocksFutureDaysAndADayOfFiveRightAnswersSavesFiveStarsAndRaisesTheRank()
         {
+            Assert.True(PlayGame("Trivia"));
             Assert.Equal("DECEMBER", quiz.QuizGameMenuNav.HeaderText.text);
             Assert.True(days[3].isLocked);
             days[3].NavigateToQuizDay();
@@ -145,6 +144,8 @@ namespace Program.Tests
         [Fact]
         public void AWrongAnswerScoresNothingAndAWorseReplayKeepsTheBestStars()
         {
+            Hooks();
+            Open("Trivia");
             PlayerPrefs.SetInt("quiz_stars2", 3);
             days[1].NavigateToQuizDay();
             Engine.Tick(3f);
@@ -165,6 +166,8 @@ namespace Program.Tests
         [Fact]
         public void QuittingAndExitingGoThroughTheConfirmModal()
         {
+            Hooks();
+            Open("Trivia");
             days[0].NavigateToQuizDay();
             quiz.CallConfirmModal();
             quiz.myConfirmModal.onConfirm();

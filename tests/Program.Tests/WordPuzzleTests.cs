@@ -21,7 +21,7 @@ namespace Program.Tests
 
         public WordPuzzleTests()
         {
-            Engine.Build(() =>
+            Scene("WordGame", () =>
             {
                 manager = Make<WordGameManager>("Game Manager");
                 manager.categoryInfos = new List<CategoryInfo> { Category("WinterEasy", "Winter (Easy)", 3), Category("WinterMedium", "Winter (Medium)", 2) };
@@ -57,7 +57,7 @@ namespace Program.Tests
                 game.id = "game";
                 screens.uiScreens = new List<UIScreen> { main, levels, game };
             });
-            Engine.RunFrames(2);
+            Open("WordGame");
         }
 
         static CategoryInfo Category(string name, string displayName, int levels) => new CategoryInfo
@@ -71,6 +71,7 @@ namespace Program.Tests
         [Fact]
         public void TheLevelsGridShowsACategorysLevelsByDifficultyUnlockingInOrderAndStartsAnUnlockedLevel()
         {
+            Assert.True(PlayGame("WordGame"));
             manager.StartLevel("WinterEasy", 0);
             manager.CompleteActiveLevel();
             screens.Show("cottageCategories", false, false, false, ZaldaTix.WordGame.Tween.TweenStyle.EaseIn, null, "WinterEasy");
