@@ -193,8 +193,8 @@ public class SnowmanBuilder : MonoBehaviour {
 
 		if (indices.TryGetValue(type, out currentIndex)) {
 			// Adding Count keeps the value non-negative before the modulo: from 0 with 5 sprites,
-			// (0+5-1)%5 = 4. From -1 it gives 3, the second to last.
-			currentIndex = (currentIndex + sprites.Count - 1) % sprites.Count;
+			// (0+5-1)%5 = 4. From -1 (empty) it starts as from 0, so it goes to the last.
+			currentIndex = (Mathf.Max(currentIndex, 0) + sprites.Count - 1) % sprites.Count;
 			targetSpriteRenderer.sprite = sprites[currentIndex];
 			indices[type] = currentIndex;
 		}

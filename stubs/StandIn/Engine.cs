@@ -186,13 +186,17 @@ namespace StandIn
         static void CallStarts()
         {
             foreach (var b in Behaviours().ToList())
-                if (!b.started && b.awoken && b.isActiveAndEnabled)
+                if (!b.started && b.awoken && b.isActiveAndEnabled && !DestroyDue(b))
                 {
                     b.started = true;
                     object r = CallMethod(b, "Start", null);
                     if (r is IEnumerator e && b is MonoBehaviour mb) mb.StartCoroutine(e);
                 }
         }
+
+        /// <summary>As Unity: a behaviour destroyed before its first frame (say in its own Awake) never starts.</summary>
+        static bool DestroyDue(Behaviour b)
+            => toDestroy.Any(d => d.time <= Time.time + 1e-6f && (ReferenceEquals(d.obj, b) || d.obj is GameObject g && g.Descendants(true).Contains(b.gameObject)));
 
         // ---------- life cycle ----------
         internal static void Register(GameObject go) => gameObjects.Add(go);
@@ -461,10 +465,15 @@ namespace StandIn
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     yield return f;
         }
-        /// <summary>As Unity: public and [SerializeField] fields are copied (all state of the stand-in's own components).</summary>
+        /// <summary>As Unity: public and [SerializeField] fields of a type it serializes are copied (all state of the stand-in's own
+        /// components); any other field keeps what the clone's own initializer gave it.</summary>
         static bool Copied(FieldInfo f)
             => !f.IsInitOnly && !f.IsNotSerialized && !engineBases.Contains(f.DeclaringType) && !(f.FieldType.IsArray && f.FieldType.GetArrayRank() > 1) &&
-               (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null || f.DeclaringType.Assembly == typeof(Engine).Assembly);
+               ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && Serialized(f.FieldType) || f.DeclaringType.Assembly == typeof(Engine).Assembly);
+        /// <summary>Primitives, enums, strings, structs, engine objects, [Serializable] classes (UnityEvents among them), and arrays and lists of these.</summary>
+        static bool Serialized(Type t)
+            => t.IsArray ? Serialized(t.GetElementType()) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Serialized(t.GetGenericArguments()[0])
+               : t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsSerializableClass(t) && !(t.Namespace ?? "").StartsWith("System");
         /// <summary>As Unity's deserializer: a serialized field never holds null lists, arrays, strings or [Serializable] classes.</summary>
         internal static void FillSerialized(object target, int depth = 0)
         {

@@ -66,6 +66,8 @@ namespace Program.Tests
             Engine.RunFrames(1);
             Assert.True(second == null);
             Assert.False(first == null);
+            EventManager.instance.DispatchEvent("onLoginSuccessful", new object());
+            Assert.Equal(2, Recorded.Count(e => e.Name == "AdventLaunched"));
         }
 
         [Fact]

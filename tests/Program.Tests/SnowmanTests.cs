@@ -106,6 +106,9 @@ namespace Program.Tests
             Click(Get<Button>(coat, "next"));
             Assert.Equal("coat0", Get<SpriteRenderer>(builder, "coatRenderer").sprite.name);
             Click(Get<Button>(coat, "clear"));
+            Click(Get<Button>(coat, "previous"));
+            Assert.Equal("coat2", Get<SpriteRenderer>(builder, "coatRenderer").sprite.name);
+            Click(Get<Button>(coat, "clear"));
             Assert.Null(Get<SpriteRenderer>(builder, "coatRenderer").sprite);
             Click(Get<Button>(hat, "next"));
             Click(Get<Button>(hat, "next"));

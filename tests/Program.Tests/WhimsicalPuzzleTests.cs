@@ -310,6 +310,7 @@ namespace Program.Tests
             Engine.RunFrames(1);
             Assert.True(second == null);
             Assert.False(Piece(0).ConnectedToAllPieces);
+            Assert.All(Board().GetComponentsInChildren<PuzzlePieceController>(), p => Assert.Empty(p._links));
         }
 
         [Fact]
