@@ -13,14 +13,12 @@ namespace Program.Tests
         readonly SkiTests scene = new SkiTests(true);
         HelicopterPlayer Copter => (HelicopterPlayer)scene.player;
 
-        /// <summary>In the helicopter game the difficulty's player-speed curve scales the climb and fall.</summary>
-        public HelicopterTests() => UnityEngine.Object.FindObjectOfType<SkiGameDifficultyManager>().playerSpeedCurve = AnimationCurve.Linear(0, 1, 1, 1);
-
         public void Dispose() => scene.Dispose();
 
         [Fact]
         public void SpaceLiftsTheHelicopterAndItSinksWithoutIt()
         {
+            Assert.True(scene.EnterHelicopter(play: true));
             scene.screens.GoToScreen("Game");
             Engine.Tick(1f);
             Input.Press(KeyCode.Space);
@@ -35,6 +33,7 @@ namespace Program.Tests
         [Fact]
         public void TheSantaHatStartsSuperModeWithTheFastScroll()
         {
+            scene.EnterHelicopter();
             scene.game.fastScrollSpeed = 0.9f;
             Copter.invincibilityTime = 1f;
             Copter.BecomeInvincible();
@@ -47,6 +46,7 @@ namespace Program.Tests
         [Fact]
         public void TheLastHitBailsThePilotOutAndTheEndHandlerSavesTheHighScoreWithTheVictoryEvent()
         {
+            scene.EnterHelicopter();
             var handler = Make<SkiGameEndHandler>("End");
             handler.gameResultPopup = Make<RectTransform>("Result").gameObject;
             handler.gameResultPopup.SetActive(false);

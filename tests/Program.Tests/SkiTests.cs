@@ -30,14 +30,15 @@ namespace Program.Tests
         /// <summary>The ski scene, or with helicopter the helicopter game's (the same engine with the helicopter player).</summary>
         internal SkiTests(bool helicopter)
         {
-            Scene("SkiGame", () =>
+            Scene(helicopter ? "Helicopter" : "SkiGame", () =>
             {
                 Make<Camera>("Camera").tag = "MainCamera";
                 var sfx = Make<SkiGameSFXManager>("SFX");
                 sfx.sfxCollection = new SkiGameSFXManager.SoundEffectCollection { playerHit = Prefabs.Clip("hit"), heartCollect = Prefabs.Clip("heart"), presentCollect = Prefabs.Clip("present") };
                 var difficulty = Make<SkiGameDifficultyManager>("Difficulty");
                 difficulty.scrollSpeedCurve = AnimationCurve.Linear(0, 0.25f, 1, 0.25f);
-                difficulty.playerSpeedCurve = AnimationCurve.Linear(0, 0, 1, 0);
+                // In the helicopter game the difficulty's player-speed curve scales the climb and fall.
+                difficulty.playerSpeedCurve = AnimationCurve.Linear(0, helicopter ? 1 : 0, 1, helicopter ? 1 : 0);
                 difficulty.jumpDurationCurve = AnimationCurve.Linear(0, 0, 1, 0);
                 difficulty.runTimeInterval = 10f;
                 difficulty.itemTable = new[] { "SANTAHAT" };
@@ -127,11 +128,15 @@ namespace Program.Tests
                 hint.keyboardControls = Make<Image>("Keys", hint).gameObject;
                 hint.waitTime = hint.fadeTime = 0.5f;
             });
-            if (helicopter)
-            {
-                Hooks();
-                Open("SkiGame");
-            }
+        }
+
+        /// <summary>Into the helicopter game: through a day's Play Game, or opened in place.</summary>
+        internal bool EnterHelicopter(bool play = false)
+        {
+            if (play) return PlayGame("Helicopter");
+            Hooks();
+            Open("Helicopter");
+            return true;
         }
 
         static Player Helicopter()
