@@ -30,15 +30,15 @@ namespace Program.Tests
         /// <summary>The ski scene, or with helicopter the helicopter game's (the same engine with the helicopter player).</summary>
         internal SkiTests(bool helicopter)
         {
-            Hooks();
-            Engine.Build(() =>
+            Scene(helicopter ? "Helicopter" : "SkiGame", () =>
             {
                 Make<Camera>("Camera").tag = "MainCamera";
                 var sfx = Make<SkiGameSFXManager>("SFX");
                 sfx.sfxCollection = new SkiGameSFXManager.SoundEffectCollection { playerHit = Prefabs.Clip("hit"), heartCollect = Prefabs.Clip("heart"), presentCollect = Prefabs.Clip("present") };
                 var difficulty = Make<SkiGameDifficultyManager>("Difficulty");
                 difficulty.scrollSpeedCurve = AnimationCurve.Linear(0, 0.25f, 1, 0.25f);
-                difficulty.playerSpeedCurve = AnimationCurve.Linear(0, 0, 1, 0);
+                // In the helicopter game the difficulty's player-speed curve scales the climb and fall.
+                difficulty.playerSpeedCurve = AnimationCurve.Linear(0, helicopter ? 1 : 0, 1, helicopter ? 1 : 0);
                 difficulty.jumpDurationCurve = AnimationCurve.Linear(0, 0, 1, 0);
                 difficulty.runTimeInterval = 10f;
                 difficulty.itemTable = new[] { "SANTAHAT" };
@@ -128,7 +128,15 @@ namespace Program.Tests
                 hint.keyboardControls = Make<Image>("Keys", hint).gameObject;
                 hint.waitTime = hint.fadeTime = 0.5f;
             });
-            Engine.RunFrames(2);
+        }
+
+        /// <summary>Into the helicopter game: through a day's Play Game, or opened in place.</summary>
+        internal bool EnterHelicopter(bool play = false)
+        {
+            if (play) return PlayGame("Helicopter");
+            Hooks();
+            Open("Helicopter");
+            return true;
         }
 
         static Player Helicopter()
@@ -176,6 +184,7 @@ namespace Program.Tests
         [Fact]
         public void FromTheTitleTheRunLoadsItsLevelFromResourcesAndCollectsHitsAndEndsOnTheResultsScreen()
         {
+            Assert.True(PlayGame("SkiGame"));
             Assert.True(title.gameObject.activeSelf);
             rules.StartGameIfOnTitleScreen();
             Engine.Tick(1f);
@@ -208,6 +217,8 @@ namespace Program.Tests
         [Fact]
         public void TheAwardsShowTheSevenAchievementsFromTheSavedData()
         {
+            Hooks();
+            Open("SkiGame");
             Storage.SetStringStringDictionary("SkiGameSaveData", new Dictionary<string, string>
             {
                 ["highScore"] = "12000", ["collectedSantaHat"] = "1", ["timesPlayed"] = "3", ["totalHeartsCollected"] = "2", ["uniquePresentsCollected"] = "1111100000"
@@ -225,6 +236,8 @@ namespace Program.Tests
         [Fact]
         public void ExitAndNewGamePauseBehindConfirmModals()
         {
+            Hooks();
+            Open("SkiGame");
             screens.GoToScreen("Game");
             Engine.Tick(1f);
             menu.NewGameButtonPressed();
@@ -247,6 +260,8 @@ namespace Program.Tests
         [Fact]
         public void TheOptionsSaveTheMobileHintChoiceAndTheHintFadesOnceThePlayerMoves()
         {
+            Hooks();
+            Open("SkiGame");
             options.showModal();
             Assert.True(Get<GameObject>(options, "desktopModal").activeSelf);
             Assert.True(options.mobileControlButtonsInactive[0].activeSelf);
@@ -265,6 +280,8 @@ namespace Program.Tests
         [Fact]
         public void DifficultyGrowsWithTimeAndJumpsDropsWithHitsAndCollectedItemsEarnAReplacementInTheNextSet()
         {
+            Hooks();
+            Open("SkiGame");
             var difficulty = game.difficultyManager;
             difficulty.currentDifficultyLevelIncreaseOverTime = 10f;
             difficulty.currentDifficultyIncreaseOnJump = 20f;
