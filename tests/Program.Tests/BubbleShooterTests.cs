@@ -133,7 +133,8 @@ namespace Program.Tests
             Assert.Contains("shoot", SfxPlayed);
             Assert.Null(Held.sprite);
             Engine.Tick(0.5f);
-            Assert.Equal(new Vector3(0.75f, -0.88f, 0), shot.transform.position, new Near());
+            Assert.Equal(0.75f, shot.transform.position.x, 2);
+            Assert.Equal(-0.88f, shot.transform.position.y, 2);
             Assert.False(shot.Movement.enabled);
             Assert.Equal(3, Object.FindObjectsOfType<AdventBubbleController>().Length);
             Assert.Empty(Events);
@@ -149,12 +150,6 @@ namespace Program.Tests
             Assert.Equal("Score: 40", Get<TextMeshProUGUI>(popup, "_scoreText").text);
             Assert.Equal(40, PlayerPrefs.GetInt(AdventPopup.BUBBLE_SHOOTER_HIGH_SCORE_KEY));
             Assert.Equal("VictoryAnimationTriggered", Events[1].name);
-        }
-
-        class Near : IEqualityComparer<Vector3>
-        {
-            public bool Equals(Vector3 a, Vector3 b) => Vector3.Distance(a, b) < 0.01f;
-            public int GetHashCode(Vector3 v) => 0;
         }
 
         [Fact]
