@@ -64,6 +64,8 @@ namespace DTT.BubbleShooter
         public AdventGridRenderer gridRenderer;
         public AdventBubbleController bubblePrefab;
         const float Size = 0.6f, RowHeight = Size * 0.866f;
+        /// <summary>Seconds from a shot until it settles and the turret holds the next bubble.</summary>
+        const float ReloadDelay = 0.5f;
         const int PointsPerBubble = 10;
         readonly Dictionary<Vector2Int, AdventBubbleController> grid = new Dictionary<Vector2Int, AdventBubbleController>();
         int score;
@@ -85,9 +87,6 @@ namespace DTT.BubbleShooter
 
         public void Restart() => StartGame(config);
 
-        /// <summary>Seconds from a shot until it settles and the turret holds the next bubble.</summary>
-        public float reloadDelay = 0.5f;
-
         public void ShootTurret(Vector2 direction)
         {
             if (Turret?.Bubble == null) return;
@@ -99,7 +98,7 @@ namespace DTT.BubbleShooter
 
         System.Collections.IEnumerator Settle(Turret turret, Bubble bubble, Vector2Int? cell)
         {
-            yield return new WaitForSeconds(reloadDelay);
+            yield return new WaitForSeconds(ReloadDelay);
             if (turret != Turret) yield break;
             if (cell != null)
             {

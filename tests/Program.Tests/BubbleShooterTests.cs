@@ -32,60 +32,60 @@ namespace Program.Tests
             config.columns = 4;
             config.rows = 6;
             Scene("BubbleShooter", () =>
-        {
-            MainCamera();
-            var bubble = Engine.MakePrefab("Bubble", go =>
             {
-                go.AddComponent<SpriteRenderer>();
-                go.AddComponent<AdventBubbleMovement>().enabled = false;
-                go.AddComponent<AdventBubbleController>();
-            }).GetComponent<AdventBubbleController>();
-            var grid = Make<AdventGridRenderer>("Grid");
-            manager = Make<BubbleShooterManager>("Manager");
-            manager.transform.position = new Vector3(0, -4, 0);
-            manager.SpriteDictionary[Color.red] = new SpriteInfo { sprite = new Sprite { name = "red" }, index = 1 };
-            manager.gridRenderer = grid;
-            manager.bubblePrefab = bubble;
+                MainCamera();
+                var bubble = Engine.MakePrefab("Bubble", go =>
+                {
+                    go.AddComponent<SpriteRenderer>();
+                    go.AddComponent<AdventBubbleMovement>().enabled = false;
+                    go.AddComponent<AdventBubbleController>();
+                }).GetComponent<AdventBubbleController>();
+                var grid = Make<AdventGridRenderer>("Grid");
+                manager = Make<BubbleShooterManager>("Manager");
+                manager.transform.position = new Vector3(0, -4, 0);
+                manager.SpriteDictionary[Color.red] = new SpriteInfo { sprite = new Sprite { name = "red" }, index = 1 };
+                manager.gridRenderer = grid;
+                manager.bubblePrefab = bubble;
 
-            turret = Make<TurretShooter>("Turret");
-            turret.transform.position = new Vector3(0, -4, 0);
-            var cannon = Make<Transform>("Cannon", turret);
-            var spawn = Make<Transform>("Spawn", cannon);
-            Set(grid, "_manager", manager);
-            Set(turret, "_manager", manager);
-            Set(turret, "_renderer", grid);
-            Set(turret, "_inputManager", Make<InputManager>("Input"));
-            Set(turret, "_spawnPoint", spawn);
-            Set(turret, "_controllerTemplate", bubble);
-            Set(turret, "heldBubbleSprite", Make<SpriteRenderer>("Held"));
-            Set(turret, "animator", Make<Animator>("Thrower"));
-            Set(turret, "hatAnimator", Make<Animator>("Hat"));
-            Set(turret, "hatAnimatorControllers", hats.Cast<AnimatorOverrideController>().ToList());
+                turret = Make<TurretShooter>("Turret");
+                turret.transform.position = new Vector3(0, -4, 0);
+                var cannon = Make<Transform>("Cannon", turret);
+                var spawn = Make<Transform>("Spawn", cannon);
+                Set(grid, "_manager", manager);
+                Set(turret, "_manager", manager);
+                Set(turret, "_renderer", grid);
+                Set(turret, "_inputManager", Make<InputManager>("Input"));
+                Set(turret, "_spawnPoint", spawn);
+                Set(turret, "_controllerTemplate", bubble);
+                Set(turret, "heldBubbleSprite", Make<SpriteRenderer>("Held"));
+                Set(turret, "animator", Make<Animator>("Thrower"));
+                Set(turret, "hatAnimator", Make<Animator>("Hat"));
+                Set(turret, "hatAnimatorControllers", hats.Cast<AnimatorOverrideController>().ToList());
 
-            tracer = Make<AdventTrajectoryTracer>("Tracer", cannon);
-            Set(tracer, "lineRendererPrefab", Engine.MakePrefab("Line", go => go.AddComponent<LineRenderer>()).GetComponent<LineRenderer>());
-            var wall = Make<BoxCollider2D>("Right Wall");
-            wall.size = new Vector2(1, 40);
-            wall.transform.position = new Vector3(1.85f, 0, 0);
+                tracer = Make<AdventTrajectoryTracer>("Tracer", cannon);
+                Set(tracer, "lineRendererPrefab", Engine.MakePrefab("Line", go => go.AddComponent<LineRenderer>()).GetComponent<LineRenderer>());
+                var wall = Make<BoxCollider2D>("Right Wall");
+                wall.size = new Vector2(1, 40);
+                wall.transform.position = new Vector3(1.85f, 0, 0);
 
-            popup = Make<AdventPopup>("Popup");
-            foreach (string text in new[] { "_titleText", "_contentText", "_scoreText", "_highScoreText" }) Set(popup, text, Make<TextMeshProUGUI>(text, popup));
-            Set(popup, "_restartButton", Make<Button>("Restart", popup));
-            Set(popup, "_homeButton", Make<Button>("Home", popup));
-            Set(popup, "_overlay", Make<Image>("Overlay").gameObject);
-            Set(popup, "_manager", manager);
-            popup.gameObject.SetActive(false);
-            var popups = Make<AdventPopupManager>("Popups");
-            Set(popups, "_manager", manager);
-            Set(popups, "_popup", popup);
-            Set(Make<BubbleShooterSFXManager>("SFX"), "shootSFX", Prefabs.Clip("shoot"));
-            woodstock = Make<WoodstockAnimationManager>("Woodstock");
+                popup = Make<AdventPopup>("Popup");
+                foreach (string text in new[] { "_titleText", "_contentText", "_scoreText", "_highScoreText" }) Set(popup, text, Make<TextMeshProUGUI>(text, popup));
+                Set(popup, "_restartButton", Make<Button>("Restart", popup));
+                Set(popup, "_homeButton", Make<Button>("Home", popup));
+                Set(popup, "_overlay", Make<Image>("Overlay").gameObject);
+                Set(popup, "_manager", manager);
+                popup.gameObject.SetActive(false);
+                var popups = Make<AdventPopupManager>("Popups");
+                Set(popups, "_manager", manager);
+                Set(popups, "_popup", popup);
+                Set(Make<BubbleShooterSFXManager>("SFX"), "shootSFX", Prefabs.Clip("shoot"));
+                woodstock = Make<WoodstockAnimationManager>("Woodstock");
 
-            game = Make<AdventGameManager>("Game");
-            Set(game, "manager", manager);
-            Set(game, "config", config);
-            Set(game, "exitModal", Make<ConfirmModal>("Exit"));
-            Set(game, "restartModal", Make<ConfirmModal>("Restart"));
+                game = Make<AdventGameManager>("Game");
+                Set(game, "manager", manager);
+                Set(game, "config", config);
+                Set(game, "exitModal", Make<ConfirmModal>("Exit"));
+                Set(game, "restartModal", Make<ConfirmModal>("Restart"));
             });
         }
 
