@@ -154,6 +154,7 @@ public class GameManager : MonoBehaviour
 
         SetupBoard();
         SpawnTiles();
+        FindScore();
 
     }
 

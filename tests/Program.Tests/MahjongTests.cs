@@ -207,6 +207,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ASlowerWinKeepsTheSavedBestTime()
+        {
+            PlayerPrefs.SetFloat("MAHJONGBEST_0", 0.01f);
+            Open("Mahjong");
+            Deal((MahjongTileType.Dot1, 3, 0, 3), (MahjongTileType.Dot1, 6, 0, 3));
+            ClickOn(gm.tiles[3, 0, 3]);
+            System.Threading.Thread.Sleep(50);
+            ClickOn(gm.tiles[6, 0, 3]);
+            Assert.True(win.transform.GetChild(0).gameObject.activeSelf);
+            Assert.Equal(0.01f, PlayerPrefs.GetFloat("MAHJONGBEST_0"));
+        }
+
+        [Fact]
         public void LastPairWithOneTileUnderTheOtherLoses()
         {
             Deal((MahjongTileType.Dot1, 3, 0, 3), (MahjongTileType.Dot1, 6, 0, 3),
