@@ -69,6 +69,8 @@ public class GameboardSelectionPanel : MonoBehaviour
 
     public void OpenBoardVerification(int i, bool value = false)
     {
+        if (!value)
+            return;
         SFXPlayer.instance.PlaySFXInterruptable(toggleSFX);
         if (!gameRunning)
         {

@@ -201,7 +201,7 @@ namespace UnityEngine.UI
             if (on == value) return;
             if (!value && groupRef != null && !groupRef.allowSwitchOff && groupRef.toggles.Count(t => t.on) <= 1) return;
             on = value;
-            if (value) groupRef?.NotifyOn(this);
+            if (value) groupRef?.NotifyOn(this, notify);
             if (notify) onValueChanged.Invoke(value);
         }
         public void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
@@ -210,7 +210,7 @@ namespace UnityEngine.UI
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
-        internal void NotifyOn(Toggle t) { foreach (var o in toggles.Where(o => o != t && o.isOn).ToList()) { bool was = allowSwitchOff; allowSwitchOff = true; o.isOn = false; allowSwitchOff = was; } }
+        internal void NotifyOn(Toggle t, bool notify = true) { foreach (var o in toggles.Where(o => o != t && o.isOn).ToList()) { bool was = allowSwitchOff; allowSwitchOff = true; if (notify) o.isOn = false; else o.SetIsOnWithoutNotify(false); allowSwitchOff = was; } }
     }
     public class Slider : Selectable
     {

@@ -154,6 +154,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ChoosingALayoutOnTheFirstRunDealsItOnce()
+        {
+            selection.OpenPanel(false);
+            selection.SecondToggle.OnPointerClick(null);
+            Assert.Equal(1, MahjongBoard.Selection);
+            Assert.Equal(140, gm.TilesToGo);
+        }
+
+        [Fact]
         public void UndoRedoHintShuffleKeysGuideAndNewDeal()
         {
             var pair = FreePair();
