@@ -99,10 +99,11 @@ public partial class WhimsySceneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The win sound is dispatched at once, but the panel and the timer stop wait 5 seconds.
+    /// The timer stops and the win sound is dispatched at once, but the panel waits 5 seconds.
     /// </summary>
     public void StartWinPanelDelay()
     {
+        timer.StopTimer();
         StartCoroutine(DelayAction(delegate
         {
             ShowWinPanel();

@@ -207,6 +207,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheTimerStopsAtTheWinNotWhenThePanelShows()
+        {
+            Play(0);
+            WhimsyPuzzleTests.Drag(Piece(0), Slot(0).transform.position);
+            WhimsyPuzzleTests.Drag(Piece(1), Slot(1).transform.position);
+            var time = manager.timer.TimePassed();
+            Engine.Tick(5.1f);
+            Assert.True(manager.WinPanel.activeSelf);
+            Assert.Equal(time, manager.timer.TimePassed());
+        }
+
+        [Fact]
         public void SnappingIsSwitchedThroughTheResetConfirmAndSaved()
         {
             Play(0);
