@@ -108,6 +108,7 @@ namespace UnityEngine
         public static void ForceUpdateCanvases() { }
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
+        public Canvas rootCanvas { get { Canvas root = this; for (Transform t = transform.parent; t != null; t = t.parent) root = t.GetComponent<Canvas>() ?? root; return root; } }
     }
     public class CanvasGroup : Behaviour
     {

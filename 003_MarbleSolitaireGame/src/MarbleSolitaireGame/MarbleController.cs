@@ -43,12 +43,9 @@ namespace MarbleSolitaireGame
             _isDragging = false;
 
             // Walks up through nested canvases so drag positions are computed in the outermost
-            // canvas space. Fewer hops would put the marble in a different coordinate space and it
+            // canvas space. Any inner canvas would put the marble in a different coordinate space and it
             // would jump while dragging.
-            canvas = GetComponentInParent<Canvas>()
-                .GetComponentInParent<Canvas>()
-                .GetComponentInParent<Canvas>()
-                .GetComponentInParent<Canvas>();
+            canvas = GetComponentInParent<Canvas>().rootCanvas;
         }
 
         public void Initialize(Sprite sprite, Vector2 size)
@@ -163,10 +160,10 @@ namespace MarbleSolitaireGame
                 _rectTransform.localPosition = dragPosition - _dragOffset;
             }
 
-            // This raycast runs every frame, whether or not a drag is active, and any hit without
+            // This raycast runs every frame, and while a drag is active any hit without
             // a BoardSlotController sends the marble back to its slot.
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-            if (Physics.Raycast(ray, out RaycastHit hit))
+            if (_isDragging && Physics.Raycast(ray, out RaycastHit hit))
             {
                 var target = hit.collider.gameObject?.GetComponent<BoardSlotController>();
                 if(target == null)
