@@ -239,6 +239,7 @@ public class GameControl : MonoBehaviour
     }
 
     private void RestartGameState() {
+        StopAllCoroutines();
         faceUp1 = faceUp2 = null;
         // Chained assignment; 0 is stored in AmountSelected, then matchedNum, then gameTimer.
         gameTimer = matchedNum = AmountSelected = 0;
@@ -251,6 +252,7 @@ public class GameControl : MonoBehaviour
     }
 
     public void EndGameEarly() {
+        StopAllCoroutines();
         faceUp1 = faceUp2 = null;
         AmountSelected = 0;  // reseting the amount of object the player is looking at;
         state = GameState.NOTPLAYING;

@@ -126,6 +126,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARestartRightAfterTheLastPairKeepsTheWinCanvasOffTheNewGame()
+        {
+            foreach (var group in Cards.GroupBy(c => c.MemoryPieceIndex))
+                foreach (var card in group) Flip(card);
+            game.ClickedOpenRestart();
+            game.restartModal.onConfirm();
+            Engine.Tick(1.1f);
+            Assert.False(game.gameOverCanvas.activeSelf);
+        }
+
+        [Fact]
         public void RestartAndSkipGoThroughTheirModalsAndOpenTheLidOnce()
         {
             var (a, b) = Pair(matching: true);
