@@ -113,10 +113,9 @@ public class AVProHelperCanvas : MonoBehaviour
                     _mediaPlayer.OpenMedia(new MediaPath(MP4_Link, MediaPathType.AbsolutePathOrURL), autoPlay: false);
                     break;
                 case "WebM":
-                    // An empty WebM link returns early, so no media is opened, no listener is
-                    // added and the music is not faded.
+                    // An empty WebM link falls back to the default (HLS) link.
                     if(WebM_Link=="")
-                        return;
+                        goto default;
                     _mediaPlayer.OpenMedia(new MediaPath(WebM_Link, MediaPathType.AbsolutePathOrURL), autoPlay: false);
                     break;
                 default:
@@ -208,9 +207,8 @@ public class AVProHelperCanvas : MonoBehaviour
         if(option == currentStreamingOption)
         { return; }
 
-        // The choice is saved before the WebM check, so an empty WebM link still stores WebM as
-        // preferred while the old media and check mark remain.
-        PlayerPrefs.SetString("VideoPreferredStreamingOption", option);
+        // The choice is saved after the WebM check, so an empty WebM link keeps the old media,
+        // check mark and stored preference.
 
         // Unknown option strings open nothing but still become the current option and are saved.
         switch (option)
@@ -227,6 +225,8 @@ public class AVProHelperCanvas : MonoBehaviour
                 _mediaPlayer.OpenMedia(new MediaPath(WebM_Link, MediaPathType.AbsolutePathOrURL), autoPlay: false);
                 break;
         }
+
+        PlayerPrefs.SetString("VideoPreferredStreamingOption", option);
 
         currentStreamingOption = option;
 

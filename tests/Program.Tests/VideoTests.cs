@@ -200,10 +200,19 @@ namespace Program.Tests
             Assert.True(helper.VideoLoaded.activeSelf);
 
             helper.ChangeStreamingOption("WebM");
-            Assert.Equal("WebM", PlayerPrefs.GetString("VideoPreferredStreamingOption"));
+            Assert.Equal("MP4", PlayerPrefs.GetString("VideoPreferredStreamingOption"));
             Assert.Equal("https://media.test/day3.mp4", player.MediaPath.Path);
             Click(returnButton);
             Assert.True(ArriveAt(SceneNavigator.mainScene.sceneName));
+        }
+
+        [Fact]
+        public void AStoredWebMChoiceWithAnEmptyLinkPlaysTheHLSLink()
+        {
+            PlayerPrefs.SetString("VideoPreferredStreamingOption", "WebM");
+            StreamedVideo(3);
+            Assert.Equal("https://media.test/day3.m3u8", player.MediaPath.Path);
+            Assert.True(helper.VideoLoaded.activeSelf);
         }
 
         [Fact]
