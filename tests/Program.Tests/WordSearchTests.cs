@@ -78,6 +78,7 @@ namespace Program.Tests
             Assert.Equal(1, PlayerPrefs.GetInt(AdventGameManager.DifficultyKey));
             Assert.Same(hard, game.CurrentLevel);
             Assert.True(game.IsHardDifficulty);
+            Assert.True(game.OptonsHardToggle.isOn);
             Assert.Equal("00:00", Timer);
             rules.PrepareOnboarding();
             Assert.False(rules.IsIntroduction);

@@ -78,6 +78,8 @@ namespace Advent.Games.WordFinder
             if (isHardDifficulty == IsHardDifficulty) return;
             
             PlayerPrefs.SetInt(DifficultyKey, isHardDifficulty ? 1 : 0);
+            OptionsEasyToggle.SetIsOnWithoutNotify(!isHardDifficulty);
+            OptonsHardToggle.SetIsOnWithoutNotify(isHardDifficulty);
             StartGame();
         }
 
