@@ -118,8 +118,10 @@ public class AppShields : MonoBehaviour
 
         // System.Version wants two to four numeric parts. For example, installed "1.2.3" against
         // minimum "1.3" compares below zero, so an update is required.
-        var installedVersion = new System.Version(onDeviceAppVersion);
-        var minimumRequired = new System.Version(GetPlatformSpecificMinimumVersion());
+        if (!System.Version.TryParse(onDeviceAppVersion, out var installedVersion) || !System.Version.TryParse(GetPlatformSpecificMinimumVersion(), out var minimumRequired))
+        {
+            return false;
+        }
 
         //if comparison less than 0 than installed is less than minimum required
         if (installedVersion.CompareTo(minimumRequired) < 0)

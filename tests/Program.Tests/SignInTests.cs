@@ -307,6 +307,13 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AppShieldsLetSignInThroughWithoutAMinimumVersion()
+        {
+            Server.MinimumDesktopVersion = "";
+            OpenSignIn();
+        }
+
+        [Fact]
         public void AppShieldsShowMaintenance()
         {
             Server.Maintenance = true;
