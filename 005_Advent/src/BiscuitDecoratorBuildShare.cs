@@ -86,7 +86,13 @@ public class BiscuitDecoratorBuildShare : BuilderShare
         // Clamping to 1 keeps the render texture from being created with a zero or negative size.
         int rWidth = (int)Mathf.Max(width, 1);
         int rHeight = (int)Mathf.Max(height, 1);
+        if (rTex != null)
+        {
+            rTex.Release();
+            Destroy(rTex);
+        }
         rTex = new RenderTexture(rWidth, rHeight, 16);
+        RenderTexture previousActive = RenderTexture.active;
         RenderTexture.active = rTex;
         float originalAspect = cam.aspect;
         RenderTexture originalTexture = cam.targetTexture;
@@ -101,6 +107,7 @@ public class BiscuitDecoratorBuildShare : BuilderShare
         // ReadPixels copies from RenderTexture.active, which is why rTex was made active above.
         rTexConverted.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
         rTexConverted.Apply();
+        RenderTexture.active = previousActive;
         return rTexConverted;
     }
 }
