@@ -147,8 +147,8 @@ public class BiscuitDecoratorGameManager : MonoBehaviour
 
     public void NextLevel()
     {
-        // The bound lets currentLevel reach gameLevels.Length, which is past the last index.
-        if (currentLevel < gameInfo.gameLevels.Length)
+        // The bound keeps currentLevel at or below the last index.
+        if (currentLevel < gameInfo.gameLevels.Length - 1)
         {
             currentLevel++;
         }
