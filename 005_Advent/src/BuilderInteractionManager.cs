@@ -392,11 +392,19 @@ public class BuilderInteractionManager : MonoBehaviour
 	private bool PlaceableSpriteAlphaTestSuccessful(RaycastHit2D hit, SpriteRenderer spriteRenderer, float threshold = 0.01f)
 	{
 		Vector2 spritePosition = hit.transform.position;
-		Vector2 localPoint = hit.point - spritePosition;
+		Vector2 localPoint = Quaternion.Inverse(hit.transform.rotation) * (hit.point - spritePosition);
 
 		var size = ((BoxCollider2D)hit.collider).size * hit.transform.localScale;
 		Vector2 offset = new Vector2(Mathf.InverseLerp(-size.x / 2, size.x / 2, localPoint.x),
 									 Mathf.InverseLerp(-size.y / 2, size.y / 2, localPoint.y));
+		if (spriteRenderer.flipX)
+		{
+			offset.x = 1f - offset.x;
+		}
+		if (spriteRenderer.flipY)
+		{
+			offset.y = 1f - offset.y;
+		}
 
 		var sprite = spriteRenderer.sprite;
 

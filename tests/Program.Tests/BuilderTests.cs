@@ -148,6 +148,32 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WithASortingOffsetTheLayerButtonMovesTheOrnamentAndTheSaveKeepsItsOrder()
+        {
+            manager.sortingNumberOffset = 10;
+            manager.AddPlaceable("ornament_1", 0, 0, 0);
+            manager.AddPlaceable("ornament_2", 1, 0, 0);
+            manager.LayerModify(true, Placed[0]);
+            Assert.Equal(16, Placed[0].GetComponent<SpriteRenderer>().sortingOrder);
+            manager.SaveToFile();
+            Assert.Equal(new[] { 5, 6 }, JsonUtility.FromJson<BuilderDataObject>(File.ReadAllText(DesignFile)).placeables.Select(p => p.SortingNumber));
+        }
+
+        [Fact]
+        public void AFlippedOrTurnedOrnamentIsPickedWhereItsPaintShows()
+        {
+            manager.AddPlaceable("ornament_1", 0, 0, 0, -1, -1, true);
+            manager.AddPlaceable("ornament_1", 2, 0, 180);
+            Placed[0].GetComponent<SpriteRenderer>().sprite.texture.SetPixels(Enumerable.Range(0, 16).Select(i => i % 4 < 2 ? Color.white : Color.clear).ToArray());
+            Pick("Ornaments", 0);
+            Builders.Tap(new Vector3(0.3f, 0));
+            Assert.Same(Placed[0], im.EditedObject);
+            Builders.Tap(new Vector3(2.3f, 0));
+            Assert.Same(Placed[1], im.EditedObject);
+            Assert.Equal(2, Placed.Length);
+        }
+
+        [Fact]
         public void ExitAsksToConfirmOnlyWhileTheDesignIsUnsaved()
         {
             im.ToggleTouched("Garland", "garland1", TrayItem("Garland", 0));
