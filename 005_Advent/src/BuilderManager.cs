@@ -373,9 +373,9 @@ public class BuilderManager : MonoBehaviour
             // Only X scale is stored, and loading applies it to both X and Y.
             tempPlaceable.Scale = CurrentActivePlaceables[i].transform.localScale.x;
             SpriteRenderer currentSpriteRenderer = CurrentActivePlaceables[i].GetComponent<SpriteRenderer>();
-            // Stored without sortingNumberOffset removed; loading adds the offset again, so a
-            // nonzero offset shifts the order on every save and reload.
-            tempPlaceable.SortingNumber = currentSpriteRenderer.sortingOrder;
+            // Stored with sortingNumberOffset removed; loading adds the offset again, so the
+            // order stays the same across a save and reload.
+            tempPlaceable.SortingNumber = currentSpriteRenderer.sortingOrder - sortingNumberOffset;
             tempPlaceable.flipX = currentSpriteRenderer.flipX;
             tempPlaceable.flipY = currentSpriteRenderer.flipY;
 
@@ -528,9 +528,9 @@ public class BuilderManager : MonoBehaviour
 
     public virtual void LayerModify(bool increase, GameObject editedObject)
     {
-        // Recovers the list index from sortingOrder. An offset applied when the item was added
-        // breaks this index mapping.
-        int tempCurrentOrder = (editedObject.gameObject.GetComponent<SpriteRenderer>().sortingOrder - sortingStartNumber);
+        // Recovers the list index from sortingOrder, removing the offset applied when the item
+        // was added.
+        int tempCurrentOrder = (editedObject.gameObject.GetComponent<SpriteRenderer>().sortingOrder - sortingNumberOffset - sortingStartNumber);
         int tempDesiredOrder;
         if (increase)
             tempDesiredOrder = tempCurrentOrder + 1;
@@ -548,7 +548,7 @@ public class BuilderManager : MonoBehaviour
     {
         // A single swap with the top item, so the old top drops into the edited item's slot
         // instead of everything shifting down.
-        int tempCurrentOrder = (editedObject.gameObject.GetComponent<SpriteRenderer>().sortingOrder - sortingStartNumber);
+        int tempCurrentOrder = (editedObject.gameObject.GetComponent<SpriteRenderer>().sortingOrder - sortingNumberOffset - sortingStartNumber);
         int tempDesiredOrder = CurrentActivePlaceables.Count - 1;
 
         if (tempDesiredOrder >= CurrentActivePlaceables.Count || tempDesiredOrder < 0)
@@ -568,10 +568,10 @@ public class BuilderManager : MonoBehaviour
         CurrentActivePlaceables[desiredSortingOrder] = tempGameObject;
 
         //update the unity save order with the new positions
-        CurrentActivePlaceables[currentSortingOrder].GetComponent<SpriteRenderer>().sortingOrder = currentSortingOrder + sortingStartNumber;
-        // Rewrites both orders from list positions without sortingNumberOffset, so swapped items
-        // lose any offset.
-        CurrentActivePlaceables[desiredSortingOrder].GetComponent<SpriteRenderer>().sortingOrder = desiredSortingOrder + sortingStartNumber;
+        CurrentActivePlaceables[currentSortingOrder].GetComponent<SpriteRenderer>().sortingOrder = currentSortingOrder + sortingStartNumber + sortingNumberOffset;
+        // Rewrites both orders from list positions with sortingNumberOffset, so swapped items
+        // keep the offset.
+        CurrentActivePlaceables[desiredSortingOrder].GetComponent<SpriteRenderer>().sortingOrder = desiredSortingOrder + sortingStartNumber + sortingNumberOffset;
     }
     #endregion
 
