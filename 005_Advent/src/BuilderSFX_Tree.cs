@@ -49,9 +49,9 @@ public class BuilderSFX_Tree : BuilderSFX
         } else if (path[9] == '2'){
             PlaySound(SnoopyAudioClips, 1);
         } else if (path[9] == '3') {
-            PlaySound(StarsAudioClips, 2);
+            PlaySound(LightsAudioClips, 2);
         } else if (path.Contains("stars")) {
-            PlaySound(LightsAudioClips, 3);
+            PlaySound(StarsAudioClips, 3);
         } else if (path.Contains("garlands")) {
             PlaySound(GarlandsAudioClips, 4);
         }
@@ -95,7 +95,7 @@ public class BuilderSFX_Tree : BuilderSFX
             case "Lights":
                 // Shares the rotation slot used on placement, so both kinds of event move the same
                 // index on.
-                PlaySound(LightsAudioClips, 3);
+                PlaySound(LightsAudioClips, 2);
                 break;
 
             // Garland sounds are played every time a bit of garland is toggled on or off
