@@ -210,6 +210,16 @@ public class BuilderShare : MonoBehaviour
         var makeTextureWidth = (int)Mathf.Max(width, 1);
         var makeTextureHeight = (int)Mathf.Max(height, 1);
 
+        if (rTex != null)
+        {
+            if (RenderTexture.active == rTex)
+            {
+                RenderTexture.active = null;
+            }
+            rTex.Release();
+            Destroy(rTex);
+        }
+
         rTex = new RenderTexture(makeTextureWidth, makeTextureHeight, 16);
         RenderTexture.active = rTex;
 
