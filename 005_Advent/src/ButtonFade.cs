@@ -23,6 +23,9 @@ public class ButtonFade : MonoBehaviour
     private bool isScaling = false;
     private float scaleTimer = 0f;
 
+    private Coroutine fadeCoroutine;
+    private Coroutine scaleCoroutine;
+
     public System.Action OnClickAction;
 
     private void Awake()
@@ -59,11 +62,11 @@ public class ButtonFade : MonoBehaviour
     {
         if (Fade)
         {
-            StartCoroutine(FadeOut());
+            fadeCoroutine = StartCoroutine(FadeOut());
         }
         if (Scale)
         {
-            StartCoroutine(ScaleDown());
+            scaleCoroutine = StartCoroutine(ScaleDown());
         }
     }
 
@@ -71,13 +74,12 @@ public class ButtonFade : MonoBehaviour
     {
         if (isFading)
         {
-            // StopCoroutine with a fresh enumerator does not stop the running one, so a fade still
-            // in progress keeps writing alpha alongside FadeIn.
-            StopCoroutine(FadeOut());
+            // Stop the running fade so it does not keep writing alpha alongside FadeIn.
+            StopCoroutine(fadeCoroutine);
         }
         if (isScaling)
         {
-            StopCoroutine(ScaleUp());
+            StopCoroutine(scaleCoroutine);
         }
         
         fadeTimer = 0f;
@@ -85,7 +87,7 @@ public class ButtonFade : MonoBehaviour
         isFading = false;
         isScaling = false;
 
-        StartCoroutine(FadeIn());
+        fadeCoroutine = StartCoroutine(FadeIn());
 
         // Reset scale to original size
         transform.localScale = Vector3.one;
