@@ -178,6 +178,16 @@ public class ColoringSheetBuilderShare : MonoBehaviour
         int modHeight = (int)Mathf.Max(height, 1);
 
         // A new RenderTexture is made on every call and stays assigned to rTex.
+        if (rTex != null)
+        {
+            // rTex is still the active render texture from the last call.
+            if (RenderTexture.active == rTex)
+            {
+                RenderTexture.active = null;
+            }
+            rTex.Release();
+            Destroy(rTex);
+        }
         rTex = new RenderTexture(modWidth, modHeight, 16);
         // ReadPixels below reads from the active render texture, so this must be set first.
         RenderTexture.active = rTex;
