@@ -389,6 +389,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 			// ReleaseFetchedTexture never touches the loaded asset itself.
 			textureFetch.WaitForCompletion();
 			blitColoringBookTexture = Instantiate(textureFetch.Result);
+			fetchedTextureCopy = blitColoringBookTexture;
 		}
 
 		scale = mask.rectTransform.sizeDelta.x;
@@ -417,9 +418,10 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 
 	public void ReleaseFetchedTexture()
 	{
-		// This also destroys a paletteTexture assigned straight from an entry when one was used.
-		if (blitColoringBookTexture != null)
-			Destroy(blitColoringBookTexture);
+		// Only the copy made from a fetched texture is destroyed; an entry's own paletteTexture is left alone.
+		if (fetchedTextureCopy != null)
+			Destroy(fetchedTextureCopy);
+		fetchedTextureCopy = null;
 
 		if (textureFetch.IsValid())
 			Addressables.Release(textureFetch);
@@ -574,6 +576,7 @@ public class ColoringSheetInteractionManager : MonoBehaviour
 	public Material blitPaletteSwappingMaterial;
 	Texture2D blitColoringBookTexture;
 	AsyncOperationHandle<Texture2D> textureFetch;
+	Texture2D fetchedTextureCopy;
 
 	public ColoringSheetReservedColorEntry[] reservedColors;
 	

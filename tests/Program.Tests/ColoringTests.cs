@@ -188,6 +188,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LeavingASheetKeepsItsOwnTextureForTheNextOpening()
+        {
+            OpenSheet();
+            Click(exit.GetComponent<Button>());
+            Engine.RunFrames(1);
+            Assert.True(screens.galleryScreen.activeSelf);
+            Assert.True(sheet.coloringSheetEntries[0].paletteTexture != null);
+        }
+
+        [Fact]
         public void PaletteNavigationPagesWithinItsBounds()
         {
             var nav = Make<ColorPaletteNavigation>("Navigation");
