@@ -78,8 +78,8 @@ public class DebugCanvasTrigger : MonoBehaviour
 
     private void SetDebugCanvasVisibility(bool show)
     {
-        // Show and hide both do nothing unless ShowInRelease is set, whatever the build type.
-        if (ShowInRelease)
+        // Show and hide both do nothing in a release build unless ShowInRelease is set.
+        if (Debug.isDebugBuild || ShowInRelease)
             DebugCanvas.SetActive(show);
     }
 }

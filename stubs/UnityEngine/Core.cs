@@ -96,6 +96,8 @@ namespace UnityEngine
     // ---------- log ----------
     public static class Debug
     {
+        // The stand-in plays a release build.
+        public static bool isDebugBuild => false;
         static void Write(string level, object message)
         {
             string line = level + message;
