@@ -26,8 +26,7 @@ public class EasterEggCycleMultiple : MonoBehaviour, IAdventEECycle, Interactive
     {
         if(ChangeAllAtOnce == true)
         {
-            // In all-at-once mode TotalOptions ends as the largest option count, but the loop
-            // stops at the first piece with fewer options than the running maximum.
+            // In all-at-once mode TotalOptions ends as the largest option count.
             TotalOptions = MultiDecor[0].decorOptions.Count;
             for (int i = 0; i < MultiDecor.Count; i++)
             {
@@ -37,7 +36,7 @@ public class EasterEggCycleMultiple : MonoBehaviour, IAdventEECycle, Interactive
                 }
                 else
                 {   
-                    return;
+                    continue;
                 }
 			}
         }
@@ -64,14 +63,14 @@ public class EasterEggCycleMultiple : MonoBehaviour, IAdventEECycle, Interactive
         {
 			for (int i = 0; i < MultiDecor.Count; i++)
 			{
-				// Every piece wraps at TotalOptions, not its own count, so a piece with fewer
-				// options than TotalOptions would index past its list.
+				// Every piece wraps at TotalOptions, and a piece with fewer options than
+				// TotalOptions shows the index wrapped to its own count.
 				MultiDecor[i].currentPick++;
 				if (MultiDecor[i].currentPick > TotalOptions - 1)
 				{
 					MultiDecor[i].currentPick = 0;
 				}
-				MultiDecor[i].decorSprite.sprite = MultiDecor[i].decorOptions[MultiDecor[i].currentPick];
+				MultiDecor[i].decorSprite.sprite = MultiDecor[i].decorOptions[MultiDecor[i].currentPick % MultiDecor[i].decorOptions.Count];
 			}
             return MultiDecor[0].currentPick;
 
@@ -109,8 +108,8 @@ public class EasterEggCycleMultiple : MonoBehaviour, IAdventEECycle, Interactive
         {
             for (int i = 0; i < MultiDecor.Count; i++)
             {
-                // The same index goes to every piece, so it must be valid for each list.
-                MultiDecor[i].decorSprite.sprite = MultiDecor[i].decorOptions[apply];
+                // The same index goes to every piece, wrapped to each list's own count.
+                MultiDecor[i].decorSprite.sprite = MultiDecor[i].decorOptions[apply % MultiDecor[i].decorOptions.Count];
                 MultiDecor[i].currentPick = apply;
             }
         }

@@ -376,6 +376,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DecorChangingAllAtOnceWrapsThePiecesWithFewerOptions()
+        {
+            var pillows = Engine.Build(() =>
+            {
+                Engine.RegisterResource("UI/Click_1_18_10", Prefabs.Clip("click"));
+                var p = Make<BoxCollider2D>("Pillows").gameObject.AddComponent<EasterEggCycleMultiple>();
+                p.ChangeAllAtOnce = true;
+                p.MultiDecor = new[] { 3, 2, 4 }.Select((n, i) => new EasterEggCycleMultiple.Decor
+                {
+                    decorSprite = Make<SpriteRenderer>("Pillow " + i),
+                    decorOptions = Enumerable.Range(0, n).Select(o => new Sprite { name = $"pillow {i}.{o}" }).ToList()
+                }).ToList();
+                WorldInput().Cycles = new List<GameObject> { p.gameObject };
+                return p;
+            });
+            Engine.RunFrames(1);
+            for (int i = 0; i < 3; i++) Tap(pillows);
+            Assert.Equal(new[] { "pillow 0.0", "pillow 1.1", "pillow 2.3" }, pillows.MultiDecor.Select(d => d.decorSprite.sprite.name));
+        }
+
+        [Fact]
         public void TapToPlayEggsPlayTheirAnimationAndTheClockSpinsBackToTheTime()
         {
             Day(10, 3);
