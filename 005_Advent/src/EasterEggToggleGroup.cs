@@ -84,8 +84,11 @@ public class EasterEggToggleGroup : MonoBehaviour, IAdventEEToggle, InteractiveO
         }
         else
         {
-            // Only the flag is set, so children keep their current alpha rather than being made
-            // visible.
+            // Children are made fully visible and the flag is set.
+            foreach (GameObject g in gameObjects)
+            {
+                g.GetComponent<SpriteRenderer>().color = HelperAlpha.SetAlphaValue(g.GetComponent<SpriteRenderer>().color, 1);
+            }
             isActive = true;
         }
     }

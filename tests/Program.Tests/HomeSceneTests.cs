@@ -397,6 +397,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AGroupSavedAsShownComesBackVisible()
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Homebase.json"), "{\"items\":[{\"key\":\"Garland\",\"value\":1}]}");
+            var group = Engine.Build(() =>
+            {
+                var g = Make<BoxCollider2D>("Garland").gameObject.AddComponent<EasterEggToggleGroup>();
+                Make<SpriteRenderer>("Bulb", g).color = Color.clear;
+                WorldInput().Toggles = new List<GameObject> { g.gameObject };
+                return g;
+            });
+            Engine.RunFrames(1);
+            Assert.Equal(1f, group.GetComponentInChildren<SpriteRenderer>().color.a);
+        }
+
+        [Fact]
         public void TapToPlayEggsPlayTheirAnimationAndTheClockSpinsBackToTheTime()
         {
             Day(10, 3);
