@@ -43,14 +43,14 @@ public class GalleryManager : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             // The down position is kept so the release can tell a tap from a drag.
-            MouseDownPos = new Vector2(Camera.main.WorldToViewportPoint(Input.mousePosition).x, Camera.main.WorldToViewportPoint(Input.mousePosition).y);
+            MouseDownPos = new Vector2(Camera.main.ScreenToViewportPoint(Input.mousePosition).x, Camera.main.ScreenToViewportPoint(Input.mousePosition).y);
         }
         
         //CHECK TO SEE IF MOUSE DRAGGED
         if (Input.GetMouseButtonUp(0))
         {
-            Vector2 MouseUpPos = new Vector2(Camera.main.WorldToViewportPoint(Input.mousePosition).x, Camera.main.WorldToViewportPoint(Input.mousePosition).y);
-            // Distance is in the values WorldToViewportPoint returns; releases further than 0.3
+            Vector2 MouseUpPos = new Vector2(Camera.main.ScreenToViewportPoint(Input.mousePosition).x, Camera.main.ScreenToViewportPoint(Input.mousePosition).y);
+            // Distance is in the values ScreenToViewportPoint returns; releases further than 0.3
             // from the press count as drags.
             if (Vector2.Distance(MouseDownPos, MouseUpPos) > clickThreshold)
             {
