@@ -56,6 +56,7 @@ public class GamePiece : MonoBehaviour
     {
         this.type = pieceType;
         this.onGamePieceHitCalled = false;
+        this.toDestroy = false;
         this.isCombined = combined;
         this.isDisabled = false;
     }
