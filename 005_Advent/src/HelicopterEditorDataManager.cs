@@ -184,10 +184,20 @@ public class HelicopterEditorDataManager : MonoBehaviour
 
 		var newPath = GetFullFilePath(newName);
 
+		// A name differing only in case is the same file on a case-insensitive disk, so it may be renamed.
+		if (File.Exists(newPath) && !string.Equals(currentPath, newPath, System.StringComparison.OrdinalIgnoreCase))
+		{
+			Debug.LogWarning("A file with the new name already exists.");
+			return false;
+		}
+
 		File.Move(currentPath, newPath);
 
 		levelFileNames.Remove(fileName);
 		levelFileNames.Add(newName);
+
+		if (currentFileName == fileName)
+			currentFileName = newName;
 
 		return true;
 	}
@@ -220,6 +230,7 @@ public class HelicopterEditorDataManager : MonoBehaviour
 	public void NextSet()
 	{
 		// Wraps round, so after the last set comes the first.
+		if (fileLevelData.sets.Count == 0) return;
 		CurrentLevelSet = (CurrentLevelSet + 1) % fileLevelData.sets.Count;
 
 		SelectedLevelSetChanged();
@@ -229,6 +240,7 @@ public class HelicopterEditorDataManager : MonoBehaviour
 	{
 		// Adds Count before subtracting 1 so the result stays non-negative: with 3 sets, going
 		// back from 0 gives 2.
+		if (fileLevelData.sets.Count == 0) return;
 		CurrentLevelSet = (CurrentLevelSet + fileLevelData.sets.Count - 1) % fileLevelData.sets.Count;
 
 		SelectedLevelSetChanged();
@@ -236,7 +248,9 @@ public class HelicopterEditorDataManager : MonoBehaviour
 
 	public void ClearCurrentSet()
 	{
-		GetCurrentLevelSet().levelObjectNotations.Clear();
+		var set = GetCurrentLevelSet();
+		if (set == null) return;
+		set.levelObjectNotations.Clear();
 		SelectedLevelSetChanged();
 		LevelSetModified();
 	}
@@ -245,6 +259,7 @@ public class HelicopterEditorDataManager : MonoBehaviour
 	{
 		// Steps back one set after removal; the clamp keeps the index at 0 when the first set is
 		// removed.
+		if (fileLevelData.sets.Count == 0) return;
 		fileLevelData.sets.RemoveAt(CurrentLevelSet);
 		CurrentLevelSet--;
 
@@ -255,6 +270,7 @@ public class HelicopterEditorDataManager : MonoBehaviour
 	public void ToggleCurrentSetAsStageOnly()
 	{
 		var set = GetCurrentLevelSet();
+		if (set == null) return;
 		set.stageOnly = !set.stageOnly;
 		LevelSetModified();
 	}

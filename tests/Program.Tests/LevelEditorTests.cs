@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using StandIn;
@@ -17,10 +18,11 @@ namespace Program.Tests
         HelicopterEditorModal modal;
         LevelSetControls controls;
         HelicopterEditorObjectPanel rockTile;
-        readonly string folder = Path.Combine(Application.temporaryCachePath, "SkiGameLevels");
+        readonly string folder;
 
         public LevelEditorTests()
         {
+            folder = Path.Combine(Application.temporaryCachePath, "SkiGameLevels");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "Old.txt"), "Set: Old Set\n-LONs:\n[TREE|10,5]\n\n");
             Engine.Build(() =>
@@ -139,6 +141,63 @@ namespace Program.Tests
             Assert.Equal(0.5f, set.frequencyEasy);
             Assert.True(set.stageOnly);
             Assert.Equal("ROCK", set.levelObjectNotations.Single().objectKey);
+        }
+
+        [Fact]
+        public void SpaceWhileDraggingAPlacedObjectAddsOneCopy()
+        {
+            ui.menuDropdown.value = (int)HelicopterEditorUIManager.MenuActions.LoadFile;
+            modal.dropDownField.value = modal.dropDownField.options.FindIndex(o => o.text == "Old");
+            Confirm();
+            void Frame(int x) { Input.mousePosition = new Vector3(x, 360, 0); Engine.Frame(); }
+            EventSystem.current.PointerOver.Add(rockTile.gameObject);
+            Input.Press(KeyCode.Mouse0);
+            Frame(600);
+            EventSystem.current.PointerOver.Clear();
+            Frame(640);
+            Input.Release(KeyCode.Mouse0);
+            Frame(640);
+            Assert.Equal("Object Count: 2", controls.levelObjectCountText.text);
+            Input.Press(KeyCode.Mouse0);
+            Frame(640);
+            Frame(700);
+            Input.Press(KeyCode.Space);
+            Frame(720);
+            Input.Release(KeyCode.Space);
+            Frame(740);
+            Input.Release(KeyCode.Mouse0);
+            Frame(740);
+            Assert.Equal("Object Count: 3", controls.levelObjectCountText.text);
+        }
+
+        [Fact]
+        public void RenamingAFileToATakenNameKeepsBothFiles()
+        {
+            File.WriteAllText(Path.Combine(folder, "Icy Run.txt"), "");
+            ui.menuDropdown.value = (int)HelicopterEditorUIManager.MenuActions.RenameFile;
+            modal.dropDownField.value = modal.dropDownField.options.FindIndex(o => o.text == "Old");
+            Confirm();
+            Engine.RunFrames(2);
+            modal.inputField.text = "Icy Run";
+            Confirm();
+            Assert.Contains("TREE", File.ReadAllText(Path.Combine(folder, "Old.txt")));
+            Assert.Equal("", File.ReadAllText(Path.Combine(folder, "Icy Run.txt")));
+        }
+
+        [Fact]
+        public void PositionsSavedUnderACommaDecimalLocaleLoadBack()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(data.LoadFile("Old"));
+                data.GetCurrentLevelSet().levelObjectNotations[0].position = new Vector2(10.5f, 5.25f);
+                Assert.True(data.SaveCurrentFile());
+                Assert.True(data.LoadFile("Old"));
+                Assert.Equal(new Vector2(10.5f, 5.25f), data.GetCurrentLevelSet().levelObjectNotations.Single().position);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
     }
 }
