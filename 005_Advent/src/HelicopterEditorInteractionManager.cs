@@ -184,7 +184,10 @@ public class HelicopterEditorInteractionManager : MonoBehaviour
 					// When dragging a placed object no key is stored, so it is found from the
 					// object's pool.
 					if (string.IsNullOrWhiteSpace(storedObjectKey))
+					{
 						storedObjectKey = levelObjectManager.GetNameFromPool(pool);
+						overScene = true;
+					}
 
 					if (!string.IsNullOrWhiteSpace(storedObjectKey))
 					{
