@@ -23,9 +23,9 @@ public class HelicopterPilotSpeechBubble : MonoBehaviour
 
     public void Update()
     {
-        // The offset is mapped through InverseTransformVector, so the bubble's spot follows the
+        // The offset is mapped through TransformVector, so the bubble's spot follows the
         // head's rotation and scale.
-        animator.transform.position = pilotHead.position + pilotHead.InverseTransformVector(speechBubblePositionOffset);
+        animator.transform.position = pilotHead.position + pilotHead.TransformVector(speechBubblePositionOffset);
         // The bubble itself is kept upright whatever the head's rotation.
         animator.transform.rotation = Quaternion.identity;
     }

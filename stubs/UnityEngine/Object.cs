@@ -326,6 +326,7 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
+        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(WorldScale, v);
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(WorldScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
