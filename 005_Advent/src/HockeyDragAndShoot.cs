@@ -114,6 +114,7 @@ public class HockeyDragAndShoot : MonoBehaviour
         if(IsPointerOverUIObject() && !dragStarted)
         {
             tl.EndLine();
+            startPoint = Input.mousePosition;
             return;
         }
 
@@ -176,6 +177,7 @@ public class HockeyDragAndShoot : MonoBehaviour
                 if(clampedForce < minDrag)
                 {
                     tl.EndLine();
+                    dragStarted = false;
                     return;
                 }
 

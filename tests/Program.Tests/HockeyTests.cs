@@ -153,6 +153,10 @@ namespace Program.Tests
             Engine.Tick(1.1f);
             Shoot(10);
             Assert.Equal(Vector3.zero, puck.rb.linearVelocity);
+            Input.Press(KeyCode.Mouse0);
+            Engine.Frame();
+            Assert.Equal(0, puck.tl.lr.positionCount);
+            Input.Release(KeyCode.Mouse0);
             Engine.Tick(0.5f);
             Assert.NotEqual(0f, goalie.transform.localPosition.x);
             game.OnReturnButtonClicked();
