@@ -381,6 +381,7 @@ public class HockeyShootoutGameController : MonoBehaviour
                 time = 0;
                 timerStarted = false;
                 OnGameFinished();
+                return;
             }
 
             // time % 60 assumes the remaining time is under a minute; with 30 s, opponents start
