@@ -19,13 +19,13 @@ public class KiteSelector : MonoBehaviour
         // DETECT MOUSE DOWN START POSITION
         if (Input.GetMouseButtonDown(0))
         {
-            Vector3 downPos = Camera.main.WorldToViewportPoint(Input.mousePosition);
+            Vector3 downPos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
             MouseDownPos = new Vector2(downPos.x, downPos.y);
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 upPos = Camera.main.WorldToViewportPoint(Input.mousePosition);
+            Vector3 upPos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
             Vector2 MouseUpPos = new Vector2(upPos.x, upPos.y);
             // Releases more than 0.3 away in those values count as drags, not picks.
             if (Vector2.Distance(MouseDownPos, MouseUpPos) > clickThreshold)
