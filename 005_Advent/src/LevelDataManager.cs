@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 
@@ -93,11 +94,11 @@ public class LevelDataManager : MonoBehaviour
                             lon.objectKey = args[0].Trim().ToUpperInvariant();
 
                             string[] positionData = args[1].Trim().Split(',', StringSplitOptions.RemoveEmptyEntries);
-                            // Positions use float.TryParse with the current culture, so a comma
-                            // decimal locale will fail on "1.5"; the line is then skipped.
+                            // Positions use float.TryParse with the invariant culture, so "1.5"
+                            // reads the same in every locale; a bad position skips the line.
                             if (positionData.Length != 2
-                                || !float.TryParse(positionData[0], out float positionX)
-                                || !float.TryParse(positionData[1], out float positionY))
+                                || !float.TryParse(positionData[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float positionX)
+                                || !float.TryParse(positionData[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float positionY))
                             {
                                 continue;
                             }
@@ -335,9 +336,9 @@ public class LevelDataManager : MonoBehaviour
         {
             var builder = new StringBuilder();
 
-            // Coordinates use the current culture format, which must match the parse culture to
+            // Coordinates use the invariant culture format, which matches the parse culture to
             // load again.
-            builder.Append($"[{objectKey}|{position.x}, {position.y}");
+            builder.Append($"[{objectKey}|{position.x.ToString(CultureInfo.InvariantCulture)}, {position.y.ToString(CultureInfo.InvariantCulture)}");
 
             if (frequencyEasy != 1 || frequencyMedium != 1 || frequencyHard != 1)
             {
