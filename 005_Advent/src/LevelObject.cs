@@ -95,6 +95,7 @@ public abstract class LevelObject : MonoBehaviour, IPoolable
     /// </summary>
     public virtual IPoolable GetInstance()
     {
+        EnableColliders();
         gameObject.SetActive(true);
         insidePool = false;
         return this;
