@@ -33,6 +33,7 @@ public static class LoginCountryCodeLookup
         foreach(var line in lines)
         {
             var splitIndex = line.LastIndexOf(',');
+            if (splitIndex < 0) continue;
 
             var name = line.Substring(0, splitIndex).Trim();
 
