@@ -178,7 +178,7 @@ public class LoginManager : MonoBehaviour, ILoginable, IRegisterable, IActivatab
     }
     public void RegisterWithApple(UserRegistrationCredentials credentials) {
         Debug.Log("RegisterWithApple");
-        LoginConfig.SetEnviromentToStage(true);
+        if (registerDebug) LoginConfig.SetEnviromentToStage(true);
 
         // Null credentials become empty strings so every form section gets a string value.
         email = credentials.email == null ? "" : credentials.email;
@@ -395,11 +395,15 @@ public class LoginManager : MonoBehaviour, ILoginable, IRegisterable, IActivatab
     /// </summary>
     void JanusErrorHandler(string downloadText) {
         Debug.Log($"[Login Manager] JanusErrorHandler: {downloadText}");
-        LoginErrorWrapper errorJson = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
-        string ec = errorJson.error.type; //gift payload is errorJson.error.type
-        string ecDesc = errorJson.error.message; //gift payload is errorJson.error.message
+        LoginErrorWrapper errorJson = null;
+        try {
+            errorJson = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
+        } catch (ArgumentException) {
+        }
+        string ec = errorJson?.error?.type; //gift payload is errorJson.error.type
+        string ecDesc = errorJson?.error?.message; //gift payload is errorJson.error.message
 
-        if (ec == null && ecDesc == null) {
+        if (ec == null && ecDesc == null && errorJson != null) {
             ActivateErrorWrapper giftErrorJson = JsonUtility.FromJson<ActivateErrorWrapper>(downloadText);
             ec = giftErrorJson.error;
             ecDesc = giftErrorJson.error_desc;
@@ -565,15 +569,13 @@ public class LoginManager : MonoBehaviour, ILoginable, IRegisterable, IActivatab
         catch (ArgumentException e)
         {
             Debug.Log("Sorry, an error occurred. Please try again and if the problem persists. \n");
-            activeStatusText.color = errorTextColor;
-            activeStatusText.text = "Sorry, an error occurred. Please try again and if the problem persists. \n" + e.Message;
+            EventManager.instance.DispatchEvent(LOGIN_DISPLAY_ERROR_KEY, new LoginErrorMessageEvent("Sorry, an error occurred. Please try again and if the problem persists. \n" + e.Message));
             yield break;
         }
         catch (MissingFieldException f)
         {
             Debug.Log("Some required information is either missing or invalid. \n");
-            activeStatusText.color = errorTextColor;
-            activeStatusText.text = "Some required information is either missing or invalid.\n" + f.Message;
+            EventManager.instance.DispatchEvent(LOGIN_DISPLAY_ERROR_KEY, new LoginErrorMessageEvent("Some required information is either missing or invalid.\n" + f.Message));
             yield break;
         }
 
@@ -626,15 +628,13 @@ public class LoginManager : MonoBehaviour, ILoginable, IRegisterable, IActivatab
         catch (ArgumentException e)
         {
 			Debug.Log("Sorry, an error occurred. Please try again and if the problem persists. \n");
-			activeStatusText.color = errorTextColor;
-			activeStatusText.text = "Sorry, an error occurred. Please try again and if the problem persists. \n" + e.Message;
+			EventManager.instance.DispatchEvent(LOGIN_DISPLAY_ERROR_KEY, new LoginErrorMessageEvent("Sorry, an error occurred. Please try again and if the problem persists. \n" + e.Message));
 			yield break;
 		}
 		catch (MissingFieldException f)
 		{
 			Debug.Log("Some required information is either missing or invalid. \n");
-			activeStatusText.color = errorTextColor;
-			activeStatusText.text = "Some required information is either missing or invalid.\n" + f.Message;
+			EventManager.instance.DispatchEvent(LOGIN_DISPLAY_ERROR_KEY, new LoginErrorMessageEvent("Some required information is either missing or invalid.\n" + f.Message));
             yield break;
 		}
 

@@ -99,6 +99,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnEmailWithALongTopLevelDomainSignsIn()
+        {
+            var account = Server.AddAccount("sally@peanuts.holiday", Password);
+            SignInAs("sally@peanuts.holiday", Password);
+            Assert.True(Engine.RunUntil(() => PlayerPrefs.GetString("JANUSUserID") == account.Id));
+        }
+
+        [Fact]
+        public void AnUnreachableServerShowsAnErrorOnTheSignInPage()
+        {
+            var s = OpenSignIn();
+            Server.Dispose();
+            s.email.InputField.text = Email;
+            s.password.InputField.text = Password;
+            Click(Submit(s.signIn));
+            Assert.True(Engine.RunUntil(() => ErrorOf(s.signIn) != ""));
+            Assert.StartsWith("Sorry, an error occurred.", ErrorOf(s.signIn));
+        }
+
+        [Fact]
         public void SignInFormRefusesAnInvalidEmailWithoutAsking()
         {
             var s = SignInAs("not-an-email", "");
@@ -289,6 +309,18 @@ namespace Program.Tests
             Assert.True(Engine.RunUntil(() => PlayerPrefs.GetString("JANUSUserID") == account.Id));
             Assert.StartsWith("Status: Login Complete!", s.status.text);
             Assert.EndsWith("Provider: apple", s.status.text);
+        }
+
+        [Fact]
+        public void TheDeepLinkStatusKeepsTheTokenOffScreen()
+        {
+            var s = OpenSignIn();
+            Make<DeepLinkHandler>("Deep Link Handler").loginManager = s.manager;
+            Engine.RunFrames(1);
+            string token = Server.TokenFor(Server.AddAccount(Email, Password));
+            Application.OpenDeepLink("peanutsadventcalendar://?provider=apple&response=" + token);
+            Assert.True(Engine.RunUntil(() => s.status.text.StartsWith("Status: Login Complete!")));
+            Assert.DoesNotContain(token, s.status.text);
         }
 
         [Fact]
