@@ -71,10 +71,8 @@ public abstract class LoginPage : MonoBehaviour
 
     public virtual void OnLoginError(LoginErrorMessageEvent e)
     {
-        if (generalError == null)
-            return;
-
-        generalError.SetMessageAndDisplay(e.message);
+        if (generalError != null)
+            generalError.SetMessageAndDisplay(e.message);
         //There's a bug where if the shared login iPhone login gets an error, it goes into LoginLandingPage, and you cannot
         //get back to it, so this will just always allow you to press the sign in button, in case you want to try to login again
         ToggleFields(true);
