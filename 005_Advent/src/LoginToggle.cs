@@ -33,7 +33,9 @@ public class LoginToggle : MonoBehaviour {
     }
 
     public void DisplayError() {
-        errorMessage.Display();
+        if (errorMessage) {
+            errorMessage.Display();
+        }
         toggleBackground.sprite = errorSprite;
     }
 
