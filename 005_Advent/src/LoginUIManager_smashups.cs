@@ -85,8 +85,8 @@ public class LoginUIManager_smashups : MonoBehaviour
         initalPageCG =  initalPage.gameObject.GetOrAddComponent<CanvasGroup>();
         
         
-        // The settings and help buttons stay invisible and inactive until OpenLoginPage; only
-        // their interactable flag is set back there, not the alpha.
+        // The settings and help buttons stay invisible and inactive until OpenLoginPage, which
+        // sets both their interactable flag and their alpha back.
         settingsButton.interactable = false;
         settingsButton.alpha = 0f;
         
@@ -195,7 +195,9 @@ public class LoginUIManager_smashups : MonoBehaviour
         initalPageCG.blocksRaycasts =  true;
 
         settingsButton.interactable = true;
+        settingsButton.alpha = 1f;
         helpButton.interactable = true;
+        helpButton.alpha = 1f;
 
         // Marks the sign-on page as current without calling Show, so a later ShowPage hides it.
         currentPage = signOnPage;
