@@ -174,5 +174,30 @@ namespace Program.Tests
             Assert.Equal(1f, selection.group.alpha);
             Assert.True(selection.group.interactable);
         }
+
+        [Fact]
+        public void ANewGameAfterGoingBackShowsTheStartButtonAndJudgesTheModesOwnBest()
+        {
+            PlayerPrefs.SetFloat(GameController.BestTimeKey_Classic, 5f);
+            Open("MemoryLights");
+            Begin(selection.SelectMemory);
+            WaitForTurn(GameState.PlayerTurn);
+            game.BackButton();
+            selection.ExitConfirm.onConfirm();
+            Begin(selection.SelectMemory);
+            Engine.Tick(0.2f);
+            game.BackButton();
+            selection.ExitConfirm.onConfirm();
+            selection.SelectMemory();
+            Engine.Tick(1f);
+            Assert.Equal(1f, game.StartButton.canvasGroup.alpha);
+            Assert.Equal(Vector3.one, game.StartButton.transform.localScale);
+            Assert.Equal(game.StartDelay, game.currentMoveDelay);
+            Click(game.StartButton.button);
+            Repeat();
+            WaitForTurn(GameState.PlayerTurn);
+            PressWrong();
+            Assert.True(ui.VictoryScreen.activeSelf);
+        }
     }
 }

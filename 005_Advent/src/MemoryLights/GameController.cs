@@ -160,6 +160,8 @@ namespace MemoryLights
     private void SetGameMode(GameMode mode)
       {
       Mode = mode;
+      TotalMovesCount = 0;
+      GetHighScore();
       Text.SetGameMode(mode);
       }
     //---------------------------------------
@@ -318,6 +320,7 @@ namespace MemoryLights
       ClearBoard();
       State = GameState.Startup;
       StopAllCoroutines();
+      currentMoveDelay = StartDelay;
       selection.ShowMenu();
       }
     //---------------------------------------
