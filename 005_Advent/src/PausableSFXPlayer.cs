@@ -9,6 +9,7 @@ public class PausableSFXPlayer : MonoBehaviour
 {
     private AudioSource audioSource;
     private bool soundEffectPlaying;
+    private bool pausedForGame;
 
     // Unity Methods
 
@@ -26,6 +27,7 @@ public class PausableSFXPlayer : MonoBehaviour
         audioSource.Play();
 
         soundEffectPlaying = true;
+        pausedForGame = false;
     }
 
     #endregion
@@ -35,7 +37,7 @@ public class PausableSFXPlayer : MonoBehaviour
     private void Update()
     {
         // Check to see if we're done with the clip
-        if(audioSource.clip.length - audioSource.time < .01f)
+        if(audioSource.clip.length - audioSource.time < .01f || (!audioSource.isPlaying && !pausedForGame))
         {
             soundEffectPlaying = false;
         }
@@ -44,6 +46,7 @@ public class PausableSFXPlayer : MonoBehaviour
         if(soundEffectPlaying && audioSource.isPlaying && SkiGameController.instance.isPaused)
         {
             audioSource.Pause();
+            pausedForGame = true;
         }
 
         // Resumes only clips this player started and has not finished, so StopSound keeps it
@@ -51,6 +54,7 @@ public class PausableSFXPlayer : MonoBehaviour
         if (soundEffectPlaying && !audioSource.isPlaying && !SkiGameController.instance.isPaused)
         {
             audioSource.Play();
+            pausedForGame = false;
         }
     }
 
