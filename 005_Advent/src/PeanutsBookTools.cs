@@ -66,7 +66,7 @@ public class PeanutsBookTools
                     if(element.name.Contains("right") || element.name == "page0_image5.png")
                     {
                         // Only move elements that are on the right side.
-                        if(i % 2 == 0)
+                        if(i % 2 == 0 && i + 1 < dataModel.pages.Count)
                         {
                             // j-- re-examines the element that shifted into this slot after the
                             // removal.
