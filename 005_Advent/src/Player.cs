@@ -148,11 +148,13 @@ public class Player : MonoBehaviour
         if (snowEffects)
         {
             snowEffects.ResumeGroundEffects();
+            snowEffects.SetToNormalSprayParticles();
         }
 
         appliedMovementPositionOffset = Vector3.zero;
 
         animator.SetTrigger("Reset");
+        animator.SetBool("SantaStateActive", false);
 
         playerSprite.color = Color.white;
         itemCollider.enabled = hitCollider.enabled = true;

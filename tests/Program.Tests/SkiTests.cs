@@ -245,10 +245,13 @@ namespace Program.Tests
             menu.restartModal.onDecline();
             Assert.False(game.isPaused);
             game.gameState.score = 50;
+            player.invincibilityTime = 5f;
+            player.BecomeInvincible();
             menu.NewGameButtonPressed();
             menu.restartModal.onConfirm();
             Engine.Tick(1f);
             Assert.Equal(0, game.gameState.score);
+            Assert.False(player.animator.GetBool("SantaStateActive"));
             Assert.True(play.gameObject.activeSelf);
 
             menu.ExitButtonPressed();
