@@ -42,7 +42,7 @@ public class ScavengerHuntModal : MonoBehaviour
             int itemID = item.Day;
 
             // Check if item is locked
-            if (itemID != 0 && itemID > DateModel.instance.CurrentCalendarDay)
+            if (itemID == 0 || itemID > DateModel.instance.CurrentCalendarDay)
             {
                 item.Locked();
                 continue;    

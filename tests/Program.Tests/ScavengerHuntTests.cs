@@ -174,6 +174,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnItemWithoutADayIsLockedAndTheOthersStillShow()
+        {
+            DateModel.instance.setOverrides(2026, 12, 3, 12, 0, 0);
+            var canvas = HuntCanvas();
+            Set(Items(canvas)[0], "day", 0);
+            EventManager.instance.DispatchEvent(ScavengerHuntCanvas.OPEN_SCAVENGER_HUNT_MODAL);
+            Assert.Equal(new[] { "locked off", "open", "open", "locked off" }, Items(canvas).Select(Shown));
+        }
+
+        [Fact]
         public void ADoubleTapOnTheComicZoomsInAndAnotherZoomsOut()
         {
             DateModel.instance.setOverrides(2026, 12, 3, 12, 0, 0);
