@@ -64,11 +64,11 @@ public class ScrollingBackgroundSpriteLayer : MonoBehaviour
         // Set the t values
         float magnitude = (endPos - startPos).magnitude;
 
-        // The last element keeps t = 0 and each earlier one sits one width further along. Example:
-        // widths 4 and 6 over a magnitude of 20 give t = 0.2 and 0.
+        // The last element keeps t = 0 and each earlier one sits half of both widths further along. Example:
+        // widths 4 and 6 over a magnitude of 20 give t = 0.25 and 0.
         for (int i = backgroundSpriteElements.Count - 2; i >= 0; i--)
         {
-            backgroundSpriteElements[i].t = backgroundSpriteElements[i + 1].t + backgroundSpriteElements[i].width / magnitude;
+            backgroundSpriteElements[i].t = backgroundSpriteElements[i + 1].t + ((backgroundSpriteElements[i].width + backgroundSpriteElements[i + 1].width) / 2f) / magnitude;
         }
     }
 
