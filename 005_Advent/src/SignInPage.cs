@@ -117,7 +117,7 @@ public class SignInPage : LoginPage
     {
 		string strRegex = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}" +
 			@"\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\" +
-			@".)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
+			@".)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$";
 		// The pattern is compiled again on every call.
 		Regex re = new Regex(strRegex);
 		
