@@ -47,7 +47,7 @@ public class SledFlashSequencer : MonoBehaviour
 	void detectRepeat(SwfClipController e)
 	{
 		chosenChildController.Stop(true);
-		DOVirtual.DelayedCall(Random.Range(loopPauseRange.x, loopPauseRange.y), delayCall).SetAutoKill();		
+		DOVirtual.DelayedCall(Random.Range(loopPauseRange.x, loopPauseRange.y), delayCall).SetAutoKill().SetTarget(this);
 	}
 
 	public void delayCall()
@@ -55,6 +55,8 @@ public class SledFlashSequencer : MonoBehaviour
 		// The list is rebuilt before each pick so that children hidden or shown since the last
 		// pick are taken into account.
 		UpdateList();
+		// With no active child there is nothing to play; OnEnable schedules a pick again.
+		if (activeArray.Count == 0) return;
 		PlayRandomChild();
 	}
 
@@ -76,7 +78,7 @@ public class SledFlashSequencer : MonoBehaviour
 			}
 		}
 
-        DOVirtual.DelayedCall(Random.Range(loopPauseRange.x, loopPauseRange.y), delayCall).SetAutoKill();
+        DOVirtual.DelayedCall(Random.Range(loopPauseRange.x, loopPauseRange.y), delayCall).SetAutoKill().SetTarget(this);
 	}
 
 	private void UpdateList()
@@ -94,6 +96,8 @@ public class SledFlashSequencer : MonoBehaviour
 
     private void OnDisable()
     {
+        DOTween.Kill(this);
+
         foreach (GameObject myChild in childArray)
         {
             SwfClipController myChildController = myChild.GetComponent<SwfClipController>();

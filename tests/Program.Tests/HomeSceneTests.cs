@@ -549,6 +549,13 @@ namespace Program.Tests
             Assert.DoesNotContain(clips, c => c.isPlaying);
             Engine.Tick(0.5f);
             Assert.Single(clips, c => c.isPlaying);
+            Engine.Tick(1f);
+            Assert.DoesNotContain(clips, c => c.isPlaying);
+            sleds.gameObject.SetActive(false);
+            Engine.Tick(1f);
+            sleds.gameObject.SetActive(true);
+            Engine.Tick(0.55f);
+            Assert.Single(clips, c => c.isPlaying);
         }
 
         [Fact]
