@@ -148,8 +148,8 @@ public class SmashUpAPI : MonoBehaviour
                 this.contentData = _contentData;
                 contentLoaded = true;
                 onComplete?.Invoke();
-            }));
-        }));
+            }, onError));
+        }, onError));
     }
 
     public void GetUserData(Action OnComplete)
@@ -596,6 +596,20 @@ public class SmashUpAPI : MonoBehaviour
         {
             var userData = (JObject)JsonConvert.DeserializeObject(Content.downloadHandler.text);
             OnComplete?.Invoke(userData);
+        }
+    }
+
+    private IEnumerator GetJSON(string url, Action<JObject> OnComplete, Action<string> onFailure)
+    {
+        bool succeeded = false;
+        yield return GetJSON(url, (d) =>
+        {
+            succeeded = true;
+            OnComplete?.Invoke(d);
+        });
+        if (!succeeded)
+        {
+            onFailure?.Invoke("Request failed");
         }
     }
 
