@@ -606,6 +606,7 @@ public class SmashupUIManager : MonoBehaviour
         {
             ConfirmEmailMenu.SetActive(false);
             InputMenus.SetActive(true);
+            EmailTextMenu.SetActive(true);
             return;
         }
         

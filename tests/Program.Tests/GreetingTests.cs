@@ -155,6 +155,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BackFromTheSentConfirmationShowsTheEmailForm()
+        {
+            SignedIn();
+            GreetingScene();
+            ChooseName(1);
+            ui.OnSendOrShareButtonPressed();
+            ui.OnEmailTextButtonPressed();
+            ui.NameInputField.InputField.text = "Patty";
+            ui.EmailTextInputField.InputField.text = "patty@example.com";
+            ui.OnSendButtonPressed();
+            Assert.True(Engine.RunUntil(() => ui.ConfirmEmailMenu.activeSelf));
+            ui.OnBackButton();
+            Assert.True(ui.InputMenus.activeSelf && ui.EmailTextMenu.activeSelf);
+        }
+
+        [Fact]
         public void SendingNeedsAPurchaseAndAValidRecipient()
         {
             SignedIn(purchased: false);
