@@ -362,11 +362,12 @@ public class Smashup_LoginManager : MonoBehaviour, ILoginable, IRegisterable, IA
     {
         Debug.Log("[Login Manager] JanusErrorHandler: " + downloadText);
 
-        // Assumes the body has an error object; an empty or differently shaped body leaves
-        // loginError.error null.
-        LoginErrorWrapper loginError = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
-        string errorType = loginError.error.type;
-        string errorMessage = loginError.error.message;
+        // An empty or differently shaped body leaves errorType null, which falls to the default
+        // message.
+        LoginErrorWrapper loginError = null;
+        try { loginError = JsonUtility.FromJson<LoginErrorWrapper>(downloadText); } catch (ArgumentException) { }
+        string errorType = loginError?.error?.type;
+        string errorMessage = loginError?.error?.message;
 
         Debug.Log("[LoginManager] Error: " + errorMessage);
 
@@ -567,18 +568,15 @@ public class Smashup_LoginManager : MonoBehaviour, ILoginable, IRegisterable, IA
         catch (ArgumentException ageExc)
         {
             Debug.Log("Sorry, an error occurred. Please try again and if the problem persists. \n");
-            // activeStatusText is never assigned in this class, so these handlers would throw if
-            // reached.
-            activeStatusText.color = errorTextColor;
-            activeStatusText.text = "Sorry, an error occurred. Please try again and if the problem persists. \n" + ageExc.Message;
+            // These handlers report through the login error event.
+            EventManager.instance.DispatchEvent(LOGIN_DISPLAY_ERROR_KEY, new LoginErrorMessageEvent("Sorry, an error occurred. Please try again and if the problem persists. \n" + ageExc.Message));
             yield break;
         }
 
         catch (MissingFieldException mfExc)
         {
             Debug.Log("Some required information is either missing or invalid. \n");
-            activeStatusText.color = errorTextColor;
-            activeStatusText.text = "Some required information is either missing or invalid.\n" + mfExc.Message;
+            EventManager.instance.DispatchEvent(LOGIN_DISPLAY_ERROR_KEY, new LoginErrorMessageEvent("Some required information is either missing or invalid.\n" + mfExc.Message));
             yield break;
         }
 
@@ -649,9 +647,9 @@ public class Smashup_LoginManager : MonoBehaviour, ILoginable, IRegisterable, IA
         }
         else
         {
-            // On success the follow-up check runs quietly (checkingAgain false), so it unlocks
-            // when redeemed and otherwise shows nothing.
-            StartCoroutine(GiftActivationCheckAttempt());
+            // On success the follow-up check reports its result (checkingAgain true), so it unlocks
+            // and signals success when redeemed and otherwise shows a message.
+            StartCoroutine(GiftActivationCheckAttempt(checkingAgain: true));
         }
     }
 }
