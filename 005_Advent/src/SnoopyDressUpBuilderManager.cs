@@ -68,6 +68,10 @@ public class SnoopyDressUpBuilderManager : BuilderManager
                     {
                         ArmRenderer_Right.sprite = RightArm02;
                     }
+                    else
+                    {
+                        ArmRenderer_Right.sprite = RightArm01;
+                    }
                 }
                 else
                 {
