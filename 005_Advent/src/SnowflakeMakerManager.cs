@@ -217,7 +217,7 @@ public class SnowflakeMakerManager : MonoBehaviour
             newGo.transform.localScale = new Vector3(scale, scale, 1f);
             newGo.gameObject.GetComponent<SpriteRenderer>().flipX = flipX;
             newGo.gameObject.GetComponent<SpriteRenderer>().flipY = flipY;
-            newGo.gameObject.GetComponent<SpriteRenderer>().sortingOrder = currentSortingNumber + maskSortingOffset;
+            newGo.gameObject.GetComponent<SpriteRenderer>().sortingOrder = ((sortingNumber == -1) ? currentSortingNumber : sortingNumber) + maskSortingOffset;
             maskSortingOffset += maskSortingOffsetIncrement;
 
             if (DisplayMode)

@@ -160,6 +160,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void OlderMakerReloadKeepsEachPiecesOrder()
+        {
+            SnowflakeMakerManager maker = null;
+            Scene("SnowflakeMaker", () =>
+            {
+                maker = Make<SnowflakeMakerManager>("Maker");
+                maker.PlaceablesOptions = new System.Collections.Generic.List<GameObject> { Engine.MakePrefab("star", go => go.AddComponent<SpriteRenderer>()) };
+                maker.PlaceablesParents = Wedges(0f, 60f);
+            });
+            Open("SnowflakeMaker");
+            maker.AddPlaceable("star", 0, 0, 0);
+            maker.AddPlaceable("star", 1, 0, 0);
+            int[] Orders() => maker.PlaceablesParents[0].GetComponentsInChildren<SpriteRenderer>().Select(r => r.sortingOrder).ToArray();
+            int[] saved = Orders();
+            maker.SaveToFile();
+            Open("SnowflakeMaker");
+            Assert.Equal(saved, Orders());
+        }
+
+        [Fact]
         public void OlderMakerPlacesThePickedPieceInEveryWedgeSavesReloadsAndSharesIt()
         {
             SnowflakeMakerManager maker = null;
