@@ -163,7 +163,13 @@ public class SnowflakeMakerShare : MonoBehaviour
         int wid = (int)Mathf.Max(width, 1);
         int hei = (int)Mathf.Max(height, 1);
 
+        if (rTex != null)
+        {
+            rTex.Release();
+            Destroy(rTex);
+        }
         rTex = new RenderTexture(wid, hei, 16);
+        RenderTexture origActive = RenderTexture.active;
         RenderTexture.active = rTex;
 
         //original camera parameters
@@ -184,6 +190,7 @@ public class SnowflakeMakerShare : MonoBehaviour
         // ReadPixels reads from RenderTexture.active, set to rTex above.
         returnImage.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
         returnImage.Apply();
+        RenderTexture.active = origActive;
 
         return returnImage;
     }
