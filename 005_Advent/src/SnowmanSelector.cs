@@ -20,13 +20,13 @@ public class SnowmanSelector : MonoBehaviour
         {
             // Positions are stored in viewport units, so the 0.3 threshold is a fraction of the
             // screen and not pixels.
-            Vector3 mousePos = Camera.main.WorldToViewportPoint(Input.mousePosition);
+            Vector3 mousePos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
             MouseDownPos = new Vector2(mousePos.x, mousePos.y);
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 mousePos = Camera.main.WorldToViewportPoint(Input.mousePosition);
+            Vector3 mousePos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
             Vector2 mouseUpPos = new Vector2(mousePos.x, mousePos.y);
             // A drag longer than the threshold counts as a pan, not a tap.
             if (Vector2.Distance(MouseDownPos, mouseUpPos) > clickThreshold)

@@ -14,6 +14,26 @@ namespace Program.Tests
     public class SnowmanTests : AppTest
     {
         [Fact]
+        public void ATapThatMovesAFewPixelsStillPicksTheSnowman()
+        {
+            Scene("SnowmanSelect", () =>
+            {
+                Make<EventSystem>("EventSystem");
+                Make<Camera>("Main Camera");
+                Make<BoxCollider2D>("SnowmanBuilder").gameObject.AddComponent<SnowmanSelector>();
+            });
+            Scene("SnowmanBuilder");
+            Open("SnowmanSelect");
+            Input.mousePosition = Camera.main.WorldToScreenPoint(Vector3.zero);
+            Input.Press(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+            Input.mousePosition += new Vector3(8, 0);
+            Input.Release(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+            Assert.True(ArriveAt("SnowmanBuilder"));
+        }
+
+        [Fact]
         public void SnowmanPickedInTheSelectorIsDressedFromItsTraysWithSoundsAndShared()
         {
             Engine.RegisterResource("Images/Builders/Snowman/Toggles/snowman_hat2", new Sprite { name = "snowman_hat2" });
