@@ -290,7 +290,7 @@ public class SolitaireComponent : MonoBehaviour {
         this.hintLine = null;
 
         foreach (SolitaireEngine.SolStack stack in this.game.stacks) {
-            GameObject newCard = this._createCardGameObject(new SolitaireEngine.Card(), "placeholder", this.spriteIndices[53]);
+            GameObject newCard = this._createCardGameObject(new SolitaireEngine.Card(), "placeholder", 53);
             stack.gameObject = newCard;
             SpriteRenderer placeholderSR = ((GameObject)stack.gameObject).GetComponent<SpriteRenderer>();
             placeholderSR.color = new Color(0.2f, 0.2f, 0.2f, 0.7f);
@@ -1142,6 +1142,13 @@ public class SolitaireComponent : MonoBehaviour {
             }
 
             moves = temp;
+
+            if (moves.Count == 0) {
+                hintColor = Color.white;
+                this.playHintAnimation(((GameObject)this.game.stacks[0].gameObject).transform);
+                this.hintLine = lineRenderer;
+                return;
+            }
 
             if (this.setHintIndexAtZero) {
                 this.hintIndex = 0;
