@@ -89,15 +89,15 @@ namespace SolitaireEngine
     //-------------------------------------
     public Card(string note)
       {
-      // Any one-character token is a blank card; "." marks it open and anything else leaves it
-      // closed.
+      // Any one-character token is a blank card; "." and anything else leave it closed.
       if (note.Length == 1)
         {
         suit = Suit.Unknown;
         rank = Rank.Unknown;
-        open = (note == ".");
+        open = false;
         return;
         }
+      open = true;
       char sr = note[0];
       switch (sr)
         {
