@@ -77,10 +77,10 @@ namespace SolitaireEngine
     {
       // use reflection to instantiate correct type based on class name e.g. SolGame_Custom
       string ns = new Card().GetType().Namespace; // namespace of the card type
-      // Takes the part of the game name before the first underscore and also overwrites the
-      // gameClass argument. Example: "freecell_easy" gives "freecell", which resolves to
+      // Takes the part of the game name before the first underscore; it is used when no
+      // gameClass is given. Example: "freecell_easy" gives "freecell", which resolves to
       // SolGame_freecell.
-      string progClass = gameClass = (game + "_").Split('_')[0];
+      string progClass = (game + "_").Split('_')[0];
       if (gameClass == null)
         gameClass = progClass;
       string nstype0 = ns + ".SolGame_" + gameClass.ToLower().Replace(".txt", "");
@@ -524,8 +524,8 @@ namespace SolitaireEngine
 
     public void KlondikeAutoCompleteMove()
     {
-      // Moves are found before the checks below and are not refreshed after each MoveAndBuild, so
-      // later moves in the list run on a board the earlier moves have already changed.
+      // Moves are found before the checks below; only the first one is run per call, so it always
+      // matches the current board.
       List<Move> moves = solver.FindMoves();
 
       // if there are cards on waste pile or face down cards, auto complete is not possible
@@ -544,7 +544,7 @@ namespace SolitaireEngine
       {
         Move m = moves[i];
 
-        // Stops after the first foundation move, so each call moves at most one card to a
+        // Stops after the first move, so each call moves at most one card to a
         // foundation.
         if (m.toStack is Foundation)
         {
@@ -553,6 +553,7 @@ namespace SolitaireEngine
         }
 
         MoveAndBuild(m.fromStack, m.cardIndex, m.toStack);
+        return;
       }
 
     }
