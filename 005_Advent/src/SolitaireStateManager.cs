@@ -17,7 +17,7 @@ public class SolitaireStateManager : MonoBehaviour {
     
     public void LoadBoardStateFromText(string text)
     {
-        string[] lines = text.Split('\n');
+        string[] lines = text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
         LoadBoardStateFromTextLines(lines);
     }
     

@@ -292,6 +292,10 @@ namespace Program.Tests
             states.LoadBoardStateToFileDebug("hashed.txt");
             Engine.Tick(1);
             Assert.Equal(deal, states.SaveBoardStateToText());
+            Tap(game.stacks[0].TopCard());
+            states.LoadBoardStateFromText(deal.Replace("\n", "\r\n"));
+            Engine.Tick(1);
+            Assert.Equal(deal, states.SaveBoardStateToText());
             Assert.Throws<System.Exception>(() => { states.LoadBoardStateFromText("Waste: EMPTY"); });
 
             Tap(game.stacks[0].TopCard());
