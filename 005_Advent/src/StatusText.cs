@@ -30,7 +30,8 @@ public class StatusText : MonoBehaviour
         if (label == null)
             return;
 
-        // The full token is shown on screen.
-        label.text = $"Status: Login Complete!\nDeep Link: {url}\nToken: {token}\nProvider: {provider}";
+        // The token itself is not shown on screen, only whether one was received; the link is
+        // shown without its query, which carries the token.
+        label.text = $"Status: Login Complete!\nDeep Link: {(url ?? string.Empty).Split('?')[0]}\nToken: {(string.IsNullOrEmpty(token) ? "none" : "received")}\nProvider: {provider}";
     }
 }
