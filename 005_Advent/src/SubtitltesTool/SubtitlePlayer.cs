@@ -14,7 +14,7 @@ namespace SubtitltesTool
         [SerializeField]
         protected bool isPlaying;
 
-        public SubtitlesParser Parser { get => (SRTParser) parser; set => parser = value; }
+        public SubtitlesParser Parser { get => parser; set => parser = value; }
 
         public float CurrentTime
         {
