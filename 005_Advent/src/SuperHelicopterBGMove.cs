@@ -84,12 +84,13 @@ public class SuperHelicopterBGMove : MonoBehaviour
     }
 
     /// <summary>
-    /// Snaps the positions back at once. animT is left as it is, so Update keeps moving the clouds
-    /// until it reaches 0.
+    /// Snaps the positions back at once. animT is set to 0, so Update holds the ground positions
+    /// and stops the clouds.
     /// </summary>
     public void DisableSuperModeInstant()
     {
         DisableSuperMode();
+        animT = 0f;
 
         bgLayer.startPos = cachedBGLevelStart;
         bgLayer.endPos = cachedBGLevelEnd;
