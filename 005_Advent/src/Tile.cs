@@ -11,6 +11,7 @@ public class Tile : MonoBehaviour
 {
     public int tileNumber;
     private Vector3 pieceLocation;
+    private bool hasPieceLocation;
 
     [SerializeField] private float outerRadius;
     [SerializeField] private float timeToOuterRadius;
@@ -29,6 +30,7 @@ public class Tile : MonoBehaviour
         Controller.numberOfMoves++;
         Controller.canMoveCounter++;
         pieceLocation = pos;
+        hasPieceLocation = true;
         StartCoroutine(MoveToLocation());
     }
 
@@ -52,6 +54,7 @@ public class Tile : MonoBehaviour
 
     public void CallShake()
     {
+        if (!hasPieceLocation) pieceLocation = transform.position;
         StartCoroutine(Shake(2));
     }
 
