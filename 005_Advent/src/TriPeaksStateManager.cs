@@ -19,9 +19,8 @@ public class TriPeaksStateManager : MonoBehaviour {
     
     public void LoadBoardStateFromText(string text)
     {
-        // Splits only on '\n', so text with CRLF line endings keeps a trailing '\r' that becomes
-        // part of the last card token.
-        string[] lines = text.Split('\n');
+        // Splits on both CRLF and LF line endings.
+        string[] lines = text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         LoadBoardStateFromTextLines(lines);
     }
     
