@@ -65,9 +65,9 @@ public class WalkerCurve : MonoBehaviour
 			}
 			else
 			{
-				// Duration(true) includes all loops, which is infinite for a looping sequence, so
-				// frameCount depends on how DOTween reports that.
-				walkSequence.Goto(jumpToRandomFrame(frameRate, walkSequence.Duration (true) ), true);
+				// Duration(false) is the length of a single loop, so the jump lands on a point
+				// along the path.
+				walkSequence.Goto(jumpToRandomFrame(frameRate, walkSequence.Duration (false) ), true);
 			}
 		}
 	}
