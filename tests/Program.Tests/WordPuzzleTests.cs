@@ -78,6 +78,7 @@ namespace Program.Tests
             Assert.Equal("cottageCategories", screens.CurrentScreenId);
             Assert.Equal("Winter", levels.categoryTitleText.text);
             Assert.Equal(new[] { false, false, true }, Buttons.Select(b => b.locked));
+            Assert.Equal(new[] { true, false }, Buttons.Take(2).Select(b => b.starGoldImage.enabled));
             Assert.Equal("02", Buttons[1].unlockLevelNumberText.text);
             Assert.Equal("checked", difficulty.buttons[0].buttonBG.sprite.name);
 

@@ -118,6 +118,10 @@ namespace ZaldaTix.WordGame
 
                             type = LevelListItem.Type.Normal;
                         }
+                        else
+                        {
+                            type = LevelListItem.Type.Completed;
+                        }
                     }
 
                     // Create the puzzle button
