@@ -324,5 +324,29 @@ namespace Program.Tests
             Assert.False(reset.activeSelf);
             Assert.False(control.IsCameraMoved());
         }
+
+        [Fact]
+        public void TheWheelZoomStopsAtTheLimitsAndTheReturnMovesTheCameraFromAnotherObject()
+        {
+            var cam = Make<Camera>("Main Camera");
+            (cam.tag, cam.orthographicSize) = ("MainCamera", 540);
+            var control = Make<BookCameraController>("Book Camera");
+            Engine.RunFrames(1);
+            Input.SetAxis("Mouse ScrollWheel", 10);
+            Engine.RunFrames(1);
+            Input.SetAxis("Mouse ScrollWheel", 0);
+            Assert.Equal(340f, cam.orthographicSize, 3);
+
+            Input.mousePosition = new Vector3(640, 360);
+            Input.Press(KeyCode.Mouse0);
+            Engine.RunFrames(1);
+            Input.mousePosition = new Vector3(540, 360);
+            Engine.RunFrames(1);
+            Input.Release(KeyCode.Mouse0);
+            Assert.NotEqual(0f, cam.transform.position.x);
+            control.animateReturnCamera();
+            Engine.Tick(0.6f);
+            Assert.Equal((Vector3.zero, 540f), (cam.transform.position, cam.orthographicSize));
+        }
     }
 }

@@ -113,8 +113,11 @@ namespace Advent.Core.Books {
       }
 
       if (!disableZooming) {
-        // Scroll wheel zoom is not clamped to zoomLimits; only the position is bounded afterwards.
-        controlledCamera.orthographicSize -= zoomSpeed * Input.GetAxis("Mouse ScrollWheel");
+        // Scroll wheel zoom is clamped to zoomLimits; the position is bounded afterwards.
+        float scrollAmount = Input.GetAxis("Mouse ScrollWheel");
+        if (scrollAmount != 0f) {
+          controlledCamera.orthographicSize = Mathf.Clamp(controlledCamera.orthographicSize - zoomSpeed * scrollAmount, initialZoom + zoomLimits.y, initialZoom + zoomLimits.x);
+        }
       }
 
       // Runs every frame so zoom changes cannot leave the view past the world edges.
@@ -145,11 +148,10 @@ namespace Advent.Core.Books {
     }
 
     /// <summary>
-    /// Tweens this object's transform, which is the camera's only when the component sits on the
-    /// camera.
+    /// Tweens the controlled camera's transform back to its initial position and zoom.
     /// </summary>
     public void animateReturnCamera() {
-      transform
+      cameraTransform
             .DOMove(initialPosition, returnAnimationLength);
       controlledCamera
               .DOOrthoSize(initialZoom, returnAnimationLength);
