@@ -313,7 +313,7 @@ namespace Advent.Core
                 {
                     if (PlayerPrefs.GetInt("SHOW_RESET_FLOW_PROMPT", 0) != 1)
                     {
-                        PlayerPrefs.SetInt("SHOW_RESET_FLOW_PROMPT", 0);
+                        PlayerPrefs.SetInt("SHOW_RESET_FLOW_PROMPT", 1);
                     }
                     else
                     {
