@@ -335,11 +335,17 @@ namespace UnityEngine
             if (string.IsNullOrWhiteSpace(json)) return null;
             if (type.IsAbstract || typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             object o = Activator.CreateInstance(type, true);
-            JsonConvert.PopulateObject(json, o, settings);
+            Populate(json, o);
             Engine.FillSerialized(o);
             return o;
         }
-        public static void FromJsonOverwrite(string json, object target) { if (!string.IsNullOrWhiteSpace(json)) JsonConvert.PopulateObject(json, target, settings); }
+        public static void FromJsonOverwrite(string json, object target) { if (!string.IsNullOrWhiteSpace(json)) Populate(json, target); }
+        /// <summary>Unity reports text that is no JSON as an ArgumentException.</summary>
+        static void Populate(string json, object target)
+        {
+            try { JsonConvert.PopulateObject(json, target, settings); }
+            catch (JsonReaderException e) { throw new ArgumentException("JSON parse error: " + e.Message); }
+        }
     }
 
     // ---------- plain assets ----------

@@ -68,6 +68,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ExternalDataThatIsNoJsonStillCompletesTheLoad()
+        {
+            Server.UpdateFiles["data.json"] = System.Text.Encoding.UTF8.GetBytes("<html>Busy</html>");
+            Open("LoginScreen");
+            Get<ExternalDataLoader>(LoaderManager.instance, "externalDataLoader").externalProductDataURL = Server.Url + "/update/data.json";
+            Listen(ExternalDataLoader.EXTERNAL_DATA_LOADED);
+            AccessControl.AdvanceAfterValidation();
+            Assert.True(ArriveAt(SceneNavigator.mainScene.sceneName));
+            Assert.False(((ExternalDataLoadedEvent)Events.Single().data).succeeded);
+        }
+
+        [Fact]
         public void FreemiumGateShowsTheUpsellForALockedSceneAndLoadsAFreeOne()
         {
             Hooks();

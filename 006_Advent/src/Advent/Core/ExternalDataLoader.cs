@@ -47,10 +47,17 @@ namespace Advent.Core
                 {
                     yield return request.SendWebRequest();
 
-                    // A DataProcessingError still reaches the JSON parse.
-                    if (request.result != UnityWebRequest.Result.ProtocolError && request.result != UnityWebRequest.Result.ConnectionError)
+                    // Only a successful request reaches the JSON parse.
+                    if (request.result == UnityWebRequest.Result.Success)
                     {
-                        ExternalData = JsonUtility.FromJson<ExternalDataObject>(request.downloadHandler.text);
+                        try
+                        {
+                            ExternalData = JsonUtility.FromJson<ExternalDataObject>(request.downloadHandler.text);
+                        }
+                        catch (ArgumentException)
+                        {
+                            ExternalData = null;
+                        }
                         if (ExternalData != null)
                         {
                             success = true;
