@@ -59,10 +59,14 @@ namespace Advent.Core
                 }
                 DontDestroyOnLoad(gameObject);
             }
-            else
+            else if (popUpWindows != this)
             {
                 // An instance is already registered, so this later copy is discarded.
                 Destroy(gameObject);
+            }
+            else
+            {
+                DontDestroyOnLoad(gameObject);
             }
         }
 
