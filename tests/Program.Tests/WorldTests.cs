@@ -186,6 +186,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnEmptySaveFileCountsAsNoSavedState()
+        {
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "Homebase.json"), "");
+            Engine.Build(Room);
+            Engine.RunFrames(1);
+            ClickAt(Object.FindObjectOfType<EasterEggCycle>());
+            Assert.Equal("{\"items\":[{\"key\":\"Wreath\",\"value\":1}]}", SavedState);
+        }
+
+        [Fact]
         public void ADragOrAPressOverUIIsNoClick()
         {
             Engine.Build(Room);

@@ -33,8 +33,8 @@ namespace Advent.Core
             else
             {
                 myJSON = File.ReadAllText(JSONFilePath);
-                // ReadAllText does not return null, so an empty file goes to DataFromJson.
-                if (myJSON == null)
+                // An empty or blank file is treated as having no saved state.
+                if (string.IsNullOrWhiteSpace(myJSON))
                 {
                     SceneDataItems = new Dictionary<string, int>();
                 }
@@ -60,7 +60,7 @@ namespace Advent.Core
             else
             {
                 myJSONString = myJSON.ToString();
-                if (myJSONString == null)
+                if (string.IsNullOrWhiteSpace(myJSONString))
                 {
                     SceneDataItems = new Dictionary<string, int>();
                 }
