@@ -95,9 +95,9 @@ namespace Advent.Core
 
         public void Load(LoaderSettings settings)
         {
-            // Returns without loading if the first scene is not in the build settings; this also
-            // applies to addressable loads.
-            if (SceneUtility.GetBuildIndexByScenePath(settings.nextScenes[0]) == -1)
+            // Returns without loading if the first scene is not in the build settings; addressable
+            // loads skip this check.
+            if (!settings.useAddressables && SceneUtility.GetBuildIndexByScenePath(settings.nextScenes[0]) == -1)
             {
                 return;
             }
@@ -276,15 +276,15 @@ namespace Advent.Core
         }
         
         /// <summary>
-        /// A failed addressable load is never counted, so loading never completes.
+        /// A failed addressable load is still counted, so loading can complete.
         /// </summary>
         private void OnSceneLoadComplete(AsyncOperationHandle<SceneInstance> obj)
         {
             if (obj.Status == AsyncOperationStatus.Succeeded)
             {
                 stepLoadingBar();
-                completedSceneLoads += 1;
             }
+            completedSceneLoads += 1;
         }
         
         private void OnSceneLoadComplete(AsyncOperation obj)
