@@ -170,6 +170,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AFadeThatMakesThePlayerLetsItsPlaylistLoadAndPlay()
+        {
+            MusicPlayer.FadeOutMusicPlayerVolume(0.1f);
+            Engine.RunFrames(3);
+            Assert.Equal("01_DeckTheHalls", Playing(MusicPlayer.instance));
+        }
+
+        [Fact]
         public void LogoutStopsTheMusicAndClosesThePanelAndLoginResumes()
         {
             var (player, ui) = OpenPlayer();

@@ -35,6 +35,7 @@ namespace Advent.Core {
         [SerializeField]
         private AssetLabelReference musicAddressableLabel;
         private AsyncOperationHandle<AudioClip> currentTrackHandle;
+        private Coroutine fadeCoroutine;
 
 
         public SFXPlayer sfxPlayer
@@ -381,10 +382,9 @@ namespace Advent.Core {
         {
             if (instance != null)
             {
-                // Stops every coroutine on the player, so any running fade is cancelled along with
-                // anything else running.
-                instance.StopAllCoroutines();
-                instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 0));
+                // Stops any running fade on the player before starting this one.
+                if (instance.fadeCoroutine != null) instance.StopCoroutine(instance.fadeCoroutine);
+                instance.fadeCoroutine = instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 0));
             }
         }
 
@@ -392,8 +392,8 @@ namespace Advent.Core {
         {
             if (instance != null)
             {
-                instance.StopAllCoroutines();
-                instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 1));
+                if (instance.fadeCoroutine != null) instance.StopCoroutine(instance.fadeCoroutine);
+                instance.fadeCoroutine = instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 1));
             }
         }
 
