@@ -218,6 +218,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WindowedModeOnADisplayWithOneAcceptableSizeTakesThatSize()
+        {
+            Screen.resolutions = new[] { new Resolution { width = 1600, height = 900 } };
+            var (_, menu) = OpenMenu();
+            menu.SelectTab(1);
+            var resolution = menu.GetComponentInChildren<ResolutionSettings>();
+            resolution.fullscreenDropdown.value = 0;
+            resolution.fullscreenDropdown.value = 1;
+            Assert.Equal((1600, 900, false), (Screen.width, Screen.height, Screen.fullScreen));
+        }
+
+        [Fact]
         public void VolumeSlidersStartFromTheSavedLevelsAndSetTheMixerAndTheSavedDecibels()
         {
             PlayerPrefs.SetFloat(MusicPlayer.SFX_PLAYER_VOLUME_KEY, MusicPlayer.LinearToDb(0.5f));

@@ -129,9 +129,11 @@ namespace Advent.Core
 
         private void windowedResUpdate()
         {
-            // Falls back to the second-largest resolution when no windowed size has been saved.
-            int windowedWidth = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[1].width);
-            int windowedHeight = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[1].height);
+            // Falls back to the second-largest resolution, or the only one when a single size is
+            // offered, when no windowed size has been saved.
+            int fallbackIndex = supportedResolutions.Count > 1 ? 1 : 0;
+            int windowedWidth = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[fallbackIndex].width);
+            int windowedHeight = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[fallbackIndex].height);
             
             for (int i = 0; i < supportedResolutions.Count; i++)
             {
@@ -141,8 +143,8 @@ namespace Advent.Core
                     return;
                 }
             }
-            // A saved size that is no longer offered falls back to index 1.
-            SelectNewResolution(1);
+            // A saved size that is no longer offered falls back to the same fallback index.
+            SelectNewResolution(fallbackIndex);
         }
 
         /// <summary>
