@@ -34,8 +34,14 @@ public class SnowSceneTransition : MonoBehaviour
         {
             if (renderCamera != null && renderImage != null)
             {
-                // A new render texture at screen size is made on every fade, and only the last one
-                // is released in OnDestroy.
+                // A new render texture at screen size is made on every fade, and the previous one
+                // is released first; the last one is released in OnDestroy.
+                if (rt != null)
+                {
+                    renderCamera.targetTexture = null;
+                    rt.Release();
+                    Destroy(rt);
+                }
                 renderImage.texture = renderCamera.targetTexture = rt = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
                 renderImage.enabled = true;
                 renderCamera.enabled = true;
