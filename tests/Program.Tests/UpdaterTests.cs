@@ -16,6 +16,7 @@ namespace Program.Tests
         public UpdaterTests()
         {
             install = InstallFolder();
+            Application.platform = RuntimePlatform.OSXPlayer;
             // The Mac patcher app that the update would start.
             Directory.CreateDirectory(Path.Combine(install, "Patcher.app/Contents/MacOS"));
             File.WriteAllText(Path.Combine(install, "Patcher.app/Contents/MacOS/Patcher"), "");
@@ -62,6 +63,20 @@ namespace Program.Tests
             Open("UpdateScene");
             Assert.True(Engine.RunUntil(() => ActiveScene == "LoginScreen", 20f));
             Assert.True(File.Exists(Path.Combine(Application.dataPath, "filelistChecksum")));
+        }
+
+        [Fact]
+        public void WindowsBuildTakesTheWindowsSettingsAndKeepsTheChecksumBesideTheGame()
+        {
+            Application.platform = RuntimePlatform.WindowsPlayer;
+            Directory.CreateDirectory(Path.Combine(install, "data"));
+            File.WriteAllText(Path.Combine(install, "data/level.txt"), "level 2");
+            var scene = Engine.SceneContents["UpdateScene"];
+            Engine.SceneContents["UpdateScene"] = s => { scene(s); Object.FindObjectOfType<UpdateOperator>().windowsUpdateOperatorSettings =
+                new UpdateOperatorSettings { serverFileListURL = Server.FileListUrl, gameFullExe = "Advent.exe", patcherFullExe = "Patcher.exe" }; };
+            Open("UpdateScene");
+            Assert.True(Engine.RunUntil(() => ActiveScene == "LoginScreen", 20f));
+            Assert.True(File.Exists(Path.Combine(install, "filelistChecksum")));
         }
 
         [Fact]

@@ -123,7 +123,14 @@ namespace Advent.Core
 
         void SetPlatformSpecificUpdateSettings()
         {
-            macUpdateOperatorSettings.updateOperatorSettings(this);
+            if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
+            {
+                windowsUpdateOperatorSettings.updateOperatorSettings(this);
+            }
+            else
+            {
+                macUpdateOperatorSettings.updateOperatorSettings(this);
+            }
         }
 
         void CheckExternalDebugConfigData()
@@ -378,7 +385,7 @@ namespace Advent.Core
 
                     ScanFilelistForFilesToUpdate(_files);
 
-                    if (gameNeedsToUpdate && MacCheckIfAdminRightsAreNeeded())
+                    if (gameNeedsToUpdate && buildOperatingSystem == OperatingSystem.Mac && MacCheckIfAdminRightsAreNeeded())
                     {
                         throw new UnauthorizedAccessException("Sorry, Mac can't self-update without admin permissions yet.");
                     }
