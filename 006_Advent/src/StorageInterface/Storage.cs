@@ -106,9 +106,13 @@ namespace StorageInterface
                     Error("Module of class \"" + moduleName + "\" failed to load. Aborting module initialization.");
                     continue;
                 }
-                // Dictionary.Add throws when two modules report the same LocationName. That
-                // exception is not caught here, so every module after the duplicate would go
-                // unloaded.
+                // A module that reports an already registered LocationName is skipped, and the
+                // remaining modules are still loaded.
+                if (modules.ContainsKey(m.LocationName))
+                {
+                    Error("Module of class \"" + moduleName + "\" uses duplicate location name \"" + m.LocationName + "\". Skipped.");
+                    continue;
+                }
                 modules.Add(m.LocationName, m);
                 Log(string.Format("Initialization Complete. Found storage handler #{0}: {1}", modules.Count, m.LocationName));
             }
