@@ -224,6 +224,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void OnANarrowScreenTheGearBoxMovesLeftOnceHoweverOftenTheTrackOpens()
+        {
+            Screen.SetResolution(1024, 768, false);
+            Open("TrainBuilder");
+            foreach (var screen in new[] { ScreenTypes.TrainBuildScreen, ScreenTypes.GameScreen, ScreenTypes.TrainBuildScreen, ScreenTypes.GameScreen }) ToScreen(screen);
+            Assert.Equal(-40f, Get<RectTransform>(game, "_controllerContainer").anchoredPosition.x);
+        }
+
+        [Fact]
         public void OnboardingStepsJumpBetweenScreensAndExitGoesHome()
         {
             Open("TrainBuilder");

@@ -31,6 +31,8 @@ namespace TrainBuilder
 
         private float cachedOffsetXAnchorPos;
 
+        private bool anchorsCached;
+
         [Header("Gear Box Positioning")]
         public float gearBoxNudgeOffset = 40f;
         public float aspectRatioThreshold = 1.75f;
@@ -68,10 +70,14 @@ namespace TrainBuilder
 
         public override void ShowScreen(System.Action onComplete = null, bool instant = false)
         {
-            // Both anchors are cached from the current position on every show. If the container is
-            // still nudged from an earlier show, the offset compounds.
-            cachedXAnchorPos = _controllerContainer.anchoredPosition.x;
-            cachedOffsetXAnchorPos = _controllerContainer.anchoredPosition.x - gearBoxNudgeOffset;
+            // Both anchors are cached from the position at the first show only, so the offset
+            // does not compound on later shows.
+            if (!anchorsCached)
+            {
+                cachedXAnchorPos = _controllerContainer.anchoredPosition.x;
+                cachedOffsetXAnchorPos = _controllerContainer.anchoredPosition.x - gearBoxNudgeOffset;
+                anchorsCached = true;
+            }
 
             AspectRatioNudge();
 
