@@ -16,6 +16,7 @@ namespace Program.Tests
     {
         const string File = "train_setup";
         static readonly string[] Cars = { "engine", "coal", "caboose" };
+        string[] sprites = Cars;
         Train.BoardManager board;
         Train.UIManager ui;
         StartScreen start;
@@ -60,7 +61,7 @@ namespace Program.Tests
                 for (int i = 0; i < Cars.Length; i++)
                 {
                     var piece = Make<Image>(Cars[i], pieces);
-                    piece.sprite = new Sprite { name = Cars[i] };
+                    piece.sprite = new Sprite { name = sprites[i] };
                     piece.rectTransform.sizeDelta = new Vector2(200, 100);
                     piece.transform.localPosition = new Vector3(-300 + 300 * i, -400, 0);
                     var controller = piece.gameObject.AddComponent<TrainPieceController>();
@@ -185,6 +186,15 @@ namespace Program.Tests
             Assert.Empty(Built);
             Assert.Empty(Saved);
             Assert.All(Cars, c => Assert.False(Piece(c).IsOnFinalPosition));
+        }
+
+        [Fact]
+        public void TwoSavedCarsOfOneSpriteAreBothPutBack()
+        {
+            sprites = new[] { "engine", "coal", "coal" };
+            System.IO.File.WriteAllText(SavePath, "{\"Trains\":[{\"TextureName\":\"coal\"},{\"TextureName\":\"coal\"}]}");
+            Open("TrainBuilder");
+            Assert.Equal(new[] { "coal", "caboose" }, Built);
         }
 
         [Fact]

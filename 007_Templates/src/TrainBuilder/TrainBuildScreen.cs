@@ -83,8 +83,9 @@ namespace TrainBuilder
 
             _trainTrackBtn.gameObject.SetActive(false);
 
-            // Toggles the fade target: a fully opaque train canvas fades out, anything else fades
-            // in.
+            // 0 for an opaque canvas, else 1. It goes in as the duration, with 2 as the end alpha
+            // (clamped to 1), so the canvas always ends opaque, at once or over 1 s. Fading out
+            // would hide the train on every return from the track: HideScreen keeps the alpha.
             float nextTrainCanvasOpacity = _trainCanvasGroup.alpha == 1 ? 0 : 1;
 
             _trainCanvasGroup.DOFade(2f, nextTrainCanvasOpacity)
@@ -305,11 +306,11 @@ namespace TrainBuilder
 
             foreach (var trainBlock in trainSetup.Trains)
             {
-                // Each saved name attaches the first piece with that sprite name; duplicate names
-                // attach the same piece again.
+                // Each saved name attaches the first piece with that sprite name that is not yet
+                // on the track.
                 foreach (var train in _trainPieces)
                 {
-                    if (train.GetSprite().name == trainBlock.TextureName)
+                    if (train.GetSprite().name == trainBlock.TextureName && !_trainBuilt.Contains(train))
                     {
                         AttachTrain(train);
                         break;
