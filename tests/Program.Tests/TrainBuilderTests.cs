@@ -261,20 +261,21 @@ namespace Program.Tests
             Assert.True(ArriveAt("Homebase"));
         }
 
+        static TrainSetupViewer Viewer() => Engine.Build(() =>
+        {
+            var viewer = Make<TrainSetupViewer>("Viewer");
+            viewer.TrainBuilderDataFilenameToLoad = File;
+            viewer.defaultTrain = new GameObject("Default Train");
+            viewer.SortingNumber = 4;
+            Set(viewer, "_trainPiecesContainer", Make<Transform>("Cars", viewer));
+            Set(viewer, "_trainPiecePrefab", Engine.MakePrefab("Car", go => go.AddComponent<SpriteRenderer>()).GetComponent<SpriteRenderer>());
+            Set(viewer, "_availableSprites", Cars.Select(c => Sprite.Create(new Texture2D(250, 100), new Rect(0, 0, 250, 100), Vector2.zero)).Select((s, i) => { s.name = Cars[i]; return s; }).ToList());
+            return viewer;
+        });
+
         [Fact]
         public void TheViewerBuildsTheSavedCarsOrShowsTheDefaultTrain()
         {
-            TrainSetupViewer Viewer() => Engine.Build(() =>
-            {
-                var viewer = Make<TrainSetupViewer>("Viewer");
-                viewer.TrainBuilderDataFilenameToLoad = File;
-                viewer.defaultTrain = new GameObject("Default Train");
-                viewer.SortingNumber = 4;
-                Set(viewer, "_trainPiecesContainer", Make<Transform>("Cars", viewer));
-                Set(viewer, "_trainPiecePrefab", Engine.MakePrefab("Car", go => go.AddComponent<SpriteRenderer>()).GetComponent<SpriteRenderer>());
-                Set(viewer, "_availableSprites", Cars.Select(c => Sprite.Create(new Texture2D(250, 100), new Rect(0, 0, 250, 100), Vector2.zero)).Select((s, i) => { s.name = Cars[i]; return s; }).ToList());
-                return viewer;
-            });
             var none = Viewer();
             Engine.RunFrames(1);
             Assert.True(none.defaultTrain.activeSelf);
@@ -289,6 +290,16 @@ namespace Program.Tests
             Assert.All(cars, c => Assert.Equal(("Background", 4), (c.sortingLayerName, c.sortingOrder)));
             Engine.Tick(6f);
             Assert.InRange(saved.transform.localPosition.x, 6f, 14f);
+        }
+
+        [Fact]
+        public void TheViewerLeavesOutACarItHasNoSpriteFor()
+        {
+            System.IO.File.WriteAllText(SavePath, "{\"Trains\":[{\"TextureName\":\"tender\"},{\"TextureName\":\"caboose\"}]}");
+            var viewer = Viewer();
+            Engine.RunFrames(1);
+            Assert.Equal(new[] { "caboose" }, viewer.GetComponentsInChildren<SpriteRenderer>().Select(c => c.sprite.name));
+            Assert.False(viewer.defaultTrain.activeSelf);
         }
     }
 }

@@ -56,8 +56,13 @@ namespace TrainBuilder
                 // Pieces are laid out leftward. Each one is placed at the running offset, and then
                 // the offset drops by the sprite's pixel width divided by 100, so a 250 px sprite
                 // takes up 2.5 units.
+                var sprite = GetSprite(train.TextureName);
+                if (sprite == null)
+                {
+                    continue;
+                }
                 var trainPiece = Instantiate(_trainPiecePrefab, _trainPiecesContainer);
-                trainPiece.sprite = GetSprite(train.TextureName);
+                trainPiece.sprite = sprite;
                 trainPiece.transform.localPosition = new Vector3(trainLength, 0, 0);
                 trainLength -= trainPiece.sprite.textureRect.width / 100;
                 trainPiece.sortingLayerName = BuilderSortingLayerName;
@@ -112,7 +117,7 @@ namespace TrainBuilder
                 }
             }
             
-            // Returning null leaves the caller to dereference sprite.textureRect, which throws.
+            // Returning null lets the caller skip this piece.
             Debug.LogError($"Train sprite with name: {name}");
             return null;
         }
