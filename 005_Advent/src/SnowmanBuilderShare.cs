@@ -178,6 +178,15 @@ public class SnowmanBuilderShare : MonoBehaviour
 		// Assemble the actual render target.
 		int outputWidth = (int)Mathf.Max(width, 1);
 		int outputHeight = (int)Mathf.Max(height, 1);
+		if (rTex != null)
+		{
+			if (RenderTexture.active == rTex)
+			{
+				RenderTexture.active = null;
+			}
+			rTex.Release();
+			Destroy(rTex);
+		}
 		rTex = new RenderTexture(outputWidth, outputHeight, 16);
 
 		// Initialize the render target so we can craft and save our assembled image.
