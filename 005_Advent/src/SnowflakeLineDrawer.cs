@@ -267,6 +267,11 @@ public class SnowflakeLineDrawer : MonoBehaviour
         grabTexture = new Texture2D(snipTexture.width, snipTexture.height, TextureFormat.RGBA32, false);
         grabTexture.ReadPixels(new Rect(0, 0, snipTexture.width, snipTexture.height), 0, 0);
         grabTexture.Apply();
+        // The capture is copied out, so the render texture made for it is freed.
+        RenderTexture.active = null;
+        snowflakeRenderTextureCamera.targetTexture = null;
+        snipTexture.Release();
+        Destroy(snipTexture);
         snowflakeRenderTextureCamera.gameObject.SetActive(false);
         ResetSnowflakeCanvasAfterCapture();
         byte[] bytes = grabTexture.EncodeToPNG();
