@@ -110,9 +110,13 @@ public class GlobalPopUpWindows : MonoBehaviour
 			// Persists across scene loads.
 			DontDestroyOnLoad(gameObject);
 		}
-		else
+		else if (popUpWindows != this)
 		{
 			Destroy(gameObject);
+		}
+		else
+		{
+			DontDestroyOnLoad(gameObject);
 		}
 	}
 
