@@ -125,7 +125,7 @@ public class BiscuitDecoratorBuilderManager : BuilderManager
         }
 
         string data = File.ReadAllText(path);
-        if(data == null)
+        if(string.IsNullOrWhiteSpace(data))
         {
             return;
         }
