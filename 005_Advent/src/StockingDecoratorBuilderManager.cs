@@ -236,7 +236,7 @@ public class StockingDecoratorBuilderManager : BuilderManager
             return;
         }
         string jsonData = File.ReadAllText(Application.persistentDataPath + "/" + jsonFilename + ".json");
-        if (jsonData == null)
+        if (string.IsNullOrWhiteSpace(jsonData))
         {
             return;
         }
