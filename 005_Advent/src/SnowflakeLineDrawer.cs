@@ -304,7 +304,7 @@ public class SnowflakeLineDrawer : MonoBehaviour
         {
             string json = File.ReadAllText(path);
 
-            if (json != null)
+            if (!string.IsNullOrWhiteSpace(json))
             {
                 SnowflakeDataObject loadedData = JsonUtility.FromJson<SnowflakeDataObject>(json);
                 int lineCount = 1;
