@@ -35,8 +35,8 @@ namespace TrainBuilder
             }
 
             var data = File.ReadAllText(dataPath);
-            // File.ReadAllText does not return null; an empty file gives "" instead.
-            if(data == null)
+            // File.ReadAllText does not return null; an empty file gives "", shown as no saved train.
+            if(string.IsNullOrWhiteSpace(data))
             {
                 ShowDefaultTrain();
                 return;
