@@ -36,7 +36,7 @@ public class ScavengerHuntTracker : MonoBehaviour
 
         // Day is 1-based, so day 1 maps to index 0. A repeat find of the same day changes nothing
         // and shows no notice.
-        if (day <= DateModelConfig.MAX_DAYS && !foundItems[day-1]) {
+        if (day >= 1 && day <= DateModelConfig.MAX_DAYS && !foundItems[day-1]) {
             foundItems[day-1] = true;
             
             // Needs a ScavengerPopUp in the scene and Start to have run first, since myPopUp is
@@ -128,7 +128,7 @@ public class ScavengerHuntTracker : MonoBehaviour
     {
         bool status = false;
 
-        if (PlayerPrefs.HasKey(PLAYERPREF_SH_TRACKER_KEY))
+        if (day >= 0 && PlayerPrefs.HasKey(PLAYERPREF_SH_TRACKER_KEY))
         {
             bool[] arr = getFoundItems();
 
