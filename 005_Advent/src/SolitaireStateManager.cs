@@ -23,7 +23,7 @@ public class SolitaireStateManager : MonoBehaviour {
     
     public void LoadBoardStateFromText(TextAsset textAsset)
     {
-        string[] lines = textAsset.text.Split('\n');
+        string[] lines = textAsset.text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
         LoadBoardStateFromTextLines(lines);
     }
 
