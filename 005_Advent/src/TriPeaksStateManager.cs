@@ -171,7 +171,7 @@ public class TriPeaksStateManager : MonoBehaviour {
                     {
                         builder.Append('?');
                     }
-                    builder.Append(card.GetNotation());
+                    builder.Append(new Card(card.GetHash() | 1).GetNotation());
                 }
 
                 ///////////////////////////////////
