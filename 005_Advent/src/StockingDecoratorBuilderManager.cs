@@ -109,7 +109,8 @@ public class StockingDecoratorBuilderManager : BuilderManager
             completePlaceable.Rotation = CurrentActivePlaceables[i].transform.eulerAngles.z;
             completePlaceable.Scale = CurrentActivePlaceables[i].transform.localScale.x;
             var spriteRend = CurrentActivePlaceables[i].GetComponent<SpriteRenderer>();
-            completePlaceable.SortingNumber = spriteRend.sortingOrder;
+            // Saved without sortingNumberOffset, which AddPlaceable adds again on load.
+            completePlaceable.SortingNumber = spriteRend.sortingOrder - sortingNumberOffset;
             completePlaceable.flipX = spriteRend.flipX;
             completePlaceable.flipY = spriteRend.flipY;
             data.placeables[i] = completePlaceable;
