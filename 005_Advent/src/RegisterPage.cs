@@ -45,10 +45,10 @@ public class RegisterPage : LoginPage
 		}
 		else
 		{
-			// Without a general error display the unknown error is dropped and the fields stay
-			// disabled, since the early return skips ToggleFields(true).
-			if(generalError == null) return;
-			generalError.SetMessageAndDisplay(e.message);
+			// Without a general error display the unknown error is dropped; the fields are still
+			// enabled again below.
+			if(generalError != null)
+				generalError.SetMessageAndDisplay(e.message);
 		}
 
 		ToggleFields(true);
