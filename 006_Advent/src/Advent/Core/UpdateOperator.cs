@@ -512,7 +512,7 @@ namespace Advent.Core
                     return false;
                 }
 
-                foreach (var current in deadData.macGameDeadVersions)
+                foreach (var current in buildOperatingSystem == OperatingSystem.Windows ? deadData.windowsGameDeadVersions : deadData.macGameDeadVersions)
                 {
                     if (appVersion == current)
                     {
