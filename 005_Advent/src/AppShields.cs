@@ -156,12 +156,12 @@ public class AppShields : MonoBehaviour
         {
             yield return request.SendWebRequest();
 
-            // Only connection and protocol errors are excluded. Any other result still reaches the
-            // JSON parse.
-            if (request.result != UnityWebRequest.Result.ConnectionError && request.result != UnityWebRequest.Result.ProtocolError)
+            // Only a successful request reaches the JSON parse; text that is no JSON leaves
+            // settings null.
+            if (request.result == UnityWebRequest.Result.Success)
             {
                 string json = request.downloadHandler.text;
-                settings = JsonUtility.FromJson<AppShieldSettings>(json);
+                try { settings = JsonUtility.FromJson<AppShieldSettings>(json); } catch (System.ArgumentException) { }
             }
         }
         yield break;
