@@ -39,5 +39,13 @@ namespace Program.Tests
             Assert.Equal(ResolutionSettings.pickAcceptableResList()[1].width, Screen.width);
             Assert.Equal(ResolutionSettings.pickAcceptableResList()[1].height, Screen.height);
         }
+
+        [Fact]
+        public void WindowOnADisplayWithOneAcceptableSizeOpensAtThatSize()
+        {
+            Screen.resolutions = new[] { new Resolution { width = 1600, height = 900 } };
+            Hooks();
+            Assert.Equal((1600, 900), (Screen.width, Screen.height));
+        }
     }
 }

@@ -20,10 +20,11 @@ namespace Advent.Core {
             if (!Screen.fullScreen)
             {
                 List<Resolution> supportedResolutions = ResolutionSettings.pickAcceptableResList();
-                // Same fallback as ResolutionSettings: the second-largest acceptable size when
-                // nothing is saved.
-                int windowedWidth = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[1].width);
-                int windowedHeight = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[1].height);
+                // Same fallback as ResolutionSettings: the second-largest acceptable size, or the
+                // only one, when nothing is saved.
+                int fallbackIndex = supportedResolutions.Count > 1 ? 1 : 0;
+                int windowedWidth = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[fallbackIndex].width);
+                int windowedHeight = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[fallbackIndex].height);
                 Screen.SetResolution(windowedWidth, windowedHeight, false,  60);
             }
         }
