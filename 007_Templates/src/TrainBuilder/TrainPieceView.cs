@@ -98,7 +98,7 @@ namespace TrainBuilder
 
                 // A scale of -1 mirrors around the pivot, so the flipped piece shifts left by its
                 // width to keep the same footprint. Example: offset 200, width 115 gives 85. This
-                // assumes a left-edge pivot.
+                // assumes a right-edge pivot, as TrainController.CreateTrain lays the cars out.
                 if(isDirectionMatched)
                 {
                     this._rectTransform.anchoredPosition = new Vector2(this._trainLength, 0);
