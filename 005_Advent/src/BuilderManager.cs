@@ -330,7 +330,7 @@ public class BuilderManager : MonoBehaviour
         {
             string existingJson = File.ReadAllText(Application.persistentDataPath + "/" + this.jsonFilename + ".json");
 
-            if (existingJson != null)
+            if (!string.IsNullOrWhiteSpace(existingJson))
             {
                 BuilderDataObject TheObject = JsonUtility.FromJson<BuilderDataObject>(existingJson);
 
