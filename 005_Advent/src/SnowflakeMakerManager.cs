@@ -84,7 +84,7 @@ public class SnowflakeMakerManager : MonoBehaviour
         {
             string NewGame = System.IO.File.ReadAllText(Application.persistentDataPath + "/" + jsonFilename + ".json");
 
-            if (NewGame == null) return;
+            if (string.IsNullOrWhiteSpace(NewGame)) return;
 
             BuilderDataObject loadedmap = JsonUtility.FromJson<BuilderDataObject>(NewGame);
 
