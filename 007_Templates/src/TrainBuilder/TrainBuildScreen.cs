@@ -298,7 +298,7 @@ namespace TrainBuilder
             if (!System.IO.File.Exists(path)) return;
 
             var dto = System.IO.File.ReadAllText(path);
-            if (dto == null) return;
+            if (string.IsNullOrWhiteSpace(dto)) return;
 
             // Read with JsonUtility although written with Newtonsoft, so the data types must suit
             // both serializers.
