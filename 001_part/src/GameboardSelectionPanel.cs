@@ -125,7 +125,7 @@ public class GameboardSelectionPanel : MonoBehaviour
     {
         // The index maps straight onto the enum: 0, 1 and 2 match the first, second and third
         // toggle.
-        MahjongBoard.Selection = (int)(MahjongBoard.boardSel)i;
+        MahjongBoard.Selection = i;
         gameManager.ResetBoard();
         SetSelection(i);
 

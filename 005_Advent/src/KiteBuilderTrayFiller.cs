@@ -30,7 +30,7 @@ public class KiteBuilderTrayFiller : MonoBehaviour
     public bool rightSide;
     void Awake()
     {
-        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : (UnityEngine.Events.UnityAction)CreateLeftMenus);
+        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : CreateLeftMenus);
     }
 
     //--------- Make category buttons

@@ -37,7 +37,7 @@ public class SnoopyDressUpTrayFiller : MonoBehaviour
     public bool rightSide;
     void Awake()
     {
-        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : (UnityEngine.Events.UnityAction)CreateLeftMenus);
+        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : CreateLeftMenus);
     }
 
     public virtual void CreateLeftMenus()

@@ -40,7 +40,7 @@ public class StockingDecoratorTrayFiller : MonoBehaviour
     public bool rightSide;
     void Awake()
     {
-        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : (UnityEngine.Events.UnityAction)CreateLeftMenus);
+        interactionManager.OnInitializationEvent.AddListener(rightSide ? CreateRightMenus : CreateLeftMenus);
     }
 
     /// <summary>

@@ -56,8 +56,8 @@ namespace UnityEngine
                     if (!isTrigger) blocked = true;
                     string phase = touching.Add(key) ? "Enter" : "Stay";
                     string message = (isTrigger ? "OnTrigger" : "OnCollision") + phase + suffix;
-                    Send(c.gameObject, message, isTrigger ? (object)other : hitOn(other));
-                    Send(other.gameObject, message, isTrigger ? (object)c : hitOn(c));
+                    Send(c.gameObject, message, isTrigger ? other : hitOn(other));
+                    Send(other.gameObject, message, isTrigger ? c : hitOn(c));
                 }
             }
             touching.RemoveWhere(k => (mine.Contains(k.Item1) || mine.Contains(k.Item2)) && !now.Contains(k));

@@ -274,7 +274,7 @@ namespace Program.Tests
                 var rules = (StepRules)m.gameObject.AddComponent(rule);
                 foreach (var f in new[] { "onClickSound", "GetStartedButton", "Nextbutton" })
                     if (rule.GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
-                        Set(rules, f, f == "onClickSound" ? (object)m.gameObject.AddComponent<OnClickSound>() : new GameObject(f));
+                        Set(rules, f, f == "onClickSound" ? m.gameObject.AddComponent<OnClickSound>() : new GameObject(f));
                 Set(m, "OnboardingSteps", Enumerable.Range(0, 3).Select(i => Make<OnboardingStep>("Step " + i)).ToList());
                 Set(m, "OnboardingCanvas", new GameObject("Canvas"));
                 Set(m, "StepRuleClass", rules);

@@ -84,7 +84,7 @@ namespace Program.Tests
                 winModal.highScoreLine = Make<TextMeshProUGUI>("High Score", winModal);
                 winModal.gameObject.SetActive(false);
                 results.winModal = winModal;
-                screens.gameScreens = new[] { title, play, (GameScreen)results };
+                screens.gameScreens = new[] { title, play, results };
                 awards = Make<AwardModal>("Awards");
                 awards.highScoreLine = Make<TextMeshProUGUI>("Award High Score", awards);
                 awards.awardChecks = Enumerable.Range(0, 7).Select(i => Make<Image>("Check " + i, awards).gameObject).ToArray();

@@ -254,7 +254,7 @@ namespace Program.Tests
             ui.MoveToOnboardingStep(5);
             Engine.RunFrames(1);
             Assert.True(game.gameObject.activeSelf);
-            Assert.Equal(Vector2.zero, ((RectTransform)Get<List<LayerSettings>>(game, "_layers")[0].Layer).anchoredPosition);
+            Assert.Equal(Vector2.zero, Get<List<LayerSettings>>(game, "_layers")[0].Layer.anchoredPosition);
 
             ui.ShowExitModal();
             exitModal.onConfirm();

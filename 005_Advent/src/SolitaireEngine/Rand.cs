@@ -8,7 +8,7 @@ namespace SolitaireEngine
   /// </summary>
   public class Rand
     {
-    const double REAL_UNIT_INT = 1.0 / ((double)int.MaxValue + 1.0);
+    const double REAL_UNIT_INT = 1.0 / (int.MaxValue + 1.0);
     const uint Y = 842502087, Z = 3579807591, W = 273326509;
     static Rand instance;
     uint x, y, z, w;
