@@ -369,8 +369,8 @@ namespace StandIn
             switch (r.waitingOn)
             {
                 case null: return true;
-                case WaitForSeconds w: return Time.time >= r.resumeAt - 1e-5f;
-                case WaitForSecondsRealtime w: return Time.realtimeSinceStartup >= r.resumeAtReal - 1e-5f;
+                case WaitForSeconds: return Time.time >= r.resumeAt - 1e-5f;
+                case WaitForSecondsRealtime: return Time.realtimeSinceStartup >= r.resumeAtReal - 1e-5f;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case Coroutine c: return c.done;
                 case AsyncOperation a: return a.isDone;

@@ -50,8 +50,7 @@ namespace Program.Tests
 
         static GameObject Popup(string name)
         {
-            var popup = Make<CanvasGroup>(name).gameObject;
-            return popup;
+            return Make<CanvasGroup>(name).gameObject;
         }
 
         static ConfirmModal Modal(string name)

@@ -31,7 +31,7 @@ namespace Program.Tests
         [Fact]
         public void CtrlShiftDOpensTheDebugCanvasAndCtrlShiftGClosesItWhereReleaseAllowsIt()
         {
-            var (trigger, screen) = Debug(showInRelease: true);
+            var (_, screen) = Debug(showInRelease: true);
             Engine.RunFrames(1);
             Assert.False(screen.gameObject.activeSelf);
             Keys(KeyCode.LeftControl, KeyCode.D);
