@@ -467,8 +467,6 @@ namespace UnityEngine.Audio
     }
 }
 
-namespace UnityEngine.Rendering { }
-
 namespace UnityEngine.Assertions
 {
     public static class Assert
