@@ -118,7 +118,7 @@ namespace Advent.IAP
 
         private string ParseLocationForLineItemId(string url)
         {
-            var query = (url ?? string.Empty).Substring((url ?? string.Empty).IndexOf('?') + 1);
+            var query = url?.Substring(url.IndexOf('?') + 1) ?? string.Empty;
             var m_dictionary = query.Split('&').Select(q => q.Split('=')).Where(p => p.Length > 1).ToDictionary(k => k[0], v => v[1]);
 
             if (m_dictionary.ContainsKey("line_item_id"))
