@@ -82,6 +82,7 @@ public class BookShareManager : MonoBehaviour
         else
         {
             Addressables.Release(texHandle);
+            texHandle = default;
         }
     }
 
@@ -114,7 +115,8 @@ public class BookShareManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Releases texHandle only when the image came through an addressable load.
+    /// Releases texHandle only when the image came through an addressable load, and forgets it,
+    /// so a second Close or a later plain-texture share releases nothing.
     /// </summary>
     public void Close()
     {
@@ -130,7 +132,10 @@ public class BookShareManager : MonoBehaviour
         mobileImagePreview.texture = null;
 
         if (texHandle.IsValid())
+        {
             Addressables.Release(texHandle);
+            texHandle = default;
+        }
     }
 
     public void DownloadImage()

@@ -182,12 +182,17 @@ namespace Program.Tests
             Engine.RunFrames(2);
             Assert.False(share.overlay.activeSelf);
             Assert.Equal(1, Addressables.Released);
+            share.Open(new Texture2D(4, 4) { name = "Plain" });
+            share.Close();
+            Assert.Equal(1, Addressables.Released);
 
             share.OpenAddressable("Recipe3");
             Engine.RunFrames(2);
             Assert.True(share.mobileUI.activeSelf && share.mobileImagePreview.texture != null);
             share.Close();
             Assert.False(share.mobileUI.activeSelf || share.overlay.activeSelf);
+            Assert.Equal(2, Addressables.Released);
+            share.Close();
             Assert.Equal(2, Addressables.Released);
         }
     }
