@@ -242,9 +242,8 @@ public class BiscuitDecoratorGameManager : MonoBehaviour
             {
                 targetVector.x = targetPlaceables[j].XPosition;
                 targetVector.y = targetPlaceables[j].YPosition;
-                // Each target sprinkle is matched at most once: it is removed, and j steps back so
-                // the shifted next item is not skipped. One user sprinkle can still match several
-                // targets within range.
+                // Each target sprinkle is matched at most once, as it is removed, and each user
+                // sprinkle matches only the first target within range.
                 if (Vector2.Distance(userVector, targetVector) <= gameInfo.minPlaceableDistance)
                 {
                     score += gameInfo.pointsPerCloseSprinkle;
@@ -257,7 +256,7 @@ public class BiscuitDecoratorGameManager : MonoBehaviour
                         isSprinklesPerfect = false;
                     }
                     targetPlaceables.RemoveAt(j);
-                    j--;
+                    break;
                 }
             }
         }

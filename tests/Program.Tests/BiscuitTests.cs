@@ -223,6 +223,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void OneSprinkleNearTwoTargetSprinklesMatchesOnlyOne()
+        {
+            game.gameInfo.gameLevels[2] = new TextAsset("{\"toggles\":[],\"placeables\":[{\"PrefabName\":\"sprinkle1\",\"XPosition\":1,\"YPosition\":1},{\"PrefabName\":\"sprinkle1\",\"XPosition\":1,\"YPosition\":1.5}],\"biscuitVersion\":1}");
+            game.StartGame(2);
+            builder.AddPlaceable("sprinkle1", 1, 1.2f, 0);
+            Finish();
+            Assert.Equal(2, JsonUtility.FromJson<BiscuitGradeReport>(PlayerPrefs.GetString("BiscuitDecoratorGrade_2")).stars);
+        }
+
+        [Fact]
         public void NextLevelShowsTheNextCardAndTheModalListsLockedLevels()
         {
             game.StartGame(0);
