@@ -151,14 +151,14 @@ public class BiscuitDecoratorBuilderManager : BuilderManager
                 flipX:bdo.placeables[i].flipX, flipY:bdo.placeables[i].flipY);
         }
 
+        // builderIndex is set before the toggles are rebuilt, so toggle sprites are looked up
+        // with the loaded biscuit's index.
+        builderIndex = bdo.biscuitVersion;
+
         for (int i = 0; i < bdo.toggles.Length; i++)
         {
             SelectOn(bdo.toggles[i].category, bdo.toggles[i].item);
         }
-
-        // builderIndex is set only after the toggles are rebuilt, so toggle sprites are looked up
-        // with the biscuit index from before the load.
-        builderIndex = bdo.biscuitVersion;
     }
 
     public override void ClearDesign(bool savefile = true)
