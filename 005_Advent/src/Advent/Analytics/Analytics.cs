@@ -13,10 +13,11 @@ namespace Advent.Analytics
         private bool useGa4;
         private bool useUnityAnalytics;
         private static GameObject instance;
+        private System.Threading.Tasks.Task servicesInitialization;
     
         private void Awake()
        {
-       	   UnityServices.InitializeAsync();
+       	   servicesInitialization = UnityServices.InitializeAsync();
 	       SingletonSetup();
 	}
 
@@ -67,11 +68,13 @@ namespace Advent.Analytics
         {
         }
         
-        private void UnityAnalyticsSetup()
+        private async void UnityAnalyticsSetup()
         {
             useUnityAnalytics = true;
             if (useUnityAnalytics)
             {
+                // Unity's services must finish initialising before analytics can be used.
+                await servicesInitialization;
                 AnalyticsService.Instance.StartDataCollection();
                 // Log that we launched this.
                 LogUnityAnalyticsEvent(AnalyticsEvents.AdventLaunched, null);
