@@ -108,9 +108,9 @@ namespace Advent.Core.Books
         }
 
         /// <summary>
-        /// Only mobile and macOS versions parsed as below 12 ever invoke the callback; other
-        /// platforms never call it. The version check reads the first "major.minor" number from the
-        /// OS string, for example "10.15" gives 10.15.
+        /// Mobile and macOS versions parsed as below 12 get a path at once; other platforms get it
+        /// from a save panel. The version check reads the first "major.minor" number from the OS
+        /// string, for example "10.15" gives 10.15.
         /// </summary>
         public static void GetOutputFilePath(string fileName, Action<string> path)
         {
@@ -129,6 +129,10 @@ namespace Advent.Core.Books
                 string finalPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/"
                     + fileName + "_" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ".png";
                 path?.Invoke(finalPath);
+            }
+            else
+            {
+                SFB.StandaloneFileBrowser.SaveFilePanelAsync("Save Image", Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), fileName, "png", path);
             }
         }
 
