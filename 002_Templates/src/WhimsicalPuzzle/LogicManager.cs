@@ -74,8 +74,8 @@ namespace WhimsicalPuzzle
             //show hits whenever condition is met.
             if (_endGameCondition.IsTrue(_dto.BoardManager))
             {
-                // The ShowHintImage event toggles the hint state, so the win flips the stored hint
-                // setting.
+                // GameEnded has already ended the play state and the board no longer listens, so
+                // this ShowHintImage does not toggle the stored hint setting.
                 GameEnded();
                 EventManager.instance.DispatchEvent("WHIMSY_WIN_SFX", null);
                 EventManager.instance.DispatchEvent(TemplatePuzzleEvents.ShowHintImage, null);
